@@ -1,0 +1,28 @@
+namespace ApiRequests
+{
+    using eT0k0i9xnjm8aRQoZmV;
+
+    /// <summary>
+    /// Immutable description of one call: fields are set once in the constructor.
+    /// </summary>
+    class ApiRequest
+    {
+        internal readonly HttpMethod2 Method;
+        internal readonly N6gkOD9HBRJse1KtUqi.RequestOptions Server;
+        internal readonly string Path;
+        /// <summary>
+        /// Recomputed on every call from the registry's base URL for Server plus Path; Query is not
+        /// part of it.
+        /// </summary>
+        internal string Url() => Api.EndpointRegistry.GetServiceBaseUrl(this.Server) + this.Path;
+        internal readonly string Query;
+
+        internal ApiRequest(HttpMethod2 method, N6gkOD9HBRJse1KtUqi.RequestOptions server, string path, string query)
+        {
+            this.Method = method;
+            this.Server = server;
+            this.Path = path;
+            this.Query = query;
+        }
+    }
+}

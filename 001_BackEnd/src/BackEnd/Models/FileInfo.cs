@@ -1,0 +1,10 @@
+namespace Backend.Models
+{
+    public class FileInfo
+    {
+        public string Folder { get; set; }
+        public string OriginalFileName { get; set; }
+        public string FileName { get; set; }
+        public string File { get; set; }
+    }
+}

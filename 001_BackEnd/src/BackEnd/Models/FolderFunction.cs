@@ -1,0 +1,33 @@
+using System.IO;
+
+namespace Backend.Models
+{
+    public class FolderFunction
+    {
+        public void CreateFolder(string folderPath, int type)
+        {
+            DirectoryInfo folder = new DirectoryInfo(folderPath);
+            if (folder.Exists)
+            {
+                if (type == 1)
+                {
+                    folder.Delete(true);
+                }
+                folder.Create();
+            }
+            else
+            {
+                folder.Create();
+            }
+        }
+
+        public void DeleteFile(string filePath)
+        {
+            FileInfo file = new FileInfo(filePath);
+            if (File.Exists(filePath))
+            {
+                file.Delete();
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Backend.Models
+{
+    public class SimpleRole
+    {
+        public string Full_name { get; set; }
+    }
+}

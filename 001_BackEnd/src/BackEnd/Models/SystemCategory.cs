@@ -1,0 +1,7 @@
+namespace Backend.Models
+{
+
+    public class SystemCategory 
+    {
+    }
+}

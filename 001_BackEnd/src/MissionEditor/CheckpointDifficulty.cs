@@ -1,0 +1,11 @@
+namespace MissionEditor
+{
+	/// <summary>
+	/// Which difficulty settings a checkpoint is offered on.
+	/// </summary>
+	public enum CheckpointDifficulty
+	{
+		AssistedOnly,
+		AssistedAndNormal
+	}
+}

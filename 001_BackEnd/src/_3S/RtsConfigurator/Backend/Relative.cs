@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+
+namespace _3S.RtsConfigurator.Backend
+{
+  internal class Relative
+  {
+    //generate the relative path
+    internal static string GenerateRelativePath(string stSaveFileName,
+                                              string stSourceFileName)
+    {
+      string result = "";
+
+      //get saveDirectory
+      DirectoryInfo saveDirectory = new DirectoryInfo(
+                       new FileInfo(stSaveFileName.ToLower()).DirectoryName);
+
+      FileInfo sourceDirectory = new FileInfo(stSourceFileName.ToLower());
+
+      int count = 0;
+
+      //does directories exist?
+      if (saveDirectory.Exists && sourceDirectory.Exists)
+      {
+        string stTmpDir = "";
+        // Climbs from the save folder one level per step until it is an ancestor of the source;
+        // stTmpDir ends the loop at the root, where ".." no longer changes the path.
+        while (!sourceDirectory.FullName.StartsWith(saveDirectory.FullName) &&
+              !stTmpDir.Equals(saveDirectory.FullName))
+        {
+          stTmpDir = saveDirectory.FullName;
+          saveDirectory = new DirectoryInfo(saveDirectory.FullName + "\\..");
+          count++;
+        }
+
+        int startIndex = 0;
+
+        // On another drive no common ancestor exists, so the absolute source path is returned
+        // unchanged.
+        if (sourceDirectory.FullName.StartsWith(saveDirectory.FullName))
+        {
+          startIndex = saveDirectory.FullName.Length;
+
+          for (; count > 0; count--)
+          {
+            result += "..\\";
+          }
+        }
+
+        result += sourceDirectory.FullName.Substring(startIndex);
+      }
+
+      if (result.IndexOf("\\\\") > 0)
+      {
+        result = result.Replace("\\\\", "\\");
+      }
+
+      // Drops the leading backslash left by cutting at the ancestor, e.g. "\src\a.c" becomes
+      // "src\a.c".
+      if (result.IndexOf('\\') == 0 && result.Length > 0)
+      {
+        result = result.Substring(1);
+      }
+
+      return result;
+    }
+  }
+}

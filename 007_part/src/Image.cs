@@ -1,0 +1,5 @@
+public class Image
+{
+    public string? path { get; set; }
+    public string? Text { get; set; }
+}
