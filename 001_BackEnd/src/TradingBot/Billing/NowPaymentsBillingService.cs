@@ -221,7 +221,7 @@ namespace TradingBot.Billing
 
             // invoiceId keeps the stored value when the notification omits it.
             this.database.UpdatePaymentTransactionStatus(row.Id, status, paymentId: paymentId, invoiceId: invoiceId ?? row.InvoiceId,
-                payAmount: payAmount, payCurrency: payCurrency, actuallyPaid: actuallyPaid, invoiceMeta: rawJson);
+                payAmount: payAmount, payCurrency: payCurrency, actuallyPaid: actuallyPaid, rawPayload: rawJson);
 
             // Only flip the subscription once. "finished" is the NP-documented terminal
             // success status; anything else (partially_paid, confirming, failed, expired,

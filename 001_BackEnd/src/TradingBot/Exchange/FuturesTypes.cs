@@ -21,7 +21,7 @@ public static class OhlcBarExtensions
     /// When the last kline is Binance’s in-progress interval, drop it from rolling windows
     /// to match a closed-bar stream convention. Pass <c>lastIsClosed=true</c> for the closed entry timeframe.
     /// </summary>
-    public static List<OhlcBar> StripForming(IReadOnlyList<OhlcBar> bars, bool lastIsClosed)
+    public static List<OhlcBar> StripForming(this IReadOnlyList<OhlcBar> bars, bool lastIsClosed = false)
     {
         if (bars.Count == 0) return [];
         // Example: three bars with lastIsClosed false return the first two; with true all three

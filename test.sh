@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Builds every project of the solution and runs every test project under tests/:
+# net10.0 ones with `dotnet test`, net48 ones under Mono with xunit.console.exe.
+set -euo pipefail
+cd "$(dirname "$0")"
+source .ci/services
+export MONO_IOMAP=all
+dotnet build All.slnx -nologo -v q -clp:ErrorsOnly
+failed=0
+for proj in tests/*/*.csproj; do
+  name=$(basename "$proj" .csproj)
+  if grep -q '<TargetFramework>net48<' "$proj"; then
+    runner=$(ls ~/.nuget/packages/xunit.runner.console/*/tools/net48/xunit.console.exe | tail -1)
+    dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
+    echo "== $name (mono)"; mono "$runner" "$dll" -noshadow || failed=1
+  else
+    echo "== $name"; dotnet test "$proj" --no-build -nologo -v q || failed=1
+  fi
+done
+exit $failed
