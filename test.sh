@@ -5,6 +5,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 source .ci/services
 export MONO_IOMAP=all
+export PYENV_VERSION=system  # where pyenv shims python3: Debian's, which has python3-docx
 dotnet build All.slnx -nologo -v q -clp:ErrorsOnly
 failed=0
 for proj in tests/*/*.csproj; do

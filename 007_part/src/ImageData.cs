@@ -32,7 +32,7 @@ public class ImageData
             if (string.IsNullOrEmpty(DestinationPath))
                 return "Error: Destination path not specified.";
 
-            string timestamp = DateTime.Now.ToString("yyyyMMdd_HHmmss");
+            string timestamp = DateTime.Now.ToString("yyyyMMdd_HHmmss_fff");
             string finalDocPath = Path.Combine(DestinationPath, $"output_{timestamp}.docx");
 
             // Create data file
