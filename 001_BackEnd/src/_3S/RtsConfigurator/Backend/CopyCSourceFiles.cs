@@ -34,7 +34,7 @@ namespace _3S.RtsConfigurator.Backend
       if (!(stFile.Equals(String.Empty)))
       {
         //get project path
-        stPath = stFile.Substring(0, stFile.LastIndexOf("\\"));
+        stPath = stFile.Substring(0, stFile.LastIndexOf(Path.DirectorySeparatorChar));
 
         //control if path exists
         if(Directory.Exists(stPath))
@@ -96,34 +96,34 @@ namespace _3S.RtsConfigurator.Backend
             //OS-dependent files ask before an existing file is replaced
             if (curInfo.Name.Contains(frontend.CurrentProject.ProjectOptions.OSPostfix))
             {
-              if(File.Exists(stSourcePath + "\\" + curInfo.Name))
+              if(File.Exists(stSourcePath + Path.DirectorySeparatorChar + curInfo.Name))
               {
                 //ask to replace file
                 if (MessageBox.Show("Do you want to overwrite the following file? \n\n" + curInfo.Name, "File detected",
                                     MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                 {
                   //copy the file and replace
-                  File.Copy(stSourceFile, stSourcePath + "\\" + curInfo.Name, true);
+                  File.Copy(stSourceFile, stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, true);
                   // Timestamps are copied after the copy, so the destination keeps the source
                   // times instead of the copy time.
-                  File.SetCreationTime(stSourcePath + "\\" + curInfo.Name, curInfo.CreationTime);
-                  File.SetLastWriteTime(stSourcePath + "\\" + curInfo.Name, curInfo.LastWriteTime);
+                  File.SetCreationTime(stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, curInfo.CreationTime);
+                  File.SetLastWriteTime(stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, curInfo.LastWriteTime);
                 }
               }
               else
               {
                 //copy the file and replace
-                File.Copy(stSourceFile, stSourcePath + "\\" + curInfo.Name, true);
-                File.SetCreationTime(stSourcePath + "\\" + curInfo.Name, curInfo.CreationTime);
-                File.SetLastWriteTime(stSourcePath + "\\" + curInfo.Name, curInfo.LastWriteTime);
+                File.Copy(stSourceFile, stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, true);
+                File.SetCreationTime(stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, curInfo.CreationTime);
+                File.SetLastWriteTime(stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, curInfo.LastWriteTime);
               }
             }
             else
             {
               //copy the file and replace
-              File.Copy(stSourceFile, stSourcePath + "\\" + curInfo.Name, true);
-              File.SetCreationTime(stSourcePath + "\\" + curInfo.Name, curInfo.CreationTime);
-              File.SetLastWriteTime(stSourcePath + "\\" + curInfo.Name, curInfo.LastWriteTime);
+              File.Copy(stSourceFile, stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, true);
+              File.SetCreationTime(stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, curInfo.CreationTime);
+              File.SetLastWriteTime(stSourcePath + Path.DirectorySeparatorChar + curInfo.Name, curInfo.LastWriteTime);
             }
           }
         }

@@ -329,6 +329,18 @@ namespace _3S.RtsConfigurator.Backend
 				// Relative paths in the fop arguments and the batch file resolve against the
 				// tool's folder layout, not the output folder.
 				string stTempPath	= Environment.CurrentDirectory;
+				string stSep		= System.IO.Path.DirectorySeparatorChar.ToString();
+
+				// Elsewhere than on Windows a shell script runs the system's fop (Debian's fop
+				// package) in place of the batch file and the fop.bat of the fop folder.
+				bool	bWindows		= stSep.Equals(@"\");
+				string	stLauncher		= bWindows ? "fop.bat" : "/usr/bin/fop";
+				string	stScript		= bWindows ? "GenerateXml.bat" : "GenerateXml.sh";
+				if (false == bWindows)
+				{
+					stBatFileGenerate		= "#!/bin/sh";
+					stBatFileGenerateEnd	= "";
+				}
 
 				// If the frontend access is in the debugging directory, change this path
 				if (true == stTempPath.EndsWith(@"RtsConfigurator\bin\Debug"))
@@ -337,32 +349,34 @@ namespace _3S.RtsConfigurator.Backend
 					// bin folder three levels up, so the fop folder is found there.
 					stTempPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(stTempPath, @"..\..\..\bin\"));
 				}
-				else if (false == stTempPath.EndsWith(@"\"))
+				else if (false == stTempPath.EndsWith(stSep))
 				{
-					stTempPath += @"\";
+					stTempPath += stSep;
 				}
 
 				// Path of the fop folder
-				stTempPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(stTempPath, @"fop\"));
+				stTempPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(stTempPath, "fop" + stSep));
 
 				//StreamWriter für das Bat anlegen
-				if (File.Exists(stTempPath + "fop.bat"))
+				if (File.Exists(System.IO.Path.Combine(stTempPath, stLauncher)))
 				{
 					// The batch file is rewritten on every run, with the current arguments.
-					StreamWriter writer1 = new StreamWriter(stTempPath + @"GenerateXml.bat", false, Encoding.GetEncoding("ISO-8859-1"));   
+					StreamWriter writer1 = new StreamWriter(stTempPath + stScript, false, Encoding.GetEncoding("ISO-8859-1"));   
 					writer1.WriteLine(stBatFileGenerate);
 					// Escape percent signs so that the batch file keeps the paths literally
-					writer1.WriteLine("fop " + argument.Replace("%", "%%"));
+					writer1.WriteLine("fop " + (bWindows ? argument.Replace("%", "%%") : argument));
 					writer1.Write(stBatFileGenerateEnd);
 					writer1.Close();
 
 					// Set creation date to now
-					File.SetCreationTime(stTempPath + @"GenerateXml.bat", DateTime.Now);
+					File.SetCreationTime(stTempPath + stScript, DateTime.Now);
 
 					// The working directory is the fop folder, so "conf/fop.xconf" and
 					// "RtsConfig.xsl" resolve there. For the same reason the PDF path is passed as
 					// an absolute path.
-					System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(stTempPath + @"GenerateXml.bat");
+					System.Diagnostics.ProcessStartInfo startInfo = bWindows ?
+						new System.Diagnostics.ProcessStartInfo(stTempPath + stScript) :
+						new System.Diagnostics.ProcessStartInfo("/bin/sh", "\"" + stTempPath + stScript + "\"");
 					startInfo.WorkingDirectory	= stTempPath;
 					startInfo.UseShellExecute	= false;
 					using (System.Diagnostics.Process newProcess = System.Diagnostics.Process.Start(startInfo))
@@ -380,7 +394,7 @@ namespace _3S.RtsConfigurator.Backend
 				}
 				else
 				{
-					Console.WriteLine("It was not possible to create a pdf file, because the following file could not be found:\r\n" + stTempPath + "fop.bat");
+					Console.WriteLine("It was not possible to create a pdf file, because the following file could not be found:\r\n" + System.IO.Path.Combine(stTempPath, stLauncher));
 				}
 				// Create PDF file from this xml file ------------------------------------ (END)
 			}

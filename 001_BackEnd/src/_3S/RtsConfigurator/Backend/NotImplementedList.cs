@@ -36,7 +36,7 @@ namespace _3S.RtsConfigurator.Backend
 
           // Keeps only the last path segment, so the guard name depends on the file name alone,
           // not its folder.
-          foreach (string stArg in stFile.Split('\\'))
+          foreach (string stArg in stFile.Split(Path.DirectorySeparatorChar))
             stPath = stArg;
 
           // Spaces become underscores; e.g. "My Proj" gives "My_Proj_NOTIMPL_H".

@@ -11,11 +11,15 @@ namespace _3S.RtsConfigurator.Backend
     {
       string result = "";
 
+      // Paths are lowered only where the file system ignores case (Windows); the result is in
+      // Windows notation everywhere.
+      bool bWindows = Path.DirectorySeparatorChar == '\\';
+
       //get saveDirectory
       DirectoryInfo saveDirectory = new DirectoryInfo(
-                       new FileInfo(stSaveFileName.ToLower()).DirectoryName);
+                       new FileInfo(bWindows ? stSaveFileName.ToLower() : stSaveFileName).DirectoryName);
 
-      FileInfo sourceDirectory = new FileInfo(stSourceFileName.ToLower());
+      FileInfo sourceDirectory = new FileInfo(bWindows ? stSourceFileName.ToLower() : stSourceFileName);
 
       int count = 0;
 
@@ -29,7 +33,7 @@ namespace _3S.RtsConfigurator.Backend
               !stTmpDir.Equals(saveDirectory.FullName))
         {
           stTmpDir = saveDirectory.FullName;
-          saveDirectory = new DirectoryInfo(saveDirectory.FullName + "\\..");
+          saveDirectory = new DirectoryInfo(saveDirectory.FullName + Path.DirectorySeparatorChar + "..");
           count++;
         }
 
@@ -47,7 +51,7 @@ namespace _3S.RtsConfigurator.Backend
           }
         }
 
-        result += sourceDirectory.FullName.Substring(startIndex);
+        result += sourceDirectory.FullName.Substring(startIndex).Replace(Path.DirectorySeparatorChar, '\\');
       }
 
       if (result.IndexOf("\\\\") > 0)
