@@ -12,7 +12,7 @@ for proj in tests/*/*.csproj; do
   if grep -q '<TargetFramework>net48<' "$proj"; then
     runner=$(ls ~/.nuget/packages/xunit.runner.console/*/tools/net48/xunit.console.exe | tail -1)
     dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
-    echo "== $name (mono)"; mono "$runner" "$dll" -noshadow || failed=1
+    echo "== $name (mono)"; xvfb-run -a mono "$runner" "$dll" -noshadow || failed=1
   else
     echo "== $name"; dotnet test "$proj" --no-build -nologo -v q || failed=1
   fi

@@ -54,7 +54,7 @@ namespace MissionEditor
             AttachmentData attachmentData = InternalGetAttachmentData(slot.Name, slot.Group, slot.ParameterSetID);
             if (attachmentData != null && attachmentData.count != count) {
                 attachmentData.count = count;
-                raise_PropertyChanged(this, "", null);
+                RaiseEventsAfterNonVariableModification();
             }
         }
 

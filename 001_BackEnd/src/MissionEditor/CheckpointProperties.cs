@@ -50,7 +50,7 @@ namespace MissionEditor
 
 				if (value != m_range)
 				{				
-					Set("Range", ref m_range, value);
+					SetProperty("Range", ref m_range, value);
 				}
 			}
 		}
@@ -65,7 +65,7 @@ namespace MissionEditor
 			{
 				if (m_difficulty != value)
 				{
-					Set("Difficulty", ref m_difficulty, value);
+					SetProperty("Difficulty", ref m_difficulty, value);
 				}
 			}
 		}

@@ -482,6 +482,28 @@ namespace MissionEditor
         /// This string will appear in the list of commands in the GUI.
         /// </summary>
         /// <returns>String representation of the data encapsulated in the command</returns>
+        /// <summary>
+        /// Each marker's position is recorded on the first execution and every execution moves
+        /// from that record, so redo lands where the first move did.
+        /// </summary>
+        public override void Do(bool firstDo)
+        {
+            if (firstDo == true)
+            {
+                foreach (Marker marker in m_markers)
+                    m_undoDict[marker] = marker.Position;
+            }
+
+            foreach (Marker marker in m_markers)
+                marker.Position = m_undoDict[marker] + m_move;
+        }
+
+        public override void Undo()
+        {
+            for (int i = m_markers.Count - 1; i >= 0; --i)
+                m_markers[i].Position = m_undoDict[m_markers[i]];
+        }
+
         public override string Name
         {
             get
@@ -561,6 +583,37 @@ namespace MissionEditor
             }
         }
 
+        /// <summary>
+        /// Turns each marker's position about the center and adds the angle to its heading.
+        /// Positions and headings are recorded on the first execution, so redo repeats the same
+        /// turn and undo restores both.
+        /// </summary>
+        public override void Do(bool firstDo)
+        {
+            if (firstDo == true)
+            {
+                foreach (Marker marker in m_markers)
+                    m_undoDict[marker] = new UndoData(marker.Position, marker.Heading);
+            }
+
+            foreach (Marker marker in m_markers)
+            {
+                UndoData data = m_undoDict[marker];
+                marker.Position = MathUtils.Rotate(data.position, m_center, m_angle);
+                marker.Heading = data.heading + (float)(m_angle * 180.0 / Math.PI);
+            }
+        }
+
+        public override void Undo()
+        {
+            for (int i = m_markers.Count - 1; i >= 0; --i)
+            {
+                UndoData data = m_undoDict[m_markers[i]];
+                m_markers[i].Position = data.position;
+                m_markers[i].Heading = data.heading;
+            }
+        }
+
         #region Private structures
 
         private struct UndoData
@@ -631,6 +684,31 @@ namespace MissionEditor
             m_compoundCommand = new CompoundCommand();
 
             m_markers.Add(marker);
+        }
+
+        /// <summary>
+        /// Moves each marker away from or towards the center by the ratio on each axis, from the
+        /// positions recorded on the first execution.
+        /// </summary>
+        public override void Do(bool firstDo)
+        {
+            if (firstDo == true)
+            {
+                foreach (Marker marker in m_markers)
+                    m_undoDict[marker] = marker.Position;
+            }
+
+            foreach (Marker marker in m_markers)
+            {
+                PointF position = m_undoDict[marker];
+                marker.Position = new PointF(m_center.X + (position.X - m_center.X) * m_ratio.X, m_center.Y + (position.Y - m_center.Y) * m_ratio.Y);
+            }
+        }
+
+        public override void Undo()
+        {
+            for (int i = m_markers.Count - 1; i >= 0; --i)
+                m_markers[i].Position = m_undoDict[m_markers[i]];
         }
 
         /// <summary>

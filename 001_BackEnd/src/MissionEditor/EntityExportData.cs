@@ -11,14 +11,14 @@ using EntityDatabase;
 
 namespace MissionEditor
 {
-	public class EntityExportData
+	public partial class EntityExportData
 	{
 		public VariantExportData ved;
 		public string markerName;
 		public ParameterSetExportData rootPsed;
 		public EntityTemplateExportData eted;
 		/// <summary>
-		/// Set by several exporters (platoons, IsTooOnly hierarchy, unknown objectives) to keep the
+		/// Set by several exporters (platoons, TooOnly hierarchy, unknown objectives) to keep the
 		/// entity out of the export, while its parameter sets are still built.
 		/// </summary>
 		public bool doNotExport;
@@ -286,7 +286,7 @@ namespace MissionEditor
 
 		
 		/// <summary>
-		/// Exports echelon hierarchy data. Platoon-level echelons and IsTooOnly echelons are
+		/// Exports echelon hierarchy data. Platoon-level echelons and TooOnly echelons are
 		/// flagged not to be exported.
 		/// </summary>
 		private void ExportEchelon(ParameterSetExportData rootPsed, Marker marker, EntityDatabase.EntityTemplateComponent etc, long effectiveEtcPsetId)
@@ -298,7 +298,7 @@ namespace MissionEditor
 				ParameterSetExportData psed = new ParameterSetExportData(etc.ID.Text, 0, effectiveEtcPsetId, ved);
 				rootPsed.pseds.Add(psed);
 				
-				if (properties.IsTooOnly() == true) {
+				if (properties.TooOnly == true) {
 					doNotExport = true;
 				}
 
@@ -384,7 +384,7 @@ namespace MissionEditor
 			}
 			HierarchyProperties properties = marker.GetProperties<HierarchyProperties>();
 			if (properties != null) {
-				if (properties.IsTooOnly() == true) {
+				if (properties.TooOnly == true) {
 					doNotExport = true;
 				}
 				HierarchyProperties parent = properties.ParentEchelon;
@@ -637,7 +637,7 @@ namespace MissionEditor
 				psed.peds.Add(new ParameterExportData("type", "Objective", type.ToString(), 1, false, ved));
 				// Unknown objectives still get their parameter set built, but the entity is
 				// flagged not to be exported.
-				if (objectiveProperties.Type == ObjectiveType.Unknown) {
+				if (objectiveProperties.Type == ObjectiveType.Disabled) {
 					doNotExport = true;
 				}
 			}

@@ -13,7 +13,7 @@ namespace MissionEditor
             set {
                 // ChangeBaseProperty runs only on a real change.
                 if (value != m_active) {
-                    ChangeBaseProperty("Active", ref m_active, value);
+                    SetProperty("Active", ref m_active, value);
                 }
             }
         }
@@ -24,7 +24,7 @@ namespace MissionEditor
             get { return m_exportable; }
             set {
                 if (value != m_exportable) {
-                    ChangeBaseProperty("Exportable", ref m_exportable, value);
+                    SetProperty("Exportable", ref m_exportable, value);
                 }
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 using EntityDatabase;
+using DataTypes;
 using MemoryMappedFile;
 
 namespace MissionEditor
@@ -82,7 +83,7 @@ namespace MissionEditor
 			{
 				// Unknown is skipped. Any other type with no objective marker gets no MissionObj
 				// element.
-				if (oType == ObjectiveType.Unknown)
+				if (oType == ObjectiveType.Disabled)
 					continue;
 
 				ObjectiveProperties objective = med.mission.MarkerManager.ObjectivesAspectManager.GetObjective (oType);
@@ -177,9 +178,9 @@ namespace MissionEditor
                 var transformProp = player.GetMarker().GetProperties<TransformProperties>();
                 if (transformProp != null)
                 {
-                    SlimDX.Quaternion orientation = new SlimDX.Quaternion();
-                    SlimDX.Vector3 position = new SlimDX.Vector3();
-                    EntityExportData.GetQuaternionAndTranslationForGame(med.mission.DatabaseManager, transformProp.Matrix, transformProp.AltitudeMode, out orientation, out position);
+                    Quaternion orientation = new Quaternion();
+                    Vector3 position = new Vector3();
+                    EntityExportData.GetQuaternionAndTranslationForGame(med.mission.DatabaseManager, transformProp.Matrix, transformProp.AltitudeMode, ref orientation, ref position);
                     ExportMissionParam(missionData, "playerPosition", String.Format("{0}, {1}, {2}", position.X, position.Y, position.Z));
                 }
             }
@@ -541,7 +542,7 @@ namespace MissionEditor
 
 				string dummy;
 
-				if (hierarchyProperties.IsTooOnly())
+				if (hierarchyProperties.TooOnly)
 					dummy = "true";
 				else
 					dummy = "false";

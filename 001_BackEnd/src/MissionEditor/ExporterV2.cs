@@ -144,7 +144,7 @@ namespace MissionEditor
 							foreach (Marker entityMarker in mission.MarkerManager.EntitySetsAspectManager.GetAllMarkersInEntitySet(esProperties))
 							{
 								HierarchyProperties hProperties = entityMarker.GetProperties<HierarchyProperties>();
-								if (hProperties != null && hProperties.IsTooOnly())
+								if (hProperties != null && hProperties.TooOnly)
 									continue;
 
 								CharacterProperties chProperties = entityMarker.GetProperties<CharacterProperties>();

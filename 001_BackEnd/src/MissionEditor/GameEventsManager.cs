@@ -76,6 +76,7 @@ namespace MissionEditor
 		{
 			m_gameEventsManager = gameEventsManager;
 		}
+		private readonly GameEventsManager m_gameEventsManager;
 
 		/// <summary>
 		/// The file name of the game event log that this run corresponds to.

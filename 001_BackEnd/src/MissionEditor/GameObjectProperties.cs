@@ -47,7 +47,7 @@ namespace MissionEditor
 			{
 				if (value != m_uiName)
 				{
-					Set("UIName", ref m_uiName, value);
+					SetProperty("UIName", ref m_uiName, value);
 				}
 			}
 		}
@@ -62,7 +62,7 @@ namespace MissionEditor
 			{
 				if (value != m_uiArtName)
 				{
-					Set("UIArtName", ref m_uiArtName, value);
+					SetProperty("UIArtName", ref m_uiArtName, value);
 				}
 			}
 		}
@@ -77,7 +77,7 @@ namespace MissionEditor
 			{
 				if (value != m_uiEchelonName)
 				{
-					Set("UIEchelonName", ref m_uiEchelonName, value);
+					SetProperty("UIEchelonName", ref m_uiEchelonName, value);
 				}
 			}
 		}

@@ -84,7 +84,7 @@ namespace MissionEditor
                     newValue.AddRange(value);
 
                     // This always reports a change, even when the new list equals the current one.
-                    FieldChanged("Groups", ref m_groups, newValue);
+                    SetProperty("Groups", ref m_groups, newValue);
                 }
             }
         }
@@ -229,7 +229,7 @@ namespace MissionEditor
         public CharacterControlMode ControlMode
         {
             get { return m_controlMode; }
-            set { if (value != m_controlMode) FieldChanged("ControlMode", ref m_controlMode, value); }
+            set { if (value != m_controlMode) SetProperty("ControlMode", ref m_controlMode, value); }
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace MissionEditor
                     // Vehicles are compared by reference, not by value, so any other vehicle
                     // object counts as a change.
                     if ((object)value.Vehicle != (object)temp.Vehicle || value.SeatName != temp.SeatName || value.Mounted != m_seating.Mounted)
-                        FieldChanged("Seating", ref m_seating, value);
+                        SetProperty("Seating", ref m_seating, value);
                 }
             }
         }
@@ -260,7 +260,7 @@ namespace MissionEditor
             get { return m_experienceOverridden ? m_experience : GetDatabaseExperience(GetMarker()); }
             // Compared against the stored override value, not against the database value the
             // getter may be returning.
-            set { if (value != m_experience) FieldChanged("Experience", ref m_experience, value); }
+            set { if (value != m_experience) SetProperty("Experience", ref m_experience, value); }
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace MissionEditor
             get { return m_experienceOverridden; }
             // Switching the override off keeps m_experience, so switching it back on restores the
             // last override.
-            set { if (value != m_experienceOverridden) FieldChanged("ExperienceOverridden", ref m_experienceOverridden, value); }
+            set { if (value != m_experienceOverridden) SetProperty("ExperienceOverridden", ref m_experienceOverridden, value); }
         }
 
         /// <summary>
@@ -438,29 +438,29 @@ namespace MissionEditor
         public WaypointProperties NextWaypoint
         {
             get { return m_nextWaypoint; }
-            set { if (value != m_nextWaypoint) FieldChanged("NextWaypoint", ref m_nextWaypoint, value); }
+            set { if (value != m_nextWaypoint) SetProperty("NextWaypoint", ref m_nextWaypoint, value); }
         }
 
         public bool RapidMove
         {
             get { return m_rapidMove; }
-            set { if (value != m_rapidMove) FieldChanged("RapidMove", ref m_rapidMove, value); }
+            set { if (value != m_rapidMove) SetProperty("RapidMove", ref m_rapidMove, value); }
         }
 
         public ScriptManager.ScriptSourceInfo Stance
         {
             get { return m_stance; }
-            set { if (value != m_stance) ReferenceFieldChanged("Stance", ref m_stance, value); }
+            set { if (value != m_stance) SetProperty("Stance", ref m_stance, value); }
         }
         public ScriptManager.ScriptSourceInfo Doctrine
         {
             get { return m_doctrine; }
-            set { if (value != m_doctrine) ReferenceFieldChanged("Doctrine", ref m_doctrine, value); }
+            set { if (value != m_doctrine) SetProperty("Doctrine", ref m_doctrine, value); }
         }
         public ScriptManager.ScriptSourceInfo Formation
         {
             get { return m_formation; }
-            set { if (value != m_formation) ReferenceFieldChanged("Formation", ref m_formation, value); }
+            set { if (value != m_formation) SetProperty("Formation", ref m_formation, value); }
         }
 
         public List<WaypointProperties> Signals
@@ -481,7 +481,7 @@ namespace MissionEditor
                     }
                     // This always reports a change, even when the filtered list matches the
                     // current one.
-                    FieldChanged("Signals", ref m_signals, signals);
+                    SetProperty("Signals", ref m_signals, signals);
                 }
             }
         }
@@ -489,19 +489,19 @@ namespace MissionEditor
         public WaypointBlockerLogic BlockerLogic
         {
             get { return m_blockerLogic; }
-            set { if (value != m_blockerLogic) FieldChanged("BlockerLogic", ref m_blockerLogic, value); }
+            set { if (value != m_blockerLogic) SetProperty("BlockerLogic", ref m_blockerLogic, value); }
         }
 
         public float Delay
         {
             get { return m_delay; }
-            set { if (value != m_delay) FieldChanged("Delay", ref m_delay, value); }
+            set { if (value != m_delay) SetProperty("Delay", ref m_delay, value); }
         }
 
         public string UserScript
         {
             get { return m_userScript; }
-            set { if (value != m_userScript) FieldChanged("UserScript", ref m_userScript, value); }
+            set { if (value != m_userScript) SetProperty("UserScript", ref m_userScript, value); }
         }
 
 
@@ -546,17 +546,17 @@ namespace MissionEditor
         public float Width
         {
             get { return m_width; }
-            set { if (value != m_width) FieldChanged("Width", ref m_width, value); }
+            set { if (value != m_width) SetProperty("Width", ref m_width, value); }
         }
         public float Length
         {
             get { return m_length; }
-            set { if (value != m_length) FieldChanged("Length", ref m_length, value); }
+            set { if (value != m_length) SetProperty("Length", ref m_length, value); }
         }
         public float Height
         {
             get { return m_height; }
-            set { if (value != m_height) FieldChanged("Height", ref m_height, value); }
+            set { if (value != m_height) SetProperty("Height", ref m_height, value); }
         }
 
         public DataTypes.Float3 Size
@@ -569,17 +569,17 @@ namespace MissionEditor
                 {
                     float temp = value.X;
                     if (temp != m_width)
-                        FieldChanged("Width", ref m_width, temp);
+                        SetProperty("Width", ref m_width, temp);
                 }
                 {
                     float temp = value.Y;
                     if (temp != m_height)
-                        FieldChanged("Height", ref m_height, temp);
+                        SetProperty("Height", ref m_height, temp);
                 }
                 {
                     float temp = value.Z;
                     if (temp != m_length)
-                        FieldChanged("Length", ref m_length, temp);
+                        SetProperty("Length", ref m_length, temp);
                 }
             }
         }
@@ -686,7 +686,7 @@ namespace MissionEditor
         {
             get { return m_scriptName; }
             // A null current name always reports a change, even if the new value is also null.
-            set { if (m_scriptName == null || value != m_scriptName) FieldChanged("ScriptName", ref m_scriptName, value); }
+            set { if (m_scriptName == null || value != m_scriptName) SetProperty("ScriptName", ref m_scriptName, value); }
         }
 
         public string Script
@@ -698,7 +698,7 @@ namespace MissionEditor
                 if (m_category == ScriptCategory.Library)
                     throw new Exception("Cannot change library script.");
                 if (value != m_script)
-                    FieldChanged("Script", ref m_script, value);
+                    SetProperty("Script", ref m_script, value);
             }
         }
 
@@ -780,7 +780,7 @@ namespace MissionEditor
                     }
 
                     // The caller's list is stored without copying.
-                    FieldChanged("AlternateTemplates", ref m_alternateTemplates, value);
+                    SetProperty("AlternateTemplates", ref m_alternateTemplates, value);
                 }
             }
         }
@@ -847,7 +847,7 @@ namespace MissionEditor
         public float Radius
         {
             get { return m_radius; }
-            set { if (value != m_radius) FieldChanged("Radius", ref m_radius, value); }
+            set { if (value != m_radius) SetProperty("Radius", ref m_radius, value); }
         }
 
         public DataTypes.ShortName AffectedArmy
@@ -859,7 +859,7 @@ namespace MissionEditor
                 // Compared by name text, not by reference. With no current army, any value counts
                 // as a change.
                 if (temp == null || value.Text != temp.Text)
-                    ReferenceFieldChanged("AffectedArmy", ref m_affectedArmy, value);
+                    SetProperty("AffectedArmy", ref m_affectedArmy, value);
             }
         }
 

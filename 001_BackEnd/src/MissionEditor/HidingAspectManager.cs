@@ -185,7 +185,7 @@ namespace MissionEditor
 			if (!m_categoriesCache.TryGetValue(entityTemplate, out categories))
 			{
 				categories = new List<string>();
-				TemplateMetadataEx templateMetadata = Mission.DatabaseManager.TemplateMetadataManager.GetTemplateMetadata(entityTemplate);
+				Metadata templateMetadata = Mission.DatabaseManager.TemplateMetadataManager.GetTemplateMetadata(entityTemplate);
 				// Templates not marked visible for the mission editor get no categories, so
 				// category hiding never affects them.
 				if (templateMetadata.missionEditor.visible)

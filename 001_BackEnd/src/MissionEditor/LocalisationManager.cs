@@ -9,7 +9,7 @@ namespace MissionEditor {
 /// Holds localised strings per string id and language, plus the current display language. It always
 /// has at least one language, because the constructor and Load fall back to "English".
 /// </summary>
-public class LocalisationManager {
+public partial class LocalisationManager {
 	
 	public event LanguageChangedEventHandler LanguageChanged;
 	public delegate void LanguageChangedEventHandler(LocalisationManager sender);

@@ -91,7 +91,7 @@ namespace MissionEditor
                 }
 
                 // Script name.
-                if (scriptProperties.Category == ScriptCategory.Global ||
+                if (scriptProperties.Category == ScriptCategory.Mission ||
                     scriptProperties.Category == ScriptCategory.Secondary)
                 {
                     // May return a changed name when the requested one is taken. The result is
@@ -146,7 +146,7 @@ namespace MissionEditor
             LuaScriptProperties scriptProperties = marker.GetProperties<LuaScriptProperties>();
             if (scriptProperties != null)
             {
-                if (scriptProperties.Category == ScriptCategory.Global ||
+                if (scriptProperties.Category == ScriptCategory.Mission ||
                     scriptProperties.Category == ScriptCategory.Secondary)
                 {
                     // Returns the name to the shared pool so a later Global or Secondary script
@@ -175,7 +175,7 @@ namespace MissionEditor
                 // The requested name, which may still be replaced below.
                 string scriptName = (string)newValue;
 
-                if (scriptProperties.Category == ScriptCategory.Global ||
+                if (scriptProperties.Category == ScriptCategory.Mission ||
                     scriptProperties.Category == ScriptCategory.Secondary)
                 {
                     // The current name is released first, so re-entering the same name is not

@@ -14,7 +14,7 @@ namespace MissionEditor
 /// <summary>
 /// Holds the map description read by Load, and the per-tile slices built from it for drawing.
 /// </summary>
-public class MapManager
+public partial class MapManager
 {
     public class GridInfo
     {

@@ -11,8 +11,7 @@ using System.IO;
 using System.Collections.ObjectModel;
 using CommandsSystem;
 using EntityDatabase;
-using ComponentProperties;
-using UniqueNameGenerator;
+using UniqueNameGeneration;
 
 namespace MissionEditor
 {

@@ -58,7 +58,7 @@ namespace MissionEditor
 			{
 				HierarchyProperties hierarchyProperties = marker.GetProperties<HierarchyProperties>();
 				// Markers for which IsTooOnly holds are left out of every count.
-				if (hierarchyProperties != null && hierarchyProperties.IsTooOnly())
+				if (hierarchyProperties != null && hierarchyProperties.TooOnly)
 					continue;
 
 				CharacterProperties characterProperties = marker.GetProperties<CharacterProperties>();
@@ -169,7 +169,7 @@ namespace MissionEditor
 						if (characterControlMode == CharacterControlMode.Player ||
 							characterControlMode == CharacterControlMode.MultiplayerPlayable)
 							++playersCount;
-						else if (characterControlMode == CharacterControlMode.Ai)
+						else if (characterControlMode == CharacterControlMode.AI)
 							++aiCharactersCount;
 					}
 

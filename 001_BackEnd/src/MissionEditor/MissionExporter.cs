@@ -104,7 +104,7 @@ namespace MissionEditor
                 eeds.Add(eed);
 
                 LuaScriptProperties sp = newMarkers[i].GetProperties<LuaScriptProperties>();
-                if (sp != null && (sp.Category == ScriptCategory.ClientScript || sp.Category == ScriptCategory.Secondary || sp.Category == ScriptCategory.Editor))
+                if (sp != null && (sp.Category == ScriptCategory.Mission || sp.Category == ScriptCategory.Secondary || sp.Category == ScriptCategory.Editor))
                 {
                     // Only the injected waypoints script runs at startup; every other collected
                     // script is exported but not started automatically.
@@ -251,7 +251,7 @@ namespace MissionEditor
                         // A player character whose hierarchy reports IsTooOnly does not count, so
                         // a mission made up only of such characters still has no playable
                         // characters.
-                        if (hierarchyProperties != null && hierarchyProperties.IsTooOnly())
+                        if (hierarchyProperties != null && hierarchyProperties.TooOnly)
                         {
                             continue;
                         }
@@ -360,7 +360,7 @@ namespace MissionEditor
                     // Any subordinate whose role is at or above the unit's level can lead; this
                     // check compares a role with a level, so the two enums must stay ordered
                     // consistently.
-                    if (med.mission.MarkerManager.UnitsAspectManager.DetermineRole(sip) >= level)
+                    if ((int)med.mission.MarkerManager.UnitsAspectManager.DetermineRole(sip) >= (int)level)
                     {
                         foundLeader = true;
                         break;

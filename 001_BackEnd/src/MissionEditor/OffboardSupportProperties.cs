@@ -268,7 +268,7 @@ namespace MissionEditor
 			{
 				if (value != m_enabled)
 				{
-					Set("Enabled", ref m_enabled, value);
+					SetProperty("Enabled", ref m_enabled, value);
 				}
 			}
 		}
@@ -286,7 +286,7 @@ namespace MissionEditor
 				if (m_support.Equals(value) == false)
 				{
 					value.Verify();
-					Set("Support", ref m_support, value);
+					SetProperty("Support", ref m_support, value);
 				}
 			}
 		}

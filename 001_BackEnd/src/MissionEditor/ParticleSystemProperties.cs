@@ -58,7 +58,7 @@ namespace MissionEditor
 				// Set.
 				if (oldValue == null || value != oldValue)
 				{
-					Set("EffectName", ref m_effectName, value);
+					SetProperty("EffectName", ref m_effectName, value);
 				}
 			}
 		}
@@ -79,7 +79,7 @@ namespace MissionEditor
 					{
 						throw new Exception("LoopCount must not be negative.");
 					}
-					Set("LoopCount", ref m_loopCount, value);
+					SetProperty("LoopCount", ref m_loopCount, value);
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace MissionEditor
 			{
 				if (value != m_playing)
 				{
-					Set("Playing", ref m_playing, value);
+					SetProperty("Playing", ref m_playing, value);
 				}
 			}
 		}

@@ -4,7 +4,7 @@ using CommandsSystem;
 using DataTypes;
 using BaseType = System.UInt32;
 using UniqueNameGeneration;
-using PersonaManager;
+using static MissionEditor.PersonaManager;
 using System.Collections.ObjectModel;
 
 namespace MissionEditor
@@ -180,7 +180,7 @@ namespace MissionEditor
 								}
 						}
 						Marker entityMarker = properties.GetMarker();
-						PersonaManager.PersonaManager personaManager = (entityMarker.MarkerManager != null ? entityMarker.MarkerManager.Mission : null).DatabaseManager.PersonaManager;
+						PersonaManager personaManager = (entityMarker.MarkerManager != null ? entityMarker.MarkerManager.Mission : null).DatabaseManager.PersonaManager;
 						Appearance appearance = personaManager.GetAppearanceForSurname(surname);
 						commands.Add(new CommandChangeMarkerProperty(
 							Mission,

@@ -7,7 +7,7 @@ namespace MissionEditor
 	/// <summary>
 	/// Persona manager...
 	/// </summary>
-	public class PersonaManager
+	public partial class PersonaManager
 	{
 		private bool m_loadingSucceeded = false;
 

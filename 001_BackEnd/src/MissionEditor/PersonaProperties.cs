@@ -14,6 +14,20 @@ namespace MissionEditor
 		private string m_voice;
 		private int m_rank;
 
+		/// <summary>
+		/// Starts with the surname the template's persona metadata names, if any, and no face or
+		/// voice; the persona aspect manager fills them in when the marker is added.
+		/// </summary>
+		public PersonaProperties(Marker marker, string name)
+			: base(marker, name)
+		{
+			PersonaMetadata persona = marker.MarkerManager.Mission.DatabaseManager.TemplateMetadataManager.GetTemplateMetadata(marker.EntityTemplate).persona;
+			m_surname = persona != null && persona.surname != null ? persona.surname : "";
+			m_headTexture = "";
+			m_headModel = "";
+			m_voice = "";
+		}
+
 		public override void Serialize(System.Xml.XmlElement node, Dictionary<Marker, int> markerIdsMap)
 		{
 			node.SetAttribute("Surname", m_surname);
@@ -60,7 +74,7 @@ namespace MissionEditor
 			{
 				if (value != m_surname)
 				{
-					Set("Surname", ref m_surname, value);
+					SetProperty("Surname", ref m_surname, value);
 				}
 			}
 		}
@@ -75,7 +89,7 @@ namespace MissionEditor
 			{
 				if (value != m_rank)
 				{
-					Set("Rank", ref m_rank, value);
+					SetProperty("Rank", ref m_rank, value);
 				}
 			}
 		}
@@ -90,7 +104,7 @@ namespace MissionEditor
 			{
 				if (value != m_headTexture)
 				{
-					Set("HeadTexture", ref m_headTexture, value);
+					SetProperty("HeadTexture", ref m_headTexture, value);
 				}
 			}
 		}
@@ -105,7 +119,7 @@ namespace MissionEditor
 			{
 				if (value != m_headModel)
 				{
-					Set("HeadModel", ref m_headModel, value);
+					SetProperty("HeadModel", ref m_headModel, value);
 				}
 			}
 		}
@@ -120,7 +134,7 @@ namespace MissionEditor
 			{
 				if (value != m_voice)
 				{
-					Set("Voice", ref m_voice, value);
+					SetProperty("Voice", ref m_voice, value);
 				}
 			}
 		}

@@ -81,7 +81,7 @@ namespace MissionEditor
 				arr[2] = new Vector3(size.X * 0.5f, 0f, size.Z * 0.5f);
 				arr[3] = new Vector3(size.X * -0.5f, 0f, size.Z * 0.5f);
 
-				Vector3[] transformed = Vector3.TransformCoordinate(arr, ref matrix);
+				Vector3[] transformed = new Vector3[arr.Length]; Vector3.TransformCoordinate(arr, ref matrix, transformed);
 				
 				for (int i = 0; i < transformed.Length; ++i)
 				{
@@ -133,7 +133,7 @@ namespace MissionEditor
 
 				m_convexHull = null;
 				
-				Set("Points", ref m_points, newPoints);
+				SetProperty("Points", ref m_points, newPoints);
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace MissionEditor
 			}
 			set
 			{
-				Set("Top", ref m_top, value);
+				SetProperty("Top", ref m_top, value);
 			}
 		}
 
@@ -157,7 +157,7 @@ namespace MissionEditor
 			}
 			set
 			{
-				Set("Bottom", ref m_bottom, value);
+				SetProperty("Bottom", ref m_bottom, value);
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace MissionEditor
 			{
 				if (value != m_altitudeMode)
 				{
-					Set("AltitudeMode", ref m_altitudeMode, value);
+					SetProperty("AltitudeMode", ref m_altitudeMode, value);
 				}
 			}
 		}
@@ -195,7 +195,7 @@ namespace MissionEditor
 					ps[i] = p;
 				}
 
-				Set("Points", ref m_points, ps);
+				SetProperty("Points", ref m_points, ps);
 			}
 		}
 

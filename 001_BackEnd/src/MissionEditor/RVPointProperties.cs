@@ -20,6 +20,17 @@ namespace MissionEditor
     private float m_radius;
     private float m_visibilityRadius;
 
+    /// <summary>
+    /// A new point starts on no path with no next point, at the narrowest ranges the setters allow.
+    /// </summary>
+    public RVPointProperties( Marker marker, string name )
+      : base( marker, name )
+    {
+      m_pathName = new ShortName( "" );
+      m_radius = 10.0f;
+      m_visibilityRadius = 20.0f;
+    }
+
     public override void Serialize( XmlElement node, Dictionary<Marker, int> markerIdsMap )
     {
       // NextPoint is written only when the next point's marker has an id in the map. Otherwise the
@@ -65,7 +76,7 @@ namespace MissionEditor
       {
         // Skip the notification when the value is unchanged.
         if( value != m_pathName )
-          SetMemberAndNotifyChange<ShortName>( "PathName", ref m_pathName, value );
+          SetProperty( "PathName", ref m_pathName, value );
       }
     }
 
@@ -80,7 +91,7 @@ namespace MissionEditor
       set
       {
         if( value != m_nextPoint )
-          SetMemberAndNotifyChange<RVPointProperties>( "NextPoint", ref m_nextPoint, value );
+          SetProperty( "NextPoint", ref m_nextPoint, value );
       }
     }
     
@@ -97,7 +108,7 @@ namespace MissionEditor
         // Clamp to 5..500 before comparing, so 2 is stored as 5.
         value = Math.Min( Math.Max( 5, value ), 500.0f );
         if( value != m_radius )
-          SetMemberAndNotifyChange( "Radius", ref m_radius, value );
+          SetProperty( "Radius", ref m_radius, value );
       }
     }
 
@@ -115,7 +126,7 @@ namespace MissionEditor
         // value raises no notification.
         value = Math.Min( Math.Max( 20.0f, value ), 500.0f );
         if( value != m_visibilityRadius )
-          SetMemberAndNotifyChange( "VisibilityRadius", ref m_visibilityRadius, value );
+          SetProperty( "VisibilityRadius", ref m_visibilityRadius, value );
       }
     }
   }

@@ -8,7 +8,7 @@ using EntityDatabase;
 
 namespace MissionEditor {
 
-public class ScriptManager {
+public partial class ScriptManager {
 	/// <summary>
 	/// One script template: its name and label, a line style that defaults to 1, and one code
 	/// snippet per field.

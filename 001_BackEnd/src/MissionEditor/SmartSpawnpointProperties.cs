@@ -121,7 +121,7 @@ namespace MissionEditor
 
 				if (value != oldValue)
 				{
-					Set("EntitySet", ref m_entitySetProperties, value);
+					SetProperty("EntitySet", ref m_entitySetProperties, value);
 				}
 			}
 		}
@@ -140,7 +140,7 @@ namespace MissionEditor
 					// still calls Set with the same clamped value.
 					value = System.Math.Min(System.Math.Max(value, 0.0f), 1.0f);
 
-					Set("Probability", ref m_probability, value);
+					SetProperty("Probability", ref m_probability, value);
 				}
 			}
 		}

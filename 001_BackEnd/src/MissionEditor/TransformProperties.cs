@@ -19,7 +19,7 @@ namespace MissionEditor
 			// The marker must already hold EntityProperties, because the default altitude mode is
 			// taken from its template's metadata.
 			EntityDatabase.EntityTemplate et = marker.GetProperties<EntityProperties>().EntityTemplate;
-			m_altitudeMode = marker.MarkerManager.Mission.DatabaseManager.TemplateMetadataManager.GetTemplateMetadata(et).missionEditor.altFromGround ? AltitudeMode.AboveGround : AltitudeMode.SeaLevel;
+			m_altitudeMode = marker.MarkerManager.Mission.DatabaseManager.TemplateMetadataManager.GetTemplateMetadata(et).missionEditor.altFromGround ? AltitudeMode.GroundLevel : AltitudeMode.SeaLevel;
 			// A new marker starts at the origin, rotated half a turn about Y.
 			m_matrix = Matrix.RotationY(3.1415926535897f);
 		}

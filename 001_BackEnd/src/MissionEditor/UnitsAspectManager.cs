@@ -11,7 +11,7 @@ using UniqueNameGeneration;
 
 namespace MissionEditor
 {
-    public class UnitsAspectManager : MarkerAspectManager
+    public partial class UnitsAspectManager : MarkerAspectManager
     {
         /// <summary>
         /// The values are ordered, and DetermineLevel steps up one level by adding 1. Keep the
