@@ -16,7 +16,7 @@ namespace MissionEditor
   /// A loaded or new mission: its properties, markers, user data sections and undo history, plus
   /// the saved state used to report unsaved changes.
   /// </summary>
-  public class Mission
+  public partial class Mission
   {
     private DatabaseManager m_databaseManager;
 

@@ -137,6 +137,7 @@ namespace EntityDatabase
 			if (type == typeof(float[])) return Floats(text, -1);
 			if (type == typeof(SharpDX.Vector3)) { float[] f = Floats(text, 3); return new SharpDX.Vector3(f); }
 			if (type == typeof(SharpDX.Matrix)) return new SharpDX.Matrix(Floats(text, 16));
+			if (type == typeof(PointF)) { float[] f = Floats(text, 2); return new PointF(f[0], f[1]); }
 			if (type == typeof(Color)) return (Color)TypeDescriptor.GetConverter(typeof(Color)).ConvertFromInvariantString(text);
 			if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(text, type, Inv);
 			TypeConverter converter = TypeDescriptor.GetConverter(type);
@@ -151,8 +152,12 @@ namespace EntityDatabase
 			if (value is float[] floats) return string.Join(" ", floats.Select(f => f.ToString("R", Inv)));
 			if (value is SharpDX.Vector3 v) return string.Join(" ", v.ToArray().Select(f => f.ToString("R", Inv)));
 			if (value is SharpDX.Matrix m) return string.Join(" ", m.ToArray().Select(f => f.ToString("R", Inv)));
+			if (value is PointF p) return p.X.ToString("R", Inv) + " " + p.Y.ToString("R", Inv);
 			if (value is Color c) return TypeDescriptor.GetConverter(typeof(Color)).ConvertToInvariantString(c);
 			if (value is IFormattable formattable && !(value is Enum)) return formattable.ToString(value is float || value is double ? "R" : null, Inv);
+			TypeConverter converter = TypeDescriptor.GetConverter(value.GetType());
+			if (!(value is Enum) && converter.CanConvertFrom(typeof(string)) && converter.CanConvertTo(typeof(string)))
+				return converter.ConvertToInvariantString(value);
 			return value.ToString();
 		}
 

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.Linq;
+using DataTypes;
+
+namespace MissionEditor
+{
+	/// <summary>
+	/// The shortest start of the mission editor: loads a database folder, then reads editing
+	/// commands, one a line, from its input (see README).
+	/// </summary>
+	public static class Program
+	{
+		class ConsoleLog : ILogSink
+		{
+			public void Log(LogType type, string message) { Console.WriteLine("[" + type + "] " + message); }
+		}
+
+		[STAThread]
+		public static int Main(string[] args)
+		{
+			if (args.Length != 1)
+			{
+				Console.Error.WriteLine("usage: mono MissionEditorStart.exe DATABASE_FOLDER < commands");
+				return 2;
+			}
+			Logger.AddSink(new ConsoleLog());
+			DatabaseManager databaseManager = new DatabaseManager();
+			databaseManager.ReloadDatabase(args[0], null, null);
+			Mission mission = new Mission(databaseManager);
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length == 0 || w[0].StartsWith("#"))
+					continue;
+				Console.WriteLine("> " + line);
+				try
+				{
+					mission = Run(mission, databaseManager, w);
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("error: " + e.Message);
+				}
+			}
+			return 0;
+		}
+
+		static Mission Run(Mission mission, DatabaseManager databaseManager, string[] w)
+		{
+			CultureInfo inv = CultureInfo.InvariantCulture;
+			switch (w[0])
+			{
+				case "new":
+					return new Mission(databaseManager);
+				case "open":
+					Mission opened = new Mission(databaseManager);
+					List<MarkerDeserializationProblem> problems = new List<MarkerDeserializationProblem>();
+					opened.Load(w[1], false, null, problems);
+					foreach (MarkerDeserializationProblem problem in problems)
+						Console.WriteLine("problem: " + problem.MarkerName + ": " + problem.Exception.Message);
+					return opened;
+				case "save":
+					mission.Save(w[1], null);
+					Console.WriteLine("saved " + mission.FileName);
+					break;
+				case "add":
+					var et = databaseManager.Database.TableEntityTemplate.Find(new ShortName(w[1]));
+					if (et == null)
+						throw new Exception("No template " + w[1] + ".");
+					ICollection<Marker> markers = mission.MarkerManager.CreateMarkersFromEntityTemplate(et, new PointF(float.Parse(w[2], inv), float.Parse(w[3], inv)));
+					Do(mission, new CommandAddMarkers(mission, markers));
+					break;
+				case "move":
+					Do(mission, new CommandMoveMarkers(mission, Find(mission, w[1]), new SizeF(float.Parse(w[2], inv), float.Parse(w[3], inv))));
+					break;
+				case "rotate":
+					Marker turned = Find(mission, w[1]);
+					Do(mission, new CommandRotateMarkers(mission, turned, turned.Position, (float)(float.Parse(w[2], inv) * Math.PI / 180)));
+					break;
+				case "delete":
+					Do(mission, new CommandRemoveMarkers(mission, Find(mission, w[1])));
+					break;
+				case "set":
+					Marker marker = Find(mission, w[1]);
+					BaseProperties properties = marker.GetPropertiesList().FirstOrDefault(p => p.GetType().Name == w[2]);
+					if (properties == null)
+						throw new Exception("Marker " + w[1] + " has no " + w[2] + ".");
+					object current = properties.GetPropertyValue(w[3]);
+					string text = string.Join(" ", w.Skip(4));
+					Type type = properties.GetType().GetProperty(w[3]).PropertyType;
+					object value = type == typeof(ShortName) ? new ShortName(text)
+						: type.IsEnum ? Enum.Parse(type, text, true)
+						: typeof(BaseProperties).IsAssignableFrom(type) ? (object)(text.Length == 0 ? null : Find(mission, text).GetPropertiesList().First(p => type.IsInstanceOfType(p)))
+						: Convert.ChangeType(text, type, inv);
+					Do(mission, new CommandChangeMarkerProperty(mission, properties, w[3], value));
+					break;
+				case "undo":
+					mission.CommandsManager.Undo();
+					break;
+				case "redo":
+					mission.CommandsManager.Redo();
+					break;
+				case "cut":
+					Do(mission, new CommandCut(mission, w.Skip(1).Select(n => Find(mission, n)).ToList()));
+					break;
+				case "paste":
+					Do(mission, new CommandPaste(mission, new PointF(float.Parse(w[1], inv), float.Parse(w[2], inv)), mission.MarkerManager.EntitySetsAspectManager.ActiveEntitySet, false));
+					break;
+				case "list":
+					foreach (Marker m in mission.MarkerManager.Markers)
+						Console.WriteLine(string.Format(inv, "  {0} ({1}) at {2:0.##},{3:0.##} heading {4}", m.Name.Text, m.EntityTemplate.Name.Text, m.Position.X, m.Position.Y, m.Heading));
+					break;
+				case "show":
+					foreach (BaseProperties p in Find(mission, w[1]).GetPropertiesList())
+						foreach (var info in p.GetType().GetProperties().Where(i => i.DeclaringType != typeof(BaseProperties) && i.GetIndexParameters().Length == 0))
+							Console.WriteLine("  " + p.GetType().Name + "." + info.Name + " = " + Describe(info.GetValue(p, null)));
+					break;
+				default:
+					throw new Exception("Unknown command " + w[0] + ".");
+			}
+			return mission;
+		}
+
+		static void Do(Mission mission, CommandsSystem.Command command)
+		{
+			mission.CommandsManager.Do(command);
+			Console.WriteLine("done: " + command.Name);
+		}
+
+		static Marker Find(Mission mission, string name)
+		{
+			Marker marker = mission.MarkerManager.EntityNamesAspectManager.FindMarkerByName(name);
+			if (marker == null)
+				throw new Exception("No marker " + name + ".");
+			return marker;
+		}
+
+		static string Describe(object value)
+		{
+			BaseProperties properties = value as BaseProperties;
+			if (properties != null)
+				return properties.GetMarker().Name.Text;
+			return value == null ? "(none)" : value.ToString();
+		}
+	}
+}
