@@ -13,7 +13,7 @@ namespace MissionEditor.Tests
 			Mission mission = MissionFixture.NewMission();
 			int before = mission.MarkerManager.Markers.Count;
 
-			Marker rifleman = MissionFixture.Place(mission, "Rifleman", 100, 200)[0];
+			Marker rifleman = MissionFixture.Place(mission, "Rifleman", 100, -200)[0];
 			Assert.Contains(rifleman, mission.MarkerManager.Markers);
 			Assert.True(mission.Modified);
 
@@ -23,7 +23,7 @@ namespace MissionEditor.Tests
 
 			mission.CommandsManager.Redo();
 			Assert.Contains(rifleman, mission.MarkerManager.Markers);
-			Assert.Equal(new PointF(100, 200), rifleman.Position);
+			Assert.Equal(new PointF(100, -200), rifleman.Position);
 			Assert.True(rifleman.Selected);
 		}
 
@@ -31,14 +31,14 @@ namespace MissionEditor.Tests
 		public void PropertyChangeAndMoveAreUndoneInReverseOrder()
 		{
 			Mission mission = MissionFixture.NewMission();
-			Marker rifleman = MissionFixture.Place(mission, "Rifleman", 100, 200)[0];
+			Marker rifleman = MissionFixture.Place(mission, "Rifleman", 100, -200)[0];
 
 			mission.CommandsManager.Do(new CommandChangeMarkerProperty(mission, rifleman.GetProperties<EntityProperties>(), "Description", "point man"));
 			mission.CommandsManager.Do(new CommandMoveMarkers(mission, rifleman, new SizeF(10, -20)));
-			Assert.Equal(new PointF(110, 180), rifleman.Position);
+			Assert.Equal(new PointF(110, -220), rifleman.Position);
 
 			mission.CommandsManager.Undo();
-			Assert.Equal(new PointF(100, 200), rifleman.Position);
+			Assert.Equal(new PointF(100, -200), rifleman.Position);
 			Assert.Equal("point man", rifleman.Description);
 			mission.CommandsManager.Undo();
 			Assert.Equal("", rifleman.Description);
@@ -46,14 +46,14 @@ namespace MissionEditor.Tests
 			mission.CommandsManager.Redo();
 			mission.CommandsManager.Redo();
 			Assert.Equal("point man", rifleman.Description);
-			Assert.Equal(new PointF(110, 180), rifleman.Position);
+			Assert.Equal(new PointF(110, -220), rifleman.Position);
 		}
 
 		[Fact]
 		public void ANewCommandDropsTheRedoneOnesAndAFailingCommandIsNotRecorded()
 		{
 			Mission mission = MissionFixture.NewMission();
-			Marker rifleman = MissionFixture.Place(mission, "Rifleman", 100, 200)[0];
+			Marker rifleman = MissionFixture.Place(mission, "Rifleman", 100, -200)[0];
 			mission.CommandsManager.Undo();
 			MissionFixture.Place(mission, "Waypoint", 50, 50);
 			Assert.False(mission.CommandsManager.CanRedo);

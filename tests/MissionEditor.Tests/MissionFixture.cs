@@ -4,6 +4,9 @@ using System.Linq;
 using DataTypes;
 using MissionEditor;
 
+// The editor shares Windows Forms, GDI+ and the clipboard process-wide: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MissionEditor.Tests
 {
 	/// <summary>A new mission on the sample database that ships with the editor.</summary>

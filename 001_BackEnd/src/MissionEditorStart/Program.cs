@@ -112,12 +112,59 @@ namespace MissionEditor
 					break;
 				case "list":
 					foreach (Marker m in mission.MarkerManager.Markers)
-						Console.WriteLine(string.Format(inv, "  {0} ({1}) at {2:0.##},{3:0.##} heading {4}", m.Name.Text, m.EntityTemplate.Name.Text, m.Position.X, m.Position.Y, m.Heading));
+						Console.WriteLine(string.Format(inv, "  {0} ({1}) at {2:0.##},{3:0.##} heading {4}{5}", m.Name.Text, m.EntityTemplate.Name.Text, m.Position.X, m.Position.Y, m.Heading,
+							mission.MarkerManager.HidingAspectManager.IsMarkerVisible(m) ? "" : " hidden"));
 					break;
 				case "show":
 					foreach (BaseProperties p in Find(mission, w[1]).GetPropertiesList())
 						foreach (var info in p.GetType().GetProperties().Where(i => i.DeclaringType != typeof(BaseProperties) && i.GetIndexParameters().Length == 0))
 							Console.WriteLine("  " + p.GetType().Name + "." + info.Name + " = " + Describe(info.GetValue(p, null)));
+					break;
+				case "check":
+					MissionExportData med = new MissionExportData(mission);
+					foreach (MissionExportProblem problem in med.problems)
+						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
+					Console.WriteLine(med.problems.Count + " problem(s)");
+					break;
+				case "reload":
+					databaseManager.ReloadDatabase(databaseManager.DatabasePath, null, null);
+					List<MarkerDeserializationProblem> resyncProblems = new List<MarkerDeserializationProblem>();
+					mission.ResyncWithDatabase(null, resyncProblems);
+					foreach (MarkerDeserializationProblem problem in resyncProblems)
+						Console.WriteLine("problem: " + problem.MarkerName + ": " + problem.Exception.Message);
+					Console.WriteLine("resynced " + mission.MarkerManager.Markers.Count + " marker(s)");
+					break;
+				case "hide":
+					mission.MarkerManager.HidingAspectManager.SetEntitySetVisibility(Find(mission, w[1]).GetProperties<EntitySetProperties>(), false, true);
+					break;
+				case "unhide":
+					mission.MarkerManager.HidingAspectManager.UnhideAll();
+					break;
+				case "path":
+					foreach (WaypointProperties waypoint in mission.MarkerManager.WaypointsAspectManager.GetAllWaypointsInPath(Find(mission, w[1]).GetProperties<WaypointProperties>()))
+						Console.WriteLine("  " + waypoint.GetMarker().Name.Text);
+					break;
+				case "subordinates":
+					foreach (Marker subordinate in mission.MarkerManager.UnitsAspectManager.FindSubordinates(Find(mission, w[1]).GetProperties<HierarchyProperties>(), false))
+						Console.WriteLine("  " + subordinate.Name.Text + " (" + mission.MarkerManager.UnitsAspectManager.DetermineRole(subordinate.GetProperties<HierarchyProperties>()) + ")");
+					break;
+				case "script":
+					Console.WriteLine(mission.MarkerManager.LuaScriptAspectManager.WaypointsScript);
+					break;
+				case "metrics":
+					MetricsAspectManager.Metrics metrics = mission.MarkerManager.MetricsAspectManager.CalculateMetrics();
+					foreach (var field in typeof(MetricsAspectManager.Metrics).GetFields())
+						Console.WriteLine("  " + field.Name + " = " + field.GetValue(metrics));
+					break;
+				case "events":
+					mission.GameEventsManager.Folder = w[1];
+					mission.GameEventsManager.EntityNameFilter = w.Length > 2 ? w[2] : null;
+					foreach (GameRun run in mission.GameEventsManager.GameRuns)
+					{
+						Console.WriteLine(string.Format(inv, "  run {0:yyyy-MM-dd HH:mm:ss} of {1} ({2} bytes)", run.Time, run.Mission, run.Size));
+						foreach (GameEvent e in run.GameEvents)
+							Console.WriteLine(string.Format(inv, "    {0}s {1} {2} at {3},{4}", e.Time, e.EventType, e.EntityName, e.WorldPosition.X, e.WorldPosition.Y));
+					}
 					break;
 				default:
 					throw new Exception("Unknown command " + w[0] + ".");
