@@ -15,7 +15,6 @@ using Repository.BaseRepository.Interface;
 using Repository.FrontendRepository.Implement;
 using Repository.FrontendRepository.Interface;
 using Repository.Helper;
-using Repository.Helpers;
 using Repository.Models;
 using System;
 using System.IdentityModel.Tokens.Jwt;

@@ -4,13 +4,13 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Threading.Tasks;
 using Backend.Jwt;
 using Backend.Models;
-using Backend.Models.ManagerViewModels;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.IdentityModel.Tokens;
 using NPOI.OpenXmlFormats.Dml;
 using Repository.BackendRepository.Interface;
+using Microsoft.Extensions.Logging;
 
 namespace Backend.ApiControllers
 {

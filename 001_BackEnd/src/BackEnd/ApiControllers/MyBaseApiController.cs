@@ -7,7 +7,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Configuration;
 using Repository;
-using Enum;
 using Repository.BaseRepository.Interface;
 using Backend.Models;
 using Backend.Jwt;

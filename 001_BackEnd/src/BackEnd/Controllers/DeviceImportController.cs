@@ -15,13 +15,10 @@ using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using Backend.Models;
 using System.Data;
-using Backend.Enums.GlobalEnum;
 using Repository.BackendRepository.Interface;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Repository.BaseRepository;
-using Autodesk.Forge;
-using Autodesk.Forge.Model;
 
 namespace Backend.Controllers
 {

@@ -1,5 +1,4 @@
 using System;
-using Backend.Filter;
 using Backend.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;

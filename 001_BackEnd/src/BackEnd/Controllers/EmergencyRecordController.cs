@@ -6,9 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Utility;
-using Utility.SQLHelper.MySqlHelper;
 using Dapper;
+using Microsoft.Extensions.Logging;
 
 namespace Backend.Controllers
 {

@@ -1,4 +1,3 @@
-using Autodesk.Forge.DesignAutomation.Model;
 using Backend.Models;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;

@@ -1,3 +1,4 @@
+using Backend.Models;
 using Backend.Services.Implement;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;

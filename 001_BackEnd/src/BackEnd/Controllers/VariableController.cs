@@ -4,7 +4,6 @@ using System.IdentityModel.Tokens.Jwt;
 using System.IO;
 using System.Threading.Tasks;
 using Backend.Models;
-using Backend.Models.ManagerViewModels;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
@@ -12,6 +11,7 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Extensions.Configuration;
 using NPOI.OpenXmlFormats.Dml;
 using Repository.BackendRepository.Interface;
+using Microsoft.Extensions.Logging;
 
 namespace Backend.Controllers
 {

@@ -23,7 +23,7 @@ namespace Backend.Models
 
         public void DeleteFile(string filePath)
         {
-            FileInfo file = new FileInfo(filePath);
+            System.IO.FileInfo file = new System.IO.FileInfo(filePath);
             if (File.Exists(filePath))
             {
                 file.Delete();

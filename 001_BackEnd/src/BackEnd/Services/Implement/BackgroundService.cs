@@ -1,7 +1,6 @@
 using Backend.Models;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
-using Org.BouncyCastle.Bcpg;
 using Repository.BackendRepository.Interface;
 using Repository.BaseRepository.Interface;
 using Repository.Helper;

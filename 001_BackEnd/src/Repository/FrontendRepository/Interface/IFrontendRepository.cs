@@ -1,0 +1,8 @@
+using Repository.BaseRepository.Interface;
+
+namespace Repository.FrontendRepository.Interface
+{
+    public interface IFrontendRepository : IBaseRepository
+    {
+    }
+}
