@@ -397,7 +397,7 @@ namespace Backend.Controllers
 
                 if (!string.IsNullOrEmpty(datas.InitMapName))
                 {
-                    datas.MapUrl = "/upload/floor_map/" + datas.Floor_guid + ".svg";
+                    datas.MapUrl = "/upload/floor_map/" + datas.Floor_map_name + ".svg";
                 }
 
                 apiResult.Code = "0000";

@@ -1290,7 +1290,7 @@ namespace Backend.Controllers
                             LEFT JOIN device_master dm ON dd.device_building_tag = dm.device_building_tag
 		                            AND dd.device_name_tag = dm.device_name_tag";
 
-                List<DeviceMaster> deviceKinds = await backendRepository.GetAllAsync<DeviceMaster>(sql_raw, post);
+                List<DeviceMaster> deviceKinds = await backendRepository.GetAllAsync<DeviceMaster>(sql_raw, new { building_tag = post.building_tag, main_system_tag = post.device_system_tag, sub_system_tag = post.device_name_tag, floor_tag = post.device_floor_tag });
 
 
                 apiResult.Code = "0000";

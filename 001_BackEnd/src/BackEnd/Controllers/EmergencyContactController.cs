@@ -27,10 +27,12 @@ namespace Backend.Controllers
     public class EmergencyContactController : MybaseController<EmergencyContactController>
     {
         private readonly IBackendRepository backendRepository;
+        private readonly IConfiguration configuration;
 
-        public EmergencyContactController(IBackendRepository backendRepository)
+        public EmergencyContactController(IBackendRepository backendRepository, IConfiguration configuration)
         {
             this.backendRepository = backendRepository;
+            this.configuration = configuration;
         }
 
         public IActionResult Index()
@@ -105,10 +107,9 @@ namespace Backend.Controllers
                     writer.CloseStream = false;
 
                     //中文化字體
-                    string fontPath = @"C:\Windows\Fonts\kaiu.ttf";
+                    string fontPath = configuration.GetValue("PdfFontPath", @"C:\Windows\Fonts\kaiu.ttf");
                     // IDENTITY_H with an embedded font is needed for the Chinese labels and names
-                    // to render. The font is loaded from a fixed Windows path, so the file must
-                    // exist on the host.
+                    // to render. The font comes from the PdfFontPath setting (a .ttc needs ",0").
                     BaseFont bfChinese = BaseFont.CreateFont(fontPath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
                     iTextSharp.text.Font ChFont = new iTextSharp.text.Font(bfChinese, 14);
 

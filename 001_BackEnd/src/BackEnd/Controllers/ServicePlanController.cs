@@ -45,7 +45,7 @@ namespace Backend.Controllers
                     System.Collections.Generic.Dictionary<string, object> paramContent = new System.Collections.Generic.Dictionary<string, object>()
                         {
                             {"@status", plan.status},
-                            {"@plan_name",plan.Plane_name},
+                            {"@plan_name",plan.Plan_name},
                             {"@building_guid",plan.building_guid},
                             {"@target_table",plan.Target_table},
                             {"@execution_time",plan.Execution_time},
@@ -72,7 +72,7 @@ namespace Backend.Controllers
                     System.Collections.Generic.Dictionary<string, object> paramContent = new System.Collections.Generic.Dictionary<string, object>()
                     {
                         {"@status", plan.status},
-                        {"@plan_name",plan.Plane_name},
+                        {"@plan_name",plan.Plan_name},
                         {"@building_guid",plan.building_guid},
                         {"@target_table",plan.Target_table},
                         {"@execution_time",plan.Execution_time},

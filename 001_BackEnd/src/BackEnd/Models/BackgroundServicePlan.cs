@@ -5,7 +5,7 @@ namespace Backend.Models
     public class BackgroundServicePlan
     {
         public int Id { get; set; }
-        public string Plane_name { get; set; }
+        public string Plan_name { get; set; }
         public string building_guid { get; set; }
         public string Target_table { get; set; }
         public int Execution_time { get; set; }

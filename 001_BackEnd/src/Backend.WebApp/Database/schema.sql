@@ -9,10 +9,12 @@ CREATE TABLE variable (
   created_by VARCHAR(36), created_at DATETIME DEFAULT CURRENT_TIMESTAMP, updated_by VARCHAR(36), updated_at DATETIME
 );
 
+-- A building's guid is its tag (the code adds buildings, floors, pages and devices by tag and
+-- reads them back by guid).
 CREATE TABLE building (
-  building_guid VARCHAR(36) NOT NULL DEFAULT (UUID()),
   deleted TINYINT NOT NULL DEFAULT 0, status TINYINT NOT NULL DEFAULT 0,
-  area_tag VARCHAR(50), building_tag VARCHAR(50) NOT NULL PRIMARY KEY, full_name VARCHAR(100),
+  area_tag VARCHAR(50), building_tag VARCHAR(50) NOT NULL PRIMARY KEY, building_guid VARCHAR(50) DEFAULT (building_tag),
+  full_name VARCHAR(100),
   ip_address VARCHAR(50), ip_port VARCHAR(10), priority INT NOT NULL DEFAULT 0,
   orgName_3D VARCHAR(255), saveName_3D VARCHAR(255), extName_3D VARCHAR(20), urn_3D TEXT,
   created_by VARCHAR(36), created_at DATETIME DEFAULT CURRENT_TIMESTAMP, updated_by VARCHAR(36), updated_at DATETIME
@@ -21,7 +23,7 @@ CREATE TABLE building (
 CREATE TABLE floor (
   floor_guid VARCHAR(36) NOT NULL PRIMARY KEY,
   deleted TINYINT NOT NULL DEFAULT 0, status TINYINT NOT NULL DEFAULT 0,
-  building_tag VARCHAR(50), full_name VARCHAR(100), InitMapName VARCHAR(255), floor_map_name VARCHAR(255),
+  building_tag VARCHAR(50), building_guid VARCHAR(50) DEFAULT (building_tag), full_name VARCHAR(100), InitMapName VARCHAR(255), floor_map_name VARCHAR(255),
   orgName_3D VARCHAR(255), saveName_3D VARCHAR(255), extName_3D VARCHAR(20), priority INT NOT NULL DEFAULT 0,
   created_by VARCHAR(36), created_at DATETIME DEFAULT CURRENT_TIMESTAMP, updated_by VARCHAR(36), updated_at DATETIME
 );
@@ -50,7 +52,7 @@ CREATE TABLE sub_system_floor (
 CREATE TABLE auth_page (
   AuthCode VARCHAR(20) NOT NULL PRIMARY KEY,
   AuthType VARCHAR(10), MainName VARCHAR(100), SubName VARCHAR(100), ShowView VARCHAR(100),
-  building_tag VARCHAR(50), building_guid VARCHAR(36),
+  building_tag VARCHAR(50), building_guid VARCHAR(50) DEFAULT (building_tag),
   created_by VARCHAR(36), created_at DATETIME DEFAULT CURRENT_TIMESTAMP, updated_by VARCHAR(36), updated_at DATETIME
 );
 
@@ -78,8 +80,8 @@ CREATE TABLE userinfo (
 CREATE TABLE device (
   device_guid VARCHAR(36) NOT NULL PRIMARY KEY,
   deleted TINYINT NOT NULL DEFAULT 0, status TINYINT NOT NULL DEFAULT 0,
-  building_guid VARCHAR(36), main_system_guid VARCHAR(36), sub_system_guid VARCHAR(36), floor_guid VARCHAR(36),
-  device_area_tag VARCHAR(50), device_building_tag VARCHAR(50), device_system_tag VARCHAR(50), device_floor_tag VARCHAR(50),
+  main_system_guid VARCHAR(36), sub_system_guid VARCHAR(36), floor_guid VARCHAR(36),
+  device_area_tag VARCHAR(50), device_building_tag VARCHAR(50), building_guid VARCHAR(50) DEFAULT (device_building_tag), device_system_tag VARCHAR(50), device_floor_tag VARCHAR(50),
   device_name_tag VARCHAR(50), device_last_name VARCHAR(50), device_serial_tag VARCHAR(50), device_number VARCHAR(255),
   device_model VARCHAR(100), device_system_category_layer3 VARCHAR(50), device_master VARCHAR(255),
   full_name VARCHAR(255), device_coordinate VARCHAR(100), device_coordinate_3d VARCHAR(255), forge_dbid VARCHAR(50),
@@ -197,7 +199,7 @@ CREATE TABLE rescue_device (
 
 CREATE TABLE background_service_plan (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY, deleted TINYINT NOT NULL DEFAULT 0,
-  plane_name VARCHAR(100), building_guid VARCHAR(36), target_table VARCHAR(100), execution_time INT,
+  plan_name VARCHAR(100), building_guid VARCHAR(50), target_table VARCHAR(100), execution_time INT,
   execution_type TINYINT, start_time DATETIME, end_time DATETIME, last_create_time DATETIME,
   repeat_times INT NOT NULL DEFAULT 0, status TINYINT NOT NULL DEFAULT 0,
   created_by VARCHAR(36), created_at DATETIME DEFAULT CURRENT_TIMESTAMP, updated_by VARCHAR(36), updated_at DATETIME

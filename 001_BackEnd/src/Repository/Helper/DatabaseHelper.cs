@@ -29,7 +29,6 @@ namespace Repository.Helper
                 Database = config.Database,
                 GuidFormat = MySqlGuidFormat.None,
                 TreatTinyAsBoolean = false,
-                AllowUserVariables = true,
                 CharacterSet = "utf8mb4"
             }.ConnectionString;
         }

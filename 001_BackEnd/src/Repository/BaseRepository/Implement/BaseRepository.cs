@@ -73,9 +73,14 @@ namespace Repository.BaseRepository.Implement
             return await GetAllAsync<T>(SelectSql(tableName, sWhere, sOrderBy), param);
         }
 
+        /// <summary>The first row, or default when there is none (a NULL scalar, too).</summary>
         public async Task<T> GetOneAsync<T>(string sqlString, object param = null)
         {
             using DbConnection conn = databaseHelper.GetConnection();
+            if (typeof(T).IsValueType)
+            {
+                return await conn.ExecuteScalarAsync<T>(sqlString, param);
+            }
             return await conn.QueryFirstOrDefaultAsync<T>(sqlString, param);
         }
 
