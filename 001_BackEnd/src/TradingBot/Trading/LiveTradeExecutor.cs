@@ -1214,7 +1214,7 @@ namespace TradingBot.Trading
             runtimeState.AddTrade(new
             {
                 Timestamp = DateTime.UtcNow.ToString("O"),
-                BotId = bot.Id,
+                bot_id = bot.Id,
                 BotName = bot.Name,
                 Side = signal,
                 Symbol = bot.Symbol,
