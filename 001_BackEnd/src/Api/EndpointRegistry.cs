@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using ApiRequests;
-using eT0k0i9xnjm8aRQoZmV;
+using HttpMethods;
 using N6gkOD9HBRJse1KtUqi;
 
 namespace Api
@@ -381,6 +381,23 @@ namespace Api
 		/// usable.
 		/// </summary>
 		internal static string GetServiceBaseUrl(RequestOptions option)
+		{
+			string url = GetDefaultServiceBaseUrl(option);
+			if (string.IsNullOrEmpty(ServerAddress) || string.IsNullOrEmpty(url))
+			{
+				return url;
+			}
+			// Keeps the service's path (such as "/data") on the set address.
+			return ServerAddress.TrimEnd('/') + new System.Uri(url).AbsolutePath.TrimEnd('/');
+		}
+
+		/// <summary>
+		/// Set by Backend.Initialize from BackendCustomSetting.serverAddress; empty keeps the hosts
+		/// below.
+		/// </summary>
+		internal static string ServerAddress = string.Empty;
+
+		private static string GetDefaultServiceBaseUrl(RequestOptions option)
 		{
 			switch (option)
 			{

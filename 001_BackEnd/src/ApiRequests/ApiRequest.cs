@@ -1,6 +1,6 @@
 namespace ApiRequests
 {
-    using eT0k0i9xnjm8aRQoZmV;
+    using HttpMethods;
 
     /// <summary>
     /// Immutable description of one call: fields are set once in the constructor.

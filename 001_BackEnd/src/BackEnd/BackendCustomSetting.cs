@@ -30,6 +30,13 @@ namespace BackEnd
         /// </summary>
         public uint timeOutSec = 100;    //timeout이후 재시도를 하는 옵션입니다. 0은 비활성화 상태입니다.
         public bool useAsyncPoll = true;    //백엔드 Request 옵션 중 Poll, Poll_List, DetailInfoAsync에 사용하면 백엔드에서 데이터를 전송하는 동안 blocking을 회피하고 다른 동작을 할 수 있도록 멀티 스레드로 실행시켜 주는 옵션입니다.(발급된 requestKey를 통해 동기화 가능)
+        /// <summary>
+        /// Base address (scheme, host, port) that every backend service is reached at instead of
+        /// its own host; empty keeps the game backend's hosts.
+        /// </summary>
+        public string serverAddress = string.Empty;
+        /// <summary>Writes each request's result to the Unity log.</summary>
+        public bool IsDebugLogEnabled = false;
 
         /// <summary>
         /// Copies every setting field one by one so the caller's instance and the copy can change
@@ -54,6 +61,8 @@ namespace BackEnd
             settings.retryWhenClientRequestFailError = retryWhenClientRequestFailError;
             settings.retryWhenServerError = retryWhenServerError;
             settings.timeOutSec = timeOutSec;
+            settings.serverAddress = serverAddress;
+            settings.IsDebugLogEnabled = IsDebugLogEnabled;
 
             return settings;
         }

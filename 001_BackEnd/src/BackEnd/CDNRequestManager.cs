@@ -25,7 +25,7 @@ namespace BackEnd
         {
             // Runs as a coroutine, so the result callback fires on the main thread after the
             // request finishes.
-            Backend.GetCoroutineRunner().StartCoroutine(SendGetRequest(url, result));
+            Backend.GetRequestSender().StartCoroutine(SendGetRequest(url, result));
         }
 
         IEnumerator SendGetRequest(string url, Action<Exception, string> result)

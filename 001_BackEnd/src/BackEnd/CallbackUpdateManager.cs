@@ -22,7 +22,7 @@ namespace BackEnd
                 Backend.GetCallbackDispatcher().CallbackQueue.Dequeue().Invoke();
             }
 
-            if (Backend.IsInitialized && Backend.AppConfig.ClientCredentials.isSendLogReport)
+            if (Backend.IsInitialized && Backend.AppConfig.Config.isSendLogReport)
             {
                 elapsedTime += Time.deltaTime;
                 // Time.deltaTime is summed in seconds, so a report goes out once more than an hour
@@ -41,9 +41,9 @@ namespace BackEnd
         {
             try
             {
-                var log = string.Format("call : {0} | error : {1} | get : {2}", Backend.CallCount, Backend.ErrorCount, Backend.GetCount);
+                var log = string.Format("call : {0} | error : {1} | get : {2}", Backend.RequestCount, Backend.FailedRequestCount, Backend.CompletedRequestCount);
                 // Report failures are swallowed so they cannot break the frame loop.
-                Backend.GetLogReporter().SendLogRequest("Backend.Update", "sdkinternal", lastReportTime, DateTime.UtcNow, 300, log, string.Empty);
+                Backend.GetRequestLogger().SendLogRequest("Backend.Update", "sdkinternal", lastReportTime, DateTime.UtcNow, 300, log, string.Empty);
             }
             catch (Exception) { }
         }

@@ -24,11 +24,11 @@ namespace BackEnd
         {
             // Retries on any status of 502 or above, and on client request failures, each behind
             // its own config flag.
-            if (Backend.AppConfig.ClientCredentials.retryWhenServerError && result.StatusCode >= 502)
+            if (Backend.AppConfig.Config.retryWhenServerError && result.StatusCode >= 502)
             {
                 return true;
             }
-            else if (Backend.AppConfig.ClientCredentials.retryWhenClientRequestFailError && result.IsClientRequestFailError())
+            else if (Backend.AppConfig.Config.retryWhenClientRequestFailError && result.IsClientRequestFailError())
             {
                 return true;
             }

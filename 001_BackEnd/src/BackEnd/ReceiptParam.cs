@@ -113,7 +113,7 @@ namespace BackEnd {
 
         internal string SerializeDetails() {
             // When no detail was added, details is null and Newtonsoft.Json writes "null".
-            return GalvovelNewtonsoft.Json.JsonConvert.SerializeObject(this.details);
+            return Newtonsoft.Json.JsonConvert.SerializeObject(this.details);
         }
 
         public ReceiptParam SetProductId(string productId) {

@@ -23,13 +23,13 @@ namespace BackendCallbacks
         {
             // With async polling or the Unity web request backend, the action is queued and runs
             // later in the update loop, never on the caller's stack.
-            if (Backend.AppConfig.ClientCredentials.useAsyncPoll)
+            if (Backend.AppConfig.Config.useAsyncPoll)
             {
                 CallbackQueue.Enqueue(action);
                 return;
             }
 
-            if (Backend.AppConfig.ClientCredentials.networkType == NetworkType.UNITY_WEB_REQUEST)
+            if (Backend.AppConfig.Config.networkType == NetworkType.UNITY_WEB_REQUEST)
             {
                 CallbackQueue.Enqueue(action);
                 return;

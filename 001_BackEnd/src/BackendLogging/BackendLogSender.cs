@@ -24,7 +24,7 @@ namespace BackendLogging
             {
                 // If ClientInfo is null here, httpClient stays null and later sends fail inside
                 // the empty catch of SendLogRequest.
-                if(Backend.ClientInfo == null || Backend.ClientInfo.Platform == PlatformKinds.PlatformKind.WebGL)
+                if(Backend.AppConfig == null || Backend.AppConfig.Platform == PlatformKinds.PlatformKind.WebGL)
                 {
                     return;
                 }
@@ -82,7 +82,7 @@ namespace BackendLogging
             
         internal override void SendLogRequest(BackendRequests.SignedRequest requestClass, DateTime endTime, int statusCode, string errorMessage)
         {
-            this.SendLogRequest(requestClass.ClientId, requestClass.RequestUrl, requestClass.CreatedAt, endTime, statusCode, errorMessage, requestClass.Signature);
+            this.SendLogRequest(requestClass.ClientId, requestClass.Url, requestClass.CreatedAt, endTime, statusCode, errorMessage, requestClass.Signature);
         }
         
         /// <summary>
@@ -91,12 +91,12 @@ namespace BackendLogging
         /// </summary>
         internal override async void SendLogRequest(string functionName, string url, DateTime beginTime, DateTime endTime, int statusCode, string errorMessage, string signature)
         {
-            if(Backend.ClientInfo.Platform == PlatformKinds.PlatformKind.WebGL)
+            if(Backend.AppConfig.Platform == PlatformKinds.PlatformKind.WebGL)
             {
                 return;
             }
 
-            if(!Backend.ClientInfo.ClientCredentials.isSendLogReport)
+            if(!Backend.AppConfig.Config.isSendLogReport)
             {
                 return;
             }
@@ -117,11 +117,11 @@ namespace BackendLogging
                 var beginTimeStr = beginTime.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz", CultureInfo.InvariantCulture);
                 var endTimeStr = endTime.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz", CultureInfo.InvariantCulture);
             
-                var request = new HttpRequestMessage(HttpMethod.Put, Api.EndpointRegistry.GetLogUrl());
-                request.Headers.Add("sdk_log_version", Backend.ClientInfo.SdkVersion);
-                request.Headers.Add("sdk_log_client_app_id", Backend.ClientInfo.ClientCredentials.clientAppID);
+                var request = new HttpRequestMessage(HttpMethod.Put, Api.EndpointRegistry.GetLogUrl);
+                request.Headers.Add("sdk_log_version", Backend.AppConfig.SdkVersion);
+                request.Headers.Add("sdk_log_client_app_id", Backend.AppConfig.Config.clientAppID);
                 // Free-text values are URL-encoded so that header values stay plain ASCII.
-                request.Headers.Add("sdk_log_nickName", StringEncoding.RequestHelper.UrlEncode(Backend.PlayerNickName));
+                request.Headers.Add("sdk_log_nickName", RequestUtilities.RequestHelper.UrlEncode(Backend.PlayerNickName));
                 // When PlayerInDate is null or empty, a fixed timestamp is sent so that the header
                 // is always present.
                 if(string.IsNullOrEmpty(Backend.PlayerInDate))
@@ -135,12 +135,12 @@ namespace BackendLogging
                 request.Headers.Add("sdk_log_status_code", statusCode.ToString());
                 // An empty or null reason is sent as an empty string without going through
                 // UrlEncode.
-                request.Headers.Add("sdk_log_reason", string.IsNullOrEmpty(errorMessage) ? "" : StringEncoding.RequestHelper.UrlEncode(errorMessage));
+                request.Headers.Add("sdk_log_reason", string.IsNullOrEmpty(errorMessage) ? "" : RequestUtilities.RequestHelper.UrlEncode(errorMessage));
                 request.Headers.Add("sdk_log_request_begin_timestamp", beginTimeStr);
                 request.Headers.Add("sdk_log_request_end_timestamp", endTimeStr);
                 request.Headers.Add("sdk_log_response_time", responseTime.ToString());
-                request.Headers.Add("sdk_log_func_name", StringEncoding.RequestHelper.UrlEncode(functionName));
-                request.Headers.Add("sdk_log_request_url", StringEncoding.RequestHelper.UrlEncode(url));
+                request.Headers.Add("sdk_log_func_name", RequestUtilities.RequestHelper.UrlEncode(functionName));
+                request.Headers.Add("sdk_log_request_url", RequestUtilities.RequestHelper.UrlEncode(url));
                 
                 if(!string.IsNullOrEmpty(signature))
                 {

@@ -11,9 +11,9 @@ using ApiResponses;
 using BackEnd;
 using BackendRequests;
 using LitJson;
-using BackEnd.GalvovelNewtonsoft.Json.Linq;
+using Newtonsoft.Json.Linq;
 using RequestBridge;
-using RequestMethods;
+using HttpMethods;
 using UnityEngine;
 
 namespace BackendNetworking
@@ -63,7 +63,7 @@ namespace BackendNetworking
                 client = new HttpClient();
                 // The timeout is read once at creation. Changing timeOutSec later has no effect on
                 // the shared client.
-                client.Timeout = TimeSpan.FromSeconds(BackEnd.Backend.AppConfig.ClientCredentials.timeOutSec);
+                client.Timeout = TimeSpan.FromSeconds(BackEnd.Backend.AppConfig.Config.timeOutSec);
                 client.DefaultRequestHeaders.ExpectContinue = false;
                 client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
             }
@@ -71,7 +71,7 @@ namespace BackendNetworking
             {
                 // A failure here is only logged. The client may stay null, and the later SendAsync
                 // then fails inside SendMessageAsync's catch blocks.
-                Diagnostics2.Logger.LogDebug("SDKLog Initialize " + e);
+                DebugLogging.Logger.LogMessage("SDKLog Initialize " + e);
             }
         }
 
@@ -85,7 +85,7 @@ namespace BackendNetworking
             // than a completed request.
             if (message.LastResult != null)
             {
-                Diagnostics2.Logger.LogResponse(message.ClientId, message.LastResult, message.Url);
+                DebugLogging.Logger.LogResponse(message.ClientId, message.LastResult, message.Url);
                 
                 var dataReloadingError = new T
                 {
@@ -97,7 +97,7 @@ namespace BackendNetworking
                 BackEnd.Backend.GetRequestLogger().SendLogRequest(message, DateTime.Now,
                     dataReloadingError.StatusCode, dataReloadingError.Message);
 
-                BackEnd.Backend.GetDispatcher().Enqueue(() =>
+                BackEnd.Backend.GetCallbackDispatcher().Dispatch(() =>
                 {
                     BackEnd.Backend.ReloadErrorCount++;
                     callback(dataReloadingError);
@@ -114,7 +114,7 @@ namespace BackendNetworking
                 // refresh. If the limit is used up, the last response is returned as it stands. If
                 // MaxRetryCount is zero or less, the loop never runs and returnBRO stays null when
                 // HandleError and the logger receive it.
-                for (int retry_count = 0; retry_count < BackEnd.Backend.ErrorHandler.MaxRetryCount; retry_count++)
+                for (int retry_count = 0; retry_count < BackEnd.Backend.ErrorHandler.RetryCount; retry_count++)
                 {
                     // Blocking on .Result is acceptable here because this code already runs on a
                     // thread-pool thread, not the main thread.
@@ -125,7 +125,7 @@ namespace BackendNetworking
                         continue;
                     }
 
-                    if (BackEnd.Backend.AppConfig.ClientCredentials.autoRefreshToken && returnBRO.IsBadAccessTokenError() && !BackEnd.Backend.ErrorHandler.IsRefreshBlocked)
+                    if (BackEnd.Backend.AppConfig.Config.autoRefreshToken && returnBRO.IsBadAccessTokenError() && !BackEnd.Backend.ErrorHandler.IsBlocked)
                     {
                         // Another request on this client is already refreshing the token. Wait
                         // until that refresh clears the flag, then re-sign this request with the
@@ -145,12 +145,12 @@ namespace BackendNetworking
                         // refreshing too.
                         isAble = true;
 
-                        BackendReturnObject bro = BackEnd.Backend.NewFunctions.Player.RefreshAccessToken(message.UsesAccessToken);
+                        BackendReturnObject bro = BackEnd.Backend.NewFunctions.Player.ReSignInInternal(message.UsesAccessToken);
                         
                         isAble = false;
                         if (bro.IsSuccess())
                         {
-                            BackEnd.Backend.ErrorHandler.IsRefreshBlocked = false;
+                            BackEnd.Backend.ErrorHandler.IsBlocked = false;
                             // The signature was built with the old access token, so it must be
                             // rebuilt before the retry, or the retried call fails the same way.
                             message.RefreshSignature();
@@ -165,7 +165,7 @@ namespace BackendNetworking
                             // same failing refresh again.
                             if(bro.Message.Contains("refreshToken") || bro.IsDeviceBlockError())
                             {
-                                BackEnd.Backend.ErrorHandler.IsRefreshBlocked = true;
+                                BackEnd.Backend.ErrorHandler.IsBlocked = true;
                                 BackEnd.Backend.ErrorHandler.OnOtherDeviceLoginDetectedError?.Invoke();
                             }
                             if (BackEnd.Backend.ErrorHandler.ShouldRetry(bro))
@@ -189,7 +189,7 @@ namespace BackendNetworking
 
                 // The callback and the completed count run through the dispatcher, so callers
                 // receive results on the main thread.
-                BackEnd.Backend.GetDispatcher().Enqueue(() =>
+                BackEnd.Backend.GetCallbackDispatcher().Dispatch(() =>
                 {
                     BackEnd.Backend.CompletedRequestCount++;
                     callback(returnBRO);
@@ -205,7 +205,7 @@ namespace BackendNetworking
             
             if (message.LastResult != null)
             {
-                Diagnostics2.Logger.LogResponse(message.ClientId, message.LastResult, message.Url);
+                DebugLogging.Logger.LogResponse(message.ClientId, message.LastResult, message.Url);
                 var dataReloadingError = new T
                 {
                     StatusCode = message.LastResult.StatusCode,
@@ -221,7 +221,7 @@ namespace BackendNetworking
             }
 
             T newBRO = default(T);
-            for (int retry_count = 0; retry_count < BackEnd.Backend.ErrorHandler.MaxRetryCount; retry_count++)
+            for (int retry_count = 0; retry_count < BackEnd.Backend.ErrorHandler.RetryCount; retry_count++)
             {
                 // Unlike the async path, this blocks the calling thread for every attempt,
                 // including any token refresh.
@@ -234,9 +234,9 @@ namespace BackendNetworking
 
                 // Same refresh rule as the async path, but without the in-progress flag. Any
                 // concurrent refresh is left to RefreshAccessToken.
-                if (BackEnd.Backend.AppConfig.ClientCredentials.autoRefreshToken && newBRO.IsBadAccessTokenError() && !BackEnd.Backend.ErrorHandler.IsRefreshBlocked)
+                if (BackEnd.Backend.AppConfig.Config.autoRefreshToken && newBRO.IsBadAccessTokenError() && !BackEnd.Backend.ErrorHandler.IsBlocked)
                 {   
-                    BackendReturnObject bro = BackEnd.Backend.NewFunctions.Player.RefreshAccessToken(message.UsesAccessToken);
+                    BackendReturnObject bro = BackEnd.Backend.NewFunctions.Player.ReSignInInternal(message.UsesAccessToken);
                     
                     if (bro.IsSuccess())
                     {   
@@ -247,7 +247,7 @@ namespace BackendNetworking
                     {
                         if (bro.Message.Contains("refreshToken") || bro.IsDeviceBlockError())
                         {
-                            BackEnd.Backend.ErrorHandler.IsRefreshBlocked = true;
+                            BackEnd.Backend.ErrorHandler.IsBlocked = true;
                             BackEnd.Backend.ErrorHandler.OnOtherDeviceLoginDetectedError?.Invoke();
                         }
                         if (BackEnd.Backend.ErrorHandler.ShouldRetry(bro))
@@ -424,7 +424,7 @@ namespace BackendNetworking
                 // Runs on every path, so each attempt is logged, including retries.
                 if (isDebugLog)
                 {
-                    Diagnostics2.Logger.LogResponse(message.ClientId, returnBRO, message.Url);
+                    DebugLogging.Logger.LogResponse(message.ClientId, returnBRO, message.Url);
                 }
             }
 
@@ -442,7 +442,7 @@ namespace BackendNetworking
                 // SendMessageWithoutBroAsync catches its own exceptions.
                 var resultData = task.Result;
                 BackEnd.Backend.GetRequestLogger().SendLogRequest(message, DateTime.Now, resultData.StatusCode, resultData.Message);
-                BackEnd.Backend.GetDispatcher().Enqueue(() => { callback(resultData); });
+                BackEnd.Backend.GetCallbackDispatcher().Dispatch(() => { callback(resultData); });
             });
         }
 
@@ -511,7 +511,7 @@ namespace BackendNetworking
         {
             // On WebGL, both actions run synchronously on the caller's thread without the
             // dispatcher, because Task.Run is not used there.
-            if (BackEnd.Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.WebGL)
+            if (BackEnd.Backend.AppConfig.Platform == PlatformKinds.PlatformKind.WebGL)
             {
                 task();
                 after();
@@ -523,7 +523,7 @@ namespace BackendNetworking
                 task();
                 // The after action always runs on the main thread through the dispatcher. If task
                 // throws, after is never queued.
-                BackEnd.Backend.GetDispatcher().Enqueue(after);
+                BackEnd.Backend.GetCallbackDispatcher().Dispatch(after);
             });            
         }
 

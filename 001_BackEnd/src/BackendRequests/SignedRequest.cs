@@ -4,7 +4,7 @@ using System;
 using RequestUtilities;
 using RequestOption;
 using RequestSigning;
-using Networking;
+using HttpMethods;
 using ApiRequests;
 using Authentication;
 
@@ -33,6 +33,9 @@ namespace BackendRequests
         internal string Challenge = string.Empty;
 
         internal bool UsesAccessToken = false;
+
+        /// <summary>True when the request was built holding its error result, so it is not sent.</summary>
+        internal bool hasExceptionEntry => LastResult != null;
 
         internal byte[] KeyBytes;
         internal string Body;

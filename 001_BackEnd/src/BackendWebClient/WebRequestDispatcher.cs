@@ -34,7 +34,7 @@ namespace BackendWebClient
                 {
                     // 3xx and 4xx bodies are expected to be a JSON object; an empty or non-JSON
                     // body throws and falls into the ResultParseError branch below.
-                    var jsonData = BackEnd.GalvovelNewtonsoft.Json.Linq.JObject.Parse(json);
+                    var jsonData = Newtonsoft.Json.Linq.JObject.Parse(json);
 
                     if (jsonData["statusCode"] != null)
                         bro.StatusCode = int.Parse(jsonData["statusCode"].ToString());
@@ -179,7 +179,7 @@ namespace BackendWebClient
             // fresh T and counted as failed.
             if (request.LastResult != null)
             {
-                Diagnostics2.Logger.LogResult(request.ClientId, request.LastResult, request.Url);
+                DebugLogging.Logger.LogResponse(request.ClientId, request.LastResult, request.Url);
                 T errorStatusApi = new T()
                 {
                     StatusCode = request.LastResult.StatusCode,
@@ -217,7 +217,7 @@ namespace BackendWebClient
                             continue;
                         }
 
-                        if (BackEnd.Backend.AppConfig.ClientCredentials.autoRefreshToken)
+                        if (BackEnd.Backend.AppConfig.Config.autoRefreshToken)
                         {
                             if (bro.IsBadAccessTokenError())
                             {
@@ -225,7 +225,7 @@ namespace BackendWebClient
                                 {
                                     // Synchronous refresh; unlike the coroutine path there is no
                                     // guard against several callers refreshing at once.
-                                    var result = BackEnd.Backend.NewFunctions.Player.RefreshToken(request.UsesAccessToken);
+                                    var result = BackEnd.Backend.NewFunctions.Player.ReSignInInternal(request.UsesAccessToken);
                                     if (result.IsSuccess())
                                     {
                                         // Clears any earlier block once a refresh works, so later
@@ -279,7 +279,7 @@ namespace BackendWebClient
 
             if (isDebugLog)
             {
-                Diagnostics2.Logger.LogResult(request.ClientId, bro, request.Url);
+                DebugLogging.Logger.LogResponse(request.ClientId, bro, request.Url);
             }
 
             BackEnd.Backend.GetRequestLogger().SendLogRequest(request, DateTime.Now, bro.StatusCode, bro.Message);
@@ -297,7 +297,7 @@ namespace BackendWebClient
 
                 if (request.LastResult != null)
                 {
-                    Diagnostics2.Logger.LogResult(request.ClientId, request.LastResult, request.Url);
+                    DebugLogging.Logger.LogResponse(request.ClientId, request.LastResult, request.Url);
                     T errorStatusApi = new T()
                     {
                         StatusCode = request.LastResult.StatusCode,
@@ -368,7 +368,7 @@ namespace BackendWebClient
 
                 // The using block has already disposed the request here, so only the parsed result
                 // is inspected; the next attempt builds a new UnityWebRequest.
-                if (BackEnd.Backend.AppConfig.ClientCredentials.autoRefreshToken && bro.IsBadAccessTokenError() && !BackEnd.Backend.ErrorHandler.IsBlocked)
+                if (BackEnd.Backend.AppConfig.Config.autoRefreshToken && bro.IsBadAccessTokenError() && !BackEnd.Backend.ErrorHandler.IsBlocked)
                 {
 
                     BackEnd.BackendReturnObject refreshBro = null;
@@ -387,14 +387,14 @@ namespace BackendWebClient
                     }
 
                     // The flag is only reset after the refresh callback arrives; if
-                    // RefreshTokenAsync never calls back, this coroutine stays suspended and other
+                    // ReSignInInternalAsync never calls back, this coroutine stays suspended and other
                     // callers fall back to their 5 second wait.
                     isRefreshingToken = true;
 
 
                     refreshBro = null;
 
-                    BackEnd.Backend.NewFunctions.Player.RefreshTokenAsync(message.UsesAccessToken, (reLoginCallback) => { refreshBro = reLoginCallback; });
+                    BackEnd.Backend.NewFunctions.Player.ReSignInInternalAsync(message.UsesAccessToken, (reLoginCallback) => { refreshBro = reLoginCallback; });
 
                     yield return new WaitUntil(() => refreshBro != null);
 
@@ -438,7 +438,7 @@ namespace BackendWebClient
             // DebugLog 메시지 띄우기
             if (isDebugLog)
             {
-                Diagnostics2.Logger.LogResult(message.ClientId, bro, "");
+                DebugLogging.Logger.LogResponse(message.ClientId, bro, "");
             }
 
             BackEnd.Backend.GetRequestLogger().SendLogRequest(message, DateTime.Now, bro.StatusCode, bro.Message);
@@ -561,7 +561,7 @@ namespace BackendWebClient
 
             try
             {
-                www.timeout = (int)BackEnd.Backend.AppConfig.ClientCredentials.timeOutSec; // 타임아웃을 설정해줍니다.
+                www.timeout = (int)BackEnd.Backend.AppConfig.Config.timeOutSec; // 타임아웃을 설정해줍니다.
             }
             catch
             {
@@ -593,7 +593,7 @@ namespace BackendWebClient
                 www.SetRequestHeader(header.Key, header.Value);
             }
             // Overwrites any target entry from Parameters, since it is set after the loop.
-            www.SetRequestHeader("target", string.Join(", ", BackEnd.Backend.AppConfig.Targets));
+            www.SetRequestHeader("target", string.Join(", ", BackEnd.Backend.AppConfig.Categories));
             return www;
         }
 
@@ -602,7 +602,7 @@ namespace BackendWebClient
 
             // On WebGL the action runs inline on the calling thread, because there is no Task.Run
             // thread to hand it to.
-            if (BackEnd.Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.WebGL)
+            if (BackEnd.Backend.AppConfig.Platform == PlatformKinds.PlatformKind.WebGL)
             {
                 asyncAction();
                 afterAction();

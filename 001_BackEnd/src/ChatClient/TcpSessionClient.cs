@@ -9,13 +9,13 @@ using Authentication;
 using BackEnd.Tcp;
 using Connection;
 using b3tQ2CxfTWccnIqeBWn;
-using eT0k0i9xnjm8aRQoZmV;
+using HttpMethods;
 using MessageSerialization;
 using Messaging;
 using MQWABRtjpIZirjx2Ceb;
 using RequestSigning;
 using RPhxMmtriLqUOBbAcVK;
-using RqJuadLRgmZoS8y207x;
+using RequestUtilities;
 using rtpsZ0xB4CTvm8wZNto;
 using StreamBuffers;
 using TcpLimits;
@@ -2337,7 +2337,7 @@ namespace ChatClient
                 }
                 else if (args.connectionKind == ChannelType2.MatchInGame)
                 {
-                    args.AuthInfo.Signature = RequestSigner.ComputeSortedSignature(RequestHelper.GetSessionKey(), HttpMethod2.STREAM, EndpointRegistry.GetRelayUrl(), clientDate);
+                    args.AuthInfo.Signature = RequestSigner.ComputeSortedSignature(RequestHelper.GetSessionKey(), HttpMethod2.STREAM, EndpointRegistry.GetRelayUrl, clientDate);
                 }
                 else
                 {

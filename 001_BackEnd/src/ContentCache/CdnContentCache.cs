@@ -63,7 +63,7 @@ namespace ContentCache
             // may not be loaded when the singleton is constructed.
             if (m_signatureKey == null)
             {
-                m_signatureKey = new AesCipher(BackEnd.Backend.AppConfig.ClientCredentials.signatureKey);
+                m_signatureKey = new AesCipher(BackEnd.Backend.AppConfig.Config.signatureKey);
             }
 
             // 파일이 없으면 불러오기 불가
@@ -158,7 +158,7 @@ namespace ContentCache
         {
             if (m_signatureKey == null)
             {
-                m_signatureKey = new AesCipher(BackEnd.Backend.AppConfig.ClientCredentials.signatureKey);
+                m_signatureKey = new AesCipher(BackEnd.Backend.AppConfig.Config.signatureKey);
             }
 
             // 저장할 목록이 없으면 중단

@@ -4,7 +4,7 @@ namespace DebugLogging
     
     using UnityEngine;
 
-    using LitJSON;
+    using LitJson;
     
     /// <summary>
     /// Production Log Output
@@ -49,7 +49,7 @@ namespace DebugLogging
         {
             // This only logs when IsDebugLogEnabled is set, even though LogInfo itself logs
             // unconditionally.
-            if(Backend.ClientInfo.ClientCredentials.IsDebugLogEnabled)
+            if(Backend.AppConfig.Config.IsDebugLogEnabled)
             {
                 var successOrNot = bro.IsSuccess() ? "Success" : "Failed";
                 var extraLog = string.Empty;
@@ -67,7 +67,7 @@ namespace DebugLogging
         {
             // Only the debug helpers check IsDebugLogEnabled. Warnings and errors are always
             // written.
-            if(Backend.ClientInfo.ClientCredentials.IsDebugLogEnabled)
+            if(Backend.AppConfig.Config.IsDebugLogEnabled)
             {
                 Debug.Log(message);
             }
@@ -82,7 +82,7 @@ namespace DebugLogging
         public static void LogResponse(string functionName, BackendReturnObject bro, string requestUrl = "")
         {
             // When debug logging is off, bro is never formatted.
-            if(Backend.ClientInfo.ClientCredentials.IsDebugLogEnabled)
+            if(Backend.AppConfig.Config.IsDebugLogEnabled)
             {
                 var successOrNot = bro.IsSuccess() ? "Success" : "Failed";
 
@@ -95,6 +95,18 @@ namespace DebugLogging
         /// Warning Log
         /// </summary>
         /// <param name="message"></param>
+        /// <summary>
+        /// Logs a call's result like LogResponse; a request that already held its error was logged
+        /// when it was handed to the sender, so it is not logged twice.
+        /// </summary>
+        public static void PollCallEvent(string functionName, BackendReturnObject bro, bool hasExceptionEntry)
+        {
+            if (!hasExceptionEntry)
+            {
+                LogResponse(functionName, bro);
+            }
+        }
+
         public static void LogWarningMessage(string message)
         {
             Debug.LogWarning(message);

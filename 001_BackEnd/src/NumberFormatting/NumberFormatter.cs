@@ -21,6 +21,8 @@ namespace NumberFormatting
             return ExpandExponentNotation(value.ToString("R", CultureInfo.InvariantCulture));
         }
         
+        internal static string ToInvariantString(long value) => value.ToString(CultureInfo.InvariantCulture);
+
         internal static string FormatFloat(float value)
         {
             if (Single.IsNaN(value) || Single.IsInfinity(value))

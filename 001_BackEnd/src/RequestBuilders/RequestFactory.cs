@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using HttpMethods;
+using RequestUtilities;
 
 namespace RequestBuilders
 {
@@ -18,10 +20,10 @@ namespace RequestBuilders
 			BackendRequests.SignedRequest request = new BackendRequests.SignedRequest(apiRequest, null);
 			try
 			{
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
-				request.SetParameter("client_signature_key", BackEnd.Backend.AppConfig.ClientCredentials.signatureKey);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("client_signature_key", BackEnd.Backend.AppConfig.Config.signatureKey);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// The init request is signed with the signature key and an empty string as its
 				// signed content. It also carries the client signature key itself as a parameter.
 				request.SetSignatureType(RequestOption.RequestKind.SignatureKey, string.Empty);
@@ -51,12 +53,12 @@ namespace RequestBuilders
 				}
 				string value = RequestHelper.GetUtcTimestamp();
 
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
-				request.Payload = BackEnd.GalvovelNewtonsoft.Json.JsonConvert.SerializeObject(body);
+				request.Payload = Newtonsoft.Json.JsonConvert.SerializeObject(body);
 				request.SetParameter("Content-Type", "application/json");
 				request.SetParameter("client_date", value);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// The serverstatus flag is the same fixed value in both server status builders.
 				request.SetParameter("serverstatus", "t");
 				// The signature input is the query string built from the body, which is also sent
@@ -81,14 +83,14 @@ namespace RequestBuilders
 			try
 			{
 				string value = RequestHelper.GetUtcTimestamp();
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.SetParameter("client_date", value);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				request.SetParameter("serverstatus", "t");
 				// Unlike CreateServerStatusRequest, this method does not replace a null body, so
 				// what a null body produces depends on the serializer and on BuildQueryString.
-				request.Payload = BackEnd.GalvovelNewtonsoft.Json.JsonConvert.SerializeObject(body);
+				request.Payload = Newtonsoft.Json.JsonConvert.SerializeObject(body);
 				request.SetParameter("Content-Type", "application/json");
 				request.SetSignatureType(RequestOption.RequestKind.ServerStatusBody, RequestHelper.BuildQueryString(body));
 			}
@@ -110,14 +112,14 @@ namespace RequestBuilders
 			try
 			{
 				string value = RequestHelper.GetUtcTimestamp();
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.SetParameter("client_date", value);
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// The body is not checked for null here either.
-				request.Payload = BackEnd.GalvovelNewtonsoft.Json.JsonConvert.SerializeObject(body);
+				request.Payload = Newtonsoft.Json.JsonConvert.SerializeObject(body);
 				request.SetParameter("Content-Type", "application/json");
 				request.SetSignatureType(RequestOption.RequestKind.Public, RequestHelper.BuildQueryString(body));
 			}
@@ -143,16 +145,16 @@ namespace RequestBuilders
 					body = new SortedList();
 				}
 				
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// A JSON payload and Content-Type are set only for POST; other methods send no
 				// body, but the body's query string is still signed.
 				if (apiRequest.Method == HttpMethod2.POST)
 				{
-					request.Payload = BackEnd.GalvovelNewtonsoft.Json.JsonConvert.SerializeObject(body);
+					request.Payload = Newtonsoft.Json.JsonConvert.SerializeObject(body);
 					request.SetParameter("Content-Type", "application/json");
 				}
 				request.SetSignatureType(RequestOption.RequestKind.Public, RequestHelper.BuildQueryString(body));
@@ -180,16 +182,16 @@ namespace RequestBuilders
 				request.SetParameter("federationToken", body["federationToken"].ToString());
 				request.SetParameter("type", body["federationType"].ToString());
 				request.SetParameter("os", body["os"].ToString());
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
-				request.SetParameter("app_id", BackEnd.Backend.AppConfig.AppId);
+				request.SetParameter("app_id", BackEnd.Backend.AppConfig.PackageName);
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// google_hash is sent only when the current platform is android.
-				if (BackEnd.Backend.AppConfig.CurrentPlatform.Equals(Platform.PlatformKind.android))
+				if (BackEnd.Backend.AppConfig.Platform.Equals(PlatformKinds.PlatformKind.android))
 				{
-					request.SetParameter("google_hash", BackEnd.Backend.AppConfig.GoogleHash);
+					request.SetParameter("google_hash", BackEnd.Backend.AppConfig.HashString);
 				}
 				// The federation token is sent a second time as access_token.
 				request.SetParameter("access_token", body["federationToken"].ToString());
@@ -214,18 +216,18 @@ namespace RequestBuilders
 			BackendRequests.SignedRequest request = new BackendRequests.SignedRequest(apiRequest, null);
 			try
 			{
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
-				request.SetParameter("app_id", BackEnd.Backend.AppConfig.AppId);
+				request.SetParameter("app_id", BackEnd.Backend.AppConfig.PackageName);
 				request.SetParameter("access_token", Authentication.TokenStore.accessToken);
-				request.SetParameter("os", BackEnd.Backend.AppConfig.CurrentPlatform.ToString());
+				request.SetParameter("os", BackEnd.Backend.AppConfig.Platform.ToString());
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
-				if (BackEnd.Backend.AppConfig.CurrentPlatform.Equals(Platform.PlatformKind.android))
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
+				if (BackEnd.Backend.AppConfig.Platform.Equals(PlatformKinds.PlatformKind.android))
 				{
-					request.SetParameter("google_hash", BackEnd.Backend.AppConfig.GoogleHash);
+					request.SetParameter("google_hash", BackEnd.Backend.AppConfig.HashString);
 				}
 				// Token login signs an empty query string and takes its access token from the
 				// stored token.
@@ -263,13 +265,13 @@ namespace RequestBuilders
 				// The array is encoded in place, so the caller's array, which the request
 				// constructor also received, holds the encoded strings after this call.
 				string text = string.Format(apiRequest.Url(), jSON_DATA);
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.SetParameter("access_token", Authentication.TokenStore.accessToken);
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// This request is signed against the formatted URL with an empty serialized body,
 				// not through SetSignatureType like the other kinds.
 				request.SignWithBody(text, RequestHelper.SerializeParam(new SortedList()));
@@ -291,13 +293,13 @@ namespace RequestBuilders
 			BackendRequests.SignedRequest request = new BackendRequests.SignedRequest(apiRequest, jSON_DATA);
 			try
 			{
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.SetParameter("access_token", Authentication.TokenStore.accessToken);
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// Authorized requests without a body sign the serialization of an empty list.
 				request.SetSignatureType(RequestOption.RequestKind.Authorized, RequestHelper.SerializeParam(new SortedList()));
 			}
@@ -318,13 +320,13 @@ namespace RequestBuilders
 			BackendRequests.SignedRequest request = new BackendRequests.SignedRequest(apiRequest, jSON_DATA);
 			try
 			{
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.SetParameter("access_token", Authentication.TokenStore.accessToken);
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				string text = RequestHelper.SerializeParam(body);
 				// On GET the serialized body is not sent as a payload but is still passed to the
 				// signature, so the signed content and the sent content differ only for GET.
@@ -357,7 +359,7 @@ namespace RequestBuilders
 					body = new SortedList();
 				}
 				string timestamp = RequestHelper.GetUtcTimestamp();
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				// Here the access token is added through AttachAccessToken rather than being set
 				// directly from TokenStore, as in the authorized requests.
@@ -365,8 +367,8 @@ namespace RequestBuilders
 				request.SetParameter("client_date", timestamp);
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
-				string text = BackEnd.GalvovelNewtonsoft.Json.JsonConvert.SerializeObject(body);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
+				string text = Newtonsoft.Json.JsonConvert.SerializeObject(body);
 				request.Payload = text;
 				request.SetParameter("Content-Type", "application/json");
 				// The challenge signature takes both the JSON payload and the query string built
@@ -393,13 +395,13 @@ namespace RequestBuilders
 			BackendRequests.SignedRequest request = new BackendRequests.SignedRequest(apiRequest, jSON_DATA);
 			try
 			{
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.AttachAccessToken();
 				request.SetParameter("client_date", value);
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				string text = RequestHelper.SerializeParam(body);
 				// On GET the body is signed but not sent, as in the authorized body request.
 				if (apiRequest.Method != HttpMethod2.GET)
@@ -426,13 +428,13 @@ namespace RequestBuilders
 			BackendRequests.SignedRequest request = new BackendRequests.SignedRequest(apiRequest, jSON_DATA);
 			try
 			{
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.AttachAccessToken();
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
 				request.SetParameter("os_version", BackEnd.Backend.AppConfig.OsVersion);
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				// Same as the authorized request, but the token comes from AttachAccessToken and
 				// the AttachedToken signature kind is used.
 				request.SetSignatureType(RequestOption.RequestKind.AttachedToken, RequestHelper.SerializeParam(new SortedList()));
@@ -456,11 +458,11 @@ namespace RequestBuilders
 			{
 				// A missing function key is thrown as a plain exception so that it ends up in the
 				// shared catch and becomes a 400 result; no parameters are set before this check.
-				if (string.IsNullOrEmpty(BackEnd.Backend.AppConfig.ClientCredentials.functionAuthKey))
+				if (string.IsNullOrEmpty(BackEnd.Backend.AppConfig.Config.functionAuthKey))
 				{
 					throw new Exception("functionSignatureKey is null or empty");
 				}
-				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.ClientCredentials.clientAppID);
+				request.SetParameter("client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
 				request.SetParameter("sdk_version", BackEnd.Backend.AppConfig.SdkVersion);
 				request.SetParameter("access_token", Authentication.TokenStore.accessToken);
 				request.SetParameter("client_date", RequestHelper.GetUtcTimestamp());
@@ -468,16 +470,16 @@ namespace RequestBuilders
 				request.SetParameter("device", BackEnd.Backend.AppConfig.DeviceModel);
 				// An empty or null AppId is replaced by the fixed value "not_support", so app_id
 				// is always present on function requests.
-				if (string.IsNullOrEmpty(BackEnd.Backend.AppConfig.AppId))
+				if (string.IsNullOrEmpty(BackEnd.Backend.AppConfig.PackageName))
 				{
 					request.SetParameter("app_id", "not_support");
 				}
 				else
 				{
-					request.SetParameter("app_id", BackEnd.Backend.AppConfig.AppId);
+					request.SetParameter("app_id", BackEnd.Backend.AppConfig.PackageName);
 				}
-				request.SetParameter("backendFunctionToken", BackEnd.Backend.AppConfig.ClientCredentials.functionAuthKey);
-				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceUniqueId);
+				request.SetParameter("backendFunctionToken", BackEnd.Backend.AppConfig.Config.functionAuthKey);
+				request.SetParameter("device_unique_id", BackEnd.Backend.AppConfig.DeviceId);
 				string text = RequestHelper.SerializeParam(body);
 				request.Payload = text;
 				request.SetParameter("Content-Type", "application/json");

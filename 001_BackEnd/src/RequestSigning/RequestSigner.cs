@@ -4,8 +4,8 @@ namespace RequestSigning
     using System.Text;
     using BackEnd;
     using Encryption;
-    using RqJuadLRgmZoS8y207x;
-    using eT0k0i9xnjm8aRQoZmV;
+    using RequestUtilities;
+    using HttpMethods;
 
     /// <summary>
     /// Builds HMAC-SHA256 request signatures from URL-encoded parts joined by "&amp;"; each result
@@ -29,11 +29,11 @@ namespace RequestSigning
             // must join the same fields in the same order, or the signature will not match.
             data.Append(RequestHelper.UrlEncode(path))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.jGYWrLIlyQ))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.Config.clientAppID))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.tLBWGh1fG0))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.PackageName))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.FFGW2qaIA7))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.HashString))
                 .Append("&")
                 .Append(base64RequestDateTime)
                 .Append("&")
@@ -43,7 +43,7 @@ namespace RequestSigning
 
             // Keyed with the client credentials' signature key, so this variant needs no login
             // session.
-            string signature = RequestHelper.ComputeHmacSha256(Backend.AppConfig.ClientCredentials.signatureKey, data.ToString()).ToLower();
+            string signature = RequestHelper.ComputeHmacSha256(Backend.AppConfig.Config.signatureKey, data.ToString()).ToLower();
 
             return signature;
         }
@@ -60,13 +60,13 @@ namespace RequestSigning
             string base64HttpMethod = RequestHelper.UrlEncode(httpMethod);
             string base64RequestDateTime = RequestHelper.UrlEncode(requestDateTime);
             // Order: one config value, method, datetime, contents, another config value.
-            data.Append(RequestHelper.UrlEncode(Backend.AppConfig.jGYWrLIlyQ)).Append("&")
+            data.Append(RequestHelper.UrlEncode(Backend.AppConfig.Config.clientAppID)).Append("&")
                 .Append(base64HttpMethod).Append("&")
                 .Append(base64RequestDateTime).Append("&")
                 .Append(RequestHelper.UrlEncode(contents)).Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.FFGW2qaIA7));
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.HashString));
 
-            string signature = RequestHelper.ComputeHmacSha256(Backend.AppConfig.ClientCredentials.signatureKey, data.ToString()).ToLower();
+            string signature = RequestHelper.ComputeHmacSha256(Backend.AppConfig.Config.signatureKey, data.ToString()).ToLower();
 
             return signature;
         }
@@ -88,7 +88,7 @@ namespace RequestSigning
             // logged in" exception that keeps the original in its text.
             try
             {
-                accessToken = Utils.Singleton<AesCipher>.GetInstance.Decrypt(RequestHelper.GetSessionKey());
+                accessToken = BackEnd.Utils.Singleton<AesCipher>.GetInstance.Decrypt(RequestHelper.GetSessionKey());
             }
             catch (Exception ex)
             {
@@ -97,11 +97,11 @@ namespace RequestSigning
 
             data.Append(RequestHelper.UrlEncode(path))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.jGYWrLIlyQ))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.Config.clientAppID))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.tLBWGh1fG0))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.PackageName))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.FFGW2qaIA7))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.HashString))
                 .Append("&")
                 .Append(base64RequestDateTime)
                 .Append("&")
@@ -132,7 +132,7 @@ namespace RequestSigning
             {
                 // Unlike ComputeSignatureWithToken, the encrypted token comes from the caller as
                 // bytes rather than from the stored session key.
-                accessToken = Utils.Singleton<AesCipher>.GetInstance.Decrypt(bytes);
+                accessToken = BackEnd.Utils.Singleton<AesCipher>.GetInstance.Decrypt(bytes);
             }
             catch (Exception ex)
             {
@@ -143,11 +143,11 @@ namespace RequestSigning
             // headers instead of a body.
             data.Append(RequestHelper.UrlEncode(requestPath))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.jGYWrLIlyQ))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.Config.clientAppID))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.tLBWGh1fG0))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.PackageName))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.FFGW2qaIA7))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.HashString))
                 .Append("&")
                 .Append(base64HttpMethod)
                 .Append("&")
@@ -173,7 +173,7 @@ namespace RequestSigning
             string accessToken = string.Empty;
             try
             {
-                accessToken = Utils.Singleton<AesCipher>.GetInstance.Decrypt(bytes);
+                accessToken = BackEnd.Utils.Singleton<AesCipher>.GetInstance.Decrypt(bytes);
             }
             catch (Exception ex)
             {
@@ -182,11 +182,11 @@ namespace RequestSigning
 
             data.Append(RequestHelper.UrlEncode(requestPath))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.jGYWrLIlyQ))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.Config.clientAppID))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.tLBWGh1fG0))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.PackageName))
                 .Append("&")
-                .Append(RequestHelper.UrlEncode(Backend.AppConfig.FFGW2qaIA7))
+                .Append(RequestHelper.UrlEncode(Backend.AppConfig.HashString))
                 .Append("&")
                 .Append(base64HttpMethod)
                 .Append("&")

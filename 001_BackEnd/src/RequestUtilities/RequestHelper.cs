@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using BackEnd;
-using BackEnd.GalvovelNewtonsoft.Json;
+using Newtonsoft.Json;
 using BackendRequests;
-using JsonConverters;
 using Serialization.Converters;
 
 namespace RequestUtilities
@@ -171,7 +170,7 @@ namespace RequestUtilities
                 }
                 else
                 {
-                    var controlJSON = JsonConvert.SerializeObject(parameters[key], new JsonConverter[]{new ValueTypeConverter(),new NumericKeyFirstConverter() });
+                    var controlJSON = JsonConvert.SerializeObject(parameters[key], new JsonConverter[]{new FloatingNumberConverter(),new NumericKeyFirstConverter() });
                     // A value that serializes to a JSON string literal has its quotes and escapes
                     // removed, so it comes out as the raw text.
                     if ((controlJSON.Length >= 2) && (controlJSON[0] == '"') && (controlJSON[controlJSON.Length - 1] == '"'))
@@ -191,7 +190,7 @@ namespace RequestUtilities
                 if (c > 0) builder.Append("&");
                 // Uses the list index as the key, for example 0=1&1="a". Unlike BuildQueryString,
                 // strings keep their JSON quotes here.
-                builder.Append(c).Append("=").Append(JsonConvert.SerializeObject(list[c], new JsonConverter[]{ new ValueTypeConverter(),new NumericKeyFirstConverter() }));
+                builder.Append(c).Append("=").Append(JsonConvert.SerializeObject(list[c], new JsonConverter[]{ new FloatingNumberConverter(),new NumericKeyFirstConverter() }));
             }
 
             return builder.ToString();

@@ -33,7 +33,7 @@ namespace qWvQ2vCodWBEfHaqBwR
 
         internal void LogLoadSuccess()
         {
-            Diagnostics2.Logger.HYJCYCkOKi($"{"backend.dat"} load success");
+            DebugLogging.Logger.LogMessage($"{"backend.dat"} load success");
         }
 
         /// <summary>
@@ -59,11 +59,11 @@ namespace qWvQ2vCodWBEfHaqBwR
             // harmless.
             if (!this.data.ContainsKey(a))
             {
-                Diagnostics2.Logger.LTv7WoC3SR($"{a} is not exist");
+                DebugLogging.Logger.LogMessage($"{a} is not exist");
             }
             else if (!this.data.Remove(a))
             {
-                Diagnostics2.Logger.LTv7WoC3SR($"{a} is not exist");
+                DebugLogging.Logger.LogMessage($"{a} is not exist");
             }
         }
 
@@ -153,7 +153,7 @@ namespace qWvQ2vCodWBEfHaqBwR
                     }
                     catch (Exception e)
                     {
-                        Diagnostics2.Logger.HYJCYCkOKi($"fail to load {"backend.dat"}\n{e.Message}");
+                        DebugLogging.Logger.LogMessage($"fail to load {"backend.dat"}\n{e.Message}");
                     }
                 }
             });

@@ -17,7 +17,7 @@ namespace BackEnd.Bootstrap {
         internal string DeviceModel; // DeviceModel
         internal string DeviceId;    // gamerUuid
         internal string OsVersion; // OSVersion
-        internal global::Platform.PlatformKind Platform;
+        internal global::PlatformKinds.PlatformKind Platform;
         internal string SdkVersion; // sdk version
         internal List<string> Categories;
 
@@ -25,20 +25,20 @@ namespace BackEnd.Bootstrap {
         /// 서버에서 사용하는 해시키값 설정
         /// </summary>
         /// <param name="type"></param>
-        internal void SetPlatform(global::Platform.PlatformKind type)
+        internal void SetPlatform(global::PlatformKinds.PlatformKind type)
         {
             // Only android and ios overwrite HashString and PackageName; on any other platform the
             // values set in the constructor stay.
             Platform = type;
 
-            if (type == global::Platform.PlatformKind.android)
+            if (type == global::PlatformKinds.PlatformKind.android)
             {
                 // Validate requires a non-empty HashString on android, and the constructor leaves
                 // it empty, so this call has to run before Validate on android.
                 HashString = "YOUR_ANDROID_HASH_KEY";
                 PackageName = "com.example.fulltester";
             }
-            if (type == global::Platform.PlatformKind.ios)
+            if (type == global::PlatformKinds.PlatformKind.ios)
             {
                 // On ios the hash stays empty, which Validate accepts because only android is
                 // checked.
@@ -71,30 +71,30 @@ namespace BackEnd.Bootstrap {
 
             // This runs after the empty check, so on WebGL the id is always "webglDev", even when
             // the system returns a real one.
-            if (Platform == global::Platform.PlatformKind.WebGL) {
+            if (Platform == global::PlatformKinds.PlatformKind.WebGL) {
                 DeviceId = "webglDev";
             }
         }
 
-        internal global::Platform.PlatformKind ParsePlatform(string str)
+        internal global::PlatformKinds.PlatformKind ParsePlatform(string str)
         {
             // An ordinal comparison, unlike the others; it relies on the caller passing a
             // lowercased name.
             if (str.Equals("android"))
             {
-                return global::Platform.PlatformKind.android;
+                return global::PlatformKinds.PlatformKind.android;
             }
 
             if (str.Equals("iphoneplayer", StringComparison.InvariantCultureIgnoreCase))
             {
-                return global::Platform.PlatformKind.ios;
+                return global::PlatformKinds.PlatformKind.ios;
             }
 
             if (str.Equals("windowseditor", StringComparison.InvariantCultureIgnoreCase) ||
                 str.Equals("linuxeditor", StringComparison.InvariantCultureIgnoreCase) ||
                 str.Equals("osxeditor", StringComparison.InvariantCultureIgnoreCase))
             {
-                return global::Platform.PlatformKind.Editor;
+                return global::PlatformKinds.PlatformKind.Editor;
             }
 
             if (str.Equals("windowsplayer", StringComparison.InvariantCultureIgnoreCase) ||
@@ -102,26 +102,26 @@ namespace BackEnd.Bootstrap {
                 str.Equals("wsaplayerx64", StringComparison.InvariantCultureIgnoreCase) ||
                 str.Equals("wsaplayerarm", StringComparison.InvariantCultureIgnoreCase))
             {
-                return global::Platform.PlatformKind.windows;
+                return global::PlatformKinds.PlatformKind.windows;
             }
 
             if (str.Equals("osxplayer", StringComparison.InvariantCultureIgnoreCase))
             {
-                return global::Platform.PlatformKind.macos;
+                return global::PlatformKinds.PlatformKind.macos;
             }
 
             if (str.Equals("linuxplayer", StringComparison.InvariantCultureIgnoreCase))
             {
-                return global::Platform.PlatformKind.linux;
+                return global::PlatformKinds.PlatformKind.linux;
             }
 
             if (str.Equals("webglplayer", StringComparison.InvariantCultureIgnoreCase))
             {
-                return global::Platform.PlatformKind.WebGL;
+                return global::PlatformKinds.PlatformKind.WebGL;
             }
 
             //Editor
-            return global::Platform.PlatformKind.Editor;
+            return global::PlatformKinds.PlatformKind.Editor;
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace BackEnd.Bootstrap {
 
             }
             //Publish (Android Only)
-            else if (Platform.Equals(global::Platform.PlatformKind.android) && string.IsNullOrEmpty(HashString))
+            else if (Platform.Equals(global::PlatformKinds.PlatformKind.android) && string.IsNullOrEmpty(HashString))
             {
                 throw new Exception("hashString is empty");
             }
@@ -167,11 +167,13 @@ namespace BackEnd.Bootstrap {
         /// True for every platform except windows, linux and Editor, including macos, WebGL and any
         /// unknown value that was not mapped to Editor.
         /// </summary>
+        internal bool IsValidAppId() => !string.IsNullOrEmpty(PackageName);
+
         internal bool RequiresPackageName()
         {
-            if (Platform.Equals(global::Platform.PlatformKind.windows) ||
-                Platform.Equals(global::Platform.PlatformKind.linux) ||
-                Platform.Equals(global::Platform.PlatformKind.Editor))
+            if (Platform.Equals(global::PlatformKinds.PlatformKind.windows) ||
+                Platform.Equals(global::PlatformKinds.PlatformKind.linux) ||
+                Platform.Equals(global::PlatformKinds.PlatformKind.Editor))
             {
                 return false;
             }

@@ -20,7 +20,7 @@ namespace BackEnd.Content {
         public string errorString;
 
         private JsonData _contentJson;
-        private BackEnd.GalvovelLitJson.JsonData _contentJsonByGalvovelLitJson;
+        private LitJson.JsonData _contentJsonByGalvovelLitJson;
 
         public ContentItem() {
             contentJson = null;
@@ -67,10 +67,10 @@ namespace BackEnd.Content {
         /// Same lazy parse as contentJson, but through the other JSON library; the two caches are
         /// independent.
         /// </summary>
-        public BackEnd.GalvovelLitJson.JsonData contentJsonByGalvovelLitJson {
+        public LitJson.JsonData contentJsonByGalvovelLitJson {
             get {
                 if (_contentJsonByGalvovelLitJson == null) {
-                    _contentJsonByGalvovelLitJson = BackEnd.GalvovelLitJson.JsonMapper.ToObject(contentString);
+                    _contentJsonByGalvovelLitJson = LitJson.JsonMapper.ToObject(contentString);
                 }
                 return _contentJsonByGalvovelLitJson;
             }
@@ -181,7 +181,7 @@ namespace BackEnd.Content {
             return sb.ToString();
         }
 
-        public ContentTableItem(BackEnd.GalvovelLitJson.JsonData jsonData) {
+        public ContentTableItem(LitJson.JsonData jsonData) {
             chartName = jsonData["chartName"].ToString();
             chartId = jsonData["chartId"].ToString();
             chartExplain = jsonData["chartExplain"].ToString();
@@ -208,7 +208,7 @@ namespace BackEnd.Content {
                     return contentTableItemList;
                 }
 
-                foreach (BackEnd.GalvovelLitJson.JsonData item in GetUnmarshalledJsonRows()) {
+                foreach (LitJson.JsonData item in GetUnmarshalledJsonRows()) {
                     contentTableItemList.Add(new ContentTableItem(item));
                 }
             }

@@ -20,7 +20,7 @@ namespace BackEnd.Functions
             {
                 // The JNI calls are only valid on Android. Other platforms skip them and keep the
                 // empty hash.
-                if (Backend.AppConfig.CurrentPlatform != Platform.PlatformKind.android)
+                if (Backend.AppConfig.Platform != PlatformKinds.PlatformKind.android)
                 {
                     return;
                 }
@@ -35,24 +35,24 @@ namespace BackEnd.Functions
                     hash = hash.Replace("\n", ""); 
                     if (string.IsNullOrEmpty(hash))
                     {
-                        Diagnostics2.Logger.LogError("Backend Util GoogleAppHash. Value is Empty");
+                        DebugLogging.Logger.LogErrorMessage("Backend Util GoogleAppHash. Value is Empty");
                     }
                     else if (hash.StartsWith("ERROR"))
                     {
-                        Diagnostics2.Logger.LogError("Backend Util GoogleAppHash. Error Occured.\n" + hash);
+                        DebugLogging.Logger.LogErrorMessage("Backend Util GoogleAppHash. Error Occured.\n" + hash);
                     }
                     else
                     {
                         googleHash = hash;
-                        Diagnostics2.Logger.Log("Android AppHash has get!!");
+                        DebugLogging.Logger.LogMessage("Android AppHash has get!!");
                     }
 
                     string pluginVersion = commonUtil.CallStatic<string>("getVersion");
-                    Diagnostics2.Logger.Log("Backend Android Plugin's version : " + pluginVersion);
+                    DebugLogging.Logger.LogMessage("Backend Android Plugin's version : " + pluginVersion);
                 }
             }catch(Exception e)
             {
-                Diagnostics2.Logger.LogError("Backend Util Android AAR Issue : " + e.Message);
+                DebugLogging.Logger.LogErrorMessage("Backend Util Android AAR Issue : " + e.Message);
             }
         }
 

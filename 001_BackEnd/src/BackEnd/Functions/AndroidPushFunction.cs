@@ -1,5 +1,5 @@
 using Api;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using BackendRequests;
 using RequestBuilders;
@@ -24,13 +24,13 @@ namespace BackEnd.Functions
                 param.Add("deviceToken", deviceToken);
                 // The OS value is the lowercase enum name of the current platform, for example
                 // "android".
-                param.Add("os", Backend.AppConfig.CurrentPlatform.ToString());
+                param.Add("os", Backend.AppConfig.Platform.ToString());
                 param.Add("packageName", Backend.AppConfig.PackageName);
-                return RequestFactory.CreateFromBody<SortedList>(transaction, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(transaction, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateLocalError(transaction, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(transaction, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -41,7 +41,7 @@ namespace BackEnd.Functions
         /// <param name="callback"></param>
         public void ActiveNotification(string deviceToken, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync(GetDeviceTokenRegistrationUriAndroid(deviceToken), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(GetDeviceTokenRegistrationUriAndroid(deviceToken), callback, true);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace BackEnd.Functions
         /// <returns></returns>
         public BackendReturnObject ActiveNotification(string deviceToken)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(GetDeviceTokenRegistrationUriAndroid(deviceToken), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(GetDeviceTokenRegistrationUriAndroid(deviceToken), true);
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace BackEnd.Functions
         public void DeleteNotification(Backend.BackendCallback<BackendReturnObject> callback)
         {
             // Deletion takes no token argument; the server works out which registration to remove.
-            Backend.GetInstance().SendRequestAsync(RequestFactory.CreateFromArgs(EndpointRegistry.DeleteDeviceToken, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.DeleteDeviceToken, null), callback, true);
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace BackEnd.Functions
         /// <returns></returns>
         public BackendReturnObject DeleteNotification()
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(RequestFactory.CreateFromArgs(EndpointRegistry.DeleteDeviceToken, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.DeleteDeviceToken, null), true);
         }
 
 
@@ -85,11 +85,11 @@ namespace BackEnd.Functions
             {
                 Param p = new Param();
                 p.Add("agreement", param);
-                return RequestFactory.CreateFromBody<SortedList>(transaction, p.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(transaction, p.GetValue(), null);
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateLocalError(transaction, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(transaction, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -100,7 +100,7 @@ namespace BackEnd.Functions
         /// <param name="callback"></param>
         public void EnableNightPushNotification(bool isActive, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync(GetDeviceTokenRegistrationUriAndroidWithParam(isActive), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(GetDeviceTokenRegistrationUriAndroidWithParam(isActive), callback, true);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace BackEnd.Functions
         /// <returns></returns>
         public BackendReturnObject EnableNightPushNotification(bool isActive)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(GetDeviceTokenRegistrationUriAndroidWithParam(isActive), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(GetDeviceTokenRegistrationUriAndroidWithParam(isActive), true);
         }
     }
 }

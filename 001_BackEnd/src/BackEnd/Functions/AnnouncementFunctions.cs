@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Diagnostics2;
 using BackEnd.Utils;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackendRequests;
 using ApiRequests;
 using Api;
@@ -151,10 +151,10 @@ namespace BackEnd.Functions
 
             if (string.IsNullOrEmpty(inDate))
             {
-                return RequestFactory.CreateWithKey(announcementTable, "inDate");
+                return RequestFactory.CreateValidationErrorRequest(announcementTable, "inDate");
             }
 
-            return RequestFactory.Create(announcementTable, new object[] { inDate });
+            return RequestFactory.CreateAuthorizedRequest(announcementTable, new object[] { inDate });
         }
 
         #region 공지사항 불러오기
@@ -199,7 +199,7 @@ namespace BackEnd.Functions
         public BackendAnnouncementReturnObject GetAnnouncementsList()
         {
             // 10 is the default page size for the overloads that take no limit.
-            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListByLimit, new object[] { 10 }), true);
+            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListByLimit, new object[] { 10 }), true);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetAnnouncementsList(Backend.BackendCallback<BackendAnnouncementReturnObject> backendCallback)
         {
-            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListByLimit, new object[] { 10 }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListByLimit, new object[] { 10 }), backendCallback, true);
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace BackEnd.Functions
         /// <param name="limit"> 몇 개의 공지사항을 불러올 것인지 넘겨주는 인자 </param>
         public BackendAnnouncementReturnObject GetAnnouncementsList(int limit)
         {
-            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListByLimit, new object[] { limit }), true);
+            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListByLimit, new object[] { limit }), true);
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace BackEnd.Functions
         /// <param name="limit"> 몇 개의 공지사항을 불러올 것인지 넘겨주는 인자 </param>
         public void GetAnnouncementsList(int limit, Backend.BackendCallback<BackendAnnouncementReturnObject> backendCallback)
         {
-            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListByLimit, new object[] { limit }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListByLimit, new object[] { limit }), backendCallback, true);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace BackEnd.Functions
         {
             // The argument order is firstKey and then limit, which matches what the endpoint
             // expects.
-            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeList, new object[] { firstKey, limit }), true);
+            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeList, new object[] { firstKey, limit }), true);
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace BackEnd.Functions
         /// <param name="firstKey"> 기준점 </param>
         public void GetAnnouncementsList(int limit, string firstKey, Backend.BackendCallback<BackendAnnouncementReturnObject> backendCallback)
         {
-            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeList, new object[] { firstKey, limit }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeList, new object[] { firstKey, limit }), backendCallback, true);
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendAnnouncementReturnObject GetAnnouncementsListV2()
         {
-            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListV2ByLimit, new object[] { 10 }), true);
+            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListV2ByLimit, new object[] { 10 }), true);
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetAnnouncementsListV2(Backend.BackendCallback<BackendAnnouncementReturnObject> backendCallback)
         {
-            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListV2ByLimit, new object[] { 10 }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListV2ByLimit, new object[] { 10 }), backendCallback, true);
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace BackEnd.Functions
         /// <param name="limit"> 몇 개의 공지사항을 불러올 것인지 넘겨주는 인자 </param>
         public BackendAnnouncementReturnObject GetAnnouncementsListV2(int limit)
         {
-            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListV2ByLimit, new object[] { limit }), true);
+            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListV2ByLimit, new object[] { limit }), true);
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace BackEnd.Functions
         /// <param name="limit"> 몇 개의 공지사항을 불러올 것인지 넘겨주는 인자 </param>
         public void GetAnnouncementsListV2(int limit, Backend.BackendCallback<BackendAnnouncementReturnObject> backendCallback)
         {
-            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListV2ByLimit, new object[] { limit }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListV2ByLimit, new object[] { limit }), backendCallback, true);
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace BackEnd.Functions
         /// <param name="firstKey"> 기준점 </param>
         public BackendAnnouncementReturnObject GetAnnouncementsListV2(int limit, string firstKey)
         {
-            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListV2, new object[] { firstKey, limit }), true);
+            return Backend.GetRequestSender().SendRequest<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListV2, new object[] { firstKey, limit }), true);
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace BackEnd.Functions
         /// <param name="firstKey"> 기준점 </param>
         public void GetAnnouncementsListV2(int limit, string firstKey, Backend.BackendCallback<BackendAnnouncementReturnObject> backendCallback)
         {
-            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.Create(EndpointRegistry.NoticeListV2, new object[] { firstKey, limit }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendAnnouncementReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.NoticeListV2, new object[] { firstKey, limit }), backendCallback, true);
         }
         #endregion
 
@@ -313,7 +313,7 @@ namespace BackEnd.Functions
         /// </summary>
         private string GetTempAnnouncementAppID()
         {
-            string hashClientID = RequestHelper.ComputeHmacSha256("<ANNOUNCEMENT_HASH_KEY>", Backend.AppConfig.ClientCredentials.clientAppID);
+            string hashClientID = RequestHelper.ComputeHmacSha256("<ANNOUNCEMENT_HASH_KEY>", Backend.AppConfig.Config.clientAppID);
 
             string appID = string.Format(EndpointRegistry.GetTempNotice.Url(), hashClientID.ToLower());
 
@@ -329,7 +329,7 @@ namespace BackEnd.Functions
 
             // Errors are only logged. The caller gets whatever Get returned, even when an
             // exception was reported.
-            var result = Backend.GetCdnClient().Get(GetTempAnnouncementAppID(), ref exception);
+            var result = Backend.GetFileDownloader().Get(GetTempAnnouncementAppID(), ref exception);
 
             if(exception != null)
             {
@@ -346,7 +346,7 @@ namespace BackEnd.Functions
         {
             // The callback is marshalled onto the main thread so game code can touch Unity
             // objects. On error it receives an empty string, never null.
-            Backend.GetCdnClient().GetAsync(GetTempAnnouncementAppID(), (e, result) => Backend.GetMainThreadDispatcher().Enqueue(()=>
+            Backend.GetFileDownloader().GetAsync(GetTempAnnouncementAppID(), (e, result) => Backend.GetCallbackDispatcher().Dispatch(()=>
             {
                 if(e != null)
                 {

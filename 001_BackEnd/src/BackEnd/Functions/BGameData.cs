@@ -25,7 +25,7 @@ namespace BackEnd.Functions
             param.Add("inDate", inDate);
             param.Add("ownerInDate", owner_inDate);
 
-            return RequestFactory.Request<SortedList>(EndpointRegistry.DeleteGameData, param.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.DeleteGameData, param.GetValue(), null);
         }
 
         private SignedRequest DeleteEx(string tableName, Where where)
@@ -34,17 +34,17 @@ namespace BackEnd.Functions
             param.Add("tableName", tableName);
             param.Add("where", where.GetValue());
 
-            return RequestFactory.Request<SortedList>(EndpointRegistry.DeleteGameData, param.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.DeleteGameData, param.GetValue(), null);
         }
 
         public BackendReturnObject Delete(string tableName, Where where)
         {
-            return Backend.Send().SendRequest<BackendReturnObject>(DeleteEx(tableName, where), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(DeleteEx(tableName, where), true);
         }
 
         public void Delete(string tableName, Where where, Backend.BackendCallback callback)
         {
-            Backend.Send().SendRequestAsync<BackendReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(
                 DeleteEx(tableName, where),
                 afterCallback => { callback(afterCallback); },
                 true
@@ -53,12 +53,12 @@ namespace BackEnd.Functions
 
         public BackendReturnObject DeleteV2(string tableName, string inDate, string owner_inDate)
         {
-            return Backend.Send().SendRequest<BackendReturnObject>(DeleteEx(tableName, inDate, owner_inDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(DeleteEx(tableName, inDate, owner_inDate), true);
         }
 
         public void DeleteV2(string tableName, string inDate, string owner_inDate, Backend.BackendCallback callback)
         {
-            Backend.Send().SendRequestAsync<BackendReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(
                 DeleteEx(tableName, inDate, owner_inDate),
                 afterCallback => { callback(afterCallback); },
                 true
@@ -163,11 +163,11 @@ namespace BackEnd.Functions
 
                 paramValue = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(param.ToString()));
 
-                return RequestFactory.RequestWithArgs(superNova, new object[] { tableName, paramValue });
+                return RequestFactory.CreateAuthorizedRequest(superNova, new object[] { tableName, paramValue });
             }
             catch (Exception e)
             {
-                return RequestFactory.Failed(superNova, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(superNova, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -182,7 +182,7 @@ namespace BackEnd.Functions
             )
         {
             // The blocking read returns the server result unchanged when the request fails.
-            BackendReturnObject backendReturnObject = Backend.Send().SendRequest<BackendReturnObject>(
+            BackendReturnObject backendReturnObject = Backend.GetRequestSender().SendRequest<BackendReturnObject>(
                 CreateGetRequest(tableName, where, select, limit, firstKey, tableSortOrder, getTable),
                 true
             );
@@ -221,7 +221,7 @@ namespace BackEnd.Functions
             Backend.BackendCallback<BackendReturnObject> backendCallback
             )
         {
-            Backend.Send().StartCoroutine(GetEx_co(tableName, where, select, limit, firstKey, tableSortOrder, getTable, backendCallback));
+            Backend.GetRequestSender().StartCoroutine(GetEx_co(tableName, where, select, limit, firstKey, tableSortOrder, getTable, backendCallback));
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace BackEnd.Functions
             WaitUntil wait_co = new WaitUntil(() => releaseFlag == true);
             BackendReturnObject sendRequestBro = null;
 
-            Backend.Send().SendRequestAsync<BackendReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(
                 CreateGetRequest(tableName, where, select, limit, firstKey, tableSortOrder, getTable),
                 afterCallback =>
                 {
@@ -701,8 +701,8 @@ namespace BackEnd.Functions
                 }
             }
 
-            return Backend.Send().SendRequest<BackendReturnObject>(
-                RequestFactory.Request<SortedList>(EndpointRegistry.InsertGameData, requestParam.GetValue(), null),
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
+                RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.InsertGameData, requestParam.GetValue(), null),
                 true
             );
         }
@@ -748,7 +748,7 @@ namespace BackEnd.Functions
             // An empty or oversized list becomes a failed request instead of a throw.
             if (transactionList.Length > 10 || transactionList.Length == 0)
             {
-                return RequestFactory.Failed(superNova, 400, "TransactionSizeError", "Not Support Transaction Size: " + transactionList.Length);
+                return RequestFactory.CreateErrorRequest(superNova, 400, "TransactionSizeError", "Not Support Transaction Size: " + transactionList.Length);
             }
 
             var txList = new List<SortedList>();
@@ -772,18 +772,18 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    return RequestFactory.Failed(superNova, 400, "TransactionSizeError", string.Format(e.Message, transactionList.Length));
+                    return RequestFactory.CreateErrorRequest(superNova, 400, "TransactionSizeError", string.Format(e.Message, transactionList.Length));
                 }
             }
 
-            return RequestFactory.Request<IList>(superNova, txList, null);
+            return RequestFactory.CreateAuthorizedBodyRequest<IList>(superNova, txList, null);
         }
 
         public BackendReturnObject TransactionReadV2(TransactionValue[] transactionList)
         {
             // The request is sent before the table infos are checked. A table-info failure
             // replaces a successful server result with that error.
-            BackendReturnObject backendReturnObject = Backend.Send().SendRequest<BackendReturnObject>(
+            BackendReturnObject backendReturnObject = Backend.GetRequestSender().SendRequest<BackendReturnObject>(
                 CreateTransactionReadPacket(transactionList),
                 true
             );
@@ -831,7 +831,7 @@ namespace BackEnd.Functions
 
         public void TransactionReadV2(TransactionValue[] transactionList, Backend.BackendCallback callback)
         {
-            Backend.Send().StartCoroutine(TransactionReadSendExceptionHandlingWithCallback_co(transactionList, callback));
+            Backend.GetRequestSender().StartCoroutine(TransactionReadSendExceptionHandlingWithCallback_co(transactionList, callback));
         }
 
         /// <summary>
@@ -860,7 +860,7 @@ namespace BackEnd.Functions
             }
 
             BackendReturnObject bro = null;
-            Backend.Send().SendRequestAsync<BackendReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(
                 CreateTransactionReadPacket(transactionList),
                 (afterCallback) =>
                 {
@@ -921,7 +921,7 @@ namespace BackEnd.Functions
 
             if (transactionList.Length > 10 || transactionList.Length == 0)
             {
-                return RequestFactory.Failed(superNova, 400, "TransactionSizeError", "Not Support Transaction Size: " + transactionList.Length);
+                return RequestFactory.CreateErrorRequest(superNova, 400, "TransactionSizeError", "Not Support Transaction Size: " + transactionList.Length);
             }
 
             var txList = new List<SortedList>();
@@ -954,7 +954,7 @@ namespace BackEnd.Functions
                         // sent.
                         if (!Backend.NewFunctions.PlayerTable.CheckAndConvertData(transactionList[i].table, paramCopy, out errorBro))
                         {
-                            return RequestFactory.Failed(superNova, 400, "TransactionDataError", errorBro.Message);
+                            return RequestFactory.CreateErrorRequest(superNova, 400, "TransactionDataError", errorBro.Message);
                         }
 
                         transactionList[i].BuildRequest(ref txList, paramCopy);
@@ -966,11 +966,11 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    return RequestFactory.Failed(superNova, 400, "TransactionDataError", e.Message);
+                    return RequestFactory.CreateErrorRequest(superNova, 400, "TransactionDataError", e.Message);
                 }
             }
 
-            return RequestFactory.Request<IList>(superNova, txList, null);
+            return RequestFactory.CreateAuthorizedBodyRequest<IList>(superNova, txList, null);
         }
 
         public BackendReturnObject TransactionWriteV2(TransactionValue[] transactionList)
@@ -983,7 +983,7 @@ namespace BackEnd.Functions
                 return error;
             }
 
-            return Backend.Send().SendRequest<BackendReturnObject>(
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
                 CreateTransactionWritePacket(transactionList),
                 true
             );
@@ -996,7 +996,7 @@ namespace BackEnd.Functions
 
         public void TransactionWriteV2(TransactionValue[] transactionList, Backend.BackendCallback callback)
         {
-            Backend.Send().StartCoroutine(TransactionWriteSendExceptionHandlingWithCallback_co(transactionList, (bro) =>
+            Backend.GetRequestSender().StartCoroutine(TransactionWriteSendExceptionHandlingWithCallback_co(transactionList, (bro) =>
             {
                 callback(bro);
             }));
@@ -1027,7 +1027,7 @@ namespace BackEnd.Functions
             // exception is carried back as a 400 result.
             SignedRequest writeRequest = null;
             BackendReturnObject exceptionBro = null;
-            Backend.Send().SendTask(
+            Backend.GetRequestSender().SendTask(
                 () =>
                 {
                     try
@@ -1057,7 +1057,7 @@ namespace BackEnd.Functions
             }
 
             // The server response goes straight to the caller's callback.
-            Backend.Send().SendRequestAsync<BackendReturnObject>(writeRequest, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(writeRequest, backendCallback, true);
         }
 
         public void TransactionWriteV2(List<TransactionValue> transactionList, Backend.BackendCallback callback)
@@ -1091,8 +1091,8 @@ namespace BackEnd.Functions
                 }
             }
 
-            return Backend.Send().SendRequest<BackendReturnObject>(
-                RequestFactory.Request<SortedList>(EndpointRegistry.UpdateGameDataV2, whereParam.GetValue(), null),
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
+                RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateGameDataV2, whereParam.GetValue(), null),
                 true
             );
         }
@@ -1160,8 +1160,8 @@ namespace BackEnd.Functions
                 }
             }
 
-            return Backend.Send().SendRequest<BackendReturnObject>(
-                RequestFactory.Request<SortedList>(EndpointRegistry.UpdateGameDataWithCalculation, whereParam.GetValue(), null),
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
+                RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateGameDataWithCalculation, whereParam.GetValue(), null),
                 true
             );
         }

@@ -737,7 +737,7 @@ namespace BackEnd.Functions
 
                 // Errors from building the parameters are turned into an error request below, so
                 // callers get a result object instead of an exception.
-                return RequestFactory.CreateRequest<SortedList>(api, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(api, param.GetValue(), null);
             }
             catch (Exception e)
             {
@@ -789,7 +789,7 @@ namespace BackEnd.Functions
                     param.Add("type", "use");
                 }
 
-                return RequestFactory.CreateRequest<SortedList>(api, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(api, param.GetValue(), null);
             }
             catch (Exception e)
             {
@@ -809,7 +809,7 @@ namespace BackEnd.Functions
         {
             // These obsolete int overloads still build through the shared helper with the "V3"
             // version string, so they stay on the V3 donate endpoint.
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V3"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V3"), true);
         }
         /// <summary>
         /// Guild에 자원을 기부합니다.
@@ -821,7 +821,7 @@ namespace BackEnd.Functions
         [Obsolete("This method is no longer supported.", true)]
         public void ContributeGoodsV3(goodsType type, int amount, Backend.BackendCallback callback)
         {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V3"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V3"),
                 delegate (BackendReturnObject afterCallback)
                 {
                     callback(afterCallback);
@@ -839,7 +839,7 @@ namespace BackEnd.Functions
         public BackendReturnObject ContributeGoodsV4(goodsType type, int amount)
         {
             // Same helper as the V3 overload, but the "V4" string selects the V4 donate endpoint.
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V4"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V4"), true);
         }
         /// <summary>
         /// Guild에 자원을 기부합니다.
@@ -851,7 +851,7 @@ namespace BackEnd.Functions
         [Obsolete("This method is no longer supported.", true)]
         public void ContributeGoodsV4(goodsType type, int amount, Backend.BackendCallback callback)
         {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V4"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V4"),
                 delegate (BackendReturnObject afterCallback)
                 {
                     callback(afterCallback);
@@ -863,10 +863,10 @@ namespace BackEnd.Functions
         /// endpoint.
         /// </summary>
         public BackendReturnObject ContributeGoodsV5(goodsType type, int amount) {
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"), true);
         }
         public void ContributeGoodsV5(goodsType type, int amount, Backend.BackendCallback callback) {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"),
                 delegate (BackendReturnObject afterCallback) {
                     callback(afterCallback);
                 }, true);
@@ -877,10 +877,10 @@ namespace BackEnd.Functions
         /// sent as an invariant string.
         /// </summary>
         public BackendReturnObject ContributeGoodsV5(goodsType type, double amount) {
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"), true);
         }
         public void ContributeGoodsV5(goodsType type, double amount, Backend.BackendCallback callback) {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.donate, "V5"),
                 delegate (BackendReturnObject afterCallback) {
                     callback(afterCallback);
                 }, true);
@@ -1083,7 +1083,7 @@ namespace BackEnd.Functions
         {
             // Uses the same helper as donation; the use action selects the UseGoods endpoint and
             // sets the type field to "use".
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V3"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V3"), true);
         }
 
         /// <summary>
@@ -1096,7 +1096,7 @@ namespace BackEnd.Functions
         [Obsolete("This method is no longer supported.", true)]
         public void UseGoodsV3(goodsType type, int amount, Backend.BackendCallback callback)
         {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V3"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V3"),
                 delegate (BackendReturnObject afterCallback)
                 {
                     callback(afterCallback);
@@ -1112,7 +1112,7 @@ namespace BackEnd.Functions
         [EditorBrowsable(EditorBrowsableState.Never)]
         public BackendReturnObject UseGoodsV4(goodsType type, int amount)
         {
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V4"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V4"), true);
         }
         /// <summary>
         /// Guild에 자원을 사용합니다.
@@ -1124,7 +1124,7 @@ namespace BackEnd.Functions
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void UseGoodsV4(goodsType type, int amount, Backend.BackendCallback callback)
         {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V4"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V4"),
                 delegate (BackendReturnObject afterCallback)
                 {
                     callback(afterCallback);
@@ -1136,10 +1136,10 @@ namespace BackEnd.Functions
         /// somewhere else.
         /// </summary>
         public BackendReturnObject UseGoodsV5(goodsType type, int amount) {
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"), true);
         }
         public void UseGoodsV5(goodsType type, int amount, Backend.BackendCallback callback) {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"),
                 delegate (BackendReturnObject afterCallback) {
                     callback(afterCallback);
                 }, true);
@@ -1149,10 +1149,10 @@ namespace BackEnd.Functions
         /// The double amount reaches the server with its fractional part kept.
         /// </summary>
         public BackendReturnObject UseGoodsV5(goodsType type, double amount) {
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"), true);
         }
         public void UseGoodsV5(goodsType type, double amount, Backend.BackendCallback callback) {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.ContributeGoodsV3(type, amount, GoodsEnums.GoodsAction.use, "V5"),
                 delegate (BackendReturnObject afterCallback) {
                     callback(afterCallback);
                 }, true);
@@ -1171,7 +1171,7 @@ namespace BackEnd.Functions
                 var countryCode = CountryCodeNames.Alpha2Codes[a];
 
                 // The code is passed as the only path argument of the request.
-                return RequestFactory.CreatePathRequest(api, new object[] { countryCode });
+                return RequestFactory.CreateAuthorizedRequest(api, new object[] { countryCode });
             }
             catch (Exception e)
             {
@@ -1181,11 +1181,11 @@ namespace BackEnd.Functions
 
         public BackendReturnObject UpdateCountryCodeV3(CountryCode code)
         {
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.CountryCodeRequest(code), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.CountryCodeRequest(code), true);
         }
         public void UpdateCountryCodeV3(CountryCode code, Backend.BackendCallback callback)
         {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.CountryCodeRequest(code),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.CountryCodeRequest(code),
                 delegate (BackendReturnObject afterCallback)
                 {
                     callback(afterCallback);
@@ -1205,7 +1205,7 @@ namespace BackEnd.Functions
                 // accept it.
                 param.Add("guildName", a);
 
-                return RequestFactory.CreateRequest<SortedList>(api, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(api, param.GetValue(), null);
             }
             catch (Exception e)
             {
@@ -1217,11 +1217,11 @@ namespace BackEnd.Functions
         {
             // The request is built before sending; if building fails, the error request is sent,
             // and the caller receives the failure in the returned object.
-            return Backend.GetHttpClient().SendRequest<BackendReturnObject>(this.GuildNameRequest(guildName), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this.GuildNameRequest(guildName), true);
         }
         public void UpdateGuildName(string guildName, Backend.BackendCallback callback)
         {
-            Backend.GetHttpClient().SendRequestAsync<BackendReturnObject>(this.GuildNameRequest(guildName),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this.GuildNameRequest(guildName),
                 delegate (BackendReturnObject afterCallback)
                 {
                     callback(afterCallback);

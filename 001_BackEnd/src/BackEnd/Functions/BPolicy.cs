@@ -26,7 +26,7 @@ namespace BackEnd.Functions
             var param = new System.Collections.SortedList();
             // Marked obsolete with error=true, so any caller fails to compile; the body is kept
             // only so the signature still exists.
-            Backend.GetComm().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.Create(Api.EndpointRegistry.GetPolicy, param, null), (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.CreatePublicRequest(Api.EndpointRegistry.GetPolicy, param, null), (afterCallback) =>
             {
                 callback(afterCallback);
             }, true);
@@ -42,7 +42,7 @@ namespace BackEnd.Functions
             var param = new System.Collections.SortedList();
             // Blocking form of the retired endpoint; like the async one it cannot be called from
             // compiled code because of the Obsolete error flag.
-            return Backend.GetComm().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.Create(Api.EndpointRegistry.GetPolicy, param, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.CreatePublicRequest(Api.EndpointRegistry.GetPolicy, param, null), true);
         }
 
 

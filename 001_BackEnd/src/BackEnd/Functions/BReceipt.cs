@@ -1,4 +1,4 @@
-using LitJSON;
+using LitJson;
 
 namespace BackEnd.Functions
 {

@@ -5,7 +5,7 @@ using BackEnd.NewDataV2.Player.Dto.Partial;
 using BackEnd.NewDataV2.Player.Dto.Partial.Object;
 using BackEnd.Functions.NewFunction;
 using BackEnd.Utils;
-using LitJSON;
+using LitJson;
 using BackEnd.Functions;
 using UnityEngine;
 

@@ -314,21 +314,21 @@ namespace BackEnd.Functions
 
             // The body is built from the two params above; null is passed for the remaining
             // argument, as in the other body requests in this class.
-            return RequestFactory.CreateBodyRequest<SortedList>(EndpointRegistry.UpdateEmail, param.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateEmail, param.GetValue(), null);
         }
 
         public BackendReturnObject UpdateFederationEmail(string federationToken, FederationType type)
         {
             // Goes through galrirex request queue directly rather than a Player method, so the
             // request is built here and passed as a SignedRequest.
-            return Backend.GetRequestQueue().SendRequest<BackendReturnObject>(this._UpdateFederationEmail(federationToken, type), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this._UpdateFederationEmail(federationToken, type), true);
         }
 
         public void UpdateFederationEmail(string federationToken, FederationType type, Backend.BackendCallback callback)
         {
             // The request is built before it is queued, so an exception in building would surface
             // on the calling thread and not in the callback.
-            Backend.GetRequestQueue().SendRequestAsync<BackendReturnObject>(this._UpdateFederationEmail(federationToken, type), (afterCallback) => callback(afterCallback), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this._UpdateFederationEmail(federationToken, type), (afterCallback) => callback(afterCallback), true);
         }
         #endregion
 
@@ -431,17 +431,17 @@ namespace BackEnd.Functions
         private SignedRequest _GetMyCountryCode()
         {
             // The request carries no arguments; the logged-in player is the only subject.
-            return RequestFactory.CreateRequest(EndpointRegistry.GetMyCountryCode, null);
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetMyCountryCode, null);
         }
 
         public BackendReturnObject GetMyCountryCode()
         {
-            return Backend.GetRequestQueue().SendRequest<BackendReturnObject>(this._GetMyCountryCode(), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this._GetMyCountryCode(), true);
         }
 
         public void GetMyCountryCode(Backend.BackendCallback callback)
         {
-            Backend.GetRequestQueue().SendRequestAsync<BackendReturnObject>(this._GetMyCountryCode(), (afterCallback) => callback(afterCallback), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this._GetMyCountryCode(), (afterCallback) => callback(afterCallback), true);
         }
 
         // 해당 유저의 국가코드
@@ -449,17 +449,17 @@ namespace BackEnd.Functions
         {
             // The inDate is passed as a positional argument, so it fills the endpoint's path or
             // query slot rather than a body field.
-            return RequestFactory.CreateRequest(EndpointRegistry.GetCountryCodeByIndate, new object[] { indate });
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetCountryCodeByIndate, new object[] { indate });
         }
 
         public BackendReturnObject GetCountryCodeByIndate(string inDate)
         {
-            return Backend.GetRequestQueue().SendRequest<BackendReturnObject>(this._GetCountryCodeByIndate(inDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this._GetCountryCodeByIndate(inDate), true);
         }
 
         public void GetCountryCodeByIndate(string inDate, Backend.BackendCallback callback)
         {
-            Backend.GetRequestQueue().SendRequestAsync<BackendReturnObject>(this._GetCountryCodeByIndate(inDate), (afterCallback) => callback(afterCallback), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this._GetCountryCodeByIndate(inDate), (afterCallback) => callback(afterCallback), true);
         }
 
         // 유저의 국가코드 수정
@@ -472,7 +472,7 @@ namespace BackEnd.Functions
                 // the caller.
                 Param param = new Param();
                 param.Add("countryCode", CountryCodeNames.Alpha2Codes[a]);
-                return RequestFactory.CreateBodyRequest<SortedList>(EndpointRegistry.UpdateCountryCode, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateCountryCode, param.GetValue(), null);
             }
             catch (System.Exception exceptionMessage)
             {
@@ -485,12 +485,12 @@ namespace BackEnd.Functions
 
         public BackendReturnObject UpdateCountryCode(BackEnd.GlobalSupport.CountryCode code)
         {
-            return Backend.GetRequestQueue().SendRequest<BackendReturnObject>(this._UpdateCountryCode(code), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(this._UpdateCountryCode(code), true);
         }
 
         public void UpdateCountryCode(BackEnd.GlobalSupport.CountryCode code, Backend.BackendCallback callback)
         {
-            Backend.GetRequestQueue().SendRequestAsync<BackendReturnObject>(this._UpdateCountryCode(code), (afterCallback) => callback(afterCallback), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(this._UpdateCountryCode(code), (afterCallback) => callback(afterCallback), true);
         }
         #endregion
     }

@@ -27,7 +27,7 @@ namespace BackEnd.Functions
 
         public static string __Product()
         {
-            return EndpointRegistry.EnvironmentSuffix();
+            return EndpointRegistry.EnvironmentSuffix;
         }
 
         public string __CreateDate()

@@ -1,5 +1,5 @@
 using BackEnd.Utils;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 
 namespace BackEnd.Functions
 {

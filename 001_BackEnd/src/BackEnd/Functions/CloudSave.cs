@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelNewtonsoft.Json;
-using BackEnd.GalvovelNewtonsoft.Json.Linq;
-using BackEnd.GalvovelLitJson;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using ApiRequests;
@@ -67,7 +67,7 @@ namespace BackEnd.Functions
             BackendReturnObject statusCode = CheckCollectionName(collectionName);
             if (statusCode == null)
             {
-                packet = RequestFactory.MakePacketForRequest(protocol, new object[] { collectionName });
+                packet = RequestFactory.CreateAuthorizedRequest(protocol, new object[] { collectionName });
             }
             else
             {
@@ -77,7 +77,7 @@ namespace BackEnd.Functions
                 };
             }
 
-            BackendReturnObject BRO = Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true);
+            BackendReturnObject BRO = Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true);
             if (!BRO.IsSuccess())
             {
                 return BRO;
@@ -89,7 +89,7 @@ namespace BackEnd.Functions
             if (!json.ContainsKey("result"))
             {
                 BackendReturnObject BromExeption = MakeExceptionResponse("Key does not exist in response json. keyname:result");
-                Backend.GetSender().SendLogRequest(packet, DateTime.Now, 400, BromExeption.Message);
+                Backend.GetRequestLogger().SendLogRequest(packet, DateTime.Now, 400, BromExeption.Message);
                 return BromExeption;
             }
             
@@ -131,7 +131,7 @@ namespace BackEnd.Functions
                 };
             }
 
-            return RequestFactory.MakePacketForRequest(protocol, new object[] { collectionName });
+            return RequestFactory.CreateAuthorizedRequest(protocol, new object[] { collectionName });
         }
         
         /// <summary>
@@ -144,10 +144,10 @@ namespace BackEnd.Functions
 
             if (cbResult == null)
             {
-                return Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true);                
+                return Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true);                
             }
 
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, (BackendReturnObject responseObj) => cbResult(responseObj), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, (BackendReturnObject responseObj) => cbResult(responseObj), true);
             return null;
         }
         
@@ -212,7 +212,7 @@ namespace BackEnd.Functions
         {
             if (exception != null)
             {
-                Backend.GetSender().SendLogRequest(new SignedRequest(EndpointRegistry.DownloadCloudSave, null), DateTime.Now, 400, exception.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.DownloadCloudSave, null), DateTime.Now, 400, exception.Message);
                 return MakeExceptionResponse(exception.Message);
             }
 
@@ -244,14 +244,14 @@ namespace BackEnd.Functions
 
         private BackendCloudSaveCollectionReturnObject GetCollectionNamesForSetting(Action<BackendCloudSaveCollectionReturnObject> cbResult)
         {
-            SignedRequest packet = RequestFactory.MakePacketForRequest(EndpointRegistry.GetCloudSaveCollectionNames, null);
+            SignedRequest packet = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetCloudSaveCollectionNames, null);
 
             if (cbResult == null)
             {
-                return Backend.GetSendQueue().SendRequest<BackendCloudSaveCollectionReturnObject>(packet, true);
+                return Backend.GetRequestSender().SendRequest<BackendCloudSaveCollectionReturnObject>(packet, true);
             }
             
-            Backend.GetSendQueue().SendRequestAsync<BackendCloudSaveCollectionReturnObject>(packet, (BackendCloudSaveCollectionReturnObject responseObj) => cbResult(responseObj), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendCloudSaveCollectionReturnObject>(packet, (BackendCloudSaveCollectionReturnObject responseObj) => cbResult(responseObj), true);
             return null;
         }
 
@@ -328,11 +328,11 @@ namespace BackEnd.Functions
 
                 // The collection name goes into the request path arguments, and the parsed object
                 // is sent under "contents".
-                return RequestFactory.MakePacketForRequest<SortedList>(protocol, body.GetValue(), new object[] { collectionName });
+                return RequestFactory.CreateAuthorizedRequest<SortedList>(protocol, body.GetValue(), new object[] { collectionName });
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeBackendReturnObjectToPacket(protocol, e);
+                return RequestFactory.CreateExceptionRequest(protocol, e);
             }            
         }
 
@@ -340,10 +340,10 @@ namespace BackEnd.Functions
         {
             if (cbResult == null)
             {
-                return Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true);
+                return Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true);
             }
 
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, (BackendReturnObject responseObj) => cbResult(responseObj), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, (BackendReturnObject responseObj) => cbResult(responseObj), true);
             return null;
         }
 

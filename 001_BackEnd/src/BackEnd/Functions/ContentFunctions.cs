@@ -44,13 +44,13 @@ namespace BackEnd.Functions
                 }
                 chartIdsBuilder.Append("}");
                 
-                return RequestFactory.Create(EndpointRegistry.GetContent, new object[] { chartIdsBuilder.ToString() });
+                return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetContent, new object[] { chartIdsBuilder.ToString() });
             }
             catch (Exception e)
             {
                 // Request building failures are turned into a failed request object instead of
                 // being thrown, so callers see a 400 response.
-                return RequestFactory.CreateFailure(EndpointRegistry.GetContent, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(EndpointRegistry.GetContent, 400, "BadRequestException", e.Message);
             }
         }
         
@@ -95,11 +95,11 @@ namespace BackEnd.Functions
             }
             try
             {
-                return Backend.GetHttp().SendRequest<BackendContentReturnObject>(CreateGetContentTableRequestObject(contentTableDictionary), true);
+                return Backend.GetRequestSender().SendRequest<BackendContentReturnObject>(CreateGetContentTableRequestObject(contentTableDictionary), true);
             }
             catch (Exception e)
             {
-                Backend.GetGameLog().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
                 return new BackendContentReturnObject
                 {
                     StatusCode = 400,
@@ -148,7 +148,7 @@ namespace BackEnd.Functions
                     Exception e = null;
                     // Download errors come back through e instead of being thrown; the item keeps
                     // the message and the row still counts in the success list below.
-                    string result = Backend.GetCdn().Get(content, ref e);
+                    string result = Backend.GetFileDownloader().Get(content, ref e);
                     if (e != null)
                     {
                         contentItem.errorString = e.Message;
@@ -166,11 +166,11 @@ namespace BackEnd.Functions
             
             if (errorStringBuilder.Length > 0)
             {
-                Backend.GetGameLog().SendLogRequest(request, DateTime.Now, 300, errorStringBuilder.ToString());
+                Backend.GetRequestLogger().SendLogRequest(request, DateTime.Now, 300, errorStringBuilder.ToString());
             }
             else
             {
-                Backend.GetGameLog().SendLogRequest(request, DateTime.Now, 300, successStringBuilder.ToString());
+                Backend.GetRequestLogger().SendLogRequest(request, DateTime.Now, 300, successStringBuilder.ToString());
             }
             return CreateSuccessResult(contentItems);
         }
@@ -207,7 +207,7 @@ namespace BackEnd.Functions
             }
             catch (Exception e)
             {
-                Backend.GetGameLog().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
                 return new BackendContentReturnObject
                 {
                     StatusCode = 400,
@@ -276,7 +276,7 @@ namespace BackEnd.Functions
                     // The callback shares contentItem, both builders and the counters with the
                     // coroutine; a failed download still falls through to record a null-or-partial
                     // result, count the row as done and free its slot.
-                    Backend.GetCdn().GetAsync(itemUrl, (e, result) =>
+                    Backend.GetFileDownloader().GetAsync(itemUrl, (e, result) =>
                     {
                         if (e != null)
                         {
@@ -302,11 +302,11 @@ namespace BackEnd.Functions
             // the list of chart ids.
             if (errorStringBuilder.Length > 0)
             {
-                Backend.GetGameLog().SendLogRequest(request, DateTime.Now, 300, errorStringBuilder.ToString());
+                Backend.GetRequestLogger().SendLogRequest(request, DateTime.Now, 300, errorStringBuilder.ToString());
             }
             else
             {
-                Backend.GetGameLog().SendLogRequest(request, DateTime.Now, 300, successStringBuilder.ToString());
+                Backend.GetRequestLogger().SendLogRequest(request, DateTime.Now, 300, successStringBuilder.ToString());
             }
             // The overall result is always a success status; per-chart failures are carried in
             // each item's errorString.
@@ -323,7 +323,7 @@ namespace BackEnd.Functions
             try
             {
                 var requestObject = CreateGetContentTableRequestObject(contentTableDictionary);
-                Backend.GetHttp().SendRequestAsync<BackendContentReturnObject>(requestObject, backendCallback, true);
+                Backend.GetRequestSender().SendRequestAsync<BackendContentReturnObject>(requestObject, backendCallback, true);
             }
             catch (Exception e)
             {
@@ -335,7 +335,7 @@ namespace BackEnd.Functions
                     ErrorCode = "Exception",
                     Message = e.Message
                 });
-                Backend.GetGameLog().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
             }
         }
         
@@ -343,7 +343,7 @@ namespace BackEnd.Functions
         {
             // Runs on the HTTP component's MonoBehaviour, so the downloads stop if that object is
             // disabled or destroyed.
-            Backend.GetHttp().StartCoroutine(Async(urlList, contentTableDictionary, contentProgressDelegate, backendCallback));
+            Backend.GetRequestSender().StartCoroutine(Async(urlList, contentTableDictionary, contentProgressDelegate, backendCallback));
         }
         
         /// <summary>
@@ -391,7 +391,7 @@ namespace BackEnd.Functions
                     ErrorCode = "Exception",
                     Message = e.Message
                 });
-                Backend.GetGameLog().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.GetContent, null), DateTime.Now, 400, e.Message);
             }
         }
     }

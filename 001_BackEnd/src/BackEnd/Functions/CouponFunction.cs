@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using ApiRequests;
@@ -29,7 +29,7 @@ namespace BackEnd.Functions
         /// <returns>Coupon 목록을 반환.</returns>
         public BackendCouponReturnObject GetCouponList()
         {
-            return Backend.GetSendQueue().SendRequest<BackendCouponReturnObject>(MakeRequestForGetCouponList(), true);
+            return Backend.GetRequestSender().SendRequest<BackendCouponReturnObject>(MakeRequestForGetCouponList(), true);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">비동기 반환.</param>
         public void GetCouponList(Backend.BackendCallback<BackendCouponReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendCouponReturnObject>(MakeRequestForGetCouponList(), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendCouponReturnObject>(MakeRequestForGetCouponList(), backendCallback, true);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace BackEnd.Functions
                 Param body = new Param();
                 body.Add ("id", couponCode);
 
-                return RequestFactory.MakePacketForRequest<SortedList>(protocol, body.GetValue(), null);
+                return RequestFactory.CreateAuthorizedRequest<SortedList>(protocol, body.GetValue(), null);
             }
             catch (Exception e)
             {
@@ -69,7 +69,7 @@ namespace BackEnd.Functions
         /// <returns>사용 쿠폰 아이템의 리스트를 반환.</returns>
         public BackendReturnObject UseCoupon(string couponCode)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(MakeRequestForUseCoupon(couponCode), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(MakeRequestForUseCoupon(couponCode), true);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">비동기 반환.</param>
         public void UseCoupon(string couponCode, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(MakeRequestForUseCoupon(couponCode), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(MakeRequestForUseCoupon(couponCode), backendCallback, true);
         }
         
         /// <summary>
@@ -137,7 +137,7 @@ namespace BackEnd.Functions
         /// <returns>사용 쿠폰 아이템의 리스트를 반환.</returns>
         public BackendReturnObject UseWebCoupon(string webCouponUrl, string UID, string couponCode)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(MakeRequestForUseWebCoupon(webCouponUrl, UID, couponCode), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(MakeRequestForUseWebCoupon(webCouponUrl, UID, couponCode), true);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">비동기 반환.</param>
         public void UseWebCoupon(string webCouponUrl, string UID, string couponCode, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(MakeRequestForUseWebCoupon(webCouponUrl, UID, couponCode), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(MakeRequestForUseWebCoupon(webCouponUrl, UID, couponCode), backendCallback, true);
         }
 
         /// <summary>

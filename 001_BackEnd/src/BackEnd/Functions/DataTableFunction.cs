@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Api;
 using BackEnd;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using BackendRequests;
 using Diagnostics2;
@@ -106,7 +106,7 @@ namespace BackEnd.Functions
 		// 모든 데이터 테이블 목록 조회 요청 생성
 		private SignedRequest CreateAllTableListRequest()
 		{
-			return RequestFactory.Create(EndpointRegistry.GetChartListV2, null);
+			return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartListV2, null);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace BackEnd.Functions
 		/// <return>BackendDataTableReturnObject</return>
 		public BackendDataTableReturnObject GetAllTableList()
 		{
-			return Backend.GetRequestClient().SendRequest<BackendDataTableReturnObject>(CreateAllTableListRequest(), true);
+			return Backend.GetRequestSender().SendRequest<BackendDataTableReturnObject>(CreateAllTableListRequest(), true);
 		}
 
 		/// <summary>
@@ -124,7 +124,7 @@ namespace BackEnd.Functions
 		/// <param name="backendCallback">BackendCallback<BackendDataTableReturnObject></param>
 		public void GetAllTableList(Backend.BackendCallback<BackendDataTableReturnObject> backendCallback)
 		{
-			Backend.GetRequestClient().SendRequestAsync<BackendDataTableReturnObject>(CreateAllTableListRequest(), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendDataTableReturnObject>(CreateAllTableListRequest(), backendCallback, true);
 		}
 
 		/// <summary>
@@ -210,7 +210,7 @@ namespace BackEnd.Functions
 					// Exceptions thrown before the first chart request is sent land here and are
 					// reported on the main thread as a new error object. The folder and _OLD
 					// variants have no such catch.
-					Backend.GetDispatcher().RunOnMainThread(() =>
+					Backend.GetCallbackDispatcher().Dispatch(() =>
 					{
 						// SendRequest 함수 호출시 오류가 발생한 경우 콜백으로 리턴합니다.
 						BackendDataTableReturnObject error = new BackendDataTableReturnObject();
@@ -230,7 +230,7 @@ namespace BackEnd.Functions
 		/// <return>BackendReturnObject</return>
 		public BackendReturnObject GetTableContent(string fileId)
 		{
-			return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartContents, new object[] { fileId }), true);
+			return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartContents, new object[] { fileId }), true);
 		}
 
 		/// <summary>
@@ -240,7 +240,7 @@ namespace BackEnd.Functions
 		/// <param name="backendCallback">BackendCallback<BackendReturnObject></param>
 		public void GetTableContent(string fileId, Backend.BackendCallback<BackendReturnObject> backendCallback)
 		{
-			Backend.GetRequestClient().SendRequestAsync<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartContents, new object[] { fileId }), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartContents, new object[] { fileId }), backendCallback, true);
 		}
 
 		//특정 데이터 테이블(차트) 데이터 로컬에 저장
@@ -374,7 +374,7 @@ namespace BackEnd.Functions
 				string dataTableKey = (isDataTableKeyIsName) ? table.chartName : table.selectedChartFileId;
 
 				//특정 데이터 테이블 조회
-				Backend.GetRequestClient().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartContents, new object[] { fileId }), (chartBro) =>
+				Backend.GetRequestSender().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartContents, new object[] { fileId }), (chartBro) =>
 				{
 					// Tables are fetched one at a time. The next item is dequeued only when the
 					// save step calls back, so at most one chart request is in flight. The final
@@ -397,7 +397,7 @@ namespace BackEnd.Functions
 		/// <return>BackendDataTableReturnObject</return>
 		public BackendDataTableReturnObject GetTableListByFolder(string folderId)
 		{
-			return Backend.GetRequestClient().SendRequest<BackendDataTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartListByFolderV2, new object[] { folderId }), true);
+			return Backend.GetRequestSender().SendRequest<BackendDataTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartListByFolderV2, new object[] { folderId }), true);
 		}
 
 		/// <summary>
@@ -407,7 +407,7 @@ namespace BackEnd.Functions
 		/// <param name="backendCallback">BackendCallback<BackendDataTableReturnObject></param>
 		public void GetTableListByFolder(string folderId, Backend.BackendCallback<BackendDataTableReturnObject> backendCallback)
 		{
-			Backend.GetRequestClient().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartListByFolderV2, new object[] { folderId }), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartListByFolderV2, new object[] { folderId }), backendCallback, true);
 		}
 
 		/// <summary>
@@ -499,7 +499,7 @@ namespace BackEnd.Functions
 				throw new Exception("chartKey must not be null or empty");
 			}
 
-			return Singleton<ChartLocalStore>.GetInstance.GetValue(dataTableKey);
+			return Singleton<LocalDataStore>.GetInstance.GetValue(dataTableKey);
 		}
 
 		/// <summary>
@@ -514,8 +514,8 @@ namespace BackEnd.Functions
 			}
 
 			// The removal is written out at once, so it persists without a later save.
-			Singleton<ChartLocalStore>.GetInstance.Remove(dataTableKey);
-			Singleton<ChartLocalStore>.GetInstance.Save();
+			Singleton<LocalDataStore>.GetInstance.Remove(dataTableKey);
+			Singleton<LocalDataStore>.GetInstance.Save();
 		}
 
 		//로컬에 데이터 테이블 저장
@@ -523,8 +523,8 @@ namespace BackEnd.Functions
 		{
 			// Every table saved through this blocking path writes the whole store out again, once
 			// per table.
-			Singleton<ChartLocalStore>.GetInstance.SetValue(dataTableKey, dataTable.GetReturnValue());
-			Singleton<ChartLocalStore>.GetInstance.Save();
+			Singleton<LocalDataStore>.GetInstance.SetValue(dataTableKey, dataTable.GetReturnValue());
+			Singleton<LocalDataStore>.GetInstance.Save();
 		}
 
 		//로컬에 데이터 테이블 저장
@@ -532,12 +532,12 @@ namespace BackEnd.Functions
 		{
 			// The value is set on the calling thread, but writing the store out runs as a task.
 			// action is handed over as its completion, so callers continue only after the write.
-			Singleton<ChartLocalStore>.GetInstance.SetValue(dataTableKey, dataTable.GetReturnValue());
+			Singleton<LocalDataStore>.GetInstance.SetValue(dataTableKey, dataTable.GetReturnValue());
 			// 로컬에 저장하는 경우 동일한 키값으로 이전에 저장된 데이터를 덮어씌웁니다.
 			// 로컬 파일에 차트 저장은 sync로 동작하므로 mainThread에서 action을 실행해줍니다.
-			Backend.GetRequestClient().SendTask(() =>
+			Backend.GetRequestSender().SendTask(() =>
 			{
-				Singleton<ChartLocalStore>.GetInstance.Save(); 
+				Singleton<LocalDataStore>.GetInstance.Save(); 
 			}, action);
 		}
 
@@ -548,7 +548,7 @@ namespace BackEnd.Functions
 		/// <return>BackendDataTableReturnObject</return>
 		public BackendDataTableReturnObject GetAllTableList_OLD()
 		{
-			return Backend.GetRequestClient().SendRequest<BackendDataTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartList, null), true);
+			return Backend.GetRequestSender().SendRequest<BackendDataTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartList, null), true);
 		}
 
 		/// <summary>
@@ -558,7 +558,7 @@ namespace BackEnd.Functions
 		/// <param name="backendCallback">BackendCallback<BackendDataTableReturnObject></param>
 		public void GetAllTableList_OLD(Backend.BackendCallback<BackendDataTableReturnObject> backendCallback)
 		{
-			Backend.GetRequestClient().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartList, null), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartList, null), backendCallback, true);
 		}
 
 		/// <summary>
@@ -643,7 +643,7 @@ namespace BackEnd.Functions
 		/// <return>BackendDataTableReturnObject</return>
 		public BackendDataTableReturnObject GetTableListByFolder_OLD(string folderId)
 		{
-			return Backend.GetRequestClient().SendRequest<BackendDataTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartListByFolder, new object[] { folderId }), true);
+			return Backend.GetRequestSender().SendRequest<BackendDataTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartListByFolder, new object[] { folderId }), true);
 		}
 
 		/// <summary>
@@ -654,7 +654,7 @@ namespace BackEnd.Functions
 		/// <param name="backendCallback">BackendCallback<BackendDataTableReturnObject></param>
 		public void GetTableListByFolder_OLD(string folderId, Backend.BackendCallback<BackendDataTableReturnObject> backendCallback)
 		{
-			Backend.GetRequestClient().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetChartListByFolder, new object[] { folderId }), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendDataTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetChartListByFolder, new object[] { folderId }), backendCallback, true);
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using BackendRequests;
@@ -174,12 +174,12 @@ namespace BackEnd.Functions
             // through the normal result path.
             if (string.IsNullOrEmpty(messageInDate))
             {
-                sendQueueItem = RequestFactory.wxo9W2bpki(EndpointRegistry.DeleteReceivedMessage, "messageInDate");
+                sendQueueItem = RequestFactory.CreateValidationErrorRequest(EndpointRegistry.DeleteReceivedMessage, "messageInDate");
             }
             else
             {
                 // The inDate is the only path argument for this endpoint.
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.DeleteReceivedMessage, new object[] { messageInDate });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.DeleteReceivedMessage, new object[] { messageInDate });
             }
 
             return sendQueueItem;
@@ -197,7 +197,7 @@ namespace BackEnd.Functions
         {
             // This is the same request as the blocking overload, sent asynchronously; the result
             // arrives in callback.
-            Backend.TfpZBJG57().SendRequestAsync<BackendReturnObject>(DirectMessage_DeleteReceivedMessage(messageInDate), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(DirectMessage_DeleteReceivedMessage(messageInDate), callback, true);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace BackEnd.Functions
         /// <param name="messageInDate">쪽지의 inDate</param>
         public BackendReturnObject DeleteReceivedMessage(string messageInDate)
         {
-            return Backend.TfpZBJG57().SendRequest<BackendReturnObject>(DirectMessage_DeleteReceivedMessage(messageInDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(DirectMessage_DeleteReceivedMessage(messageInDate), true);
         }
         //받은 쪽지 삭제 끝
 
@@ -221,11 +221,11 @@ namespace BackEnd.Functions
             // endpoint.
             if (string.IsNullOrEmpty(messageInDate))
             {
-                sendQueueItem = RequestFactory.wxo9W2bpki(EndpointRegistry.DeleteSentMessage, "messageInDate");
+                sendQueueItem = RequestFactory.CreateValidationErrorRequest(EndpointRegistry.DeleteSentMessage, "messageInDate");
             }
             else
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.DeleteSentMessage, new object[] { messageInDate });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.DeleteSentMessage, new object[] { messageInDate });
             }
 
             return sendQueueItem;
@@ -241,7 +241,7 @@ namespace BackEnd.Functions
         /// </param>
         public void DeleteSentMessage(string messageInDate, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendReturnObject>(DirectMessage_DeleteSentMessage(messageInDate), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(DirectMessage_DeleteSentMessage(messageInDate), callback, true);
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace BackEnd.Functions
         /// <param name="messageInDate">쪽지의 inDate</param>
         public BackendReturnObject DeleteSentMessage(string messageInDate)
         {
-            return Backend.TfpZBJG57().SendRequest<BackendReturnObject>(DirectMessage_DeleteSentMessage(messageInDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(DirectMessage_DeleteSentMessage(messageInDate), true);
         }
         //보낸 쪽지 삭제 끝
 
@@ -264,11 +264,11 @@ namespace BackEnd.Functions
             // querying the server.
             if (string.IsNullOrEmpty(messageInDate))
             {
-                sendQueueItem = RequestFactory.wxo9W2bpki(EndpointRegistry.GetReceivedMessage, "messageInDate");
+                sendQueueItem = RequestFactory.CreateValidationErrorRequest(EndpointRegistry.GetReceivedMessage, "messageInDate");
             }
             else
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.GetReceivedMessage, new object[] { messageInDate });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetReceivedMessage, new object[] { messageInDate });
             }
 
             return sendQueueItem;
@@ -284,7 +284,7 @@ namespace BackEnd.Functions
         /// </param>
         public void GetReceivedMessage(string messageInDate, Backend.BackendCallback<BackendDirectMessageReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendDirectMessageReturnObject>(DirectMessage_GetReceivedMessage(messageInDate), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendDirectMessageReturnObject>(DirectMessage_GetReceivedMessage(messageInDate), callback, true);
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace BackEnd.Functions
         /// <param name="messageInDate">쪽지의 inDate</param>
         public BackendDirectMessageReturnObject GetReceivedMessage(string messageInDate)
         {
-            return Backend.TfpZBJG57().SendRequest<BackendDirectMessageReturnObject>(DirectMessage_GetReceivedMessage(messageInDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendDirectMessageReturnObject>(DirectMessage_GetReceivedMessage(messageInDate), true);
         }
         //받은 쪽지 요청 끝
 
@@ -302,7 +302,7 @@ namespace BackEnd.Functions
         private SignedRequest DirectMessage_GetReceivedMessageList()
         {
             // The list endpoint takes no path arguments, so null is passed.
-            SignedRequest sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.GetReceivedMessageList, null);
+            SignedRequest sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetReceivedMessageList, null);
             return sendQueueItem;
         }
 
@@ -316,7 +316,7 @@ namespace BackEnd.Functions
         /// </param>
         public void GetReceivedMessageList(Backend.BackendCallback<BackendDirectMessageListReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendDirectMessageListReturnObject>(DirectMessage_GetReceivedMessageList(), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendDirectMessageListReturnObject>(DirectMessage_GetReceivedMessageList(), callback, true);
         }
 
         /// <summary>
@@ -326,7 +326,7 @@ namespace BackEnd.Functions
 
         public BackendDirectMessageListReturnObject GetReceivedMessageList()
         {
-            return Backend.TfpZBJG57().SendRequest<BackendDirectMessageListReturnObject>(DirectMessage_GetReceivedMessageList(), true);
+            return Backend.GetRequestSender().SendRequest<BackendDirectMessageListReturnObject>(DirectMessage_GetReceivedMessageList(), true);
         }
         //받은 쪽지 리스트 요청 끝
 
@@ -340,11 +340,11 @@ namespace BackEnd.Functions
             // Empty inDate yields a request reporting the missing "messageInDate".
             if (string.IsNullOrEmpty(messageInDate))
             {
-                sendQueueItem = RequestFactory.wxo9W2bpki(EndpointRegistry.GetSentMessage, "messageInDate");
+                sendQueueItem = RequestFactory.CreateValidationErrorRequest(EndpointRegistry.GetSentMessage, "messageInDate");
             }
             else
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.GetSentMessage, new object[] { messageInDate });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetSentMessage, new object[] { messageInDate });
             }
 
             return sendQueueItem;
@@ -360,7 +360,7 @@ namespace BackEnd.Functions
         /// </param>
         public void GetSentMessage(string messageInDate, Backend.BackendCallback<BackendDirectMessageReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendDirectMessageReturnObject>(DirectMessage_GetSentMessage(messageInDate), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendDirectMessageReturnObject>(DirectMessage_GetSentMessage(messageInDate), callback, true);
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace BackEnd.Functions
         /// <param name="messageInDate">쪽지의 inDate</param>
         public BackendDirectMessageReturnObject GetSentMessage(string messageInDate)
         {
-            return Backend.TfpZBJG57().SendRequest<BackendDirectMessageReturnObject>(DirectMessage_GetSentMessage(messageInDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendDirectMessageReturnObject>(DirectMessage_GetSentMessage(messageInDate), true);
         }
         //보낸 쪽지 요청 끝
 
@@ -377,7 +377,7 @@ namespace BackEnd.Functions
         private SignedRequest DirectMessage_GetSentMessageList()
         {
             // The list endpoint takes no path arguments.
-            SignedRequest sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.GetSentMessageList, null);
+            SignedRequest sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetSentMessageList, null);
 
             return sendQueueItem;
         }
@@ -392,7 +392,7 @@ namespace BackEnd.Functions
         /// </param>
         public void GetSentMessageList(Backend.BackendCallback<BackendDirectMessageListReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendDirectMessageListReturnObject>(DirectMessage_GetSentMessageList(), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendDirectMessageListReturnObject>(DirectMessage_GetSentMessageList(), callback, true);
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendDirectMessageListReturnObject GetSentMessageList()
         {
-            return Backend.TfpZBJG57().SendRequest<BackendDirectMessageListReturnObject>(DirectMessage_GetSentMessageList(), true);
+            return Backend.GetRequestSender().SendRequest<BackendDirectMessageListReturnObject>(DirectMessage_GetSentMessageList(), true);
         }
         //보낸 쪽지 리스트 요청 끝
 
@@ -424,11 +424,11 @@ namespace BackEnd.Functions
 
                 // The body is the Param contents as a SortedList, so keys are serialized in sorted
                 // order.
-                sendQueueItem = RequestFactory.E0ijfOvsda<System.Collections.SortedList>(EndpointRegistry.SendMessage, param.GetValue(), null);
+                sendQueueItem = RequestFactory.CreateAuthorizedBodyRequest<System.Collections.SortedList>(EndpointRegistry.SendMessage, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                sendQueueItem = RequestFactory.t4t93nInfD(EndpointRegistry.SendMessage, 400, "BadRequestException", e.Message);
+                sendQueueItem = RequestFactory.CreateErrorRequest(EndpointRegistry.SendMessage, 400, "BadRequestException", e.Message);
             }
 
             return sendQueueItem;
@@ -450,7 +450,7 @@ namespace BackEnd.Functions
         /// </param>
         public void SendMessage(string playerInDate, string content, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendReturnObject>(DirectMessage_SendMessage(playerInDate, content), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(DirectMessage_SendMessage(playerInDate, content), callback, true);
         }
 
 
@@ -465,7 +465,7 @@ namespace BackEnd.Functions
         /// </param>
         public BackendReturnObject SendMessage(string playerInDate, string content)
         {
-            return Backend.TfpZBJG57().SendRequest<BackendReturnObject>(DirectMessage_SendMessage(playerInDate, content), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(DirectMessage_SendMessage(playerInDate, content), true);
         }
         //쪽지 보내기 끝
     }

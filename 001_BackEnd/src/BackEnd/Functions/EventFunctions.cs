@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using BackendRequests;
@@ -226,7 +226,7 @@ namespace BackEnd.Functions
             // instead of a server lookup.
             SignedRequest sendQueueItem = Event_GetEvent(inDate);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEvent(inDate);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventV2(inDate);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventV2(inDate);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
 
         /// <summary>
@@ -277,11 +277,11 @@ namespace BackEnd.Functions
 
             if (string.IsNullOrEmpty(inDate))
             {
-                sendQueueItem = RequestFactory.wxo9W2bpki(EndpointRegistry.EventOne, "inDate");
+                sendQueueItem = RequestFactory.CreateValidationErrorRequest(EndpointRegistry.EventOne, "inDate");
             }
             else
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.EventOne, new object[] { inDate });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.EventOne, new object[] { inDate });
             }
 
             return sendQueueItem;
@@ -297,11 +297,11 @@ namespace BackEnd.Functions
 
             if (string.IsNullOrEmpty(inDate))
             {
-                sendQueueItem = RequestFactory.wxo9W2bpki(EndpointRegistry.EventOneV2, "inDate");
+                sendQueueItem = RequestFactory.CreateValidationErrorRequest(EndpointRegistry.EventOneV2, "inDate");
             }
             else
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.EventOneV2, new object[] { inDate });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.EventOneV2, new object[] { inDate });
             }
 
             return sendQueueItem;
@@ -319,11 +319,11 @@ namespace BackEnd.Functions
             // first page.
             if (string.IsNullOrEmpty(firstKey))
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.EventListByLimit, new object[] { limit });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.EventListByLimit, new object[] { limit });
             }
             else
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.EventList, new object[] { firstKey, limit });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.EventList, new object[] { firstKey, limit });
             }
 
             return sendQueueItem;
@@ -337,7 +337,7 @@ namespace BackEnd.Functions
             // The default page size is 10.
             SignedRequest sendQueueItem = Event_GetEventList(10, string.Empty);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -348,7 +348,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventList(10, string.Empty);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventList(limit, string.Empty);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventList(limit, string.Empty);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventList(limit, firstKey);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventList(limit, firstKey);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
 
         /// <summary>
@@ -409,11 +409,11 @@ namespace BackEnd.Functions
 
             if (string.IsNullOrEmpty(firstKey))
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.EventListV2ByLimit, new object[] { limit });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.EventListV2ByLimit, new object[] { limit });
             }
             else
             {
-                sendQueueItem = RequestFactory.r8qjgPfdkH(EndpointRegistry.EventListV2, new object[] { firstKey, limit });
+                sendQueueItem = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.EventListV2, new object[] { firstKey, limit });
             }
 
             return sendQueueItem;
@@ -427,7 +427,7 @@ namespace BackEnd.Functions
             // The default page size is 10, matching V1.
             SignedRequest sendQueueItem = Event_GetEventListV2(10, string.Empty);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventListV2(10, string.Empty);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventListV2(limit, string.Empty);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -461,7 +461,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventListV2(limit, string.Empty);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
 
         /// <summary>
@@ -473,7 +473,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventListV2(limit, firstKey);
 
-            return Backend.TfpZBJG57().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
+            return Backend.GetRequestSender().SendRequest<EventFunctions.BackendEventReturnObject>(sendQueueItem, true);
         }
 
         /// <summary>
@@ -486,7 +486,7 @@ namespace BackEnd.Functions
         {
             SignedRequest sendQueueItem = Event_GetEventListV2(limit, firstKey);
 
-            Backend.TfpZBJG57().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<EventFunctions.BackendEventReturnObject>(sendQueueItem, backendCallback, true);
         }
     }
 }

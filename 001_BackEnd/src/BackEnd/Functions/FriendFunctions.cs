@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using ApiRequests;
@@ -211,14 +211,14 @@ namespace BackEnd.Functions
                     offset = 0;
                 }
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, limit, offset);
+                return RequestFactory.CreateAuthorizedRequest(type, new object[] { limit, offset });
 
             }
             catch (Exception e)
             {
                 // Any exception becomes a prebuilt 400 response object instead of a thrown error.
                 // Callers always get a result through the same return or callback path.
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
@@ -238,7 +238,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetFriendList(int limit, int offset, Backend.BackendCallback<BackendFriendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendFriendReturnObject>(getFriendListPacker(limit, offset), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendFriendReturnObject>(getFriendListPacker(limit, offset), callback);
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendFriendReturnObject GetFriendList(int limit = 10, int offset = 0)
         {
-            return Backend.GetInstance().SendRequest<BackendFriendReturnObject>(getFriendListPacker(limit, offset));
+            return Backend.GetRequestSender().SendRequest<BackendFriendReturnObject>(getFriendListPacker(limit, offset));
         }
 
         /// <summary>
@@ -279,48 +279,48 @@ namespace BackEnd.Functions
                     offset = 0;
                 }
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, limit, offset);
+                return RequestFactory.CreateAuthorizedRequest(type, new object[] { limit, offset });
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
         public void GetSentFriendRequestList(Backend.BackendCallback<BackendFriendRequestReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendFriendRequestReturnObject>(getSentFriendRequestListPacker(10, 0),
+            Backend.GetRequestSender().SendRequestAsync<BackendFriendRequestReturnObject>(getSentFriendRequestListPacker(10, 0),
                 callback);
         }
 
         public void GetSentFriendRequestList(int limit, Backend.BackendCallback<BackendFriendRequestReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendFriendRequestReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendFriendRequestReturnObject>(
                 getSentFriendRequestListPacker(limit, 0), callback);
         }
         
         public void GetSentFriendRequestList(int limit, int offset, Backend.BackendCallback<BackendFriendRequestReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendFriendRequestReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendFriendRequestReturnObject>(
                 getSentFriendRequestListPacker(limit, offset), callback);
         }
 
         public BackendFriendRequestReturnObject GetSentFriendRequestList()
         {
-            return Backend.GetInstance().SendRequest<BackendFriendRequestReturnObject>(
+            return Backend.GetRequestSender().SendRequest<BackendFriendRequestReturnObject>(
                 getSentFriendRequestListPacker(10, 0));
         }
         
         public BackendFriendRequestReturnObject GetSentFriendRequestList(int limit)
         {
-            return Backend.GetInstance().SendRequest<BackendFriendRequestReturnObject>(
+            return Backend.GetRequestSender().SendRequest<BackendFriendRequestReturnObject>(
                 getSentFriendRequestListPacker(limit, 0));
         }
         
         public BackendFriendRequestReturnObject GetSentFriendRequestList(int limit, int offset)
         {
-            return Backend.GetInstance().SendRequest<BackendFriendRequestReturnObject>(
+            return Backend.GetRequestSender().SendRequest<BackendFriendRequestReturnObject>(
                 getSentFriendRequestListPacker(limit, offset));
         }
 
@@ -353,12 +353,12 @@ namespace BackEnd.Functions
                     offset = 0;
                 }
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, limit, offset);
+                return RequestFactory.CreateAuthorizedRequest(type, new object[] { limit, offset });
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
@@ -374,7 +374,7 @@ namespace BackEnd.Functions
         
         public void GetUnresolvedFriendRequestList(int limit, int offset, Backend.BackendCallback<BackendFriendRequestReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendFriendRequestReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendFriendRequestReturnObject>(
                 getUnresolvedFriendRequestListPacker(limit, offset), callback);
         }
         
@@ -390,7 +390,7 @@ namespace BackEnd.Functions
         
         public BackendFriendRequestReturnObject GetUnresolvedFriendRequestList(int limit, int offset)
         {
-            return Backend.GetInstance().SendRequest<BackendFriendRequestReturnObject>(
+            return Backend.GetRequestSender().SendRequest<BackendFriendRequestReturnObject>(
                 getUnresolvedFriendRequestListPacker(limit, offset));
         }
 
@@ -408,24 +408,24 @@ namespace BackEnd.Functions
                     throw new Exception("playerInDate is null or empty");
                 }
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, playerInDate);
+                return RequestFactory.CreateAuthorizedRequest(type, playerInDate);
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
         
         public void RejectFriendRequest(string playerInDate, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(rejectFriendRequestPacker(playerInDate), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(rejectFriendRequestPacker(playerInDate), callback);
         }
         
         public BackendReturnObject RejectFriendRequest(string playerInDate)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(rejectFriendRequestPacker(playerInDate));
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(rejectFriendRequestPacker(playerInDate));
         }
 
         private SignedRequest cancelFriendRequestPacker(string playerInDate)
@@ -438,24 +438,24 @@ namespace BackEnd.Functions
                     throw new Exception("playerInDate is null or empty");
                 }
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, playerInDate);
+                return RequestFactory.CreateAuthorizedRequest(type, playerInDate);
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
         
         public void CancelFriendRequest(string playerInDate, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(cancelFriendRequestPacker(playerInDate), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(cancelFriendRequestPacker(playerInDate), callback);
         }
 
         public BackendReturnObject CancelFriendRequest(string playerInDate)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(cancelFriendRequestPacker(playerInDate));
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(cancelFriendRequestPacker(playerInDate));
         }
 
         /// <summary>
@@ -476,24 +476,24 @@ namespace BackEnd.Functions
                 param.Add("gamerInDate", playerInDate);
 
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, param.GetValue());
+                return RequestFactory.CreateAuthorizedBodyRequest(type, param.GetValue());
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
         
         public void AcceptFriendRequest(string playerInDate, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(acceptFriendRequestPacker(playerInDate), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(acceptFriendRequestPacker(playerInDate), callback);
         }
 
         public BackendReturnObject AcceptFriendRequest(string playerInDate)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(acceptFriendRequestPacker(playerInDate));
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(acceptFriendRequestPacker(playerInDate));
         }
 
         /// <summary>
@@ -513,23 +513,23 @@ namespace BackEnd.Functions
                 param.Add("gamerInDate", playerInDate);
 
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, param.GetValue());
+                return RequestFactory.CreateAuthorizedBodyRequest(type, param.GetValue());
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
         public void SendFriendRequest(string playerInDate, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(sendFriendRequestPacker(playerInDate), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(sendFriendRequestPacker(playerInDate), callback);
         }
 
         public BackendReturnObject SendFriendRequest(string playerInDate)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(sendFriendRequestPacker(playerInDate));
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(sendFriendRequestPacker(playerInDate));
         }
 
         /// <summary>
@@ -545,23 +545,23 @@ namespace BackEnd.Functions
                     throw new Exception("playerInDate is null or empty");
                 }
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, playerInDate);
+                return RequestFactory.CreateAuthorizedRequest(type, playerInDate);
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
         public void DeleteFriend(string playerInDate, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(deleteFriendPacker(playerInDate), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(deleteFriendPacker(playerInDate), callback);
         }
         
         public BackendReturnObject DeleteFriend(string playerInDate)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(deleteFriendPacker(playerInDate));
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(deleteFriendPacker(playerInDate));
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Diagnostics2;
 using BackEnd.Utils;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackendRequests;
 using ApiRequests;
 using Api;
@@ -17,7 +17,7 @@ namespace BackEnd.Functions
         /// </summary>
         private SignedRequest GetFunctionListParam()
         {
-            return RequestFactory.Create(EndpointRegistry.FunctionList, null);
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.FunctionList, null);
         }
         public class BackendFunctionListReturnObject : BackendReturnObject
         {
@@ -83,11 +83,11 @@ namespace BackEnd.Functions
                 Params.Add("functionName", funcName);
                 Params.Add("functionBody", functionBodyParams);
 
-                return RequestFactory.CreateWithBody<System.Collections.SortedList>(action, Params.GetValue());
+                return RequestFactory.CreateFunctionRequest<System.Collections.SortedList>(action, Params.GetValue());
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateFailure(action, (int)System.Net.HttpStatusCode.BadRequest, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(action, (int)System.Net.HttpStatusCode.BadRequest, "BadRequestException", e.Message);
             }
         }
         public class BackendInvokeFunctionReturnObject : BackendReturnObject
@@ -114,13 +114,13 @@ namespace BackEnd.Functions
             /// Parses the unmarshalled string once and caches the result. It returns null on
             /// failure, and invalid JSON throws.
             /// </summary>
-            public BackEnd.GalvovelLitJson.JsonData GetReturnValueToJSONByUnmarshall()
+            public LitJson.JsonData GetReturnValueToJSONByUnmarshall()
             {
                 if (IsSuccess() == false) { return null; }
 
                 if (_cacheJsonData == null)
                 {
-                    _cacheJsonData = BackEnd.GalvovelLitJson.JsonMapper.ToObject(GetReturnValueByUnmarshall());
+                    _cacheJsonData = LitJson.JsonMapper.ToObject(GetReturnValueByUnmarshall());
                 }
 
                 return _cacheJsonData;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using ApiRequests;
@@ -127,7 +127,7 @@ namespace BackEnd.Functions
         /// <returns></returns>
         public BackendReturnObject BuyProduct(string uuid, string details)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(buyProductPacker(uuid, details));
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(buyProductPacker(uuid, details));
         }
         
         
@@ -139,7 +139,7 @@ namespace BackEnd.Functions
         /// <param name="callback"></param>
         public void BuyProduct(string uuid, string details, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(buyProductPacker(uuid, details), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(buyProductPacker(uuid, details), callback);
         }
 
         /// <summary>
@@ -147,13 +147,13 @@ namespace BackEnd.Functions
         /// </summary>
         public void BuyProduct(string uuid, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(buyProductPacker(uuid, ""), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(buyProductPacker(uuid, ""), callback);
         }
 
 
         public BackendReturnObject BuyProduct(string uuid)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(buyProductPacker(uuid, ""));
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(buyProductPacker(uuid, ""));
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace BackEnd.Functions
                 string productId, purchaseToken;
 
                 Backend.NewFunctions.Receipt.FromJson(receiptJson, out productId, out purchaseToken);
-                return Backend.GetInstance().SendRequest<BackendReturnObject>(
+                return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
                     chargeGameCashPacker(ReceiptType.Google, productId, purchaseToken, receiptDescription));
             }
             catch (Exception e)
@@ -205,7 +205,7 @@ namespace BackEnd.Functions
                 string productId, purchaseToken;
 
                 Backend.NewFunctions.Receipt.FromJson(receiptJson, out productId, out purchaseToken);
-                Backend.GetInstance().SendRequestAsync(chargeGameCashPacker(ReceiptType.Google, productId, purchaseToken, receiptDescription), backendCallback);
+                Backend.GetRequestSender().SendRequestAsync(chargeGameCashPacker(ReceiptType.Google, productId, purchaseToken, receiptDescription), backendCallback);
             }
             catch (Exception e)
             {
@@ -223,7 +223,7 @@ namespace BackEnd.Functions
         [System.Obsolete("TBC (Game Cash Management) will be deprecated. Available up to SDK version 5.18.7.")]
         public BackendReturnObject ChargeGameCashByGoogle(string productId, string receiptToken, string receiptDescription)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
                 chargeGameCashPacker(ReceiptType.Google, productId, receiptToken, receiptDescription));
         }
 
@@ -231,7 +231,7 @@ namespace BackEnd.Functions
         public void ChargeGameCashByGoogle(string productId, string receiptToken, string receiptDescription,
             Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetInstance().SendRequestAsync(
+            Backend.GetRequestSender().SendRequestAsync(
                 chargeGameCashPacker(ReceiptType.Google, productId, receiptToken, receiptDescription), backendCallback);
         }
 
@@ -269,7 +269,7 @@ namespace BackEnd.Functions
                     throw new Exception("this is a fake receipt");
                 }
                 
-                return Backend.GetInstance().SendRequest<BackendReturnObject>(
+                return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
                     chargeGameCashPacker(ReceiptType.Apple, productId, receiptToken, receiptDescription));
             }
             catch (Exception e)
@@ -293,7 +293,7 @@ namespace BackEnd.Functions
                 {
                     throw new Exception("this is a fake receipt");
                 }
-                Backend.GetInstance().SendRequestAsync(
+                Backend.GetRequestSender().SendRequestAsync(
                     chargeGameCashPacker(ReceiptType.Apple, productId, receiptToken, receiptDescription), backendCallback);
             }
             catch (Exception e)
@@ -310,14 +310,14 @@ namespace BackEnd.Functions
         [System.Obsolete("TBC (Game Cash Management) will be deprecated. Available up to SDK version 5.18.7.")]
         public BackendReturnObject ChargeGameCashByOneStore(bool isGlobal, string productId, string purchaseToken, string receiptDescription)
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(
                 chargeGameCashPacker(ReceiptType.OneStore, productId, purchaseToken, receiptDescription, isGlobal));
         }
         
         [System.Obsolete("TBC (Game Cash Management) will be deprecated. Available up to SDK version 5.18.7.")]
         public void ChargeGameCashByOneStore(bool isGlobal, string productId, string purchaseToken, string receiptDescription, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(
                 chargeGameCashPacker(ReceiptType.OneStore, productId, purchaseToken, receiptDescription, isGlobal), backendCallback);
         }
         
@@ -341,12 +341,12 @@ namespace BackEnd.Functions
                 param.Add("details", details);
 
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, param.GetValue());
+                return RequestFactory.CreateAuthorizedBodyRequest(type, param.GetValue());
 
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
                 
             }
         }
@@ -371,32 +371,32 @@ namespace BackEnd.Functions
                 param.Add("details", details);
                 param.Add("isGlobal", isGlobal);
 
-                return RequestFactory.CreateAuthorizeSendQueue(type, param.GetValue());
+                return RequestFactory.CreateAuthorizedBodyRequest(type, param.GetValue());
             }
             catch (Exception e)
             {
-                return RequestFactory.ReturnMessageException(type, 400, "BadRequestException" ,e.Message);
+                return RequestFactory.CreateErrorRequest(type, 400, "BadRequestException" ,e.Message);
             }
         }
 
         public BackendMyGameCashReturnObject GetMyGameCash()
         {
             // The balance and product calls take no parameters, so a null body is passed.
-            return Backend.GetInstance().SendRequest<BackendMyGameCashReturnObject>(RequestFactory.CreateAuthorizeSendQueue(EndpointRegistry.GetTbc, null));
+            return Backend.GetRequestSender().SendRequest<BackendMyGameCashReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetTbc, null));
         }
         public void GetMyGameCash(Backend.BackendCallback<BackendMyGameCashReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendMyGameCashReturnObject>(RequestFactory.CreateAuthorizeSendQueue(EndpointRegistry.GetTbc, null), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendMyGameCashReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetTbc, null), callback);
         }
 
         public BackendProductReturnObject GetProductList()
         {
-            return Backend.GetInstance().SendRequest<BackendProductReturnObject>(RequestFactory.CreateAuthorizeSendQueue(EndpointRegistry.GetProductList, null));
+            return Backend.GetRequestSender().SendRequest<BackendProductReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProductList, null));
         }
         
         public void GetProductList(Backend.BackendCallback<BackendProductReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendProductReturnObject>(RequestFactory.CreateAuthorizeSendQueue(EndpointRegistry.GetProductList, null), callback);
+            Backend.GetRequestSender().SendRequestAsync<BackendProductReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProductList, null), callback);
         }
     }
 }

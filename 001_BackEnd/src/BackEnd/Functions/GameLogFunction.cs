@@ -53,7 +53,7 @@ namespace BackEnd.Functions
 					return RequestBuilders.RequestFactory.CreateErrorRequest(type_, 405, "MethodNotAllowedParameterException", text);
 				}
 				// The log type and retention days go with the field values.
-				return RequestBuilders.RequestFactory.CreateRequest<System.Collections.SortedList>(type_, param.GetValue(), new object[] { logType, expirationDays });
+				return RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<System.Collections.SortedList>(type_, param.GetValue(), new object[] { logType, expirationDays });
 			}
 			catch (System.Exception exception)
 			{
@@ -63,22 +63,22 @@ namespace BackEnd.Functions
 
 		public BackendReturnObject CreateLog(string logType, Param param, int expirationDays)
 		{
-			return Backend.GetSender().SendRequest<BackendReturnObject>(BuildCreateLogRequest(logType, param, expirationDays), true);
+			return Backend.GetRequestSender().SendRequest<BackendReturnObject>(BuildCreateLogRequest(logType, param, expirationDays), true);
 		}
 
 		public void CreateLog(string logType, Param param, int expirationDays, Backend.BackendCallback<BackendReturnObject> backendCallback)
 		{
-			Backend.GetSender().SendRequestAsync<BackendReturnObject>(BuildCreateLogRequest(logType, param, expirationDays), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(BuildCreateLogRequest(logType, param, expirationDays), backendCallback, true);
 		}
 
 		public BackendReturnObject CreateLog(string logType, Param param)
 		{
-			return Backend.GetSender().SendRequest<BackendReturnObject>(BuildCreateLogRequest(logType, param, 90), true);
+			return Backend.GetRequestSender().SendRequest<BackendReturnObject>(BuildCreateLogRequest(logType, param, 90), true);
 		}
 
 		public void CreateLog(string logType, Param param, Backend.BackendCallback<BackendReturnObject> backendCallback)
 		{
-			Backend.GetSender().SendRequestAsync<BackendReturnObject>(BuildCreateLogRequest(logType, param, 90), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(BuildCreateLogRequest(logType, param, 90), backendCallback, true);
 		}
 	}
 }

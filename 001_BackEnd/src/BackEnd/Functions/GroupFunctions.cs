@@ -23,12 +23,12 @@ namespace BackEnd.Functions
 
         public void Get(Backend.BackendCallback<BackendMyGroupReturnObject> callback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendMyGroupReturnObject>(RequestFactory.Create(EndpointRegistry.GetGroup, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendMyGroupReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetGroup, null), callback, true);
         }
 
         public BackendMyGroupReturnObject Get()
         {
-            return Backend.GetSendQueue().SendRequest<BackendMyGroupReturnObject>(RequestFactory.Create(EndpointRegistry.GetGroup, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendMyGroupReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetGroup, null), true);
         }
 
 		/// <summary>
@@ -50,12 +50,12 @@ namespace BackEnd.Functions
 
                 if (String.IsNullOrEmpty(groupUuid))
                 {
-                    return RequestFactory.MissingArgument(api, "groupUuid");
+                    return RequestFactory.CreateValidationErrorRequest(api, "groupUuid");
                 }
 
                 if (String.IsNullOrEmpty(groupName))
                 {
-                    return RequestFactory.MissingArgument(api, "groupName");
+                    return RequestFactory.CreateValidationErrorRequest(api, "groupName");
                 }
 
                 param.Add("groupUuid", groupUuid);
@@ -64,13 +64,13 @@ namespace BackEnd.Functions
                 // the literal string "null", not an omitted field.
                 param.Add("resetLeaderboardCode", resetLeaderboardCode);
 
-                return RequestFactory.CreateWithBody<SortedList>(api, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(api, param.GetValue(), null);
             }
             catch (Exception e)
             {
                 // Unlike the leaderboard builders, failures here are turned into a request by
                 // FromException instead of a fixed 400 request.
-                return RequestFactory.FromException(api, e);
+                return RequestFactory.CreateExceptionRequest(api, e);
             }
         }
 
@@ -78,7 +78,7 @@ namespace BackEnd.Functions
 		{
             // The plain overload sends "null" as the reset code, which leaves the leaderboard
             // value policy unset.
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, "null"), afterCallback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, "null"), afterCallback =>
             {
                 callback(afterCallback);
             }, true);
@@ -86,7 +86,7 @@ namespace BackEnd.Functions
 
         public void Update(string groupUuid, string groupName, string leaderboardValuePolicy, Backend.BackendCallback callback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, leaderboardValuePolicy), afterCallback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, leaderboardValuePolicy), afterCallback =>
             {
                 callback(afterCallback);
             }, true);
@@ -110,12 +110,12 @@ namespace BackEnd.Functions
 
         public BackendReturnObject Update(string groupUuid, string groupName)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, "null"), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, "null"), true);
         }
 
         public BackendReturnObject Update(string groupUuid, string groupName, string leaderboardValuePolicy)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, leaderboardValuePolicy), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(BuildUpdateRequest(groupUuid, groupName, leaderboardValuePolicy), true);
         }
 
         public BackendReturnObject Update(string groupUuid, string groupName, LeaderboardValuePolicy leaderboardValuePolicy)

@@ -20,7 +20,7 @@ namespace BackEnd.Functions
             // error built by getTokenURLParam, so the call reports that instead of querying.
             if (string.IsNullOrEmpty(groupName))
             {
-                return RequestFactory.getTokenURLParam(param, "groupName");
+                return RequestFactory.CreateValidationErrorRequest(param, "groupName");
             }
             // With no continuation key the extra query part stays empty and the first page is
             // requested.
@@ -31,16 +31,16 @@ namespace BackEnd.Functions
                 // reserved characters stays one query value.
                 vs = "&LastEvaluatedKey=" + RequestHelper.UrlEncode(lastEvaluatedKey.uuid);
             }
-            return RequestFactory.getURLParam(param, groupName, limit, vs);
+            return RequestFactory.CreateAuthorizedRequest(param, new object[] { groupName, limit, vs });
         }
         
         public void Get(string groupName, int limit, LastEvaluatedKey lastEvaluatedKey, Backend.BackendCallback<BackendGroupMemberReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync(getGroupMemberURL(groupName, limit, lastEvaluatedKey), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(getGroupMemberURL(groupName, limit, lastEvaluatedKey), callback, true);
         }
         public BackendGroupMemberReturnObject Get(string groupName, int limit, LastEvaluatedKey lastEvaluatedKey)
         {
-            return Backend.GetInstance().SendRequest<BackendGroupMemberReturnObject>(getGroupMemberURL(groupName, limit, lastEvaluatedKey), true);
+            return Backend.GetRequestSender().SendRequest<BackendGroupMemberReturnObject>(getGroupMemberURL(groupName, limit, lastEvaluatedKey), true);
         }
 
         public void Get(string groupName, int limit, Backend.BackendCallback<BackendGroupMemberReturnObject> callback)

@@ -30,30 +30,30 @@ namespace BackEnd.Functions
                     vs += "&LastEvaluatedKey=" + lastEvaluatedKey.uuid;
                 }
                 
-                return RequestFactory.getURLParam(param, vs);
+                return RequestFactory.CreateAuthorizedRequest(param, new object[] { vs });
             }
             catch (System.Exception e)
             {
-                return RequestFactory.getGlobalException(param, e);
+                return RequestFactory.CreateExceptionRequest(param, e);
             }
         }
 
         public void Get(int limit, LastEvaluatedKey lastEvaluatedKey, Backend.BackendCallback<BackendGroupReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync(getGroupListURL(limit, lastEvaluatedKey), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(getGroupListURL(limit, lastEvaluatedKey), callback, true);
         }
         public BackendGroupReturnObject Get(int limit, LastEvaluatedKey lastEvaluatedKey)
         {
-            return Backend.GetInstance().SendRequest<BackendGroupReturnObject>(getGroupListURL(limit, lastEvaluatedKey), true);
+            return Backend.GetRequestSender().SendRequest<BackendGroupReturnObject>(getGroupListURL(limit, lastEvaluatedKey), true);
         }
 
         public void Get(int limit, Backend.BackendCallback<BackendGroupReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync(getGroupListURL(limit, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(getGroupListURL(limit, null), callback, true);
         }
         public BackendGroupReturnObject Get(int limit)
         {
-            return Backend.GetInstance().SendRequest<BackendGroupReturnObject>(getGroupListURL(limit, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendGroupReturnObject>(getGroupListURL(limit, null), true);
         }
 
         /// <summary>
@@ -61,11 +61,11 @@ namespace BackEnd.Functions
         /// </summary>
         public void Get(Backend.BackendCallback<BackendGroupReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync(getGroupListURL(100, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(getGroupListURL(100, null), callback, true);
         }
         public BackendGroupReturnObject Get()
         {
-            return Backend.GetInstance().SendRequest<BackendGroupReturnObject>(getGroupListURL(100, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendGroupReturnObject>(getGroupListURL(100, null), true);
         }
     }
 }

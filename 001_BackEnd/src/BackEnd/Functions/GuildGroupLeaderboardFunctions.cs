@@ -36,7 +36,7 @@ namespace BackEnd.Functions
                 {
                     // An empty id is reported through NullParamException, the same as null, and no
                     // request is built.
-                    return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                    return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
                 }
                 // limit 검사
                 GroupLeaderboardFunctions.NormalizePageSize(ref limit);
@@ -46,14 +46,14 @@ namespace BackEnd.Functions
 
                 // limit and offset were adjusted in place by the shared group helpers above, so
                 // the values sent can differ from what the caller passed.
-                return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, limit, offset });
+                return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, limit, offset });
             }
             catch (Exception e)
             {
                 // Any exception while building turns into a 400 BadRequestException request
                 // instead of escaping, so the builder always hands a SignedRequest to the sending
                 // overloads.
-                return RequestFactory.Error(ERROR_AREA, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -66,7 +66,7 @@ namespace BackEnd.Functions
         {
             // Sends the request built here even when it is an error request, so parameter faults
             // come back on the same path as server replies.
-            Backend.GetRequestClient().SendRequestAsync(RequestLeaderboard(leaderboardUuid, limit, offset), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestLeaderboard(leaderboardUuid, limit, offset), callback, true);
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendGuildLeaderboardReturnObject GetLeaderboard(string leaderboardUuid, int limit, int offset)
         {
-            return Backend.GetRequestClient().SendRequest<BackendGuildLeaderboardReturnObject>(RequestLeaderboard(leaderboardUuid, limit, offset), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardReturnObject>(RequestLeaderboard(leaderboardUuid, limit, offset), true);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace BackEnd.Functions
             // leaderboardUuid null 검사
             if (string.IsNullOrEmpty(leaderboardUuid))
             {
-                return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
             }
 
             // Parsing happens inside the try. A score string that does not parse as the requested
@@ -154,36 +154,36 @@ namespace BackEnd.Functions
                     // value of the declared numeric type. The public overloads build the string
                     // with the default ToString and this parses it with the default Parse, so both
                     // sides use the current culture.
-                    return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, temp });
+                    return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, temp });
                 }
                 else if (type == typeof(long))
                 {
                     // 성공 경로로 가기전 다시한번 검증과정을 거치는 시도
                     long temp = long.Parse(score);
-                    return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, temp });
+                    return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, temp });
                 }
                 else if (type == typeof(float))
                 {
                     // 성공 경로로 가기전 다시한번 검증과정을 거치는 시도
                     float temp = float.Parse(score);
-                    return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, temp });
+                    return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, temp });
                 }
                 else if (type == typeof(double))
                 {
                     // 성공 경로로 가기전 다시한번 검증과정을 거치는 시도
                     double temp = double.Parse(score);
-                    return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, temp });
+                    return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, temp });
                 }
 
                 // Any Type other than int, long, float or double is refused here with a 400
                 // ValidationException that names the type.
-                return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", score + " can't change to " + type.ToString() + ".\n" + type.ToString() + " not support.");
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", score + " can't change to " + type.ToString() + ".\n" + type.ToString() + " not support.");
             }
             catch (Exception e)
             {
                 // The message keeps the original score string and the parser's own message, so the
                 // caller can see which input failed.
-                return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", score + " can't change to " + type.ToString() + ".\n" + e.Message);
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", score + " can't change to " + type.ToString() + ".\n" + e.Message);
             }
         }
         #endregion
@@ -197,7 +197,7 @@ namespace BackEnd.Functions
         {
             // score.GetType() here is the boxed int type, so it picks the same branch as the
             // typeof(int) used by the blocking overload.
-            Backend.GetRequestClient().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace BackEnd.Functions
         public BackendGuildLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, int score)
         {
             // Passes typeof(int) directly. It matches the GetType() call in the callback overload.
-            return Backend.GetRequestClient().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(int), score.ToString()), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(int), score.ToString()), true);
         }
         #endregion
 
@@ -219,7 +219,7 @@ namespace BackEnd.Functions
         public void GetLeaderboardByScore(string leaderboardUuid, long score, Backend.BackendCallback<BackendGuildLeaderboardByScoreReturnObject> callback)
         {
             // score.GetType() is long here and selects the long branch of the parser.
-            Backend.GetRequestClient().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendGuildLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, long score)
         {
-            return Backend.GetRequestClient().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(long), score.ToString()), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(long), score.ToString()), true);
         }
         #endregion
 
@@ -240,7 +240,7 @@ namespace BackEnd.Functions
         public void GetLeaderboardByScore(string leaderboardUuid, float score, Backend.BackendCallback<BackendGuildLeaderboardByScoreReturnObject> callback)
         {
             // score.GetType() is float here and selects the float branch of the parser.
-            Backend.GetRequestClient().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendGuildLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, float score)
         {
-            return Backend.GetRequestClient().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(float), score.ToString()), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(float), score.ToString()), true);
         }
         #endregion
 
@@ -261,7 +261,7 @@ namespace BackEnd.Functions
         public void GetLeaderboardByScore(string leaderboardUuid, double score, Backend.BackendCallback<BackendGuildLeaderboardByScoreReturnObject> callback)
         {
             // score.GetType() is double here and selects the double branch of the parser.
-            Backend.GetRequestClient().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestLeaderboardByScore(leaderboardUuid, score.GetType(), score.ToString()), callback, true);
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendGuildLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, double score)
         {
-            return Backend.GetRequestClient().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(double), score.ToString()), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestLeaderboardByScore(leaderboardUuid, typeof(double), score.ToString()), true);
         }
         #endregion
         #endregion
@@ -289,11 +289,11 @@ namespace BackEnd.Functions
             ApiRequest ERROR_AREA = EndpointRegistry.GetGuildLeaderboardReward;
             if (string.IsNullOrEmpty(leaderboardUuid))
             {
-                return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
             }
 
             // The id is the only argument. The reward list is identified by the board alone.
-            return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid });
+            return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid });
         }
         #endregion
 
@@ -303,7 +303,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetLeaderboardReward(string leaderboardUuid, Backend.BackendCallback<BackendLeaderboardRewardReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync(RequestLeaderboardReward(leaderboardUuid), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestLeaderboardReward(leaderboardUuid), callback, true);
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendLeaderboardRewardReturnObject GetLeaderboardReward(string leaderboardUuid)
         {
-            return Backend.GetRequestClient().SendRequest<BackendLeaderboardRewardReturnObject>(RequestLeaderboardReward(leaderboardUuid), true);
+            return Backend.GetRequestSender().SendRequest<BackendLeaderboardRewardReturnObject>(RequestLeaderboardReward(leaderboardUuid), true);
         }
         #endregion
 
@@ -323,7 +323,7 @@ namespace BackEnd.Functions
         public void GetLeaderboards(Backend.BackendCallback<BackendLeaderboardTableReturnObject> callback)
         {
             // This endpoint takes no parameters, so null is passed as the argument array.
-            Backend.GetRequestClient().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetGuildLeaderboards, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetGuildLeaderboards, null), callback, true);
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace BackEnd.Functions
         public BackendLeaderboardTableReturnObject GetLeaderboards()
         {
             // Same request as the callback version. Both build it fresh on each call.
-            return Backend.GetRequestClient().SendRequest<BackendLeaderboardTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetGuildLeaderboards, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendLeaderboardTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetGuildLeaderboards, null), true);
         }
         #endregion
 
@@ -351,7 +351,7 @@ namespace BackEnd.Functions
             {
                 if (string.IsNullOrEmpty(leaderboardUuid))
                 {
-                    return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                    return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
                 }
 
                 // gap 검사
@@ -360,11 +360,11 @@ namespace BackEnd.Functions
 
                 // Only the board id and gap are sent. The guild is not a parameter, so the server
                 // resolves it from the caller.
-                return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, gap });
+                return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, gap });
             }
             catch (Exception e)
             {
-                return RequestFactory.Error(ERROR_AREA, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "BadRequestException", e.Message);
             }
         }
         #endregion
@@ -375,7 +375,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetMyLeaderboard(string leaderboardUuid, int gap, Backend.BackendCallback<BackendGuildLeaderboardReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync(RequestMyLeaderboard(leaderboardUuid, gap), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestMyLeaderboard(leaderboardUuid, gap), callback, true);
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendGuildLeaderboardReturnObject GetMyLeaderboard(string leaderboardUuid, int gap)
         {
-            return Backend.GetRequestClient().SendRequest<BackendGuildLeaderboardReturnObject>(RequestMyLeaderboard(leaderboardUuid, gap), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardReturnObject>(RequestMyLeaderboard(leaderboardUuid, gap), true);
         }
 
         /// <summary>
@@ -423,25 +423,25 @@ namespace BackEnd.Functions
             {
                 if (string.IsNullOrEmpty(leaderboardUuid))
                 {
-                    return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                    return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
                 }
                 // guildInDate is checked after the board id, so when both are empty the error
                 // names leaderboardUuid.
                 if (string.IsNullOrEmpty(guildInDate))
                 {
-                    return RequestFactory.NullParamException(ERROR_AREA, "guildInDate");
+                    return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "guildInDate");
                 }
                 // gap 검사
                 GroupLeaderboardFunctions.ClampToZeroToTwentyFive(ref gap);
 
                 // The arguments go in the order board id, guildInDate, gap, which is the order the
                 // endpoint expects from this builder.
-                return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, guildInDate, gap });
+                return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, guildInDate, gap });
 
             }
             catch (Exception e)
             {
-                return RequestFactory.Error(ERROR_AREA, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "BadRequestException", e.Message);
             }
         }
         #endregion
@@ -451,7 +451,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetOtherGuildLeaderboardPlace(string leaderboardUuid, string guildInDate, int gap, Backend.BackendCallback<BackendGuildLeaderboardByScoreReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync(RequestOtherGuildLeaderboardPlace(leaderboardUuid, guildInDate, gap), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestOtherGuildLeaderboardPlace(leaderboardUuid, guildInDate, gap), callback, true);
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendGuildLeaderboardByScoreReturnObject GetOtherGuildLeaderboardPlace(string leaderboardUuid, string guildInDate, int gap)
         {
-            return Backend.GetRequestClient().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestOtherGuildLeaderboardPlace(leaderboardUuid, guildInDate, gap), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardByScoreReturnObject>(RequestOtherGuildLeaderboardPlace(leaderboardUuid, guildInDate, gap), true);
         }
 
         /// <summary>
@@ -499,7 +499,7 @@ namespace BackEnd.Functions
                 // leaderboardUuid null 검사
                 if (string.IsNullOrEmpty(leaderboardUuid))
                 {
-                    return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                    return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
                 }
 
                 // limit 검사
@@ -508,12 +508,12 @@ namespace BackEnd.Functions
                 // offset 검사
                 GroupLeaderboardFunctions.ClampToNonNegative(ref offset);
 
-                return RequestFactory.Create(ERROR_AREA, new object[] { leaderboardUuid, limit, offset });
+                return RequestFactory.CreateAuthorizedRequest(ERROR_AREA, new object[] { leaderboardUuid, limit, offset });
 
             }
             catch (Exception e)
             {
-                return RequestFactory.Error(ERROR_AREA, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "BadRequestException", e.Message);
             }
         }
         #endregion
@@ -523,7 +523,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetPastLeaderboard(string leaderboardUuid, int limit, int offset, Backend.BackendCallback<BackendGuildPastLeaderboardReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync(RequestPastLeaderboard(leaderboardUuid, limit, offset), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestPastLeaderboard(leaderboardUuid, limit, offset), callback, true);
         }
 
         /// <summary>
@@ -534,7 +534,7 @@ namespace BackEnd.Functions
         {
             // The blocking overload gets the defaults 10 and 0 from optional parameters. The
             // callback overload has no defaults and needs both values.
-            return Backend.GetRequestClient().SendRequest<BackendGuildPastLeaderboardReturnObject>(RequestPastLeaderboard(leaderboardUuid, limit, offset), true);
+            return Backend.GetRequestSender().SendRequest<BackendGuildPastLeaderboardReturnObject>(RequestPastLeaderboard(leaderboardUuid, limit, offset), true);
         }
         #endregion
 
@@ -559,7 +559,7 @@ namespace BackEnd.Functions
                 {
                     // The parameter is named uuid, but the error names leaderboardUuid so it
                     // matches the other calls.
-                    return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                    return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
                 }
 
                 // The body takes the form {"rankData": {"table": "meta", "params": {metaKey:
@@ -573,13 +573,13 @@ namespace BackEnd.Functions
                 param.Add("rankData", meta);
 
                 // 업데이트 리더보드
-                return RequestFactory.CreateWithBody<SortedList>(ERROR_AREA, param.GetValue(), new object[] { uuid });
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(ERROR_AREA, param.GetValue(), new object[] { uuid });
                 
             }
             catch (Exception e)
             {
                 // Failures while building the body become a 400 BadRequestException request.
-                return RequestFactory.Error(ERROR_AREA, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "BadRequestException", e.Message);
             }
             
             
@@ -596,7 +596,7 @@ namespace BackEnd.Functions
         {
             // The int and long overloads format with the default ToString. The float and double
             // ones use the invariant culture, so their decimal point is always '.'.
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), callback, true);
         }
 
         /// <summary>
@@ -608,7 +608,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, int metaValue)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), true);
         }
 
         /// <summary>
@@ -620,7 +620,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, long metaValue, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), callback, true);
         }
 
         /// <summary>
@@ -632,7 +632,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, long metaValue)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), true);
         }
 
         /// <summary>
@@ -646,7 +646,7 @@ namespace BackEnd.Functions
         {
             // Invariant formatting keeps the decimal separator fixed. For example, 1.5 is sent as
             // "1.5" under any culture.
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), callback, true);
         }
 
         /// <summary>
@@ -658,7 +658,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, float metaValue)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), true);
         }
 
         /// <summary>
@@ -670,7 +670,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, double metaValue, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), callback, true);
         }
 
         /// <summary>
@@ -682,7 +682,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, double metaValue)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(NumberFormatInfo.InvariantInfo)), true);
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace BackEnd.Functions
                 // An empty board id stops here, before any goods parsing.
                 if (string.IsNullOrEmpty(leaderboardUuid))
                 {
-                    return RequestFactory.NullParamException(ERROR_AREA, "leaderboardUuid");
+                    return RequestFactory.CreateValidationErrorRequest(ERROR_AREA, "leaderboardUuid");
                 }
                 else
                 {
@@ -732,7 +732,7 @@ namespace BackEnd.Functions
                             // Negative input is refused, so the sign is always decided by goodsUse
                             // and never by the caller. Zero is accepted.
                             if (value < 0)
-                                return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", "value can not be negative");
+                                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", "value can not be negative");
 
                             // The value is re-formatted after parsing, so the string sent is in
                             // canonical invariant form and not the caller's text.
@@ -751,7 +751,7 @@ namespace BackEnd.Functions
                             // Same rules as the int branch, parsed as a long.
                             long value = long.Parse(goodsValue, NumberStyles.Integer, CultureInfo.InvariantCulture);
                             if (value < 0)
-                                return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", "value can not be negative");
+                                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", "value can not be negative");
 
                             string valueStr = value.ToString(NumberFormatInfo.InvariantInfo);
                             if (goodsUse == GoodsUse.Give)
@@ -766,7 +766,7 @@ namespace BackEnd.Functions
                             // input is also accepted before re-formatting.
                             float value = float.Parse(goodsValue, NumberStyles.Float, CultureInfo.InvariantCulture);
                             if (value < 0)
-                                return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", "value can not be negative");
+                                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", "value can not be negative");
 
                             // Re-formatted with NumberFormatter.ToString_NoExp, the same formatter
                             // the float and double overloads use to build the input.
@@ -782,7 +782,7 @@ namespace BackEnd.Functions
                             // Same rules as the float branch, on a double.
                             double value = double.Parse(goodsValue, NumberStyles.Float, CultureInfo.InvariantCulture);
                             if (value < 0)
-                                return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", "value can not be negative");
+                                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", "value can not be negative");
                             string valueStr = NumberFormatter.ToString_NoExp(value);
                             if (goodsUse == GoodsUse.Give)
                                 param.Add(goodsType.ToString(), valueStr);
@@ -792,14 +792,14 @@ namespace BackEnd.Functions
                         else
                         {
                             // Any other type is refused with a 400 ValidationException.
-                            return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", goodsValue + " can not change to " + type.ToString() + ".\n" + type.ToString() + " not support.");
+                            return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", goodsValue + " can not change to " + type.ToString() + ".\n" + type.ToString() + " not support.");
                         }
                     }
                     catch (Exception e)
                     {
                         // The inner catch turns parse failures into a ValidationException. The
                         // outer catch below reports other build failures as a BadRequestException.
-                        return RequestFactory.Error(ERROR_AREA, 400, "ValidationException", goodsValue + " can not change to " + type.ToString() + ".\n" + e.Message);
+                        return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", goodsValue + " can not change to " + type.ToString() + ".\n" + e.Message);
                     }
 
                     // For example, donating 5 of a goods type gives {"rankData": {"table":
@@ -811,12 +811,12 @@ namespace BackEnd.Functions
 
                     // As with the info update, the body is a SortedList and the board id goes in
                     // the path arguments.
-                    return RequestFactory.CreateWithBody<SortedList>(ERROR_AREA, rankData.GetValue(), new object[] { leaderboardUuid });
+                    return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(ERROR_AREA, rankData.GetValue(), new object[] { leaderboardUuid });
                 }
             }
             catch (Exception e)
             {
-                return RequestFactory.Error(ERROR_AREA, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -829,7 +829,7 @@ namespace BackEnd.Functions
         {
             // The int overloads format with the invariant culture to match the invariant parse in
             // the builder.
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString(NumberFormatInfo.InvariantInfo)), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString(NumberFormatInfo.InvariantInfo)), callback, true);
         }
 
         /// <summary>
@@ -839,7 +839,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, int value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString(NumberFormatInfo.InvariantInfo)), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString(NumberFormatInfo.InvariantInfo)), true);
         }
 
         /// <summary>
@@ -851,7 +851,7 @@ namespace BackEnd.Functions
         {
             // The long overloads use the default ToString while the builder parses with the
             // invariant culture, so the two must agree for the value to parse.
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString()), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString()), callback, true);
         }
 
         /// <summary>
@@ -861,7 +861,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, long value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString()), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), value.ToString()), true);
         }
 
         /// <summary>
@@ -873,7 +873,7 @@ namespace BackEnd.Functions
         {
             // The float and double overloads format with ToString_NoExp, and the builder parses
             // that string and formats it again the same way.
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), callback, true);
         }
 
         /// <summary>
@@ -883,7 +883,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, float value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), true);
         }
 
         /// <summary>
@@ -893,7 +893,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, double value, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), callback, true);
         }
 
         /// <summary>
@@ -903,7 +903,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, double value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), true);
         }
         #endregion
     }

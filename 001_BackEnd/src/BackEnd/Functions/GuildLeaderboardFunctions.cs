@@ -160,7 +160,7 @@ namespace BackEnd.Functions
         public void GetAllLeaderboards(Backend.BackendCallback<BackendGuildLeaderboardTableReturnObject> callback)
         {
             var function = EndpointRegistry.GetGuildRankTableList;
-            var guildRankRequest = RequestFactory.Create(function, null);
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, null);
 
             Backend.GetRequestSender().SendRequestAsync<BackendGuildLeaderboardTableReturnObject>(guildRankRequest, callback, true);
         }
@@ -170,7 +170,7 @@ namespace BackEnd.Functions
         public BackendGuildLeaderboardTableReturnObject GetAllLeaderboards()
         {
             var function = EndpointRegistry.GetGuildRankTableList;
-            var guildRankRequest = RequestFactory.Create(function, null);
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, null);
 
             return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardTableReturnObject>(guildRankRequest, true);
         }
@@ -203,13 +203,13 @@ namespace BackEnd.Functions
                     offset = 0;
                 }
 
-                var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, limit, offset });
+                var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, limit, offset });
 
                 return guildRankRequest;
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateError(function, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(function, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -353,28 +353,28 @@ namespace BackEnd.Functions
         public void GetLeaderboardByScore(string uuid, int score, Backend.BackendCallback<BackendGuildLeaderboardReturnObject> callback)
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             Backend.GetRequestSender().SendRequestAsync<BackendGuildLeaderboardReturnObject>(guildRankRequest, callback, true);
         }
         public BackendGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, int score)
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardReturnObject>(guildRankRequest, true);
         }
         public void GetLeaderboardByScore(string uuid, long score, Backend.BackendCallback<BackendGuildLeaderboardReturnObject> callback)
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             Backend.GetRequestSender().SendRequestAsync<BackendGuildLeaderboardReturnObject>(guildRankRequest, callback, true);
         }
         public BackendGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, long score)
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardReturnObject>(guildRankRequest, true);
         }
@@ -382,7 +382,7 @@ namespace BackEnd.Functions
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
 
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             Backend.GetRequestSender().SendRequestAsync<BackendGuildLeaderboardReturnObject>(guildRankRequest, callback, true);
         }
@@ -391,7 +391,7 @@ namespace BackEnd.Functions
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
 
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardReturnObject>(guildRankRequest, true);
         }
@@ -399,7 +399,7 @@ namespace BackEnd.Functions
         public void GetLeaderboardByScore(string uuid, double score, Backend.BackendCallback<BackendGuildLeaderboardReturnObject> callback)
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             Backend.GetRequestSender().SendRequestAsync<BackendGuildLeaderboardReturnObject>(guildRankRequest, callback, true);
         }
@@ -407,7 +407,7 @@ namespace BackEnd.Functions
         public BackendGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, double score)
         {
             var function = EndpointRegistry.GetGuildRankListByScore;
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, score });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, score });
 
             return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardReturnObject>(guildRankRequest, true);
         }
@@ -502,7 +502,7 @@ namespace BackEnd.Functions
         {
             var function = EndpointRegistry.GetGuildRankRewardList;
 
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid });
 
             Backend.GetRequestSender().SendRequestAsync<BackendGuildLeaderboardRewardReturnObject>(guildRankRequest, callback, true);
         }
@@ -511,7 +511,7 @@ namespace BackEnd.Functions
         {
             var function = EndpointRegistry.GetGuildRankRewardList;
 
-            var guildRankRequest = RequestFactory.Create(function, new object[] { uuid });
+            var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid });
 
             return Backend.GetRequestSender().SendRequest<BackendGuildLeaderboardRewardReturnObject>(guildRankRequest, true);
         }
@@ -535,13 +535,13 @@ namespace BackEnd.Functions
                 else if (gap > 100)
                     gap = 100;
 
-                var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, gap });
+                var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, gap });
 
                 return guildRankRequest;
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateError(function, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(function, 400, "BadRequestException", e.Message);
             }
         }
         public void GetMyLeaderboard(string uuid, int gap, Backend.BackendCallback<BackendGuildLeaderboardReturnObject> callback)
@@ -595,13 +595,13 @@ namespace BackEnd.Functions
                 else if (gap > 100)
                     gap = 100;
 
-                var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, guildInDate, gap });
+                var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, guildInDate, gap });
 
                 return guildRankRequest;
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateError(function, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(function, 400, "BadRequestException", e.Message);
             }
         }
         public void GetOtherGuildLeaderboardPlace(string uuid, string guildInDate, int gap, Backend.BackendCallback<BackendGuildLeaderboardReturnObject> callback)
@@ -701,12 +701,12 @@ namespace BackEnd.Functions
                 if (offset < 0)
                     offset = 0;
 
-                var guildRankRequest = RequestFactory.Create(function, new object[] { uuid, limit, offset });
+                var guildRankRequest = RequestFactory.CreateAuthorizedRequest(function, new object[] { uuid, limit, offset });
                 return guildRankRequest;
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateError(function, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(function, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -758,12 +758,12 @@ namespace BackEnd.Functions
                 metaRankValue.Add("params", new Param().Add(metaKey, metaValue));
 
                 // The body goes in the request body, and uuid goes in the path parameters.
-                var guildRankRequest = RequestFactory.CreateWithBody<SortedList>(function, new Param().Add("rankData", metaRankValue).GetValue(), new object[] { uuid });
+                var guildRankRequest = RequestFactory.CreateAuthorizedBodyRequest<SortedList>(function, new Param().Add("rankData", metaRankValue).GetValue(), new object[] { uuid });
                 return guildRankRequest;
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateError(function, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(function, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -885,12 +885,12 @@ namespace BackEnd.Functions
 
                 rankDataParam.Add("params", paramData);
 
-                var guildRankRequest = RequestFactory.CreateWithBody<SortedList>(function, new Param().Add("rankData", rankDataParam).GetValue(), new object[] { uuid });
+                var guildRankRequest = RequestFactory.CreateAuthorizedBodyRequest<SortedList>(function, new Param().Add("rankData", rankDataParam).GetValue(), new object[] { uuid });
                 return guildRankRequest;
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateError(function, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(function, 400, "BadRequestException", e.Message);
             }
         }
 

@@ -234,7 +234,7 @@ namespace BackEnd.Functions
 
                 // rankUuid is passed separately as a path argument for the endpoint rather than
                 // inside the body.
-                return RequestFactory.CreateRequest<SortedList>(apiRequest, updateData.GetValue(), new object[] { rankUuid });
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(apiRequest, updateData.GetValue(), new object[] { rankUuid });
             }
             catch (Exception e)
             {
@@ -371,7 +371,7 @@ namespace BackEnd.Functions
                 Param updateData = new Param();
                 updateData.Add("rankData", param);
 
-                return RequestFactory.CreateRequest<SortedList>(apiRequest, updateData.GetValue(), new object[] { rankUuid });
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(apiRequest, updateData.GetValue(), new object[] { rankUuid });
             }
             catch (Exception e)
             {

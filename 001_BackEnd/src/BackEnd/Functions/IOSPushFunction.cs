@@ -29,7 +29,7 @@ namespace BackEnd.Functions
                 param.Add("deviceToken", deviceToken);
                 // The "os" field carries the isDevelopment value's name, not the platform name.
                 param.Add("os", isDevelopment.ToString());
-                param.Add("packageName", Backend.AppConfig.AppIdentifier);
+                param.Add("packageName", Backend.AppConfig.PackageName);
 
                 return CreateRequestObject<SortedList>(functionName, param.GetValue(), null);
             }
@@ -45,24 +45,24 @@ namespace BackEnd.Functions
         {
             // The callback overload sends the same request as the blocking one; only delivery of
             // the result differs.
-            Backend.GetRequestManager().SendRequestAsync<BackendReturnObject>(GetRequestActiveNotification(deviceToken, isDevelopment), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(GetRequestActiveNotification(deviceToken, isDevelopment), callback, true);
         }
 
         public BackendReturnObject ActiveNotification(string deviceToken, isDevelopment isDevelopment)
         {
-            return Backend.GetRequestManager().SendRequest<BackendReturnObject>(GetRequestActiveNotification(deviceToken, isDevelopment), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(GetRequestActiveNotification(deviceToken, isDevelopment), true);
         }
 
         public void DeleteNotification(Backend.BackendCallback<BackendReturnObject> callback)
         {
             // Removal takes no parameters; the request carries no token and is an empty request
             // object.
-            Backend.GetRequestManager().SendRequestAsync<BackendReturnObject>(CreateEmptyRequestObject(EndpointRegistry.DeleteDeviceToken, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateEmptyRequestObject(EndpointRegistry.DeleteDeviceToken, null), callback, true);
         }
 
         public BackendReturnObject DeleteNotification()
         {
-            return Backend.GetRequestManager().SendRequest<BackendReturnObject>(CreateEmptyRequestObject(EndpointRegistry.DeleteDeviceToken, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateEmptyRequestObject(EndpointRegistry.DeleteDeviceToken, null), true);
         }
         
         /// <summary>
@@ -88,12 +88,12 @@ namespace BackEnd.Functions
         
         public void EnableNightPushNotification(bool isActive, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestManager().SendRequestAsync<BackendReturnObject>(GetRequestNightPushAgreementSwitch(isActive), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(GetRequestNightPushAgreementSwitch(isActive), callback, true);
         }
 
         public BackendReturnObject EnableNightPushNotification(bool isActive)
         {
-            return Backend.GetRequestManager().SendRequest<BackendReturnObject>(GetRequestNightPushAgreementSwitch(isActive), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(GetRequestNightPushAgreementSwitch(isActive), true);
         }
     }
 }

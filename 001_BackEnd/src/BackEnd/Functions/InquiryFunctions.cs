@@ -5,7 +5,7 @@ namespace BackEnd.Functions
     using System.Collections.Generic;
     using System.Text;
 
-    using BackEnd.GalvovelLitJson;
+    using LitJson;
 
     using Api;
     using ApiRequests;
@@ -222,7 +222,7 @@ namespace BackEnd.Functions
         {
             // SendRequest 함수는 동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 BackendReturnObject로 리턴됩니다.
-            return Backend.URI().SendRequest<BackendDefaultInquiryFormReturnObject>(RequestFactory.Create(EndpointRegistry.GetDefaultQuestionForm, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendDefaultInquiryFormReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetDefaultQuestionForm, null), true);
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace BackEnd.Functions
         {
             // SendRequestAsync 함수는 비동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 callback 함수를 통해 BackendReturnObject로 리턴됩니다.
-            Backend.URI().SendRequestAsync<BackendDefaultInquiryFormReturnObject>(RequestFactory.Create(EndpointRegistry.GetDefaultQuestionForm, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendDefaultInquiryFormReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetDefaultQuestionForm, null), callback, true);
         }
 
         #endregion
@@ -258,7 +258,7 @@ namespace BackEnd.Functions
         {
             // SendRequest 함수는 동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 BackendReturnObject로 리턴됩니다.
-            return Backend.URI().SendRequest<BackendInquiryCodeReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionAuthorize, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendInquiryCodeReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionAuthorize, null), true);
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace BackEnd.Functions
         {
             // SendRequestAsync 함수는 비동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 callback 함수를 통해 BackendReturnObject로 리턴됩니다.
-            Backend.URI().SendRequestAsync<BackendInquiryCodeReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionAuthorize, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendInquiryCodeReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionAuthorize, null), callback, true);
         }
 
         #endregion
@@ -297,7 +297,7 @@ namespace BackEnd.Functions
         {
             // SendRequest 함수는 동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 BackendReturnObject로 리턴됩니다.
-            return Backend.URI().SendRequest<BackendMyInquiryReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionOne, new object[] { Backend.PlayerInDate, inquiryInDate }), true);
+            return Backend.GetRequestSender().SendRequest<BackendMyInquiryReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionOne, new object[] { Backend.PlayerInDate, inquiryInDate }), true);
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace BackEnd.Functions
         {
             // SendRequestAsync 함수는 비동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 callback 함수를 통해 BackendReturnObject로 리턴됩니다.
-            Backend.URI().SendRequestAsync<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionOne, new object[] { Backend.PlayerInDate, inquiryInDate }), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionOne, new object[] { Backend.PlayerInDate, inquiryInDate }), callback, true);
         }
 
         #endregion
@@ -335,7 +335,7 @@ namespace BackEnd.Functions
         {
             // SendRequest 함수는 동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 BackendReturnObject로 리턴됩니다.
-            return Backend.URI().SendRequest<BackendMyInquiryReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionList, new object[] { Backend.PlayerInDate }), true);
+            return Backend.GetRequestSender().SendRequest<BackendMyInquiryReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionList, new object[] { Backend.PlayerInDate }), true);
         }
 
         /// <summary>
@@ -352,7 +352,7 @@ namespace BackEnd.Functions
         {
             // SendRequestAsync 함수는 비동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 callback 함수를 통해 BackendReturnObject로 리턴됩니다.
-            Backend.URI().SendRequestAsync<BackendMyInquiryReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionList, new object[] { Backend.PlayerInDate }), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendMyInquiryReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionList, new object[] { Backend.PlayerInDate }), callback, true);
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace BackEnd.Functions
         {
             // SendRequest 함수는 동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 BackendReturnObject로 리턴됩니다.
-            return Backend.URI().SendRequest<BackendMyInquiryReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionListByFirstKey, new object[] { Backend.PlayerInDate, firstKey }), true);
+            return Backend.GetRequestSender().SendRequest<BackendMyInquiryReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionListByFirstKey, new object[] { Backend.PlayerInDate, firstKey }), true);
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace BackEnd.Functions
         {
             // SendRequestAsync 함수는 비동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 callback 함수를 통해 BackendReturnObject로 리턴됩니다.
-            Backend.URI().SendRequestAsync<BackendMyInquiryReturnObject>(RequestFactory.Create(EndpointRegistry.GetQuestionListByFirstKey, new object[] { Backend.PlayerInDate, firstKey }), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendMyInquiryReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetQuestionListByFirstKey, new object[] { Backend.PlayerInDate, firstKey }), callback, true);
         }
 
         #endregion
@@ -449,13 +449,13 @@ namespace BackEnd.Functions
 
                 // The player's inDate goes into the request path arguments, while type, title and
                 // content go into the body.
-                return RequestFactory.CreateWithBody<SortedList>(request, param.GetValue(), new object[] { Backend.PlayerInDate });
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(request, param.GetValue(), new object[] { Backend.PlayerInDate });
             }
             catch (Exception e)
             {
                 // The error carries status 400 with the exception message. The caller receives it
                 // through the normal return object or callback, not as an exception.
-                return RequestFactory.CreateError(request, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(request, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -468,7 +468,7 @@ namespace BackEnd.Functions
         {
             // This returns the error built by CreateSendInquiryItem when the body could not be
             // created.
-            return Backend.URI().SendRequest<BackendReturnObject>(CreateSendInquiryItem(inquiryType, title, content), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateSendInquiryItem(inquiryType, title, content), true);
         }
 
         /// <summary>
@@ -480,7 +480,7 @@ namespace BackEnd.Functions
         {
             // SendRequestAsync 함수는 비동기방식으로 요청을 처리합니다.
             // 함수 호출의 결과는 callback 함수를 통해 BackendReturnObject로 리턴됩니다.
-            Backend.URI().SendRequestAsync<BackendReturnObject>(CreateSendInquiryItem(inquiryType, title, content), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateSendInquiryItem(inquiryType, title, content), callback, true);
         }
 
         #endregion

@@ -7,7 +7,7 @@ using LitJson;
 namespace BackEnd.Functions {
     /// <summary>
     /// Legacy currency wrapper that routes every call to Backend.NewFunctions.GameCash; charge
-    /// calls pick the store from Backend.AppConfig.CurrentPlatform at call time.
+    /// calls pick the store from Backend.AppConfig.Platform at call time.
     /// </summary>
     public class LegacyGameCash : Singleton<LegacyGameCash>
     {
@@ -56,12 +56,12 @@ namespace BackEnd.Functions {
             // ErrorCode NotSupportedPlatform and no request is sent. The message joins the
             // platform name and "is not support" with no space, so ios would read "iosis not
             // support".
-            if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.android)
+            if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.android)
                 return Backend.NewFunctions.GameCash.ChargeGameCashByGoogle(receiptJson, details);
-            else if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.ios)
+            else if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.ios)
                 return Backend.NewFunctions.GameCash.ChargeGameCashByApple(receiptJson, details);
             else
-                return new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.CurrentPlatform.ToString() + "is not support" };
+                return new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.Platform.ToString() + "is not support" };
         }
         /// <summary>
         /// TBC를 충전한다. / Charge TBC<br />
@@ -80,12 +80,12 @@ namespace BackEnd.Functions {
         {
             // Same platform split as the receipt overload, but productId and receiptToken are
             // passed on separately, and ios also gets this three-argument form.
-            if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.android)
+            if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.android)
                 return Backend.NewFunctions.GameCash.ChargeGameCashByGoogle(productId, receiptToken, details);
-            else if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.ios)
+            else if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.ios)
                 return Backend.NewFunctions.GameCash.ChargeGameCashByApple(productId, receiptToken, details);
             else
-                return new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.CurrentPlatform.ToString() + "is not support" };
+                return new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.Platform.ToString() + "is not support" };
         }
         /// <summary>
         /// TBC를 충전한다. / Charge TBC for one store
@@ -103,10 +103,10 @@ namespace BackEnd.Functions {
         {
             // One Store charging is allowed only on android; ios and every other platform get the
             // local NotSupportedPlatform result.
-            if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.android)
+            if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.android)
                 return Backend.NewFunctions.GameCash.ChargeGameCashByOneStore(isGlobal, productId, receiptToken, details);
             else
-                return new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.CurrentPlatform.ToString() + "is not support" };
+                return new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.Platform.ToString() + "is not support" };
         }
         /// <summary>
         /// TBC를 충전한다. / Charge TBC
@@ -123,7 +123,7 @@ namespace BackEnd.Functions {
         {
             // The callback form keeps the same platform order: android goes to Google, ios to
             // Apple, and anything else is answered at once.
-            if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.android)
+            if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.android)
             {
                 // The Google result is passed to the caller's callback unchanged.
                 Backend.NewFunctions.GameCash.ChargeGameCashByGoogle(receiptJson, details, (BackendReturnObject bro) =>
@@ -131,7 +131,7 @@ namespace BackEnd.Functions {
                     callback(bro);
                 });
             }
-            else if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.ios)
+            else if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.ios)
             {
                 Backend.NewFunctions.GameCash.ChargeGameCashByApple(receiptJson, details, (BackendReturnObject bro) =>
                 {
@@ -139,7 +139,7 @@ namespace BackEnd.Functions {
                 });
             }
             else
-                callback(new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.CurrentPlatform.ToString() + "is not support" });
+                callback(new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.Platform.ToString() + "is not support" });
         }
         /// <summary>
         /// TBC를 충전한다. / Charge TBC<br />
@@ -159,14 +159,14 @@ namespace BackEnd.Functions {
         {
             // Token-based callback charge; branch order and unsupported handling match the
             // synchronous token overload.
-            if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.android)
+            if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.android)
             {
                 Backend.NewFunctions.GameCash.ChargeGameCashByGoogle(productId, receiptToken, details, (BackendReturnObject bro) =>
                 {
                     callback(bro);
                 });
             }
-            else if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.ios)
+            else if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.ios)
             {
                 Backend.NewFunctions.GameCash.ChargeGameCashByApple(productId, receiptToken, details, (BackendReturnObject bro) =>
                 {
@@ -174,7 +174,7 @@ namespace BackEnd.Functions {
                 });
             }
             else
-                callback(new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.CurrentPlatform.ToString() + "is not support" });
+                callback(new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.Platform.ToString() + "is not support" });
         }
         /// <summary>
         /// TBC를 충전한다. / Charge TBC for one store
@@ -193,7 +193,7 @@ namespace BackEnd.Functions {
         {
             // Android is the only supported One Store platform; isGlobal is passed through
             // untouched to choose the store variant.
-            if (Backend.AppConfig.CurrentPlatform == Platform.PlatformKind.android)
+            if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.android)
             {
                 Backend.NewFunctions.GameCash.ChargeGameCashByOneStore(isGlobal, productId, receiptToken, details, (BackendReturnObject bro) =>
                 {
@@ -201,7 +201,7 @@ namespace BackEnd.Functions {
                 });
             }
             else
-                callback(new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.CurrentPlatform.ToString() + "is not support" });
+                callback(new BackendReturnObject { StatusCode = 400, ErrorCode = "NotSupportedPlatform", Message = Backend.AppConfig.Platform.ToString() + "is not support" });
         }
         #endregion
 

@@ -2,12 +2,12 @@ using Api;
 using ApiRequests;
 using ApiResponses;
 using BackEnd;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using BackendRequests;
-using Http;
+using HttpMethods;
 using RequestBuilders;
-using RequestConfig;
+using N6gkOD9HBRJse1KtUqi;
 using System;
 using System.Collections;
 using System.Collections.Generic ;
@@ -103,7 +103,7 @@ namespace BackEnd.Functions
                 // response, so a value set by the game wins over a later server reply.
                 updateSubscribeCount++;
             }
-            Diagnostics2.Logger.Log($"LocationProperties is Success : \nCity : {city}\nCountry : {country}\nRegion : {region}\nLanguage : {language}");
+            DebugLogging.Logger.LogMessage($"LocationProperties is Success : \nCity : {city}\nCountry : {country}\nRegion : {region}\nLanguage : {language}");
         }
         /// <summary>
         /// Guards the group of fields and updateSubscribeCount together. The volatile fields let
@@ -196,7 +196,7 @@ namespace BackEnd.Functions
                     updateSubscribeCount++;
                 }
             }
-            Diagnostics2.Logger.Log($"LocationProperties is Success : \nCity : {updatedCity}\nCountry : {updatedCountry}\nRegion : {updatedRegion}\nLanguage : {currentLanguage}");
+            DebugLogging.Logger.LogMessage($"LocationProperties is Success : \nCity : {updatedCity}\nCountry : {updatedCountry}\nRegion : {updatedRegion}\nLanguage : {currentLanguage}");
         }
 
         internal long GetLocationVersion()
@@ -233,8 +233,8 @@ namespace BackEnd.Functions
         {
             // Two steps: galrirex first returns a URL, then a signed GET to that URL carries
             // the location in its response headers.
-            var param = RequestFactory.CreateFromQuery(EndpointRegistry.GetMyLocationProperties, new SortedList(), null);
-            var bro = Backend.GetInstance().SendRequest<BackendReturnObject>(param, true);
+            var param = RequestFactory.CreatePublicRequest(EndpointRegistry.GetMyLocationProperties, new SortedList(), null);
+            var bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(param, true);
             // A success without a "url" key is treated as a failure, with the first response's
             // message.
             if (!bro.IsSuccess() || !bro.GetJson().ContainsKey("url"))
@@ -248,7 +248,7 @@ namespace BackEnd.Functions
             }
 
             string requestUrl = bro.GetJson()["url"].ToString();
-            var headerInfo = Backend.GetInstance().SendRequestWithoutBro(new SignedRequest(new ApiRequest(HttpMethod2.GET, RequestOptions.None,
+            var headerInfo = Backend.GetRequestSender().SendRequestWithoutBro(new SignedRequest(new ApiRequest(HttpMethod2.GET, RequestOptions.None,
                     requestUrl, "Backend.NewFunctions.Utils.LoadLocalProperties"), null), true);
 
             try
@@ -298,8 +298,8 @@ namespace BackEnd.Functions
             // pending can be detected in ApplyLocationResponse.
             var subscribeVersion = GetLocationVersion();
 
-            var param = RequestFactory.CreateFromQuery(EndpointRegistry.GetMyLocationProperties, new SortedList(), null);
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(param, (locationBro) =>
+            var param = RequestFactory.CreatePublicRequest(EndpointRegistry.GetMyLocationProperties, new SortedList(), null);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(param, (locationBro) =>
             {
                 if (!locationBro.IsSuccess() || !locationBro.GetJson().ContainsKey("url"))
                 {
@@ -308,7 +308,7 @@ namespace BackEnd.Functions
                 }
 
                 string requestUrl = locationBro.GetJson()["url"].ToString();
-                Backend.GetInstance().SendRequestWithoutBroAsync(new SignedRequest(new ApiRequest(HttpMethod2.GET, RequestOptions.None,
+                Backend.GetRequestSender().SendRequestWithoutBroAsync(new SignedRequest(new ApiRequest(HttpMethod2.GET, RequestOptions.None,
                         requestUrl, "Backend.NewFunctions.Utils.LoadLocalProperties"), null), true, (returnObject) =>
                         {
                             try

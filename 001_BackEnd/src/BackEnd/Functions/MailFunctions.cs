@@ -1,7 +1,7 @@
 using Api;
 using ApiRequests;
 using BackEnd;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using BackendRequests;
 using RequestBuilders;
@@ -25,7 +25,7 @@ namespace BackEnd.Functions
         /// <returns></returns>
         public BackendMailReturnObject GetMailList(MailType mailType, int limit)
         {
-            return Backend.GetInstance().SendRequest<BackendMailReturnObject>(GetMailUri(mailType, limit), true);
+            return Backend.GetRequestSender().SendRequest<BackendMailReturnObject>(GetMailUri(mailType, limit), true);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">callback 함수입니다</param>
         public void GetMailList(MailType mailType, int limit, Backend.BackendCallback<BackendMailReturnObject> backendCallback)
         {
-            Backend.GetInstance().SendRequestAsync(GetMailUri(mailType, limit), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(GetMailUri(mailType, limit), backendCallback, true);
         }
 
         /// <summary>
@@ -85,17 +85,17 @@ namespace BackEnd.Functions
                 }
                 if (mailType == MailType.Coupon)
                 {
-                    return RequestFactory.CreateFromArgs(transaction, new object[] { limit });
+                    return RequestFactory.CreateAuthorizedRequest(transaction, new object[] { limit });
                 }
 
                 // The type is sent as its lowercased enum name, for example Admin becomes "admin".
-                return RequestFactory.CreateFromArgs(transaction, new object[] { mailType.ToString().ToLower(), limit });
+                return RequestFactory.CreateAuthorizedRequest(transaction, new object[] { mailType.ToString().ToLower(), limit });
             }
             catch (Exception e)
             {
                 // Failures while building the request become a local 400 request instead of an
                 // exception thrown to the caller.
-                return RequestFactory.CreateLocalError(transaction, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(transaction, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -115,15 +115,15 @@ namespace BackEnd.Functions
             {
                 if (mailType == MailType.Coupon)
                 {
-                    return RequestFactory.CreateFromArgs(transaction, null);
+                    return RequestFactory.CreateAuthorizedRequest(transaction, null);
                 }
                 Param param = new Param();
                 param.Add("postType", mailType.ToString().ToLower());
-                return RequestFactory.CreateFromBody<SortedList>(transaction, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(transaction, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateLocalError(transaction, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(transaction, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -136,7 +136,7 @@ namespace BackEnd.Functions
         /// <returns></returns>
         public BackendMailContentListListReturnObject ReadAllMail(MailType mailType)
         {
-            return Backend.GetInstance().SendRequest<BackendMailContentListListReturnObject>(GetReadAllMailUri(mailType), true);
+            return Backend.GetRequestSender().SendRequest<BackendMailContentListListReturnObject>(GetReadAllMailUri(mailType), true);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">callback 함수입니다</param>
         public void ReadAllMail(MailType mailType, Backend.BackendCallback<BackendMailContentListListReturnObject> backendCallback)
         {
-            Backend.GetInstance().SendRequestAsync(GetReadAllMailUri(mailType), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(GetReadAllMailUri(mailType), backendCallback, true);
         }
 
         SignedRequest GetReadMailUri(MailType mailType, string mailInDate)
@@ -162,18 +162,18 @@ namespace BackEnd.Functions
                 if (mailType == MailType.Coupon)
                 {
                     // For coupons the inDate is passed as a path or argument value, unchecked.
-                    return RequestFactory.CreateFromArgs(transaction, new object[] { mailInDate });
+                    return RequestFactory.CreateAuthorizedRequest(transaction, new object[] { mailInDate });
                 }
                 Param param = new Param();
                 // An empty or null inDate is sent as "-" rather than as an empty value.
                 param.Add("postInDate", !string.IsNullOrEmpty(mailInDate) ? mailInDate : "-");
                 param.Add("postType", mailType.ToString().ToLower());
 
-                return RequestFactory.CreateFromBody<SortedList>(transaction, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(transaction, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateLocalError(transaction, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(transaction, 400, "BadRequestException", e.Message);
             }
 
         }
@@ -188,7 +188,7 @@ namespace BackEnd.Functions
         /// <returns></returns>
         public BackendMailContentListReturnObject ReadMail(MailType mailType, string mailInDate)
         {
-            return Backend.GetInstance().SendRequest<BackendMailContentListReturnObject>(GetReadMailUri(mailType, mailInDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendMailContentListReturnObject>(GetReadMailUri(mailType, mailInDate), true);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">callback 함수입니다</param>
         public void ReadMail(MailType mailType, string mailInDate, Backend.BackendCallback<BackendMailContentListReturnObject> backendCallback)
         {
-            Backend.GetInstance().SendRequestAsync(GetReadMailUri(mailType, mailInDate), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(GetReadMailUri(mailType, mailInDate), backendCallback, true);
         }
 
         /// <summary>
@@ -389,7 +389,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.LogError("GetReturnValueByMailItemList : " + e.Message);
+                    DebugLogging.Logger.LogErrorMessage("GetReturnValueByMailItemList : " + e.Message);
                 }
                 return returnValueByMailItemList;
             }
@@ -440,7 +440,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.LogError("GetReturnValueByMailContentItemListList : " + e.Message);
+                    DebugLogging.Logger.LogErrorMessage("GetReturnValueByMailContentItemListList : " + e.Message);
                 }
 
                 return mailContentItemList;
@@ -482,7 +482,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.LogError("GetReturnValueByMailContentItemList : " + e.Message);
+                    DebugLogging.Logger.LogErrorMessage("GetReturnValueByMailContentItemList : " + e.Message);
                 }
 
                 return mailContentItemList;

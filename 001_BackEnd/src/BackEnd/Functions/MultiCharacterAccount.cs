@@ -1,4 +1,4 @@
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using System;
 using System.Collections;
@@ -37,7 +37,7 @@ namespace BackEnd.Functions
         public BackendReturnObject ConfirmCustomPassword(string customGamerPassword)
         {
             BackendRequest request = MultiCharacterAccount_ConfirmCustomPasswordParam(customGamerPassword);
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(request, true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(request, true);
         }
 
         ///<summary>
@@ -51,7 +51,7 @@ namespace BackEnd.Functions
         public void ConfirmCustomPassword(string customGamerPassword, Backend.BackendCallback backendCallback)
         {
             BackendRequest request = MultiCharacterAccount_ConfirmCustomPasswordParam(customGamerPassword);
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
             {
                 // The result is passed to the caller's callback unchanged.
                 backendCallback(afterCallback);
@@ -68,7 +68,7 @@ namespace BackEnd.Functions
                 // builders send a different literal.
                 param.Add("gamerType", "account");
                 // This request is created without authorization, so it can be made before login.
-                return BackendRequestFactory.CreateRequest(Endpoints.MultiCharacterFindAccountId, param.GetValue());
+                return RequestFactory.CreateAuthorizedBodyRequest(Endpoints.MultiCharacterFindAccountId, param.GetValue());
             }
             catch (Exception e)
             {
@@ -84,7 +84,7 @@ namespace BackEnd.Functions
         public BackendReturnObject FindAccountId(string emailAddress)
         {
             BackendRequest request = MultiCharacterAccount_FindAccountIdParam(emailAddress);
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(request, true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(request, true);
         }
 
         ///<summary>
@@ -96,7 +96,7 @@ namespace BackEnd.Functions
         public void FindAccountId(string emailAddress, Backend.BackendCallback backendCallback)
         {
             BackendRequest request = MultiCharacterAccount_FindAccountIdParam(emailAddress);
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
             {
                 backendCallback(afterCallback);
             }, true);
@@ -111,7 +111,7 @@ namespace BackEnd.Functions
                 param.Add("email", emailAddress);
                 // This request is created without authorization, because a user who is resetting a
                 // password is not logged in.
-                return BackendRequestFactory.CreateRequest(Endpoints.MultiCharacterResetPassword, param.GetValue());
+                return RequestFactory.CreateAuthorizedBodyRequest(Endpoints.MultiCharacterResetPassword, param.GetValue());
             }
             catch (Exception e)
             {
@@ -128,7 +128,7 @@ namespace BackEnd.Functions
         public BackendReturnObject ResetPassword(string customGamerId, string emailAddress)
         {
             BackendRequest request = MultiCharacterAccount_ResetPasswordParam(customGamerId, emailAddress);
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(request, true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(request, true);
         }
 
         ///<summary>
@@ -141,7 +141,7 @@ namespace BackEnd.Functions
         public void ResetPassword(string customGamerId, string emailAddress, Backend.BackendCallback backendCallback)
         {
             BackendRequest request = MultiCharacterAccount_ResetPasswordParam(customGamerId, emailAddress);
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
             {
                 backendCallback(afterCallback);
             }, true);
@@ -170,7 +170,7 @@ namespace BackEnd.Functions
         public BackendReturnObject UpdateCustomEmail(string emailAddress)
         {
             BackendRequest request = MultiCharacterAccount_UpdateCustomEmailParam(emailAddress);
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(request, true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(request, true);
         }
 
         ///<summary>
@@ -182,7 +182,7 @@ namespace BackEnd.Functions
         public void UpdateCustomEmail(string emailAddress, Backend.BackendCallback backendCallback)
         {
             BackendRequest request = MultiCharacterAccount_UpdateCustomEmailParam(emailAddress);
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
             {
                 backendCallback(afterCallback);
             }, true);
@@ -215,7 +215,7 @@ namespace BackEnd.Functions
         public BackendReturnObject UpdatePassword(string oldPassword, string newPassword)
         {
             BackendRequest request = MultiCharacterAccount_UpdatePasswordParam(oldPassword, newPassword);
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(request, true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(request, true);
         }
 
         ///<summary>
@@ -228,7 +228,7 @@ namespace BackEnd.Functions
         public void UpdatePassword(string oldPassword, string newPassword, Backend.BackendCallback backendCallback)
         {
             BackendRequest request = MultiCharacterAccount_UpdatePasswordParam(oldPassword, newPassword);
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(request, (afterCallback) =>
             {
                 backendCallback(afterCallback);
             }, true);
@@ -312,8 +312,8 @@ namespace BackEnd.Functions
             param.Add("grant_type", "refresh_token");//[required]
             // Auto-login sends whatever tokens are currently held in SessionTokens. After
             // DeleteToken these are empty strings.
-            param.Add("accessToken", SessionTokens.GetAccessToken());//[required]
-            param.Add("refreshToken", SessionTokens.GetRefreshToken());//[required]
+            param.Add("accessToken", TokenStore.accessToken);//[required]
+            param.Add("refreshToken", TokenStore.refreshToken);//[required]
             // Location properties are included only when they have been loaded.
             if (Backend.LocationProperties.IsLoadLocation)
             {
@@ -379,8 +379,8 @@ namespace BackEnd.Functions
             // account type.
             param.Add("federation_access_token", accessToken);
             param.Add("grant_type", "change_type");
-            param.Add("accessToken", SessionTokens.GetAccessToken());
-            param.Add("refreshToken", SessionTokens.GetRefreshToken());
+            param.Add("accessToken", TokenStore.accessToken);
+            param.Add("refreshToken", TokenStore.refreshToken);
             if (Backend.LocationProperties.IsLoadLocation)
             {
                 param.Add("locationProperties", Backend.LocationProperties.GetLocationProperties());
@@ -484,7 +484,7 @@ namespace BackEnd.Functions
                 parameter.Add("publicKey", Singleton<KeyManager>.GetInstance.GetPublicKey());
                 // Token requests go through CreateTokenRequest rather than
                 // CreateAuthorizedRequest, so they do not depend on an existing session.
-                return BackendRequestFactory.CreateTokenRequest(Endpoints.MultiCharacterGetToken, parameter.GetValue(), null);
+                return RequestFactory.CreateChallengeRequest(Endpoints.MultiCharacterGetToken, parameter.GetValue(), null);
             }
             catch (Exception e)
             {
@@ -499,7 +499,7 @@ namespace BackEnd.Functions
         /// </summary>
         private BackendReturnObject GetResponse(Param parameter)
         {
-            var returnObject = Backend.GetInstance().SendRequest<BackendReturnObject>(SendRequestGetTokenParam(parameter), true);
+            var returnObject = Backend.GetRequestSender().SendRequest<BackendReturnObject>(SendRequestGetTokenParam(parameter), true);
             // Only a successful response reaches token saving. A failure is returned as it is and
             // keeps the previous session.
             if (!returnObject.IsSuccess())
@@ -516,7 +516,7 @@ namespace BackEnd.Functions
         {
             // The raw response first goes through GetTokenAndBackendCallback, so the callback
             // never sees a success before the tokens are stored.
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(SendRequestGetTokenParam(parameter), returnObject =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(SendRequestGetTokenParam(parameter), returnObject =>
             {
                 GetTokenAndBackendCallback(returnObject, afterSaveToken =>
                 {
@@ -604,19 +604,19 @@ namespace BackEnd.Functions
             // then skipped.
             try
             {
-                Singleton<LocalStorage>.GetInstance.Remove("account_access_token");
-                Singleton<LocalStorage>.GetInstance.Remove("account_refresh_token");
-                Singleton<LocalStorage>.GetInstance.Remove("access_token");
-                Singleton<LocalStorage>.GetInstance.Remove("refresh_token");
+                Singleton<LocalDataStore>.GetInstance.Remove("account_access_token");
+                Singleton<LocalDataStore>.GetInstance.Remove("account_refresh_token");
+                Singleton<LocalDataStore>.GetInstance.Remove("access_token");
+                Singleton<LocalDataStore>.GetInstance.Remove("refresh_token");
                 // Save persists the removals. Without it, the tokens could reappear the next time
                 // storage is loaded.
-                Singleton<LocalStorage>.GetInstance.Save();
+                Singleton<LocalDataStore>.GetInstance.Save();
                 // Both the setters and the fields are cleared, so later requests and auto-login
                 // send empty tokens.
-                SessionTokens.SetAccessToken(string.Empty);
-                SessionTokens.SetRefreshToken(string.Empty);
-                SessionTokens.accessToken = string.Empty;
-                SessionTokens.refreshToken = string.Empty;
+                TokenStore.accessToken = string.Empty;
+                TokenStore.refreshToken = string.Empty;
+                TokenStore.accessToken = string.Empty;
+                TokenStore.refreshToken = string.Empty;
             }
             catch
             {
@@ -697,8 +697,8 @@ namespace BackEnd.Functions
             try
             {
                 Param param = new Param();
-                param.Add("accessToken", SessionTokens.GetAccessToken());
-                param.Add("refreshToken", SessionTokens.GetRefreshToken());
+                param.Add("accessToken", TokenStore.accessToken);
+                param.Add("refreshToken", TokenStore.refreshToken);
                 // Logout is sent as an authorized request that also carries the current token pair
                 // in its body.
                 return BackendRequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterLogoutAccount, param.GetValue(), null);
@@ -714,7 +714,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject LogoutAccount()
         {
-            var result = Backend.GetInstance().SendRequest<BackendReturnObject>(MultiCharacterAccount_LogoutAccountParam(), true);
+            var result = Backend.GetRequestSender().SendRequest<BackendReturnObject>(MultiCharacterAccount_LogoutAccountParam(), true);
             // Tokens are cleared only when the server accepts the logout. After a failed logout
             // the local session stays usable.
             if (result.IsSuccess())
@@ -733,7 +733,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">비동기 호출 후 수행될 콜백 메서드</param>
         public void LogoutAccount(Backend.BackendCallback backendCallback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(MultiCharacterAccount_LogoutAccountParam(), (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(MultiCharacterAccount_LogoutAccountParam(), (afterCallback) =>
             {
                 // DeleteToken runs before the caller's callback, so the callback already sees the
                 // tokens cleared.
@@ -775,8 +775,8 @@ namespace BackEnd.Functions
                 // decode
                 SecretKeyStore.SetSecretKey(Singleton<SecretKeyDecoder>.GetInstance.Decode(decryptionKey));
 
-                SessionTokens.SetAccessToken(bodyData["accessToken"].ToString());
-                SessionTokens.SetRefreshToken(bodyData["refreshToken"].ToString());
+                TokenStore.accessToken = bodyData["accessToken"].ToString();
+                TokenStore.refreshToken = bodyData["refreshToken"].ToString();
 
                 // New tokens were just installed, so the error handler is marked uninitialized and
                 // set up again for this session.
@@ -796,11 +796,11 @@ namespace BackEnd.Functions
                 }
 
                 // account 유저와 연동만 한 경우에는 자동로그인 하기 위해 저장
-                Singleton<LocalStorage>.GetInstance.Set("account_access_token", SessionTokens.GetAccessToken());
-                Singleton<LocalStorage>.GetInstance.Set("account_refresh_token", SessionTokens.GetRefreshToken());
+                Singleton<LocalDataStore>.GetInstance.SetValue("account_access_token", TokenStore.accessToken);
+                Singleton<LocalDataStore>.GetInstance.SetValue("account_refresh_token", TokenStore.refreshToken);
 
                 // device에 token 저장
-                Singleton<LocalStorage>.GetInstance.Save();
+                Singleton<LocalDataStore>.GetInstance.Save();
             }
             catch (Exception e)
             {
@@ -841,7 +841,7 @@ namespace BackEnd.Functions
             BackendReturnObject result = null;
             // SaveToken does the decryption and the storage write through SendTask. The caller's
             // callback runs only in the second action, after result has been assigned.
-            Backend.GetInstance().SendTask(() =>
+            Backend.GetRequestSender().SendTask(() =>
             {
                 result = SaveToken(bro);
             }, () =>
@@ -858,8 +858,8 @@ namespace BackEnd.Functions
                 // hours is the delay before deletion. The public overloads document a maximum of
                 // 168, but no range is checked here.
                 param.Add("hours", expirationHours);
-                param.Add("accessToken", SessionTokens.GetAccessToken());
-                param.Add("refreshToken", SessionTokens.GetRefreshToken());
+                param.Add("accessToken", TokenStore.accessToken);
+                param.Add("refreshToken", TokenStore.refreshToken);
                 return BackendRequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterWithdrawAccount, param.GetValue(), null);
             }
             catch (Exception e)
@@ -874,7 +874,7 @@ namespace BackEnd.Functions
         /// <param name="expirationHours">지정한 시간 이후 회원 삭제를 진행합니다. 최대 168시간까지 가능합니다.</param>
         public BackendReturnObject WithdrawAccount(int expirationHours)
         {
-            var result = Backend.GetInstance().SendRequest<BackendReturnObject>(MultiCharacterAccount_WithdrawAccountParam(expirationHours), true);
+            var result = Backend.GetRequestSender().SendRequest<BackendReturnObject>(MultiCharacterAccount_WithdrawAccountParam(expirationHours), true);
             // Tokens are removed from the device only after the server confirms the withdrawal.
             if (result.IsSuccess())
             {
@@ -902,7 +902,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">비동기 호출 후 수행될 콜백 메서드</param>
         public void WithdrawAccount(int expirationHours, Backend.BackendCallback backendCallback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(MultiCharacterAccount_WithdrawAccountParam(expirationHours), (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(MultiCharacterAccount_WithdrawAccountParam(expirationHours), (afterCallback) =>
             {
                 // Tokens are cleared before the callback runs, matching the synchronous overload.
                 if (afterCallback.IsSuccess())

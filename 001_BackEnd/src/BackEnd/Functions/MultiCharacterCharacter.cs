@@ -3,10 +3,11 @@ using System.Collections;
 using Api;
 using Authentication;
 using BackendRequests;
-using BackEnd.GalvovelLitJson;
+using RequestUtilities;
+using LitJson;
 using BackEnd.Utils;
 using Encryption;
-using Networking;
+using HttpMethods;
 using qWvQ2vCodWBEfHaqBwR;
 using RsaKeys;
 using static RequestBuilders.RequestFactory;
@@ -35,7 +36,7 @@ namespace BackEnd.Functions
                 // have been loaded, unlike selection where they are optional.
                 if (!Backend.LocationProperties.IsLoadLocation)
                 {
-                    return GetErrorRequestObject(functionName, 400,
+                    return CreateErrorRequest(functionName, 400,
                         "ValidationException",
                         "locationProperties is required for CreateCharacter. Load it first via Backend.LocationProperties.UpdateLocationProperties() or CustomizeLocationProperties().");
                 }
@@ -47,26 +48,26 @@ namespace BackEnd.Functions
                 // Common device fields go in before locationProperties; the order only matters if
                 // the server depends on it.
                 AddCommonParams(paramDictionary);
-                paramDictionary.Add("locationProperties", Backend.LocationProperties.GetRequestValue());
+                paramDictionary.Add("locationProperties", Backend.LocationProperties.CreateLocationParam());
 
                 // A session request, like character selection, while delete and list use plain
                 // requests.
-                return CreateSessionRequestObject(functionName, paramDictionary.GetValue(), null);
+                return CreateAttachedTokenBodyRequest(functionName, paramDictionary.GetValue(), null);
             }
             catch (Exception exception)
             {
-                return GetErrorRequestObject(functionName, 400,
+                return CreateErrorRequest(functionName, 400,
                     "BadRequestException", exception.Message);
             }
         }
         public BackendReturnObject CreateCharacter(string nickname)
         {
             return ProcessCharacterResponse(
-                Backend.GetRequestManager().SendRequest<BackendReturnObject>(CreateRequestCreatCharacter(nickname), true));
+                Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateRequestCreatCharacter(nickname), true));
         }
         public void CreateCharacter(string nickname, Backend.BackendCallback backendCallback)
         {
-            Backend.GetRequestManager().SendRequestAsync<BackendReturnObject>(CreateRequestCreatCharacter(nickname),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateRequestCreatCharacter(nickname),
                 (afterCallback) => { backendCallback(ProcessCharacterResponse(afterCallback)); }, true);
         }
         private SignedRequest CreateRequestDeleteCharacter(string uuid, string inDate)
@@ -79,13 +80,13 @@ namespace BackEnd.Functions
                 // naming the missing field.
                 if (string.IsNullOrEmpty(uuid))
                 {
-                    return GetErrorRequestObject(functionName, 400,
+                    return CreateErrorRequest(functionName, 400,
                         "ValidationException",
                         "uuid is null or empty");
                 }
                 if (string.IsNullOrEmpty(inDate))
                 {
-                    return GetErrorRequestObject(functionName, 400,
+                    return CreateErrorRequest(functionName, 400,
                         "ValidationException",
                         "inDate is null or empty");
                 }
@@ -94,21 +95,21 @@ namespace BackEnd.Functions
                 AddCommonParams(paramDictionary);
 
                 // uuid and inDate are passed as arguments to the endpoint rather than in the body.
-                return CreateRequestObjectWithArgs<SortedList>(functionName, paramDictionary.GetValue(), new object[] { uuid, inDate });
+                return CreateAuthorizedBodyRequest<SortedList>(functionName, paramDictionary.GetValue(), new object[] { uuid, inDate });
             }
             catch (Exception exception)
             {
-                return GetErrorRequestObject(functionName, 400,
+                return CreateErrorRequest(functionName, 400,
                     "BadRequestException", exception.Message);
             }
         }
         public BackendReturnObject DeleteCharacter(string uuid, string inDate)
         {
-            return ProcessCharacterResponse(Backend.GetRequestManager().SendRequest<BackendReturnObject>(CreateRequestDeleteCharacter(uuid, inDate), true));
+            return ProcessCharacterResponse(Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateRequestDeleteCharacter(uuid, inDate), true));
         }
         public void DeleteCharacter(string uuid, string inDate, Backend.BackendCallback backendCallback)
         {
-            Backend.GetRequestManager().SendRequestAsync<BackendReturnObject>(CreateRequestDeleteCharacter(uuid, inDate),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateRequestDeleteCharacter(uuid, inDate),
                 (afterCallback) => { backendCallback(ProcessCharacterResponse(afterCallback)); }, true);
         }
         private SignedRequest CreateRequestCharacterList(string tableName)
@@ -121,30 +122,30 @@ namespace BackEnd.Functions
                 // the single-character endpoint with the name as its argument.
                 if (string.IsNullOrEmpty(tableName))
                 {
-                    return GetRequestObject(functionName, null);
+                    return CreateAuthorizedRequest(functionName, null);
                 }
                 else
                 {
                     functionName = EndpointRegistry.GetCharacter;
-                    return GetRequestObject(functionName, new object[] { tableName });
+                    return CreateAuthorizedRequest(functionName, new object[] { tableName });
                 }
             }
             catch (Exception exception)
             {
                 // functionName may already be GetCharacter here if the failure came after the
                 // switch.
-                return GetErrorRequestObject(functionName, 400,
+                return CreateErrorRequest(functionName, 400,
                     "BadRequestException", exception.Message);
             }
         }
         public BackendReturnObject GetCharacterList(string tableName)
         {
             return ProcessCharacterResponse(
-                Backend.GetRequestManager().SendRequest<BackendReturnObject>(CreateRequestCharacterList(tableName), true));
+                Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateRequestCharacterList(tableName), true));
         }
         public void GetCharacterList(string tableName, Backend.BackendCallback backendCallback)
         {
-            Backend.GetRequestManager().SendRequestAsync<BackendReturnObject>(CreateRequestCharacterList(tableName),
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateRequestCharacterList(tableName),
                 (afterCallback) => { backendCallback(ProcessCharacterResponse(afterCallback)); }, true);
         }
         /// <summary>
@@ -164,16 +165,16 @@ namespace BackEnd.Functions
         /// </summary>
         private void AddCommonParams(Param param)
         {
-            if(Backend.AppConfig.IsArcadeProject())
+            if(Backend.AppConfig.IsValidAppId())
             {
-                param.Add("app_id", Backend.AppConfig.AppIdentifier);
+                param.Add("app_id", Backend.AppConfig.PackageName);
             }
 
-            param.Add("os", Backend.AppConfig.PlatformType.ToString());
+            param.Add("os", Backend.AppConfig.Platform.ToString());
             param.Add("os_version", Backend.AppConfig.OsVersion);
-            if (Backend.AppConfig.PlatformType.Equals(Platform.PlatformKind.android))
+            if (Backend.AppConfig.Platform.Equals(PlatformKinds.PlatformKind.android))
             {
-                param.Add("google_hash", Backend.AppConfig.GoogleHash);
+                param.Add("google_hash", Backend.AppConfig.HashString);
             }
             param.Add("device", Backend.AppConfig.DeviceModel);
             param.Add("publicKey", Singleton<RsaCipher>.GetInstance.ExportPublicKeyPem());
@@ -184,7 +185,7 @@ namespace BackEnd.Functions
         /// </summary>
         private BackendReturnObject HandleMultiCharacterLoginResponse(BackendReturnObject response)
         {
-            var socketInfo = response.Clone() as BackendReturnObject;
+            var socketInfo = response.CloneJsonString() as BackendReturnObject;
 
             try
             {
@@ -208,14 +209,14 @@ namespace BackEnd.Functions
                 TokenStore.refreshToken = jsonData["refreshToken"].ToString();
 
                 // Cleared on every character login.
-                Backend.ErrorHandler.UseEnforceMaintenance = false;
+                Backend.ErrorHandler.IsBlocked = false;
 
                 //자동로그인 셋팅
-                Singleton<PreferenceStore>.GetInstance.SetValue("access_token", TokenStore.accessToken);
+                Singleton<LocalDataStore>.GetInstance.SetValue("access_token", TokenStore.accessToken);
                 // Tokens are saved before the player details, so if a later step throws, the new
                 // tokens are stored and the details stay unchanged.
-                Singleton<PreferenceStore>.GetInstance.SetValue("refresh_token", TokenStore.refreshToken);
-                Singleton<PreferenceStore>.GetInstance.Save();
+                Singleton<LocalDataStore>.GetInstance.SetValue("refresh_token", TokenStore.refreshToken);
+                Singleton<LocalDataStore>.GetInstance.Save();
 
                 //InDate 저장
                 if (jsonData.ContainsKey("inDate"))
@@ -261,9 +262,9 @@ namespace BackEnd.Functions
                     currentUuid = string.Empty;
                 }
                 //자동로그인 셋팅
-                Singleton<PreferenceStore>.GetInstance.SetValue("character_uuid", currentUuid);
-                Singleton<PreferenceStore>.GetInstance.SetValue("character_in_date", Backend.PlayerInDate);
-                Singleton<PreferenceStore>.GetInstance.Save();
+                Singleton<LocalDataStore>.GetInstance.SetValue("character_uuid", currentUuid);
+                Singleton<LocalDataStore>.GetInstance.SetValue("character_in_date", Backend.PlayerInDate);
+                Singleton<LocalDataStore>.GetInstance.Save();
 
                 //로그인 상태 변수
                 Backend.IsLogin = true;
@@ -314,7 +315,7 @@ namespace BackEnd.Functions
             else
             {
                 BackendReturnObject socketInfo = null;
-                Backend.GetRequestManager().SendTask(() =>
+                Backend.GetRequestSender().SendTask(() =>
                 {
                     socketInfo = HandleMultiCharacterLoginResponse(response);
                 }, () =>
@@ -331,13 +332,13 @@ namespace BackEnd.Functions
             {
                 if (string.IsNullOrEmpty(uuid))
                 {
-                    return GetErrorRequestObject(functionName, 400,
+                    return CreateErrorRequest(functionName, 400,
                         "ValidationException",
                         "uuid is null or empty");
                 }
                 if (string.IsNullOrEmpty(inDate))
                 {
-                    return GetErrorRequestObject(functionName, 400,
+                    return CreateErrorRequest(functionName, 400,
                         "ValidationException",
                         "inDate is null or empty");
                 }
@@ -348,14 +349,14 @@ namespace BackEnd.Functions
                 // require them.
                 if (Backend.LocationProperties.IsLoadLocation)
                 {
-                    paramDictionary.Add("locationProperties", Backend.LocationProperties.GetRequestValue());
+                    paramDictionary.Add("locationProperties", Backend.LocationProperties.CreateLocationParam());
                 }
 
-                return CreateSessionRequestObject(functionName, paramDictionary.GetValue(), new object[] { uuid, inDate });
+                return CreateAttachedTokenBodyRequest(functionName, paramDictionary.GetValue(), new object[] { uuid, inDate });
             }
             catch (Exception exception)
             {
-                return GetErrorRequestObject(functionName, 400,
+                return CreateErrorRequest(functionName, 400,
                     "BadRequestException", exception.Message);
             }
         }
@@ -365,14 +366,14 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject SelectCharacter(string uuid, string inDate)
         {
-            var taskResult = Backend.GetRequestManager().SendRequest<BackendReturnObject>(CreateRequestSelectCharacter(uuid, inDate), true);
+            var taskResult = Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateRequestSelectCharacter(uuid, inDate), true);
 
             return ProcessCharacterResponse(NormalizeMultiCharacterLoginResponse(taskResult));
         }
 
         public void SelectCharacter(string uuid, string inDate, Backend.BackendCallback backendCallback)
         {
-            Backend.GetRequestManager().SendRequestAsync<BackendReturnObject>(CreateRequestSelectCharacter(uuid, inDate), (afterCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateRequestSelectCharacter(uuid, inDate), (afterCallback) =>
             {
                 ConnectSocketAfterTokenSave(afterCallback, (afterSaveToken) =>
                 {

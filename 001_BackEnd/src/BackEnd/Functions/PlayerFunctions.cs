@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using UnityEngine;
 using Api;
 using ApiRequests;
@@ -10,12 +10,12 @@ using ApiResponses;
 using Authentication;
 using BackendRequests;
 using Encryption;
-using Platform;
+using PlatformKinds;
 using RequestBuilders;
 using RsaKeys;
-using Security;
+using RequestUtilities;
 using qWvQ2vCodWBEfHaqBwR;
-using Logger = Diagnostics2.Logger;
+using Logger = DebugLogging.Logger;
 
 namespace BackEnd.Functions
 {
@@ -52,15 +52,15 @@ namespace BackEnd.Functions
                 Param param = new Param();
                 if (Backend.AppConfig.IsValidAppId())
                 {
-                    param.Add("app_id", Backend.AppConfig.appId);
+                    param.Add("app_id", Backend.AppConfig.PackageName);
                 }
-                param.Add("os", Backend.AppConfig.device.ToString());
-                param.Add("os_version", Backend.AppConfig.deviceOS);
-                if (Backend.AppConfig.device.Equals(PlatformKind.android))
+                param.Add("os", Backend.AppConfig.Platform.ToString());
+                param.Add("os_version", Backend.AppConfig.OsVersion);
+                if (Backend.AppConfig.Platform.Equals(PlatformKind.android))
                 {
-                    param.Add("google_hash", Backend.AppConfig.googleHash);
+                    param.Add("google_hash", Backend.AppConfig.HashString);
                 }
-                param.Add("device", Backend.AppConfig.deviceModel);
+                param.Add("device", Backend.AppConfig.DeviceModel);
                 param.Add("publicKey", Utils.Singleton<RsaCipher>.GetInstance.ExportPublicKeyPem());
                 param.Add("type", "tokenLogin");
                 param.Add("grant_type", "refresh_token");
@@ -82,15 +82,15 @@ namespace BackEnd.Functions
 
                 if (Backend.LocationProperties.IsLoadLocation)
                 {
-                    param.Add("locationProperties", Backend.LocationProperties.AddLocationPropertiesInfo());
+                    param.Add("locationProperties", Backend.LocationProperties.CreateLocationParam());
                 }
 
-                SignedRequest packet = RequestFactory.MakeLoginRequest(protocol, param.GetValue(), null);
+                SignedRequest packet = RequestFactory.CreatePublicRequest(protocol, param.GetValue(), null);
                 return packet;
             }            
             catch (Exception e)
             {
-                return RequestFactory.MakeErrorPacket(protocol, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(protocol, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -102,11 +102,11 @@ namespace BackEnd.Functions
         {
             bool hasRefreshToken = !string.IsNullOrEmpty(TokenStore.GetSessionState());
 
-            string characterUUID = Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("character_uuid");
-            string characterInDate = Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("character_in_date");
+            string characterUUID = Utils.Singleton<LocalDataStore>.GetInstance.GetValue("character_uuid");
+            string characterInDate = Utils.Singleton<LocalDataStore>.GetInstance.GetValue("character_in_date");
 
             SignedRequest packet = _MakeLoginPacket(LoginApiType.SignIn, false, false);
-            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true));
+            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true));
             Logger.PollCallEvent(packet.ClientId, bro, packet.hasExceptionEntry);
 
             if (!bro.IsSuccess() || !hasRefreshToken)
@@ -124,12 +124,12 @@ namespace BackEnd.Functions
         {
             bool hasRefreshToken = !string.IsNullOrEmpty(TokenStore.GetSessionState());
 
-            string characterUUID = Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("character_uuid");
-            string characterInDate = Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("character_in_date");
+            string characterUUID = Utils.Singleton<LocalDataStore>.GetInstance.GetValue("character_uuid");
+            string characterInDate = Utils.Singleton<LocalDataStore>.GetInstance.GetValue("character_in_date");
 
             SignedRequest packet = _MakeLoginPacket(LoginApiType.SignIn, false, false);
 
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, (callback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, (callback) =>
             {
                 _TokenLoginCallback(callback, saved =>
                 {
@@ -163,18 +163,18 @@ namespace BackEnd.Functions
                 param.Add("duplication", false.ToString().ToLower());
                 param.Add("nickname", nickname);
 
-                SignedRequest packet = RequestFactory.Make<SortedList>(EndpointRegistry.UpdateNickname, param.GetValue(), null);
+                SignedRequest packet = RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateNickname, param.GetValue(), null);
                 return packet;
             }
             catch (Exception e)
             {
-                SignedRequest packet = RequestFactory.MakeErrorPacket(EndpointRegistry.UpdateNickname, 400, "BadRequestException", e.Message);
+                SignedRequest packet = RequestFactory.CreateErrorRequest(EndpointRegistry.UpdateNickname, 400, "BadRequestException", e.Message);
                 return packet;
             }
         }
         public BackendReturnObject ChangeDisplayName(string nickname)
         {
-            BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeChangeDisplayNamePacket(nickname), true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeChangeDisplayNamePacket(nickname), true);
             if (bro.IsSuccess())
             {
                 Backend.PlayerNickName = nickname;
@@ -183,7 +183,7 @@ namespace BackEnd.Functions
         }
         public void ChangeDisplayName(string nickname, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeChangeDisplayNamePacket(nickname), callback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeChangeDisplayNamePacket(nickname), callback =>
             {
                 if (callback.IsSuccess())
                 {
@@ -210,22 +210,22 @@ namespace BackEnd.Functions
                 }
                 else
                 {
-                    return RequestFactory.Make<SortedList>(EndpointRegistry.UpdateCustomEmail, param.GetValue(), null);
+                    return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateCustomEmail, param.GetValue(), null);
                 }
             }
             catch (Exception e)
             {
-                SignedRequest packet = RequestFactory.MakeErrorPacket(EndpointRegistry.UpdateCustomEmail, 400, "BadRequestException", e.Message);
+                SignedRequest packet = RequestFactory.CreateErrorRequest(EndpointRegistry.UpdateCustomEmail, 400, "BadRequestException", e.Message);
                 return packet;
             }
         }
         public BackendReturnObject ChangeEmail(string emailAddress)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeChangeEmailPacket(emailAddress), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeChangeEmailPacket(emailAddress), true);
         }
         public void ChangeEmail(string emailAddress, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeChangeEmailPacket(emailAddress), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeChangeEmailPacket(emailAddress), backendCallback, true);
         }
 
         #endregion
@@ -243,16 +243,16 @@ namespace BackEnd.Functions
             param.Add("password", newPassword);
             param.Add("gamerType", "gamer");
 
-            SignedRequest packet = RequestFactory.Make<SortedList>(EndpointRegistry.UpdatePassword, param.GetValue(), null);
+            SignedRequest packet = RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdatePassword, param.GetValue(), null);
             return packet;
         }
         public BackendReturnObject ChangePassword(string oldPassword, string newPassword)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeChangePasswordPacket(oldPassword, newPassword), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeChangePasswordPacket(oldPassword, newPassword), true);
         }
         public void ChangePassword(string oldPassword, string newPassword, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeChangePasswordPacket(oldPassword, newPassword), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeChangePasswordPacket(oldPassword, newPassword), backendCallback, true);
         }
 
         #endregion
@@ -269,15 +269,15 @@ namespace BackEnd.Functions
                 Param param = new Param();
                 if (Backend.AppConfig.IsValidAppId())
                 {
-                    param.Add("app_id", Backend.AppConfig.appId);
+                    param.Add("app_id", Backend.AppConfig.PackageName);
                 }
-                param.Add("os", Backend.AppConfig.device.ToString());
-                param.Add("os_version", Backend.AppConfig.deviceOS);
-                if (Backend.AppConfig.device.Equals(PlatformKind.android))
+                param.Add("os", Backend.AppConfig.Platform.ToString());
+                param.Add("os_version", Backend.AppConfig.OsVersion);
+                if (Backend.AppConfig.Platform.Equals(PlatformKind.android))
                 {
-                    param.Add("google_hash", Backend.AppConfig.googleHash);
+                    param.Add("google_hash", Backend.AppConfig.HashString);
                 }
-                param.Add("device", Backend.AppConfig.deviceModel);
+                param.Add("device", Backend.AppConfig.DeviceModel);
                 param.Add("grant_type", "change_type");
                 param.Add("publicKey", Utils.Singleton<RsaCipher>.GetInstance.ExportPublicKeyPem());
                 param.Add("access_token", TokenStore.accessToken);
@@ -286,26 +286,26 @@ namespace BackEnd.Functions
                 param.Add("federation_access_token", federationToken);
 
                 if (isFederation)
-                    return RequestFactory.MakeChangeRequest(EndpointRegistry.ChangeToFederation, param.GetValue());
+                    return RequestFactory.CreateChallengeRequest(EndpointRegistry.ChangeToFederation, param.GetValue());
                 else
-                    return RequestFactory.MakeChangeRequest(EndpointRegistry.ChangeCustomToFederation, param.GetValue());
+                    return RequestFactory.CreateChallengeRequest(EndpointRegistry.ChangeCustomToFederation, param.GetValue());
 
             }
             catch (Exception e)
             {
                 if (isFederation)
-                    return RequestFactory.MakeErrorPacket(EndpointRegistry.ChangeToFederation, 400, "BadRequestException", e.Message);
+                    return RequestFactory.CreateErrorRequest(EndpointRegistry.ChangeToFederation, 400, "BadRequestException", e.Message);
                 else
-                    return RequestFactory.MakeErrorPacket(EndpointRegistry.ChangeCustomToFederation, 400, "BadRequestException", e.Message);
+                    return RequestFactory.CreateErrorRequest(EndpointRegistry.ChangeCustomToFederation, 400, "BadRequestException", e.Message);
             }
         }
         public BackendReturnObject ChangeToSocialMediaAccount(string federationToken, FederationType type, bool isFederation = false)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeChangeToSocialMediaAccountPacket(federationToken, type, isFederation), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeChangeToSocialMediaAccountPacket(federationToken, type, isFederation), true);
         }
         public void ChangeToSocialMediaAccount(string federationToken, FederationType type, Backend.BackendCallback<BackendReturnObject> backendCallback, bool isFederation = false)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeChangeToSocialMediaAccountPacket(federationToken, type, isFederation), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeChangeToSocialMediaAccountPacket(federationToken, type, isFederation), backendCallback, true);
         }
 
         #endregion
@@ -313,13 +313,13 @@ namespace BackEnd.Functions
         #region CheckDisplayNameDuplicate
         public BackendReturnObject CheckDisplayNameDuplicate(string nickname)
         {
-            SignedRequest packet = RequestFactory.MakeWithPathParams(EndpointRegistry.CheckDuplicatedNickname, new object[] { nickname });
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true);
+            SignedRequest packet = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.CheckNicknameDuplication, new object[] { nickname });
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true);
         }
         public void CheckDisplayNameDuplicate(string nickname, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            SignedRequest packet = RequestFactory.MakeWithPathParams(EndpointRegistry.CheckDuplicatedNickname, new object[] { nickname });
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, backendCallback, true);
+            SignedRequest packet = RequestFactory.CreateAuthorizedRequest(EndpointRegistry.CheckNicknameDuplication, new object[] { nickname });
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, backendCallback, true);
         }
 
         #endregion
@@ -336,17 +336,17 @@ namespace BackEnd.Functions
                 Param param = new Param();
                 param.Add("customGamerPassword", password);
 
-                SignedRequest packet = RequestFactory.Make<SortedList>(EndpointRegistry.ConfirmCustomPassword, param.GetValue(), null);
+                SignedRequest packet = RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.ConfirmCustomPassword, param.GetValue(), null);
                 return packet;
             }
         }
         public BackendReturnObject ConfirmPassword(string password)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeConfirmPasswordPacket(password), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeConfirmPasswordPacket(password), true);
         }
         public void ConfirmPassword(string password, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeConfirmPasswordPacket(password), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeConfirmPasswordPacket(password), backendCallback, true);
         }
 
         #endregion
@@ -371,18 +371,18 @@ namespace BackEnd.Functions
 
                 if (Backend.AppConfig.IsValidAppId())
                 {
-                    param.Add("app_id", Backend.AppConfig.appId);
+                    param.Add("app_id", Backend.AppConfig.PackageName);
                 }
 
-                param.Add("os", Backend.AppConfig.device.ToString());
-                param.Add("os_version", Backend.AppConfig.deviceOS);
+                param.Add("os", Backend.AppConfig.Platform.ToString());
+                param.Add("os_version", Backend.AppConfig.OsVersion);
 
-                if (Backend.AppConfig.device.Equals(PlatformKind.android))
+                if (Backend.AppConfig.Platform.Equals(PlatformKind.android))
                 {
-                    param.Add("google_hash", Backend.AppConfig.googleHash);
+                    param.Add("google_hash", Backend.AppConfig.HashString);
                 }
 
-                param.Add("device", Backend.AppConfig.deviceModel);
+                param.Add("device", Backend.AppConfig.DeviceModel);
                 param.Add("type", type);
                 param.Add("etc", etc);
                 param.Add("publicKey", Utils.Singleton<RsaCipher>.GetInstance.ExportPublicKeyPem());
@@ -391,22 +391,22 @@ namespace BackEnd.Functions
 
                 if (Backend.LocationProperties.IsLoadLocation)
                 {
-                    param.Add("locationProperties", Backend.LocationProperties.AddLocationPropertiesInfo());
+                    param.Add("locationProperties", Backend.LocationProperties.CreateLocationParam());
                 }
 
-                SignedRequest packet = RequestFactory.MakeLoginRequest(protocol, param.GetValue(), null);
+                SignedRequest packet = RequestFactory.CreatePublicRequest(protocol, param.GetValue(), null);
                 return packet;
             }
             catch (Exception e)
             {
-                SignedRequest packet = RequestFactory.MakeErrorPacket(protocol, 400, "BadRequestException", e.Message);
+                SignedRequest packet = RequestFactory.CreateErrorRequest(protocol, 400, "BadRequestException", e.Message);
                 return packet;
             }
         }
         public BackendReturnObject CustomSignIn(string id, string password, string etc)
         {
             SignedRequest packet = _MakeSignInPacket(id, password, etc, "customLogin");
-            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, false));
+            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, false));
             Logger.PollCallEvent(packet.ClientId, bro, packet.hasExceptionEntry);
             return bro;
         }
@@ -418,7 +418,7 @@ namespace BackEnd.Functions
         {
             SignedRequest packet = _MakeSignInPacket(id, password, etc, "customLogin");
 
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, callback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, callback =>
             {
                 _TokenLoginCallback(callback, saved =>
                 {
@@ -438,7 +438,7 @@ namespace BackEnd.Functions
         public BackendReturnObject CustomSignUp(string id, string password, string etc)
         {
             SignedRequest packet = _MakeSignInPacket(id, password, etc, "customSignUp");
-            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, false));
+            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, false));
             Logger.PollCallEvent(packet.ClientId, bro, packet.hasExceptionEntry);
             return bro;
         }
@@ -450,9 +450,9 @@ namespace BackEnd.Functions
         {
             SignedRequest packet = _MakeSignInPacket(id, password, etc, "customSignUp");
 
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, callback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, callback =>
             {
-                Logger.HandleRetryRequestException(callback);
+                Logger.LogReturnObject(callback);
 
                 _TokenLoginCallback(callback, saved =>
                 {
@@ -495,23 +495,23 @@ namespace BackEnd.Functions
 
                 if (hasCharacterAccessToken)
                 {
-                    return RequestFactory.MakeCharacter<SortedList>(EndpointRegistry.WithdrawAccount, param.GetValue(), null);
+                    return RequestFactory.CreateAttachedTokenBodyRequest<SortedList>(EndpointRegistry.WithdrawAccount, param.GetValue(), null);
                 }
                 else
                 {
-                    return RequestFactory.Make<SortedList>(EndpointRegistry.WithdrawAccount, param.GetValue(), null);
+                    return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.WithdrawAccount, param.GetValue(), null);
                 }                
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeErrorPacket(EndpointRegistry.WithdrawAccount, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(EndpointRegistry.WithdrawAccount, 400, "BadRequestException", e.Message);
             }
         }
         public BackendReturnObject DeleteAccount(int graceHours)
         {
             try
             {
-                BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeDeleteAccountPacket(graceHours), true);
+                BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeDeleteAccountPacket(graceHours), true);
                 if (bro.IsSuccess())
                 {
                     _ClearPlayerInfo();
@@ -521,13 +521,13 @@ namespace BackEnd.Functions
             catch (Exception e)
             {
                 BackendReturnObject bro = new BackendReturnObject() { StatusCode = 400, ErrorCode = "ClientException", Message = e.Message };
-                Logger.LogError(EndpointRegistry.WithdrawAccount, bro);
+                Logger.LogRequestResult(EndpointRegistry.WithdrawAccount, bro);
                 return bro;
             }
         }
         public void DeleteAccount(int graceHours, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeDeleteAccountPacket(graceHours), (callback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeDeleteAccountPacket(graceHours), (callback) =>
             {
                 try
                 {
@@ -540,7 +540,7 @@ namespace BackEnd.Functions
                 catch (Exception e)
                 {
                     BackendReturnObject exception = new BackendReturnObject() { StatusCode = 400, ErrorCode = "ClientException", Message = e.Message };
-                    Logger.LogError(EndpointRegistry.WithdrawAccount, exception);
+                    Logger.LogRequestResult(EndpointRegistry.WithdrawAccount, exception);
                     backendCallback.Invoke(exception);
                 }
             }, true);
@@ -556,11 +556,11 @@ namespace BackEnd.Functions
 
             try
             {
-                return RequestFactory.MakeWithPathParams(protocol, null);
+                return RequestFactory.CreateAuthorizedRequest(protocol, null);
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeErrorPacket(protocol, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(protocol, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -575,7 +575,7 @@ namespace BackEnd.Functions
         {
             SignedRequest elevationPacket = _MakeElevationPacket();
 
-            BackendReturnObject elevateCallback = Backend.GetSendQueue().SendRequest<BackendReturnObject>(elevationPacket, true);
+            BackendReturnObject elevateCallback = Backend.GetRequestSender().SendRequest<BackendReturnObject>(elevationPacket, true);
 
             if (!elevateCallback.IsSuccess())
             {
@@ -584,7 +584,7 @@ namespace BackEnd.Functions
 
             SignedRequest tokenPacket = _MakeSignInPostPacket();
 
-            BackendReturnObject saved = _OnTokenLoginCallback(Backend.GetSendQueue().SendRequest<BackendReturnObject>(tokenPacket, true));
+            BackendReturnObject saved = _OnTokenLoginCallback(Backend.GetRequestSender().SendRequest<BackendReturnObject>(tokenPacket, true));
             Logger.PollCallEvent(tokenPacket.ClientId, saved, tokenPacket.hasExceptionEntry);
 
             return saved;
@@ -596,7 +596,7 @@ namespace BackEnd.Functions
         public void Elevate(Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
             SignedRequest elevationPacket = _MakeElevationPacket();
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(elevationPacket, (elevateCallback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(elevationPacket, (elevateCallback) =>
             {
                 if (!elevateCallback.IsSuccess())
                 {
@@ -606,7 +606,7 @@ namespace BackEnd.Functions
                 {
                     SignedRequest tokenPacket = _MakeSignInPostPacket();
 
-                    Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(tokenPacket, (tokenCallback) =>
+                    Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(tokenPacket, (tokenCallback) =>
                     {
                         _TokenLoginCallback(tokenCallback, saved =>
                         {
@@ -638,31 +638,31 @@ namespace BackEnd.Functions
 
                 if (Backend.AppConfig.IsValidAppId())
                 {
-                    param.Add("app_id", Backend.AppConfig.appId);
+                    param.Add("app_id", Backend.AppConfig.PackageName);
                 }
-                if (Backend.AppConfig.device.Equals(PlatformKind.android))
+                if (Backend.AppConfig.Platform.Equals(PlatformKind.android))
                 {
-                    param.Add("google_hash", Backend.AppConfig.googleHash);
+                    param.Add("google_hash", Backend.AppConfig.HashString);
                 }
-                param.Add("os", Backend.AppConfig.device.ToString());
+                param.Add("os", Backend.AppConfig.Platform.ToString());
 
-                SignedRequest packet = RequestFactory.MakeWithQuery(protocol, param.GetValue());
+                SignedRequest packet = RequestFactory.CreateFederationRequest(protocol, param.GetValue());
                 return packet;
             }
             catch (Exception e)
             {
-                SignedRequest packet = RequestFactory.MakeErrorPacket(protocol, 400, "BadRequestException", e.Message);
+                SignedRequest packet = RequestFactory.CreateErrorRequest(protocol, 400, "BadRequestException", e.Message);
                 return packet;
             }
         }
         public BackendReturnObject ExistSocialMediaId(string accessToken, FederationType type)
         {
-            BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendOtherPlayerReturnObject>(_MakeExistSocialMediaPacket(accessToken, type), true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendOtherPlayerReturnObject>(_MakeExistSocialMediaPacket(accessToken, type), true);
             return bro;
         }
         public void ExistSocialMediaId(string accessToken, FederationType type, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeExistSocialMediaPacket(accessToken, type), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeExistSocialMediaPacket(accessToken, type), backendCallback, true);
         }
 
         #endregion
@@ -681,18 +681,18 @@ namespace BackEnd.Functions
                 //일반 유저 타입조건 추가
                 param.Add("gamerType", "gamer");
 
-                return RequestFactory.MakeWithoutAccessToken(EndpointRegistry.FindCustomId, param.GetValue());
+                return RequestFactory.CreateJsonRequest(EndpointRegistry.FindCustomId, param.GetValue());
             }
         }
 
         public BackendReturnObject FindAccountIdByEmail(string emailAddress)
         {
-            BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeFindAccountIdPacket(emailAddress), true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeFindAccountIdPacket(emailAddress), true);
             return bro;
         }
         public void FindAccountIdByEmail(string emailAddress, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeFindAccountIdPacket(emailAddress), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeFindAccountIdPacket(emailAddress), backendCallback, true);
         }
 
         #endregion
@@ -780,7 +780,7 @@ namespace BackEnd.Functions
                                         "&grant_type=authorization_code" +
                                         "&redirect_uri=" + Uri.EscapeDataString(string.IsNullOrEmpty(redirectUrl) ? clientConfig[_redirectKey].ToString() : redirectUrl);
 
-            ApiResponse callback = Backend.GetSendQueue().SendRequestWithoutBro(httpRequestWrapper, true);
+            ApiResponse callback = Backend.GetRequestSender().SendRequestWithoutBro(httpRequestWrapper, true);
             return _OnGetGPGS2AccessTokenCallback(callback);
         }
         private void _RequestGetGPGS2AccessTokenAsync(string authCode, JsonData clientConfig, string redirectUrl, Backend.BackendCallback<BackendReturnObject> backendCallback)
@@ -794,7 +794,7 @@ namespace BackEnd.Functions
                                         "&grant_type=authorization_code" +
                                         "&redirect_uri=" + Uri.EscapeDataString(string.IsNullOrEmpty(redirectUrl) ? clientConfig[_redirectKey].ToString() : redirectUrl);
 
-            Backend.GetSendQueue().SendRequestWithoutBroAsync(httpRequestWrapper, true, (callback) =>
+            Backend.GetRequestSender().SendRequestWithoutBroAsync(httpRequestWrapper, true, (callback) =>
             {
                 BackendReturnObject convertedData = new BackendReturnObject();
 
@@ -815,9 +815,9 @@ namespace BackEnd.Functions
 
         public BackendReturnObject GetGPGS2AccessToken(string authCode, string redirectUrl)
         {
-            SignedRequest packet = RequestFactory.MakePublic(EndpointRegistry.GetGpgsAccessTokenInBackend, new Param().Add("authCode", authCode).GetValue(), null);
+            SignedRequest packet = RequestFactory.CreatePublicRequest(EndpointRegistry.GetGpgsAccessTokenInBackend, new Param().Add("authCode", authCode).GetValue(), null);
 
-            BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true);
 
             try
             {
@@ -842,9 +842,9 @@ namespace BackEnd.Functions
         }
         public void GetGPGS2AccessToken(string authCode, string redirectUrl, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            SignedRequest packet = RequestFactory.MakePublic(EndpointRegistry.GetGpgsAccessTokenInBackend, new Param().Add("authCode", authCode).GetValue(), null);
+            SignedRequest packet = RequestFactory.CreatePublicRequest(EndpointRegistry.GetGpgsAccessTokenInBackend, new Param().Add("authCode", authCode).GetValue(), null);
 
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, (Callback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, (Callback) =>
             {
                 try
                 {
@@ -872,12 +872,12 @@ namespace BackEnd.Functions
         #region PlayerInfo
         private BackendMyPlayerReturnObject _RequestGetMyPlayerInfo(ApiRequest protocol)
         {
-            return Backend.GetSendQueue().SendRequest<BackendMyPlayerReturnObject>(RequestFactory.MakeWithPathParams(protocol, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendMyPlayerReturnObject>(RequestFactory.CreateAuthorizedRequest(protocol, null), true);
         }
 
         private void _RequestGetMyPlayerInfoAsync(ApiRequest protocol, Backend.BackendCallback<BackendMyPlayerReturnObject> callback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendMyPlayerReturnObject>(RequestFactory.MakeWithPathParams(protocol, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendMyPlayerReturnObject>(RequestFactory.CreateAuthorizedRequest(protocol, null), callback, true);
         }
 
         public BackendMyPlayerReturnObject GetMyPlayerInfoV2()
@@ -899,11 +899,11 @@ namespace BackEnd.Functions
 
         private BackendOtherPlayerReturnObject _RequestGetPlayerInfoByDisplayName(ApiRequest protocol, string nickname)
         {
-            return Backend.GetSendQueue().SendRequest<BackendOtherPlayerReturnObject>(RequestFactory.MakeWithEncodedPathParams(protocol, new object[] { nickname }), true);
+            return Backend.GetRequestSender().SendRequest<BackendOtherPlayerReturnObject>(RequestFactory.CreateFormattedUrlRequest(protocol, new object[] { nickname }), true);
         }
         private void _RequestGetPlayerInfoByDisplayNameAsync(ApiRequest protocol, string nickname, Backend.BackendCallback<BackendOtherPlayerReturnObject> callback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendOtherPlayerReturnObject>(RequestFactory.MakeWithEncodedPathParams(protocol, new object[] { nickname }), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendOtherPlayerReturnObject>(RequestFactory.CreateFormattedUrlRequest(protocol, new object[] { nickname }), callback, true);
         }
         public BackendOtherPlayerReturnObject GetPlayerInfoByDisplayNameV2(string nickname)
         {
@@ -925,12 +925,12 @@ namespace BackEnd.Functions
 
         private BackendOtherPlayerReturnObject _RequestGetPlayerInfoByInDate(ApiRequest protocol, string playerInDate)
         {
-            return Backend.GetSendQueue().SendRequest<BackendOtherPlayerReturnObject>(RequestFactory.MakeWithPathParams(protocol, new object[] { playerInDate }), true);
+            return Backend.GetRequestSender().SendRequest<BackendOtherPlayerReturnObject>(RequestFactory.CreateAuthorizedRequest(protocol, new object[] { playerInDate }), true);
         }
 
         private void _RequestGetPlayerInfoByInDateAsync(ApiRequest protocol, string playerInDate, Backend.BackendCallback<BackendOtherPlayerReturnObject> callback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendOtherPlayerReturnObject>(RequestFactory.MakeWithPathParams(protocol, new object[] { playerInDate }), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendOtherPlayerReturnObject>(RequestFactory.CreateAuthorizedRequest(protocol, new object[] { playerInDate }), callback, true);
         }
         public BackendOtherPlayerReturnObject GetPlayerInfoByInDateV2(string playerInDate)
         {
@@ -960,7 +960,7 @@ namespace BackEnd.Functions
 
         public string GetGuestID()
         {
-            return Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("GuestID");
+            return Utils.Singleton<LocalDataStore>.GetInstance.GetValue("GuestID");
         }
 
         private string _GetRawGuestPassword(string id)
@@ -970,12 +970,12 @@ namespace BackEnd.Functions
 
         public void DeleteGuestInfo()
         {
-            Utils.Singleton<LitJsonHandler>.GetInstance.Remove("GuestID");
-            Utils.Singleton<LitJsonHandler>.GetInstance.Save();
+            Utils.Singleton<LocalDataStore>.GetInstance.Remove("GuestID");
+            Utils.Singleton<LocalDataStore>.GetInstance.Save();
         }
         public BackendReturnObject GuestLogin(string etc)
         {
-            string savedGuestId = Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("GuestID");
+            string savedGuestId = Utils.Singleton<LocalDataStore>.GetInstance.GetValue("GuestID");
             string guestPassword = string.Empty;
 
             BackendReturnObject resultCallback = null;
@@ -994,8 +994,8 @@ namespace BackEnd.Functions
 
             if (!string.IsNullOrEmpty(savedGuestId))
             {
-                Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("GuestID", savedGuestId);
-                Utils.Singleton<LitJsonHandler>.GetInstance.Save();
+                Utils.Singleton<LocalDataStore>.GetInstance.SetValue("GuestID", savedGuestId);
+                Utils.Singleton<LocalDataStore>.GetInstance.Save();
             }
 
 
@@ -1007,7 +1007,7 @@ namespace BackEnd.Functions
         }
         public void GuestLogin(string etc, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            var savedGuestId = Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("GuestID");
+            var savedGuestId = Utils.Singleton<LocalDataStore>.GetInstance.GetValue("GuestID");
 
             string guestPassword = string.Empty;
             if (string.IsNullOrEmpty(savedGuestId))
@@ -1017,9 +1017,9 @@ namespace BackEnd.Functions
                 guestPassword = _GetRawGuestPassword(savedGuestId);
                 CustomSignUp(savedGuestId, guestPassword, etc, loginCallback =>
                 {
-                    Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("GuestID", savedGuestId);
-                    Backend.GetSendQueue().SendTask(
-                        () => { Utils.Singleton<LitJsonHandler>.GetInstance.Save(); }, () =>
+                    Utils.Singleton<LocalDataStore>.GetInstance.SetValue("GuestID", savedGuestId);
+                    Backend.GetRequestSender().SendTask(
+                        () => { Utils.Singleton<LocalDataStore>.GetInstance.Save(); }, () =>
                         {
                             backendCallback.Invoke(loginCallback);
                         });
@@ -1055,7 +1055,7 @@ namespace BackEnd.Functions
 
         private SignedRequest _ParameterValidationFailExceptionWithCharacterLogin(ApiRequest protocol)
         {
-            return RequestFactory.MakeErrorPacket(protocol, 428, "CharacterBlock", "Can not call by Character Login");
+            return RequestFactory.CreateErrorRequest(protocol, 428, "CharacterBlock", "Can not call by Character Login");
         }
 
         #endregion
@@ -1073,16 +1073,16 @@ namespace BackEnd.Functions
                 param.Add("customGamerId", customId);
                 param.Add("email", emailAddress);
 
-                return RequestFactory.MakeWithoutAccessToken(EndpointRegistry.ResetPassword, param.GetValue());
+                return RequestFactory.CreateJsonRequest(EndpointRegistry.ResetPassword, param.GetValue());
             }
         }
         public BackendReturnObject ResetPasswordByEmail(string customId, string emailAddress)
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeResetPasswordPacket(customId, emailAddress), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeResetPasswordPacket(customId, emailAddress), true);
         }
         public void ResetPasswordByEmail(string customId, string emailAddress, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeResetPasswordPacket(customId, emailAddress), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeResetPasswordPacket(customId, emailAddress), backendCallback, true);
         }
 
         #endregion
@@ -1096,7 +1096,7 @@ namespace BackEnd.Functions
         {
             SignedRequest packet = _MakeLoginPacket(LoginApiType.ReSignIn, isSilentRelogin);
 
-            BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true);
 
             BackendReturnObject saved = isSilentRelogin && Backend.IsMultiCharacterLogin ? _OnCharacterTokenLoginCallback(bro) : _OnTokenLoginCallback(bro);
             Logger.PollCallEvent(packet.ClientId, saved, packet.hasExceptionEntry);
@@ -1113,7 +1113,7 @@ namespace BackEnd.Functions
         {
             SignedRequest packet = _MakeLoginPacket(LoginApiType.ReSignIn, isSilentRelogin);
             bool isCharacterLogin = isSilentRelogin && Backend.IsMultiCharacterLogin;
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, (callback) =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, (callback) =>
             {
                 Backend.BackendCallback<BackendReturnObject> onSaved = saved =>
                 {
@@ -1145,37 +1145,37 @@ namespace BackEnd.Functions
                 Param param = new Param();
                 if (Backend.AppConfig.IsValidAppId())
                 {
-                    param.Add("app_id", Backend.AppConfig.appId);
+                    param.Add("app_id", Backend.AppConfig.PackageName);
                 }
-                param.Add("os", Backend.AppConfig.device.ToString());
-                param.Add("os_version", Backend.AppConfig.deviceOS);
-                if (Backend.AppConfig.device.Equals(PlatformKind.android))
+                param.Add("os", Backend.AppConfig.Platform.ToString());
+                param.Add("os_version", Backend.AppConfig.OsVersion);
+                if (Backend.AppConfig.Platform.Equals(PlatformKind.android))
                 {
-                    param.Add("google_hash", Backend.AppConfig.googleHash);
+                    param.Add("google_hash", Backend.AppConfig.HashString);
                 }
-                param.Add("device", Backend.AppConfig.deviceModel);
+                param.Add("device", Backend.AppConfig.DeviceModel);
                 param.Add("publicKey", Utils.Singleton<RsaCipher>.GetInstance.ExportPublicKeyPem());
                 param.Add("access_token", accessToken);
                 param.Add("type", type.ToString().ToLower());
                 param.Add("etc", etc);
                 if (Backend.LocationProperties.IsLoadLocation)
                 {
-                    param.Add("locationProperties", Backend.LocationProperties.AddLocationPropertiesInfo());
+                    param.Add("locationProperties", Backend.LocationProperties.CreateLocationParam());
                 }
 
-                SignedRequest packet = RequestFactory.MakeLoginRequest(protocol, param.GetValue(), null);
+                SignedRequest packet = RequestFactory.CreatePublicRequest(protocol, param.GetValue(), null);
                 return packet;
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeErrorPacket(protocol, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(protocol, 400, "BadRequestException", e.Message);
             }
         }
         public BackendReturnObject SocialMediaSignIn(string accessToken, FederationType type, string etc)
         {
             SignedRequest packet = _MakeOauth2LoginPacket(accessToken, type, etc);
 
-            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetSendQueue().SendRequest<BackendReturnObject>(packet, true));
+            BackendReturnObject bro = _OnTokenLoginCallback(Backend.GetRequestSender().SendRequest<BackendReturnObject>(packet, true));
             Logger.PollCallEvent(packet.ClientId, bro, packet.hasExceptionEntry);
 
             return bro;
@@ -1188,7 +1188,7 @@ namespace BackEnd.Functions
         {
             SignedRequest packet = _MakeOauth2LoginPacket(accessToken, type, etc);
 
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(packet, callback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(packet, callback =>
             {
                 _TokenLoginCallback(callback, afterSaveToken =>
                 {
@@ -1213,22 +1213,22 @@ namespace BackEnd.Functions
             {
                 if (!string.IsNullOrEmpty(TokenStore.accessToken))
                 {
-                    return RequestFactory.MakeWithPathParams(EndpointRegistry.VerifyToken, null);
+                    return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.VerifyToken, null);
                 }
-                return RequestFactory.MakeExceptionWithoutAccessToken(EndpointRegistry.VerifyToken, null);
+                return RequestFactory.CreateAttachedTokenRequest(EndpointRegistry.VerifyToken, null);
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeErrorPacket(EndpointRegistry.VerifyToken, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(EndpointRegistry.VerifyToken, 400, "BadRequestException", e.Message);
             }
         }
         public BackendReturnObject VerifyToken()
         {
-            return Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeVerifyTokenPacket(), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeVerifyTokenPacket(), true);
         }
         public void VerifyToken(Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeVerifyTokenPacket(), afterCallback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeVerifyTokenPacket(), afterCallback =>
             {
                 backendCallback.Invoke(afterCallback);
             }, true);
@@ -1260,9 +1260,9 @@ namespace BackEnd.Functions
         /// </summary>
         private static void DeleteAccessInfo(string value)
         {
-            if (!string.IsNullOrEmpty(Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey(value)))
+            if (!string.IsNullOrEmpty(Utils.Singleton<LocalDataStore>.GetInstance.GetValue(value)))
             {
-                Utils.Singleton<LitJsonHandler>.GetInstance.Remove(value);
+                Utils.Singleton<LocalDataStore>.GetInstance.Remove(value);
             }
         }
 
@@ -1318,7 +1318,7 @@ namespace BackEnd.Functions
 
                 if (isAccountLogin)
                 {
-                    if (!(!string.IsNullOrEmpty(gamerInDateString) && gamerInDateString == Utils.Singleton<LitJsonHandler>.GetInstance.GetStringValueByKey("account_in_date")) && !isSilentRelogin)
+                    if (!(!string.IsNullOrEmpty(gamerInDateString) && gamerInDateString == Utils.Singleton<LocalDataStore>.GetInstance.GetValue("account_in_date")) && !isSilentRelogin)
                     {
                         ClearCharacterStorage();
                     }
@@ -1326,16 +1326,16 @@ namespace BackEnd.Functions
                     TokenStore.SetIdToken(accessToken);
                     TokenStore.SetSessionState(refreshToken);
 
-                    Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("account_access_token", TokenStore.GetIdToken());
-                    Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("account_refresh_token", TokenStore.GetSessionState());
-                    Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("account_in_date", gamerInDateString);
+                    Utils.Singleton<LocalDataStore>.GetInstance.SetValue("account_access_token", TokenStore.GetIdToken());
+                    Utils.Singleton<LocalDataStore>.GetInstance.SetValue("account_refresh_token", TokenStore.GetSessionState());
+                    Utils.Singleton<LocalDataStore>.GetInstance.SetValue("account_in_date", gamerInDateString);
                     if (!isSilentRelogin)
                     {
                         RequestHelper.SetSessionKey(secretKey);
                         TokenStore.accessToken = accessToken;
                         TokenStore.refreshToken = refreshToken;
-                        Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("access_token", TokenStore.accessToken);
-                        Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("refresh_token", TokenStore.refreshToken);
+                        Utils.Singleton<LocalDataStore>.GetInstance.SetValue("access_token", TokenStore.accessToken);
+                        Utils.Singleton<LocalDataStore>.GetInstance.SetValue("refresh_token", TokenStore.refreshToken);
                     }
                 }
                 else
@@ -1349,13 +1349,13 @@ namespace BackEnd.Functions
                     TokenStore.accessToken = accessToken;
                     TokenStore.refreshToken = refreshToken;
 
-                    Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("access_token", TokenStore.accessToken);
-                    Utils.Singleton<LitJsonHandler>.GetInstance.SetValue("refresh_token", TokenStore.refreshToken);
+                    Utils.Singleton<LocalDataStore>.GetInstance.SetValue("access_token", TokenStore.accessToken);
+                    Utils.Singleton<LocalDataStore>.GetInstance.SetValue("refresh_token", TokenStore.refreshToken);
                 }
 
-                Backend.ErrorHandler.errorCache = false;
+                Backend.ErrorHandler.IsBlocked = false;
 
-                Utils.Singleton<LitJsonHandler>.GetInstance.Save();
+                Utils.Singleton<LocalDataStore>.GetInstance.Save();
 
                 if (!isSilentRelogin)
                 {
@@ -1431,7 +1431,7 @@ namespace BackEnd.Functions
             {
                 BackendReturnObject saveCallback = null;
 
-                Backend.GetSendQueue().SendTask(() =>
+                Backend.GetRequestSender().SendTask(() =>
                 {
                     saveCallback = _SaveToken(callback);
                 }, () =>
@@ -1451,7 +1451,7 @@ namespace BackEnd.Functions
             {
                 BackendReturnObject saveCallback = null;
 
-                Backend.GetSendQueue().SendTask(() =>
+                Backend.GetRequestSender().SendTask(() =>
                 {
                     saveCallback = _SaveAccountToken(callback);
                 }, () =>
@@ -1480,7 +1480,7 @@ namespace BackEnd.Functions
             ClearAccountStorage();
             ClearCharacterStorage();
 
-            Utils.Singleton<LitJsonHandler>.GetInstance.Save();
+            Utils.Singleton<LocalDataStore>.GetInstance.Save();
         }
 
         #region SignOut
@@ -1495,26 +1495,26 @@ namespace BackEnd.Functions
                     param.Add("accessToken", TokenStore.accessToken);
                     param.Add("refreshToken", TokenStore.refreshToken);
 
-                    return RequestFactory.Make<SortedList>(EndpointRegistry.Logout, param.GetValue(), null);
+                    return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.Logout, param.GetValue(), null);
                 }
                 else
                 {
                     param.Add("accessToken", TokenStore.GetIdToken());
                     param.Add("refreshToken", TokenStore.GetSessionState());
 
-                    return RequestFactory.MakeCharacter<SortedList>(EndpointRegistry.Logout, param.GetValue(), null);
+                    return RequestFactory.CreateAttachedTokenBodyRequest<SortedList>(EndpointRegistry.Logout, param.GetValue(), null);
                 }
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeErrorPacket(EndpointRegistry.Logout, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(EndpointRegistry.Logout, 400, "BadRequestException", e.Message);
             }
         }
         public BackendReturnObject SignOut()
         {
             try
             {
-                BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendReturnObject>(_MakeSignOutPacket(), true);
+                BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(_MakeSignOutPacket(), true);
                 if (bro.IsSuccess())
                 {
                     _ClearPlayerInfo();
@@ -1524,13 +1524,13 @@ namespace BackEnd.Functions
             catch (Exception e)
             {
                 BackendReturnObject bro = new BackendReturnObject() { StatusCode = 400, ErrorCode = "ClientException", Message = e.Message };
-                Logger.LogError(EndpointRegistry.Logout, bro);
+                Logger.LogRequestResult(EndpointRegistry.Logout, bro);
                 return bro;
             }
         }
         public void SignOut(Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(_MakeSignOutPacket(), callback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_MakeSignOutPacket(), callback =>
             {
                 try
                 {
@@ -1543,7 +1543,7 @@ namespace BackEnd.Functions
                 catch (Exception e)
                 {
                     BackendReturnObject bro = new BackendReturnObject() { StatusCode = 400, ErrorCode = "ClientException", Message = e.Message };
-                    Logger.LogError(EndpointRegistry.Logout, bro);
+                    Logger.LogRequestResult(EndpointRegistry.Logout, bro);
                     backendCallback.Invoke(bro);
                 }
             }, true);
@@ -1558,14 +1558,14 @@ namespace BackEnd.Functions
             
             Param param = new Param();
             param.Add("code", authorizationCode);
-            BackendReturnObject bro = Backend.GetSendQueue().SendRequest<BackendReturnObject>(RequestFactory.Make<SortedList>(EndpointRegistry.RevokeAppleToken, param.GetValue(), null), true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.RevokeAppleToken, param.GetValue(), null), true);
             return bro;
         }
         public void RevokeAppleToken(string authorizationCode, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
             Param param = new Param();
             param.Add("code", authorizationCode);
-            Backend.GetSendQueue().SendRequestAsync<BackendReturnObject>(RequestFactory.Make<SortedList>(EndpointRegistry.RevokeAppleToken, param.GetValue(), null), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.RevokeAppleToken, param.GetValue(), null), backendCallback, true);
         }
 
         #endregion
@@ -1663,8 +1663,8 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.LogError("GetReturnValueByPlayerItem : " + e.Message);
-                    Logger.LogError(e.ToString());
+                    Logger.LogErrorMessage("GetReturnValueByPlayerItem : " + e.Message);
+                    Logger.LogErrorMessage(e.ToString());
                 }
                 return parsedPlayerItem;
             }
@@ -1738,7 +1738,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.LogError("GetReturnValueByPlayerItem : " + e.Message);
+                    Logger.LogErrorMessage("GetReturnValueByPlayerItem : " + e.Message);
                 }
                 return parsedPlayerItem;
             }

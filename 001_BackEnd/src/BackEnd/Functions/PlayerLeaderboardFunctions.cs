@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using System.Collections;
 
 using BackEnd;
@@ -95,7 +95,7 @@ namespace BackEnd.Functions
 						}
 					}
 				} catch(Exception e) {
-					Diagnostics2.Logger.Log("GetLeaderboardTableList : " + e.Message);
+					DebugLogging.Logger.LogMessage("GetLeaderboardTableList : " + e.Message);
 				}
 
 				return playerLeaderboardTableItemList;
@@ -230,7 +230,7 @@ namespace BackEnd.Functions
 						leaderboardPlayerList.Add(playerLeaderboardItem);
 					}
 				} catch(Exception e) {
-					Diagnostics2.Logger.Log(e.Message);
+					DebugLogging.Logger.LogMessage(e.Message);
 				}
 
 				return leaderboardPlayerList;
@@ -305,7 +305,7 @@ namespace BackEnd.Functions
 						rewardPlayerList.Add(leaderboardReward);
 					}
 				} catch(Exception e) {
-					Diagnostics2.Logger.Log(e.Message);
+					DebugLogging.Logger.LogMessage(e.Message);
 				}
 
 				return rewardPlayerList;
@@ -319,14 +319,14 @@ namespace BackEnd.Functions
 		/// </summary>
 		public void GetAllLeaderboards(Backend.BackendCallback<BackendPlayerLeaderboardTableReturnObject> callback) {
 			// The list request carries no path arguments, so null is passed for them.
-			Backend.GetRequestBehaviour().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetUserRankTableList, null), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankTableList, null), callback, true);
 		}
 
 		/// <summary>
 		/// 게임에 적용되어 있는 모든 리더보드 정보를 얻어옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardTableReturnObject GetAllLeaderboards() {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserRankTableList, null), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankTableList, null), true);
 		}
 		#endregion
 		#region GetLeaderboard
@@ -346,9 +346,9 @@ namespace BackEnd.Functions
 				if(offset < 0)
 					offset = 0;
 
-				return RequestFactory.Create(request, new object[] { uuid, limit, offset });
+				return RequestFactory.CreateAuthorizedRequest(request, new object[] { uuid, limit, offset });
 			} catch(Exception e) {
-				return RequestFactory.CreateError(request, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(request, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -356,42 +356,42 @@ namespace BackEnd.Functions
 		/// 리더보드의 상위 리더들을 제한된 숫자만큼 가져옵니다.
 		/// </summary>
 		public void GetLeaderboard(string uuid, int limit, int offset, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForGetLeaderboard(uuid, limit, offset), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(GetQueueForGetLeaderboard(uuid, limit, offset), callback, true);
 		}
 
 		/// <summary>
 		/// 리더보드의 상위 리더들을 제한된 숫자만큼 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetLeaderboard(string uuid, int limit, int offset) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetLeaderboard(uuid, limit, offset), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetLeaderboard(uuid, limit, offset), true);
 		}
 
 		/// <summary>
 		/// 리더보드의 상위 리더들을 제한된 숫자만큼 가져옵니다.
 		/// </summary>
 		public void GetLeaderboard(string uuid, int limit, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForGetLeaderboard(uuid, limit, 0), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(GetQueueForGetLeaderboard(uuid, limit, 0), callback, true);
 		}
 
 		/// <summary>
 		/// 리더보드의 상위 리더들을 제한된 숫자만큼 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetLeaderboard(string uuid, int limit) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetLeaderboard(uuid, limit, 0), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetLeaderboard(uuid, limit, 0), true);
 		}
 
 		/// <summary>
 		/// 리더보드의 상위 리더들을 10명씩 가져옵니다.
 		/// </summary>
 		public void GetLeaderboard(string uuid, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForGetLeaderboard(uuid, 10, 0), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(GetQueueForGetLeaderboard(uuid, 10, 0), callback, true);
 		}
 
 		/// <summary>
 		/// 리더보드의 상위 리더들을 10명씩 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetLeaderboard(string uuid) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetLeaderboard(uuid, 10, 0), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetLeaderboard(uuid, 10, 0), true);
 		}
 		#endregion
 		#region GetLeaderboardByScore
@@ -401,56 +401,56 @@ namespace BackEnd.Functions
 		public void GetLeaderboardByScore(string uuid, int score, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
 			// The int, long, float and double overloads differ only in the boxed type of score.
 			// Each passes uuid and score through without any checks or clamping.
-			Backend.GetRequestBehaviour().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
 		}
 
 		/// <summary>
 		/// 점수를 기준으로 리더보드에 등록되어있는 유저 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetLeaderboardByScore(string uuid, int score) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
 		}
 
 		/// <summary>
 		/// 점수를 기준으로 리더보드에 등록되어있는 유저 정보를 가져옵니다.
 		/// </summary>
 		public void GetLeaderboardByScore(string uuid, long score, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
 		}
 
 		/// <summary>
 		/// 점수를 기준으로 리더보드에 등록되어있는 유저 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetLeaderboardByScore(string uuid, long score) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
 		}
 
 		/// <summary>
 		/// 점수를 기준으로 리더보드에 등록되어있는 유저 정보를 가져옵니다.
 		/// </summary>
 		public void GetLeaderboardByScore(string uuid, float score, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
 		}
 
 		/// <summary>
 		/// 점수를 기준으로 리더보드에 등록되어있는 유저 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetLeaderboardByScore(string uuid, float score) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
 		}
 
 		/// <summary>
 		/// 점수를 기준으로 리더보드에 등록되어있는 유저 정보를 가져옵니다.
 		/// </summary>
 		public void GetLeaderboardByScore(string uuid, double score, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), callback, true);
 		}
 
 		/// <summary>
 		/// 점수를 기준으로 리더보드에 등록되어있는 유저 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetLeaderboardByScore(string uuid, double score) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankListByScore, new object[] { uuid, score }), true);
 		}
 		#endregion
 		#region GetLeaderboardReward
@@ -458,14 +458,14 @@ namespace BackEnd.Functions
 		/// 리더보드의 순위별 보상 정보를 가져옵니다.
 		/// </summary>
 		public void GetLeaderboardReward(string uuid, Backend.BackendCallback<BackendPlayerLeaderboardRewardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetUserRankRewardList, new object[] { uuid }), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankRewardList, new object[] { uuid }), callback, true);
 		}
 
 		/// <summary>
 		/// 리더보드의 순위별 보상 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardRewardReturnObject GetLeaderboardReward(string uuid) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardRewardReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserRankRewardList, new object[] { uuid }), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardRewardReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserRankRewardList, new object[] { uuid }), true);
 		}
 		#endregion
 		#region GetMyLeaderboard
@@ -482,9 +482,9 @@ namespace BackEnd.Functions
 					gap = 100;
 				}
 
-				return RequestFactory.Create(request, new object[] { uuid, gap });
+				return RequestFactory.CreateAuthorizedRequest(request, new object[] { uuid, gap });
 			} catch(Exception e) {
-				return RequestFactory.CreateError(request, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(request, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -492,28 +492,28 @@ namespace BackEnd.Functions
 		/// 리더보드에 등록되어있는 자신의 정보를 가져옵니다.
 		/// </summary>
 		public void GetMyLeaderboard(string uuid, int gap, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForGetMyLeaderboard(uuid, gap), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(GetQueueForGetMyLeaderboard(uuid, gap), callback, true);
 		}
 
 		/// <summary>
 		/// 리더보드에 등록되어있는 자신의 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetMyLeaderboard(string uuid, int gap) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetMyLeaderboard(uuid, gap), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetMyLeaderboard(uuid, gap), true);
 		}
 
 		/// <summary>
 		/// 리더보드에 등록되어있는 자신의 정보를 가져옵니다.
 		/// </summary>
 		public void GetMyLeaderboard(string uuid, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForGetMyLeaderboard(uuid, 0), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(GetQueueForGetMyLeaderboard(uuid, 0), callback, true);
 		}
 
 		/// <summary>
 		/// 리더보드에 등록되어있는 자신의 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetMyLeaderboard(string uuid) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetMyLeaderboard(uuid, 0), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetMyLeaderboard(uuid, 0), true);
 		}
 		#endregion
 		#region GetOtherPlayerLeaderboardPlace
@@ -537,9 +537,9 @@ namespace BackEnd.Functions
 					gap = 100;
 				}
 
-				return RequestFactory.Create(request, new object[] { uuid, playerInDate, gap });
+				return RequestFactory.CreateAuthorizedRequest(request, new object[] { uuid, playerInDate, gap });
 			} catch(Exception e) {
-				return RequestFactory.CreateError(request, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(request, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -547,14 +547,14 @@ namespace BackEnd.Functions
 		/// 리더보드에 등록되어있는 다른 유저 정보를 가져옵니다.
 		/// </summary>
 		public void GetOtherPlayerLeaderboardPlace(string uuid, string playerInDate, int gap, Backend.BackendCallback<BackendPlayerLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForGetOtherPlayerLeaderboardPlace(uuid, playerInDate, gap), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(GetQueueForGetOtherPlayerLeaderboardPlace(uuid, playerInDate, gap), callback, true);
 		}
 
 		/// <summary>
 		/// 리더보드에 등록되어있는 다른 유저 정보를 가져옵니다.
 		/// </summary>
 		public BackendPlayerLeaderboardReturnObject GetOtherPlayerLeaderboardPlace(string uuid, string playerInDate, int gap) {
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetOtherPlayerLeaderboardPlace(uuid, playerInDate, gap), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerLeaderboardReturnObject>(GetQueueForGetOtherPlayerLeaderboardPlace(uuid, playerInDate, gap), true);
 		}
 		#endregion
 		#endregion
@@ -578,9 +578,9 @@ namespace BackEnd.Functions
 				if(offset < 0)
 					offset = 0;
 
-				return RequestFactory.Create(request, new object[] { uuid, limit, offset });
+				return RequestFactory.CreateAuthorizedRequest(request, new object[] { uuid, limit, offset });
 			} catch(Exception e) {
-				return RequestFactory.CreateError(request, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(request, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -632,7 +632,7 @@ namespace BackEnd.Functions
 						result.Add(pastPlayerLeaderboard);
 					}
 				} catch(Exception e) {
-					Diagnostics2.Logger.Log(e.Message);
+					DebugLogging.Logger.LogMessage(e.Message);
 				}
 
 				return result;
@@ -643,7 +643,7 @@ namespace BackEnd.Functions
 		/// 지난번 리더보드의 리더들을 limit, offset값을 이용해 제한해 가져옵니다.
 		/// </summary>
 		public void GetPastLeaderboard(string uuid, int limit, int offset, Backend.BackendCallback<BackendPlayerPastLeaderboardReturnObject> callback) {
-			Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForGetPastLeaderboard(uuid, limit, offset), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(GetQueueForGetPastLeaderboard(uuid, limit, offset), callback, true);
 		}
 
 		/// <summary>
@@ -652,7 +652,7 @@ namespace BackEnd.Functions
 		public BackendPlayerPastLeaderboardReturnObject GetPastLeaderboard(string uuid, int limit = 10, int offset = 0) {
 			// The defaults of 10 and 0 apply only to this blocking form. The callback form needs
 			// both values passed in.
-			return Backend.GetRequestBehaviour().SendRequest<BackendPlayerPastLeaderboardReturnObject >(GetQueueForGetPastLeaderboard(uuid, limit, offset), true);
+			return Backend.GetRequestSender().SendRequest<BackendPlayerPastLeaderboardReturnObject >(GetQueueForGetPastLeaderboard(uuid, limit, offset), true);
 		}
 		#endregion
 		#region UpdateMyDataAndRefreshLeaderboard
@@ -665,15 +665,15 @@ namespace BackEnd.Functions
 			ApiRequest request = EndpointRegistry.UpdateUserScore;
 			try {
 				if(string.IsNullOrEmpty(uuid))
-					return RequestFactory.CreateNullArgumentError(request, "leaderboardUuid");
+					return RequestFactory.CreateValidationErrorRequest(request, "leaderboardUuid");
 
 				Param rankData = new Param();
 
 				rankData.Add("rankData", privateParam);
 
-				return RequestFactory.CreateWithBody<SortedList>(request, rankData.GetValue(), new object[] { uuid });
+				return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(request, rankData.GetValue(), new object[] { uuid });
 			} catch(Exception e) {
-				return RequestFactory.CreateError(request, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(request, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -681,7 +681,7 @@ namespace BackEnd.Functions
 		/// 데이터를 업데이트하면서 리더보드에도 자동으로 반영됩니다.
 		/// </summary>
 		public void UpdateMyDataAndRefreshLeaderboard(string uuid, string tableName, string rowInDate, Param param, Backend.BackendCallback<BackendReturnObject> backendCallback) {
-			Backend.GetRequestBehaviour().StartCoroutine(_UpdateMyDataAndRefreshLeaderboard(uuid, tableName, rowInDate, param, backendCallback));
+			Backend.GetRequestSender().StartCoroutine(_UpdateMyDataAndRefreshLeaderboard(uuid, tableName, rowInDate, param, backendCallback));
 		}
 
 		/// <summary>
@@ -738,10 +738,10 @@ namespace BackEnd.Functions
 				if(scoreBro != null) {
 					backendCallback.Invoke(scoreBro);
 				} else {
-					Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForUpdateMyDataAndRefreshLeaderboard(uuid, privateParam), backendCallback, true);
+					Backend.GetRequestSender().SendRequestAsync(GetQueueForUpdateMyDataAndRefreshLeaderboard(uuid, privateParam), backendCallback, true);
 				}
 			} else {
-				Backend.GetRequestBehaviour().SendRequestAsync(GetQueueForUpdateMyDataAndRefreshLeaderboard(uuid, privateParam), backendCallback, true);
+				Backend.GetRequestSender().SendRequestAsync(GetQueueForUpdateMyDataAndRefreshLeaderboard(uuid, privateParam), backendCallback, true);
 			}
 		}
 
@@ -777,7 +777,7 @@ namespace BackEnd.Functions
 			Param rankData = new Param();
 			rankData.Add("rankData", privateParam);
 
-			return Backend.GetRequestBehaviour().SendRequest<BackendReturnObject>(RequestFactory.CreateWithBody<SortedList>(EndpointRegistry.UpdateUserScore, rankData.GetValue(), new object[] { uuid }), true);
+			return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateUserScore, rankData.GetValue(), new object[] { uuid }), true);
 		}
 
 		#endregion

@@ -3,7 +3,7 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 using BackEnd.Utils;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using RequestBuilders;
 using Api;
 using BackendRequests;
@@ -191,12 +191,12 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject DeleteMail(string mailInDate)
         {
-            return Backend.GetRequestQueue().SendRequest<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.DeleteUserPostItem, new object[] { mailInDate }), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.DeleteUserPostItem, new object[] { mailInDate }), true);
         }
 
         public void DeleteMail(string mailInDate, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetRequestQueue().SendRequestAsync(RequestFactory.Create(EndpointRegistry.DeleteUserPostItem, new object[] { mailInDate }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.DeleteUserPostItem, new object[] { mailInDate }), backendCallback, true);
         }
 
         /// <summary>
@@ -204,12 +204,12 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendPlayerMailReturnObject GetPlayerMailList(int limit)
         {
-            return Backend.GetRequestQueue().SendRequest<BackendPlayerMailReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserPostList, new object[] { limit }), true);
+            return Backend.GetRequestSender().SendRequest<BackendPlayerMailReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserPostList, new object[] { limit }), true);
         }
 
         public void GetPlayerMailList(int limit, Backend.BackendCallback<BackendPlayerMailReturnObject> backendCallback)
         {
-            Backend.GetRequestQueue().SendRequestAsync(RequestFactory.Create(EndpointRegistry.GetUserPostList, new object[] { limit }), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserPostList, new object[] { limit }), backendCallback, true);
         }
 
         /// <summary>
@@ -238,17 +238,17 @@ namespace BackEnd.Functions
         {
             Param param = new Param();
             param.Add("postType", "user");
-            return RequestFactory.CreateWithBody<SortedList>(EndpointRegistry.ReceiveUserPostItemAll, param.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.ReceiveUserPostItemAll, param.GetValue(), null);
         }
 
         public BackendPlayerMailContentListReturnObject ReadAllPlayerMail()
         {
-            return Backend.GetRequestQueue().SendRequest<BackendPlayerMailContentListReturnObject>(MakeGetAllPlayerMail(), true);
+            return Backend.GetRequestSender().SendRequest<BackendPlayerMailContentListReturnObject>(MakeGetAllPlayerMail(), true);
         }
 
         public void ReadAllPlayerMail(Backend.BackendCallback<BackendPlayerMailContentListReturnObject> backendCallback)
         {
-            Backend.GetRequestQueue().SendRequestAsync(MakeGetAllPlayerMail(), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(MakeGetAllPlayerMail(), backendCallback, true);
         }
 
         /// <summary>
@@ -260,17 +260,17 @@ namespace BackEnd.Functions
             Param param = new Param();
             param.Add("postType", "user");
             param.Add("postInDate", mailInDate);
-            return RequestFactory.CreateWithBody<SortedList>(EndpointRegistry.ReceiveUserPostItem, param.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.ReceiveUserPostItem, param.GetValue(), null);
         }
 
         public BackendPlayerMailContentReturnObject ReadPlayerMail(string mailInDate)
         {
-            return Backend.GetRequestQueue().SendRequest<BackendPlayerMailContentReturnObject>(MakeGetPlayerMail(mailInDate), true);
+            return Backend.GetRequestSender().SendRequest<BackendPlayerMailContentReturnObject>(MakeGetPlayerMail(mailInDate), true);
         }
 
         public void ReadPlayerMail(string mailInDate, Backend.BackendCallback<BackendPlayerMailContentReturnObject> backendCallback)
         {
-            Backend.GetRequestQueue().SendRequestAsync(MakeGetPlayerMail(mailInDate), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(MakeGetPlayerMail(mailInDate), backendCallback, true);
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace BackEnd.Functions
             param.Add("table", tableName);
             param.Add("inDate", rowInDate);
             param.Add("column", column);
-            return RequestFactory.CreateWithBody<SortedList>(EndpointRegistry.SendPost, param.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.SendPost, param.GetValue(), null);
         }
 
         /// <summary>
@@ -295,12 +295,12 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject SendMail(string playerInDate, string title, string content, string tableName, string rowInDate, string column)
         {
-            return Backend.GetRequestQueue().SendRequest<BackendReturnObject>(MakeSendPlayerMail(playerInDate, title, content, tableName, rowInDate, column), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(MakeSendPlayerMail(playerInDate, title, content, tableName, rowInDate, column), true);
         }
 
         public void SendMail(string playerInDate, string title, string content, string tableName, string rowInDate, string column, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetRequestQueue().SendRequestAsync(MakeSendPlayerMail(playerInDate, title, content, tableName, rowInDate, column), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync(MakeSendPlayerMail(playerInDate, title, content, tableName, rowInDate, column), backendCallback, true);
         }
     }
 }

@@ -7,8 +7,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using BackEnd;
 using System;
-using BackEnd.GalvovelLitJson;
-using BackEnd.GalvovelNewtonsoft.Json;
+using LitJson;
+using Newtonsoft.Json;
 
 namespace BackEnd.Functions
 {
@@ -66,7 +66,7 @@ namespace BackEnd.Functions
         internal void LoadTableAndNotify(string tableName, Param param, Action<BackendReturnObject> callback)
         {
             BackendReturnObject errorBro = null;
-            Backend.GetInstance().SendTask(() => TryCompressColumns(tableName, param, out errorBro), () => callback(errorBro));
+            Backend.GetRequestSender().SendTask(() => TryCompressColumns(tableName, param, out errorBro), () => callback(errorBro));
         }
 
         /// <summary>
@@ -166,12 +166,12 @@ namespace BackEnd.Functions
 
         internal void DecompressResponsesWhenReady(List<string> tables, BackendReturnObject bro, Action callback)
         {
-            Backend.GetInstance().SendTask(() => DecompressResponses(tables, bro), callback);
+            Backend.GetRequestSender().SendTask(() => DecompressResponses(tables, bro), callback);
         }
 
         internal void DecompressRowsAsync(string tableName, BackendReturnObject bro, Action<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendTask(() => DecompressRows(tableName, bro), () => callback(bro));
+            Backend.GetRequestSender().SendTask(() => DecompressRows(tableName, bro), () => callback(bro));
         }
 
         /// <summary>
@@ -277,12 +277,12 @@ namespace BackEnd.Functions
         /// </summary>
         internal BackendReturnObject RequestTableList()
         {
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.Build(Api.EndpointRegistry.GetCompressTableList, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedRequest(Api.EndpointRegistry.GetCompressTableList, null), true);
         }
 
         internal void RequestTableListAsync(Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.Build(Api.EndpointRegistry.GetCompressTableList, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedRequest(Api.EndpointRegistry.GetCompressTableList, null), callback, true);
         }
 
         /// <summary>
@@ -560,7 +560,7 @@ namespace BackEnd.Functions
                     return BackendReturnObject;
             }
 
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.BuildWithBody<SortedList>(Api.EndpointRegistry.CreateData, paramBody.GetValue(), null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(Api.EndpointRegistry.CreateData, paramBody.GetValue(), null), true);
         }
 
 
@@ -620,13 +620,13 @@ namespace BackEnd.Functions
         private BackendReturnObject _DELETEv2(string tableName, Param paramBody)
         {
             paramBody.Add("tableName", tableName);
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.BuildWithBody<SortedList>(Api.EndpointRegistry.DeleteData, paramBody.GetValue(), null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(Api.EndpointRegistry.DeleteData, paramBody.GetValue(), null), true);
         }
 
         private void _DELETEv2(string tableName, Param paramBody, Backend.BackendCallback<BackendReturnObject> callback)
         {
             paramBody.Add("tableName", tableName);
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.BuildWithBody<SortedList>(Api.EndpointRegistry.DeleteData, paramBody.GetValue(), null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(Api.EndpointRegistry.DeleteData, paramBody.GetValue(), null), callback, true);
         }
 
         /// <summary>
@@ -728,12 +728,12 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendTableInfoReturnObject GetAllTableList()
         {
-            return Backend.GetInstance().SendRequest<BackendTableInfoReturnObject>(RequestBuilders.RequestFactory.Build(Api.EndpointRegistry.GetAllTableList, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendTableInfoReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedRequest(Api.EndpointRegistry.GetAllTableList, null), true);
         }
 
         public void GetAllTableList(Backend.BackendCallback<BackendTableInfoReturnObject> callback)
         {
-            Backend.GetInstance().SendRequestAsync<BackendTableInfoReturnObject>(RequestBuilders.RequestFactory.Build(Api.EndpointRegistry.GetAllTableList, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendTableInfoReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedRequest(Api.EndpointRegistry.GetAllTableList, null), callback, true);
         }
 
         #endregion
@@ -1416,7 +1416,7 @@ namespace BackEnd.Functions
                     return BackendReturnObject;
             }
 
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.BuildWithBody<SortedList>(Api.EndpointRegistry.UpdateData, paramBody.GetValue(), null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(Api.EndpointRegistry.UpdateData, paramBody.GetValue(), null), true);
         }
 
         /// <summary>
@@ -1593,7 +1593,7 @@ namespace BackEnd.Functions
                     return BackendReturnObject;
             }
 
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.BuildWithBody<SortedList>(Api.EndpointRegistry.UpdateDataByOperation, paramBody.GetValue(), null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(Api.EndpointRegistry.UpdateDataByOperation, paramBody.GetValue(), null), true);
         }
 
         /// <summary>
@@ -1766,7 +1766,7 @@ namespace BackEnd.Functions
             // Transaction Size: 11".
             if (playerTableTransactionDatas.Length > 10 || playerTableTransactionDatas.Length == 0)
             {
-                return RequestBuilders.RequestFactory.BuildError(APIInfo, 400, "TransactionSizeError", string.Format("Not Support Transaction Size: {0}", playerTableTransactionDatas.Length));
+                return RequestBuilders.RequestFactory.CreateErrorRequest(APIInfo, 400, "TransactionSizeError", string.Format("Not Support Transaction Size: {0}", playerTableTransactionDatas.Length));
             }
 
             List<SortedList> transactionList = new List<SortedList>();
@@ -1795,11 +1795,11 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    return RequestBuilders.RequestFactory.BuildError(APIInfo, 400, "TransactionSizeError", string.Format(e.Message, playerTableTransactionDatas.Length));
+                    return RequestBuilders.RequestFactory.CreateErrorRequest(APIInfo, 400, "TransactionSizeError", string.Format(e.Message, playerTableTransactionDatas.Length));
                 }
             }
 
-            return RequestBuilders.RequestFactory.BuildWithBody<IList>(APIInfo, transactionList, null);
+            return RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<IList>(APIInfo, transactionList, null);
         }
 
         /// <summary>
@@ -1811,7 +1811,7 @@ namespace BackEnd.Functions
         {
             // Sends the read first and loads the compressed-column map only after a successful
             // reply. The replies are then decompressed in place before being returned.
-            BackendReturnObject bro = Backend.GetInstance().SendRequest<BackendReturnObject>(_TransactioRead(transactionRead.playerDataTransactionDatas.ToArray()), true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(_TransactioRead(transactionRead.playerDataTransactionDatas.ToArray()), true);
 
             try
             {
@@ -1860,7 +1860,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">BackendCallback</param>
         public void TransactionRead(PlayerDataTransactionRead transactionRead, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetInstance().StartCoroutine(_TransactionRead(transactionRead, backendCallback));
+            Backend.GetRequestSender().StartCoroutine(_TransactionRead(transactionRead, backendCallback));
         }
 
         /// <summary>
@@ -1889,7 +1889,7 @@ namespace BackEnd.Functions
 
             BackendReturnObject bro = null;
 
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(_TransactioRead(transactionRead.playerDataTransactionDatas.ToArray()), x =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(_TransactioRead(transactionRead.playerDataTransactionDatas.ToArray()), x =>
             {
                 bro = x;
                 isDone = true;
@@ -1949,7 +1949,7 @@ namespace BackEnd.Functions
 
             if (transactionWriteDatas.Length > 10 || transactionWriteDatas.Length == 0)
             {
-                return RequestBuilders.RequestFactory.BuildError(APIInfo, 400, "TransactionSizeError", string.Format("Not Support Transaction Size: {0}", transactionWriteDatas.Length));
+                return RequestBuilders.RequestFactory.CreateErrorRequest(APIInfo, 400, "TransactionSizeError", string.Format("Not Support Transaction Size: {0}", transactionWriteDatas.Length));
             }
 
             List<SortedList> transactionList = new List<SortedList>();
@@ -1990,7 +1990,7 @@ namespace BackEnd.Functions
                             // A compression failure stops the whole transaction. Its message is
                             // carried as a 400 TransactionDataError.
                             if (!TryCompressColumns(transactionWriteDatas[i].table, body, out BackendReturnObject))
-                                return RequestBuilders.RequestFactory.BuildError(APIInfo, 400, "TransactionDataError", BackendReturnObject.Message);
+                                return RequestBuilders.RequestFactory.CreateErrorRequest(APIInfo, 400, "TransactionDataError", BackendReturnObject.Message);
 
                             transactionWriteDatas[i].MakeTransactionList(ref transactionList, body);
                         }
@@ -2002,11 +2002,11 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    return RequestBuilders.RequestFactory.BuildError(APIInfo, 400, "TransactionDataError", e.Message);
+                    return RequestBuilders.RequestFactory.CreateErrorRequest(APIInfo, 400, "TransactionDataError", e.Message);
                 }
             }
 
-            return RequestBuilders.RequestFactory.BuildWithBody<IList>(APIInfo, transactionList, null);
+            return RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<IList>(APIInfo, transactionList, null);
         }
 
         /// <summary>
@@ -2023,7 +2023,7 @@ namespace BackEnd.Functions
             if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out v1BRO))
                 return v1BRO;
 
-            return Backend.GetInstance().SendRequest<BackendReturnObject>(_TransactionWrite(transactionRead.playerDataTransactionDatas.ToArray()), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(_TransactionWrite(transactionRead.playerDataTransactionDatas.ToArray()), true);
         }
 
         /// <summary>
@@ -2034,7 +2034,7 @@ namespace BackEnd.Functions
         /// <param name="backendCallback">BackendCallback</param>
         public void TransactionWrite(PlayerDataTransactionWrite transactionRead, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetInstance().StartCoroutine(_TransactionWrite(transactionRead, backendCallback));
+            Backend.GetRequestSender().StartCoroutine(_TransactionWrite(transactionRead, backendCallback));
         }
 
         /// <summary>
@@ -2065,7 +2065,7 @@ namespace BackEnd.Functions
             BackendRequests.SignedRequest writeRequest = null;
             BackendReturnObject errorBro = null;
 
-            Backend.GetInstance().SendTask(() =>
+            Backend.GetRequestSender().SendTask(() =>
             {
                 try
                 {
@@ -2093,7 +2093,7 @@ namespace BackEnd.Functions
             }
 
             //2. 트랜젝션 실행
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(writeRequest, backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(writeRequest, backendCallback, true);
         }
 
         #endregion
@@ -2202,11 +2202,11 @@ namespace BackEnd.Functions
                     query.Append(b.ToString("x2"));
                 }
 
-                return RequestBuilders.RequestFactory.Build(APIInfo, new object[] { tableName, query.ToString() });
+                return RequestBuilders.RequestFactory.CreateAuthorizedRequest(APIInfo, new object[] { tableName, query.ToString() });
             }
             catch (Exception e)
             {
-                return RequestBuilders.RequestFactory.BuildError(APIInfo, 400, "BadRequestException", e.Message);
+                return RequestBuilders.RequestFactory.CreateErrorRequest(APIInfo, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -2252,7 +2252,7 @@ namespace BackEnd.Functions
         /// </summary>
         private BackendReturnObject GetData(string tableName, string where, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, OwnershipMode getTable)
         {
-            BackendReturnObject bro = Backend.GetInstance().SendRequest<BackendReturnObject>(MakeGetDataRequest(tableName, where, select, limit, firstKey, tableSortOrder, getTable), true);
+            BackendReturnObject bro = Backend.GetRequestSender().SendRequest<BackendReturnObject>(MakeGetDataRequest(tableName, where, select, limit, firstKey, tableSortOrder, getTable), true);
 
             if (!bro.IsSuccess())
             {
@@ -2275,7 +2275,7 @@ namespace BackEnd.Functions
 
         private void GetData(string tableName, string where, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, OwnershipMode getTable, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetInstance().StartCoroutine(GetData_Coroutine(tableName, where, select, limit, firstKey, tableSortOrder, getTable, backendCallback));
+            Backend.GetRequestSender().StartCoroutine(GetData_Coroutine(tableName, where, select, limit, firstKey, tableSortOrder, getTable, backendCallback));
         }
 
         /// <summary>
@@ -2294,7 +2294,7 @@ namespace BackEnd.Functions
 
             BackendReturnObject requestIsSucceed = null;
 
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(MakeGetDataRequest(tableName, where, select, limit, firstKey, tableSortOrder, getTable), o =>
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(MakeGetDataRequest(tableName, where, select, limit, firstKey, tableSortOrder, getTable), o =>
             {
                 requestIsSucceed = o;
                 isDone = true;
@@ -2358,7 +2358,7 @@ namespace BackEnd.Functions
         /// </summary>
         internal void StartOperationCoroutine(ApiRequests.ApiRequest APIInfo, string tableName, Param paramBody, Param param, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetInstance().StartCoroutine(CreateData_V2_Coroutine(APIInfo, tableName, paramBody, param, backendCallback));
+            Backend.GetRequestSender().StartCoroutine(CreateData_V2_Coroutine(APIInfo, tableName, paramBody, param, backendCallback));
         }
 
         /// <summary>
@@ -2414,13 +2414,13 @@ namespace BackEnd.Functions
                     yield break;
                 }
 
-                Backend.GetInstance().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.BuildWithBody<SortedList>(APIInfo, paramBody.GetValue(), null), backendCallback, true);
+                Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(APIInfo, paramBody.GetValue(), null), backendCallback, true);
                 yield break;
             }
 
             // This is reached only for tables with no compressed columns, and the body goes out as
             // given.
-            Backend.GetInstance().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.BuildWithBody<SortedList>(APIInfo, paramBody.GetValue(), null), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(APIInfo, paramBody.GetValue(), null), backendCallback, true);
         }
 
         #endregion

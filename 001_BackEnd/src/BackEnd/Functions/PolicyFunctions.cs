@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using Diagnostics2;
@@ -21,7 +21,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetPolicy(Backend.BackendCallback<BackendPolicyReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendPolicyReturnObject>(RequestFactory.LGajRkJiaO(EndpointRegistry.GetPolicy, new SortedList(), null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendPolicyReturnObject>(RequestFactory.CreatePublicRequest(EndpointRegistry.GetPolicy, new SortedList(), null), callback, true);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendPolicyReturnObject GetPolicy()
         {
-            return Backend.TfpZBJG57().SendRequest<BackendPolicyReturnObject>(RequestFactory.LGajRkJiaO(EndpointRegistry.GetPolicy, new SortedList(), null), true);
+            return Backend.GetRequestSender().SendRequest<BackendPolicyReturnObject>(RequestFactory.CreatePublicRequest(EndpointRegistry.GetPolicy, new SortedList(), null), true);
         }
 
         /// <summary>
@@ -38,12 +38,12 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetPolicyV3(Backend.BackendCallback<BackendPolicyReturnObjectV3> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendPolicyReturnObjectV3>(RequestFactory.LGajRkJiaO(EndpointRegistry.GetPolicyV3, new SortedList(), null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendPolicyReturnObjectV3>(RequestFactory.CreatePublicRequest(EndpointRegistry.GetPolicyV3, new SortedList(), null), callback, true);
         }
 
         public BackendPolicyReturnObjectV3 GetPolicyV3()
         {
-            return Backend.TfpZBJG57().SendRequest<BackendPolicyReturnObjectV3>(RequestFactory.LGajRkJiaO(EndpointRegistry.GetPolicyV3, new SortedList(), null), true);
+            return Backend.GetRequestSender().SendRequest<BackendPolicyReturnObjectV3>(RequestFactory.CreatePublicRequest(EndpointRegistry.GetPolicyV3, new SortedList(), null), true);
         }
 
         public class BackendPolicyItem

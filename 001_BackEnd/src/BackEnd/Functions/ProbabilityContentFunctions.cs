@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using BackEnd;
 using BackEnd.ProbabilityContent;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Functions.ProbabilityContent;
 using Api;
 using BackendRequests;
@@ -72,13 +72,13 @@ namespace BackEnd.Functions
     
                 importStringBuilder.Append("}");
     
-                return RequestFactory.GetUrlWithObjectInDate(EndpointRegistry.GetProbabilityByFile, new object[] { importStringBuilder.ToString() });
+                return RequestFactory.CreateFormattedUrlRequest(EndpointRegistry.GetProbabilityByFile, new object[] { importStringBuilder.ToString() });
             }
             catch (Exception e)
             {
                 // Any failure while building becomes a request that carries a 400
                 // BadRequestException instead of throwing.
-                return RequestFactory.GetCustomError(EndpointRegistry.GetProbabilityByFile, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(EndpointRegistry.GetProbabilityByFile, 400, "BadRequestException", e.Message);
             }
         }
         
@@ -199,11 +199,11 @@ namespace BackEnd.Functions
                 // The log is sent with code 300 whether the downloads succeeded or failed.
                 if (sb.Length > 0)
                 {
-                    Backend.BMember.SendLogRequest(eventLog, DateTime.Now, 300, sb.ToString());
+                    Backend.GetRequestLogger().SendLogRequest(eventLog, DateTime.Now, 300, sb.ToString());
                 }
                 else
                 {
-                    Backend.BMember.SendLogRequest(eventLog, DateTime.Now, 300, sbc.ToString());
+                    Backend.GetRequestLogger().SendLogRequest(eventLog, DateTime.Now, 300, sbc.ToString());
                 }
                 
                 return CreateSuccessResult(itemList);
@@ -212,7 +212,7 @@ namespace BackEnd.Functions
             {
                 // Any failure outside the per-item handling is logged with code 400 and returned
                 // as an "Exception" result, with no items.
-                Backend.BMember.SendLogRequest(new SignedRequest(EndpointRegistry.GetProbabilityByFile, null), DateTime.Now, 400, exception.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.GetProbabilityByFile, null), DateTime.Now, 400, exception.Message);
 
                 return new BackendProbabilityContentReturnObject()
                 {
@@ -356,11 +356,11 @@ namespace BackEnd.Functions
             // loaded ids is logged.
             if (sb.Length > 0)
             {
-                Backend.BMember.SendLogRequest(eventLog, DateTime.Now, 300, sb.ToString());
+                Backend.GetRequestLogger().SendLogRequest(eventLog, DateTime.Now, 300, sb.ToString());
             }
             else
             {
-                Backend.BMember.SendLogRequest(eventLog, DateTime.Now, 300, sbc.ToString());
+                Backend.GetRequestLogger().SendLogRequest(eventLog, DateTime.Now, 300, sbc.ToString());
             }
             
             // Reports success with status 204 even when individual items failed. Callers must

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using Api;
 using BackendRequests;
@@ -20,12 +20,12 @@ namespace BackEnd.Functions
         {
             // Parameters go in the order count, then cardFileId, which is the reverse of the
             // method signature.
-            return Backend.TfpZBJG57().SendRequest<BackendReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityStorages, new object[] { count, cardFileId }), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityStorages, new object[] { count, cardFileId }), true);
         }
 
         public void GetProbabilitiesPickup(string cardFileId, int count, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityStorages, new object[] { count, cardFileId }), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityStorages, new object[] { count, cardFileId }), callback, true);
         }
 
         /// <summary>
@@ -37,20 +37,20 @@ namespace BackEnd.Functions
         {
             if (string.IsNullOrEmpty(cardFileId))
             {
-                return RequestFactory.t4t93nInfD(EndpointRegistry.GetProbabilityContents, 400, "ValidationException", "chartFileId is null or empty");
+                return RequestFactory.CreateErrorRequest(EndpointRegistry.GetProbabilityContents, 400, "ValidationException", "chartFileId is null or empty");
             }
 
-            return RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityContents, new object[] { cardFileId });
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityContents, new object[] { cardFileId });
         }
 
         public BackendReturnObject GetProbabilityContent(string cardFileId)
         {
-            return Backend.TfpZBJG57().SendRequest<BackendReturnObject>(BuildProbabilityContentRequest(cardFileId), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(BuildProbabilityContentRequest(cardFileId), true);
         }
 
         public void GetProbabilityContent(string cardFileId, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendReturnObject>(BuildProbabilityContentRequest(cardFileId), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(BuildProbabilityContentRequest(cardFileId), callback, true);
         }
 
         /// <summary>
@@ -59,12 +59,12 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject GetProbabilityPickup(string cardFileId)
         {
-            return Backend.TfpZBJG57().SendRequest<BackendReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityStorage, new object[] { cardFileId }), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityStorage, new object[] { cardFileId }), true);
         }
 
         public void GetProbabilityPickup(string cardFileId, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityStorage, new object[] { cardFileId }), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityStorage, new object[] { cardFileId }), callback, true);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace BackEnd.Functions
         {
             // Uses the V2 list endpoint; the _OLD methods below hit the older one and return the
             // raw result without typed parsing.
-            return Backend.TfpZBJG57().SendRequest<BackendProbabilityTableReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityCardListV2, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendProbabilityTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityCardListV2, null), true);
         }
 
         /// <summary>
@@ -82,17 +82,17 @@ namespace BackEnd.Functions
         /// </summary>
         public void GetProbabilityTableList(Backend.BackendCallback<BackendProbabilityTableReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendProbabilityTableReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityCardListV2, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendProbabilityTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityCardListV2, null), callback, true);
         }
 
         public BackendReturnObject GetProbabilityTableList_OLD()
         {
-            return Backend.TfpZBJG57().SendRequest<BackendReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityCardList, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityCardList, null), true);
         }
 
         public void GetProbabilityTableList_OLD(Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.TfpZBJG57().SendRequestAsync<BackendReturnObject>(RequestFactory.r8qjgPfdkH(EndpointRegistry.GetProbabilityCardList, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityCardList, null), callback, true);
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace BackEnd.Functions
 
 			// The app ID is read from Backend.AppConfig at the moment of connecting, so app config
 			// must already be loaded.
-			m_backendSocketIo = new BackendSocketIo(Backend.AppConfig.ClientCredentials.clientAppID);
+			m_backendSocketIo = new BackendSocketIo(Backend.AppConfig.Config.clientAppID);
 			// Callbacks are wrapped in lambdas that call the relay methods, so subscribers
 			// assigned to the public delegates after Connect are still reached.
 			m_backendSocketIo.OnAuthorize = (r1, message) => { OnPollingAuthorize(r1, message); };

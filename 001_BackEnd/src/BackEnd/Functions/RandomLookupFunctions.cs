@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 
 namespace BackEnd.Functions
 {
@@ -19,7 +19,7 @@ namespace BackEnd.Functions
             {
                 if (string.IsNullOrEmpty(uuid))
                 {
-                    return RequestBuilders.RequestFactory.CreateValidationReturnObject(api, 400, "ValidationException", "uuid is null or empty");
+                    return RequestBuilders.RequestFactory.CreateErrorRequest(api, 400, "ValidationException", "uuid is null or empty");
                 }
 
                 var param = new Param();
@@ -40,11 +40,11 @@ namespace BackEnd.Functions
 
                 // The uuid goes into the path while type and value go into the body. The body is
                 // built from the Param as a SortedList.
-                return RequestBuilders.RequestFactory.ReturnMachineWithBody<SortedList>(api, param.GetValue(), new object[] { uuid });
+                return RequestBuilders.RequestFactory.CreateAuthorizedBodyRequest<SortedList>(api, param.GetValue(), new object[] { uuid });
             }
             catch (System.Exception ex)
             {
-                return RequestBuilders.RequestFactory.CreateValidationReturnObject(api, 400, "BadRequestException", ex.Message);
+                return RequestBuilders.RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", ex.Message);
             }
         }
 
@@ -54,22 +54,22 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject ChangeMyRandomLookup(RandomLookupType randomType, string uuid, int value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<int>(randomType, uuid, value), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<int>(randomType, uuid, value), true);
         }
 
         public BackendReturnObject ChangeMyRandomLookup(RandomLookupType randomType, string uuid, long value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<long>(randomType, uuid, value), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<long>(randomType, uuid, value), true);
         }
 
         public BackendReturnObject ChangeMyRandomLookup(RandomLookupType randomType, string uuid, float value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<float>(randomType, uuid, value), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<float>(randomType, uuid, value), true);
         }
 
         public BackendReturnObject ChangeMyRandomLookup(RandomLookupType randomType, string uuid, double value)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<double>(randomType, uuid, value), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(ChangeMyRandomLookup<double>(randomType, uuid, value), true);
         }
 
         /// <summary>
@@ -78,22 +78,22 @@ namespace BackEnd.Functions
         /// </summary>
         public void ChangeMyRandomLookup(RandomLookupType randomType, string uuid, int value, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<int>(randomType, uuid, value), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<int>(randomType, uuid, value), callback, true);
         }
 
         public void ChangeMyRandomLookup(RandomLookupType randomType, string uuid, long value, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<long>(randomType, uuid, value), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<long>(randomType, uuid, value), callback, true);
         }
 
         public void ChangeMyRandomLookup(RandomLookupType randomType, string uuid, float value, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<float>(randomType, uuid, value), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<float>(randomType, uuid, value), callback, true);
         }
 
         public void ChangeMyRandomLookup(RandomLookupType randomType, string uuid, double value, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<double>(randomType, uuid, value), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(ChangeMyRandomLookup<double>(randomType, uuid, value), callback, true);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace BackEnd.Functions
             {
                 if (string.IsNullOrEmpty(uuid))
                 {
-                    return RequestBuilders.RequestFactory.CreateValidationReturnObject(api, 400, "ValidationException", "uuid is null or empty");
+                    return RequestBuilders.RequestFactory.CreateErrorRequest(api, 400, "ValidationException", "uuid is null or empty");
                 }
                 var typeName = string.Empty;
 
@@ -124,22 +124,22 @@ namespace BackEnd.Functions
 
                 // The path parameters are uuid, then the type name, and this order must match
                 // DeleteRandomDataV1.
-                return RequestBuilders.RequestFactory.ReturnMachine(api, new object[] { uuid, typeName });
+                return RequestBuilders.RequestFactory.CreateAuthorizedRequest(api, new object[] { uuid, typeName });
             }
             catch (System.Exception ex)
             {
-                return RequestBuilders.RequestFactory.CreateValidationReturnObject(api, 400, "BadRequestException", ex.Message);
+                return RequestBuilders.RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", ex.Message);
             }
         }
 
         public BackendReturnObject DeleteMyRandomLookup(RandomLookupType randomType, string uuid)
         {
-            return Backend.GetRequestClient().SendRequest<BackendReturnObject>(DeleteMyRandomLookupRequest(randomType, uuid), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(DeleteMyRandomLookupRequest(randomType, uuid), true);
         }
 
         public void DeleteMyRandomLookup(RandomLookupType randomType, string uuid, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendReturnObject>(DeleteMyRandomLookupRequest(randomType, uuid), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(DeleteMyRandomLookupRequest(randomType, uuid), callback, true);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace BackEnd.Functions
                 // An empty uuid is rejected before any clamping or type mapping is done.
                 if (string.IsNullOrEmpty(uuid))
                 {
-                    return RequestBuilders.RequestFactory.CreateValidationReturnObject(api, 400, "ValidationException", "uuid is null or empty");
+                    return RequestBuilders.RequestFactory.CreateErrorRequest(api, 400, "ValidationException", "uuid is null or empty");
                 }
 
                 // Values below zero are raised to 1 and values above 10 are cut to 10, so the
@@ -193,11 +193,11 @@ namespace BackEnd.Functions
 
                 // The order of these values must match the path parameters expected by
                 // GetRandomDataV1: uuid, pivot, gap, limit, then the type name.
-                return RequestBuilders.RequestFactory.ReturnMachine(api, new object[] { uuid, pivot, gap, limit, typeName });
+                return RequestBuilders.RequestFactory.CreateAuthorizedRequest(api, new object[] { uuid, pivot, gap, limit, typeName });
             }
             catch (System.Exception ex)
             {
-                return RequestBuilders.RequestFactory.CreateValidationReturnObject(api, 400, "BadRequestException", ex.Message);
+                return RequestBuilders.RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", ex.Message);
             }
         }
 
@@ -207,42 +207,42 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendRandomLookupItemReturnObject GetRandomLookup(RandomLookupType randomType, string uuid, int pivot, int gap, int limit)
         {
-            return Backend.GetRequestClient().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<int>(randomType, uuid, pivot, gap, limit), true);
+            return Backend.GetRequestSender().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<int>(randomType, uuid, pivot, gap, limit), true);
         }
 
         public BackendRandomLookupItemReturnObject GetRandomLookup(RandomLookupType randomType, string uuid, long pivot, int gap, int limit)
         {
-            return Backend.GetRequestClient().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<long>(randomType, uuid, pivot, gap, limit), true);
+            return Backend.GetRequestSender().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<long>(randomType, uuid, pivot, gap, limit), true);
         }
 
         public BackendRandomLookupItemReturnObject GetRandomLookup(RandomLookupType randomType, string uuid, float pivot, int gap, int limit)
         {
-            return Backend.GetRequestClient().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<float>(randomType, uuid, pivot, gap, limit), true);
+            return Backend.GetRequestSender().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<float>(randomType, uuid, pivot, gap, limit), true);
         }
 
         public BackendRandomLookupItemReturnObject GetRandomLookup(RandomLookupType randomType, string uuid, double pivot, int gap, int limit)
         {
-            return Backend.GetRequestClient().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<double>(randomType, uuid, pivot, gap, limit), true);
+            return Backend.GetRequestSender().SendRequest<BackendRandomLookupItemReturnObject>(GetRandomLookup<double>(randomType, uuid, pivot, gap, limit), true);
         }
 
         public void GetRandomLookup(RandomLookupType randomType, string uuid, int pivot, int gap, int limit, Backend.BackendCallback<BackendRandomLookupItemReturnObject> backendCallback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<int>(randomType, uuid, pivot, gap, limit), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<int>(randomType, uuid, pivot, gap, limit), backendCallback, true);
         }
 
         public void GetRandomLookup(RandomLookupType randomType, string uuid, long pivot, int gap, int limit, Backend.BackendCallback<BackendRandomLookupItemReturnObject> backendCallback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<long>(randomType, uuid, pivot, gap, limit), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<long>(randomType, uuid, pivot, gap, limit), backendCallback, true);
         }
 
         public void GetRandomLookup(RandomLookupType randomType, string uuid, float pivot, int gap, int limit, Backend.BackendCallback<BackendRandomLookupItemReturnObject> backendCallback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<float>(randomType, uuid, pivot, gap, limit), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<float>(randomType, uuid, pivot, gap, limit), backendCallback, true);
         }
 
         public void GetRandomLookup(RandomLookupType randomType, string uuid, double pivot, int gap, int limit, Backend.BackendCallback<BackendRandomLookupItemReturnObject> backendCallback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<double>(randomType, uuid, pivot, gap, limit), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendRandomLookupItemReturnObject>(GetRandomLookup<double>(randomType, uuid, pivot, gap, limit), backendCallback, true);
         }
 
         /// <summary>
@@ -251,12 +251,12 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendRandomLookupTableItemReturnObject GetRandomLookupList()
         {
-            return Backend.GetRequestClient().SendRequest<BackendRandomLookupTableItemReturnObject>(RequestBuilders.RequestFactory.ReturnMachine(Api.EndpointRegistry.GetRandomDataTableListV1, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendRandomLookupTableItemReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedRequest(Api.EndpointRegistry.GetRandomDataTableListV1, null), true);
         }
 
         public void GetRandomLookupList(Backend.BackendCallback<BackendRandomLookupTableItemReturnObject> backendCallback)
         {
-            Backend.GetRequestClient().SendRequestAsync<BackendRandomLookupTableItemReturnObject>(RequestBuilders.RequestFactory.ReturnMachine(Api.EndpointRegistry.GetRandomDataTableListV1, null), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendRandomLookupTableItemReturnObject>(RequestBuilders.RequestFactory.CreateAuthorizedRequest(Api.EndpointRegistry.GetRandomDataTableListV1, null), backendCallback, true);
         }
 
         /// <summary>
@@ -326,7 +326,7 @@ namespace BackEnd.Functions
                 }
                 catch (System.Exception ex)
                 {
-                    Diagnostics2.Logger.LogError("GetReturnValueByPlayerRandomLookupItemList : " + ex.Message);
+                    DebugLogging.Logger.LogErrorMessage("GetReturnValueByPlayerRandomLookupItemList : " + ex.Message);
                 }
 
                 return playerList;
@@ -360,7 +360,7 @@ namespace BackEnd.Functions
                 }
                 catch (System.Exception ex)
                 {
-                    Diagnostics2.Logger.LogError("GetReturnValueByGuildRandomLookupItemList : " + ex.Message);
+                    DebugLogging.Logger.LogErrorMessage("GetReturnValueByGuildRandomLookupItemList : " + ex.Message);
                 }
 
                 return guildList;
@@ -412,7 +412,7 @@ namespace BackEnd.Functions
                 }
                 catch (System.Exception ex)
                 {
-                    Diagnostics2.Logger.LogError("GetAnnouncementList : " + ex.Message);
+                    DebugLogging.Logger.LogErrorMessage("GetAnnouncementList : " + ex.Message);
                 }
 
                 return tableList;
@@ -421,7 +421,7 @@ namespace BackEnd.Functions
             /// <summary>
             /// Turns one JSON row into a table item. The row must have title, uuid and randomType.
             /// </summary>
-            private BackendRandomLookupTableItem GetAnnouncementItem(BackEnd.GalvovelLitJson.JsonData a)
+            private BackendRandomLookupTableItem GetAnnouncementItem(LitJson.JsonData a)
             {
                 var item = new BackendRandomLookupTableItem();
                 item.title = a["title"].ToString();

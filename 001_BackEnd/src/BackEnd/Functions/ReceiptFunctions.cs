@@ -1,11 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 using BackEnd.Utils;
 using System.Linq;
 using static BackEnd.Backend;
-using BackEnd.GalvovelNewtonsoft.Json;
+using Newtonsoft.Json;
 using Api;
 using ApiRequests;
 using BackendRequests;
@@ -71,11 +71,11 @@ namespace BackEnd.Functions
 
             try
             {
-                request.SetParameter("client_app_id", Backend.AppConfig.ClientCredentials.clientAppID);
-                request.SetParameter("sdk_version", Backend.AppConfig.sdkVersion);
-                request.SetParameter("client_signature_key", Backend.AppConfig.ClientCredentials.signatureKey);
+                request.SetParameter("client_app_id", Backend.AppConfig.Config.clientAppID);
+                request.SetParameter("sdk_version", Backend.AppConfig.SdkVersion);
+                request.SetParameter("client_signature_key", Backend.AppConfig.Config.signatureKey);
                 request.SetParameter("gamer_id", gamerId);
-                request.SetParameter("device_unique_id", Backend.AppConfig.deviceUniqueId);
+                request.SetParameter("device_unique_id", Backend.AppConfig.DeviceId);
 
                 // The subscription marker is added only when it is true. Leaving it out means a
                 // one-time purchase.
@@ -160,11 +160,11 @@ namespace BackEnd.Functions
                 body.Add("iapCurrency", iapCurrency);
             }
 
-            return RequestFactory.CreateInstance<SortedList>(webApi, body.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(webApi, body.GetValue(), null);
             }
 			catch (Exception e)
 			{
-				return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -173,22 +173,22 @@ namespace BackEnd.Functions
             string receiptDescription)
         {
             // Every send passes true as its last argument, as all other sends in these files do.
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, 0, String.Empty),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, 0, String.Empty),true);
         }
 
         public void ValidateAppStoreReceipt(string token, string receiptDescription, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, 0, String.Empty), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, 0, String.Empty), callback,true);
         }
 
         public BackendReturnObject ValidateAppStoreReceipt(string token, string receiptDescription, decimal iapPrice, string iapCurrency)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, iapPrice, iapCurrency), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, iapPrice, iapCurrency), true);
         }
 
         public void ValidateAppStoreReceipt(string token, string receiptDescription, decimal iapPrice, string iapCurrency, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, iapPrice, iapCurrency), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, receiptDescription, iapPrice, iapCurrency), callback,true);
         }
 
         /// <summary>
@@ -196,22 +196,22 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject ValidateAppStoreReceipt(string token)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, 0, string.Empty), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, 0, string.Empty), true);
         }
 
         public void ValidateAppStoreReceipt(string token, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, 0, string.Empty), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, 0, string.Empty), callback,true);
         }
 
         public BackendReturnObject ValidateAppStoreReceipt(string token, decimal iapPrice, string iapCurrency)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, iapPrice, iapCurrency), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, iapPrice, iapCurrency), true);
         }
 
         public void ValidateAppStoreReceipt(string token, decimal iapPrice, string iapCurrency, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, iapPrice, iapCurrency), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateAppStoreReceiptRequest(token, string.Empty, iapPrice, iapCurrency), callback,true);
         }
 
         #endregion
@@ -241,33 +241,33 @@ namespace BackEnd.Functions
                 body.Add("iapCurrency", iapCurrency);
             }
 
-            return RequestFactory.CreateInstance<SortedList>(webApi, body.GetValue(), null);
+            return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(webApi, body.GetValue(), null);
             }
 			catch (Exception e)
 			{
-				return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
 			}
 		}
 
         public BackendReturnObject ValidateGooglePlayStoreReceipt(string productId, string tokenJson, string receiptDescription)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty),true);
         }
 
         public void ValidateGooglePlayStoreReceipt(string productId, string tokenJson, string receiptDescription, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty), callback,true);
         }
 
 
         public BackendReturnObject ValidateGooglePlayStoreReceipt(string productId, string tokenJson, string receiptDescription, decimal iapPrice, string iapCurrency)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency),true);
         }
 
         public void ValidateGooglePlayStoreReceipt(string productId, string tokenJson, string receiptDescription, decimal iapPrice, string iapCurrency, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency), callback,true);
         }
 
 
@@ -288,29 +288,29 @@ namespace BackEnd.Functions
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
 			}
 		}
         #endregion
 
         public BackendReturnObject ValidateGooglePlayStoreReceipt(string json, string receiptDescription)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, 0, String.Empty),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, 0, String.Empty),true);
         }
 
         public void ValidateGooglePlayStoreReceipt(string json, string receiptDescription, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, 0, String.Empty), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, 0, String.Empty), callback,true);
         }
 
         public BackendReturnObject ValidateGooglePlayStoreReceipt(string json, string receiptDescription, decimal iapPrice, string iapCurrency)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, iapPrice, iapCurrency),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, iapPrice, iapCurrency),true);
         }
 
         public void ValidateGooglePlayStoreReceipt(string json, string receiptDescription, decimal iapPrice, string iapCurrency, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, iapPrice, iapCurrency), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGooglePlayStoreReceiptRequestFromJson(json, receiptDescription, iapPrice, iapCurrency), callback,true);
         }
 
         #endregion
@@ -342,53 +342,53 @@ namespace BackEnd.Functions
                     body.Add("iapCurrency", iapCurrency);
                 }
 
-				return RequestFactory.CreateInstance<SortedList>(webApi, body.GetValue(), null);
+				return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(webApi, body.GetValue(), null);
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
 			}
 		}
 
         public BackendReturnObject ValidateGoogleSubscriptionReceipt(string productId, string tokenJson, string receiptDescription)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty),true);
         }
 
         public void ValidateGoogleSubscriptionReceipt(string productId, string tokenJson, string receiptDescription, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, 0, String.Empty), callback,true);
         }
 
         public BackendReturnObject ValidateGoogleSubscriptionReceipt(string productId, string tokenJson, string receiptDescription, decimal iapPrice, string iapCurrency)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency),true);
         }
 
         public void ValidateGoogleSubscriptionReceipt(string productId, string tokenJson, string receiptDescription, decimal iapPrice, string iapCurrency, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(productId, tokenJson, receiptDescription, iapPrice, iapCurrency), callback,true);
         }
 
 		public BackendReturnObject ValidateGoogleSubscriptionReceipt(string json, string receiptDescription)
         {
             // String.Empty as productId makes the builder treat json as a full receipt.
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, 0, String.Empty),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, 0, String.Empty),true);
         }
 
         public void ValidateGoogleSubscriptionReceipt(string json, string receiptDescription, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, 0, String.Empty), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, 0, String.Empty), callback,true);
         }
 
         public BackendReturnObject ValidateGoogleSubscriptionReceipt(string json, string receiptDescription, decimal iapPrice, string iapCurrency)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, iapPrice, iapCurrency),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, iapPrice, iapCurrency),true);
         }
 
         public void ValidateGoogleSubscriptionReceipt(string json, string receiptDescription, decimal iapPrice, string iapCurrency, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, iapPrice, iapCurrency), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateGoogleSubscriptionReceiptRequest(String.Empty, json, receiptDescription, iapPrice, iapCurrency), callback,true);
         }
         #endregion
 
@@ -424,18 +424,18 @@ namespace BackEnd.Functions
                     body.Add("iapCurrency", iapCurrency);
                 }
 
-                return RequestFactory.CreateInstance<SortedList>(webApi, body.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(webApi, body.GetValue(), null);
             }
             catch (Exception e)
             {
-                return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
             }
         }
         #endregion
 
         public BackendReturnObject ValidateOneStoreReceipt(bool isGlobal, string productId, string purchaseToken, string detail, string iapPrice, string iapCurrency)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateOneStoreReceiptRequest(isGlobal, productId, purchaseToken, detail, iapPrice, iapCurrency), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateOneStoreReceiptRequest(isGlobal, productId, purchaseToken, detail, iapPrice, iapCurrency), true);
         }
 
         public BackendReturnObject ValidateOneStoreReceipt(bool isGlobal, string productId, string purchaseToken, string detail)
@@ -445,7 +445,7 @@ namespace BackEnd.Functions
 
         public void ValidateOneStoreReceipt(bool isGlobal, string productId, string tokenJson, string detail, string iapPrice, string iapCurrency, BackendCallback<BackendReturnObject> callback)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateOneStoreReceiptRequest(isGlobal, productId, tokenJson, detail, iapPrice, iapCurrency), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateOneStoreReceiptRequest(isGlobal, productId, tokenJson, detail, iapPrice, iapCurrency), callback,true);
         }
 
         public void ValidateOneStoreReceipt(bool isGlobal, string productId, string tokenJson, string detail, BackendCallback<BackendReturnObject> callback)
@@ -474,18 +474,18 @@ namespace BackEnd.Functions
 				// isGlobal are read only when a store type is given explicitly.
 				if (receiptParam.GetUsesDefaultType() == true)
 				{
-					switch (Backend.AppConfig.platform)
+					switch (Backend.AppConfig.Platform)
 					{
-						case Platform.PlatformKind.ios:
+						case PlatformKinds.PlatformKind.ios:
 							validationStore = "apple";
 							break;
-						case Platform.PlatformKind.android:
+						case PlatformKinds.PlatformKind.android:
 							validationStore = "google";
 							break;
 						default:
 							// Other platforms throw here, which becomes a 400 result naming the
 							// platform.
-							throw new Exception($"cannot determine store type from platform: {Backend.AppConfig.platform}");
+							throw new Exception($"cannot determine store type from platform: {Backend.AppConfig.Platform}");
 					}
 				}
 				else
@@ -532,7 +532,7 @@ namespace BackEnd.Functions
 				}
 				else
 				{
-					SignedRequest request = RequestFactory.CreateInstance<SortedList>(webApi, body.GetValue(), null);
+					SignedRequest request = RequestFactory.CreateAuthorizedBodyRequest<SortedList>(webApi, body.GetValue(), null);
 
 					if (receiptParam.GetIsSubscription())
 						request.SetParameter("product_type", "subscription");
@@ -542,18 +542,18 @@ namespace BackEnd.Functions
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
 			}
 		}
 
 		public BackendReturnObject ValidateReceipt(ReceiptParam receiptParam)
 		{			
-			return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateReceiptRequest(receiptParam),true);
+			return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateReceiptRequest(receiptParam),true);
 		}
 
 		public void ValidateReceipt(ReceiptParam receiptParam, BackendCallback<BackendReturnObject> callback)
 		{			
-			Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateReceiptRequest(receiptParam), callback,true);
+			Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateReceiptRequest(receiptParam), callback,true);
 		}
 		#endregion
 	}

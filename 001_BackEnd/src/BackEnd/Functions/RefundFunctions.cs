@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using BackEnd.Utils;
 using static BackEnd.Backend;
-using BackEnd.GalvovelNewtonsoft.Json;
+using Newtonsoft.Json;
 using Api;
 using ApiRequests;
 using BackendRequests;
@@ -36,11 +36,11 @@ namespace BackEnd.Functions
                     return CreateOpenApiGetRequest(webApi, gamerId, new object[] { limit, offset, orderBy_String });
                 }
 
-                return RequestFactory.CreateInstance(webApi, new object[] { limit, offset, orderBy_String });
+                return RequestFactory.CreateAuthorizedRequest(webApi, new object[] { limit, offset, orderBy_String });
             }
             catch (Exception e)
             {
-                return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -52,7 +52,7 @@ namespace BackEnd.Functions
         /// <param name="orderBy"> 정렬 순서 : default = RefundSortOrder.DESC</param>
         public BackendReturnObject GetRefundList(int limit = 10, int offset = 0, RefundSortOrder orderBy = RefundSortOrder.DESC)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateRefundListRequest(null, limit, offset, orderBy), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateRefundListRequest(null, limit, offset, orderBy), true);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace BackEnd.Functions
         /// <param name="orderBy"> 정렬 순서 : default = RefundSortOrder.DESC</param>
         public BackendReturnObject GetRefundList(string gamerId = null, int limit = 10, int offset = 0, RefundSortOrder orderBy = RefundSortOrder.DESC)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateRefundListRequest(gamerId, limit, offset, orderBy),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateRefundListRequest(gamerId, limit, offset, orderBy),true);
         }
         #endregion
 
@@ -79,7 +79,7 @@ namespace BackEnd.Functions
         /// <param name="orderBy"> 정렬 순서 : default = RefundSortOrder.DESC</param>
         public void GetRefundList(BackendCallback<BackendReturnObject> callback, int limit = 10, int offset = 0, RefundSortOrder orderBy = RefundSortOrder.DESC)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateRefundListRequest(null, limit, offset, orderBy), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateRefundListRequest(null, limit, offset, orderBy), callback,true);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace BackEnd.Functions
         /// <param name="orderBy"> 정렬 순서 : default = RefundSortOrder.DESC</param>
         public void GetRefundList(BackendCallback<BackendReturnObject> callback, string gamerId=null, int limit = 10, int offset = 0, RefundSortOrder orderBy = RefundSortOrder.DESC)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateRefundListRequest(gamerId, limit, offset, orderBy), callback,true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateRefundListRequest(gamerId, limit, offset, orderBy), callback,true);
         }
         #endregion
         #endregion
@@ -107,11 +107,11 @@ namespace BackEnd.Functions
 
             try
             {
-                request.SetParameter("client_app_id", Backend.AppConfig.ClientCredentials.clientAppID);
-                request.SetParameter("sdk_version", Backend.AppConfig.sdkVersion);
-                request.SetParameter("client_signature_key", Backend.AppConfig.ClientCredentials.signatureKey);
+                request.SetParameter("client_app_id", Backend.AppConfig.Config.clientAppID);
+                request.SetParameter("sdk_version", Backend.AppConfig.SdkVersion);
+                request.SetParameter("client_signature_key", Backend.AppConfig.Config.signatureKey);
                 request.SetParameter("gamer_id", gamerId);
-                request.SetParameter("device_unique_id", Backend.AppConfig.deviceUniqueId);
+                request.SetParameter("device_unique_id", Backend.AppConfig.DeviceId);
                 request.SetSignatureType(RequestOption.RequestKind.Default, string.Empty);
             }
             catch (Exception e)
@@ -131,11 +131,11 @@ namespace BackEnd.Functions
 
             try
             {
-                request.SetParameter("client_app_id", Backend.AppConfig.ClientCredentials.clientAppID);
-                request.SetParameter("sdk_version", Backend.AppConfig.sdkVersion);
-                request.SetParameter("client_signature_key", Backend.AppConfig.ClientCredentials.signatureKey);
+                request.SetParameter("client_app_id", Backend.AppConfig.Config.clientAppID);
+                request.SetParameter("sdk_version", Backend.AppConfig.SdkVersion);
+                request.SetParameter("client_signature_key", Backend.AppConfig.Config.signatureKey);
                 request.SetParameter("gamer_id", gamerId);
-                request.SetParameter("device_unique_id", Backend.AppConfig.deviceUniqueId);
+                request.SetParameter("device_unique_id", Backend.AppConfig.DeviceId);
                 request.Payload = JsonConvert.SerializeObject(body);
                 request.SetParameter("Content-Type", "application/json");
                 request.SetSignatureType(RequestOption.RequestKind.Default, string.Empty);
@@ -176,11 +176,11 @@ namespace BackEnd.Functions
                     return CreateOpenApiRequest(webApi, gamerId, body.GetValue(), new object[] { orderId });
                 }
 
-                return RequestFactory.CreateInstance<SortedList>(webApi, body.GetValue(), new object[] { orderId });
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(webApi, body.GetValue(), new object[] { orderId });
             }
             catch (Exception e)
             {
-                return RequestFactory.HandleBackendError(webApi, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(webApi, 400, "BadRequestException", e.Message);
             }
         }
         #endregion
@@ -193,7 +193,7 @@ namespace BackEnd.Functions
         /// <param name="gamerId">"변경하고자 하는 유저의 게이머 인덱스" : default = null</param>
         public BackendReturnObject UpdateRefundStatus(string orderId, RefundStatus refundStatus, string gamerId = null)
         {
-            return Backend.SendQueue().SendRequest<BackendReturnObject>(CreateRefundStatusRequest(orderId, refundStatus, gamerId),true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateRefundStatusRequest(orderId, refundStatus, gamerId),true);
         }
         #endregion
 
@@ -207,7 +207,7 @@ namespace BackEnd.Functions
         /// <param name="callback">콜백 함수</param>
         public void UpdateRefundStatus(string orderId, RefundStatus refundStatus, BackendCallback<BackendReturnObject> callback, string gamerId = null)
         {
-            Backend.SendQueue().SendRequestAsync<BackendReturnObject>(CreateRefundStatusRequest(orderId, refundStatus, gamerId), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateRefundStatusRequest(orderId, refundStatus, gamerId), callback, true);
         }
         #endregion
         #endregion

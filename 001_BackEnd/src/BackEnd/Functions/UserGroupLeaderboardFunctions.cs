@@ -38,25 +38,25 @@ namespace BackEnd.Functions
 				// sent as a real call.
 				if (string.IsNullOrEmpty(leaderboardUuid))
 				{
-					return RequestFactory.MissingArgument(api, "leaderboardUuid");
+					return RequestFactory.CreateValidationErrorRequest(api, "leaderboardUuid");
 				}
 
-				return RequestFactory.Create(api, new object[] { leaderboardUuid, limit, offset });
+				return RequestFactory.CreateAuthorizedRequest(api, new object[] { leaderboardUuid, limit, offset });
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.Error(api, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", e.Message);
 			}
 		}
 
 		public void GetLeaderboard(string leaderboardUuid, int limit, int offset, Backend.BackendCallback<BackendUserLeaderboardReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetLeaderboardRequest(leaderboardUuid, limit, offset), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetLeaderboardRequest(leaderboardUuid, limit, offset), callback, true);
 		}
 
 		public BackendUserLeaderboardReturnObject GetLeaderboard(string leaderboardUuid, int limit, int offset)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetLeaderboardRequest(leaderboardUuid, limit, offset), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetLeaderboardRequest(leaderboardUuid, limit, offset), true);
 		}
 
 		/// <summary>
@@ -96,55 +96,55 @@ namespace BackEnd.Functions
 			{
 				if (string.IsNullOrEmpty(leaderboardUuid))
 				{
-					return RequestFactory.MissingArgument(api, "leaderboardUuid");
+					return RequestFactory.CreateValidationErrorRequest(api, "leaderboardUuid");
 				}
 
-				return RequestFactory.Create(api, new object[] { leaderboardUuid, score });
+				return RequestFactory.CreateAuthorizedRequest(api, new object[] { leaderboardUuid, score });
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.Error(api, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", e.Message);
 			}
 		}
 
 		public void GetLeaderboardByScore(string leaderboardUuid, int score, Backend.BackendCallback<BackendUserLeaderboardByScoreReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
 		}
 
 		public BackendUserLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, int score)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
 		}
 
 		public void GetLeaderboardByScore(string leaderboardUuid, long score, Backend.BackendCallback<BackendUserLeaderboardByScoreReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
 		}
 
 		public BackendUserLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, long score)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
 		}
 		
 		public void GetLeaderboardByScore(string leaderboardUuid, float score, Backend.BackendCallback<BackendUserLeaderboardByScoreReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
 		}
 
 		public BackendUserLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, float score)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
 		}
 
 		public void GetLeaderboardByScore(string leaderboardUuid, double score, Backend.BackendCallback<BackendUserLeaderboardByScoreReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), callback, true);
 		}
 
 		public BackendUserLeaderboardByScoreReturnObject GetLeaderboardByScore(string leaderboardUuid, double score)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardByScoreReturnObject>(BuildGetLeaderboardByScoreRequest(leaderboardUuid, score), true);
 		}
 
 		/// <summary>
@@ -157,25 +157,25 @@ namespace BackEnd.Functions
 			{
 				if (string.IsNullOrEmpty(leaderboardUuid))
 				{
-					return RequestFactory.MissingArgument(api, "leaderboardUuid");
+					return RequestFactory.CreateValidationErrorRequest(api, "leaderboardUuid");
 				}
 
-				return RequestFactory.Create(api, new object[] { leaderboardUuid });
+				return RequestFactory.CreateAuthorizedRequest(api, new object[] { leaderboardUuid });
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.Error(api, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", e.Message);
 			}
 		}
 
 		public void GetLeaderboardReward(string leaderboardUuid, Backend.BackendCallback<BackendLeaderboardRewardReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync(BuildGetLeaderboardRewardRequest(leaderboardUuid), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(BuildGetLeaderboardRewardRequest(leaderboardUuid), callback, true);
 		}
 
 		public BackendLeaderboardRewardReturnObject GetLeaderboardReward(string leaderboardUuid)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendLeaderboardRewardReturnObject>(BuildGetLeaderboardRewardRequest(leaderboardUuid), true);
+			return Backend.GetRequestSender().SendRequest<BackendLeaderboardRewardReturnObject>(BuildGetLeaderboardRewardRequest(leaderboardUuid), true);
 		}
 
 		/// <summary>
@@ -185,7 +185,7 @@ namespace BackEnd.Functions
 		public void GetLeaderboards(Backend.BackendCallback<BackendLeaderboardTableReturnObject> callback)
 		{
 			// This endpoint takes no arguments, so null is passed as the argument list.
-			Backend.GetSendQueue().SendRequestAsync<BackendLeaderboardTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserLeaderboards, null), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendLeaderboardTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserLeaderboards, null), callback, true);
 		}
 
 		/// <summary>
@@ -193,7 +193,7 @@ namespace BackEnd.Functions
 		/// </summary>
 		public BackendLeaderboardTableReturnObject GetLeaderboards()
 		{
-			return Backend.GetSendQueue().SendRequest<BackendLeaderboardTableReturnObject>(RequestFactory.Create(EndpointRegistry.GetUserLeaderboards, null), true);
+			return Backend.GetRequestSender().SendRequest<BackendLeaderboardTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetUserLeaderboards, null), true);
 		}
 
 		private SignedRequest BuildGetMyLeaderboardRequest(string leaderboardUuid, int gap)
@@ -207,25 +207,25 @@ namespace BackEnd.Functions
 
 				if (string.IsNullOrEmpty(leaderboardUuid))
 				{
-					return RequestFactory.MissingArgument(api, "leaderboardUuid");
+					return RequestFactory.CreateValidationErrorRequest(api, "leaderboardUuid");
 				}
 
-				return RequestFactory.Create(api, new object[] { leaderboardUuid, gap });
+				return RequestFactory.CreateAuthorizedRequest(api, new object[] { leaderboardUuid, gap });
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.Error(api, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", e.Message);
 			}
 		}
 
 		public void GetMyLeaderboard(string leaderboardUuid, int gap, Backend.BackendCallback<BackendUserLeaderboardReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, gap), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, gap), callback, true);
 		}
 
 		public BackendUserLeaderboardReturnObject GetMyLeaderboard(string leaderboardUuid, int gap)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, gap), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, gap), true);
 		}
 
 		/// <summary>
@@ -233,12 +233,12 @@ namespace BackEnd.Functions
 		/// </summary>
 		public void GetMyLeaderboard(string leaderboardUuid, Backend.BackendCallback<BackendUserLeaderboardReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, 0), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, 0), callback, true);
 		}
 
 		public BackendUserLeaderboardReturnObject GetMyLeaderboard(string leaderboardUuid)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, 0), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetMyLeaderboardRequest(leaderboardUuid, 0), true);
 		}
 
 		private SignedRequest BuildGetOtherUserLeaderboardPlaceRequest(string leaderboardUuid, string userInDate, int gap)
@@ -248,33 +248,33 @@ namespace BackEnd.Functions
 			{
 				if (string.IsNullOrEmpty(leaderboardUuid))
 				{
-					return RequestFactory.MissingArgument(api, "leaderboardUuid");
+					return RequestFactory.CreateValidationErrorRequest(api, "leaderboardUuid");
 				}
 				if (string.IsNullOrEmpty(userInDate))
 				{
-					return RequestFactory.MissingArgument(api, "userInDate");
+					return RequestFactory.CreateValidationErrorRequest(api, "userInDate");
 				}
 
 				// Unlike the own-rank builder, this one clamps the gap only after both ids have
 				// passed their checks.
 				GroupLeaderboardFunctions.ClampToZeroToTwentyFive(ref gap);
 
-				return RequestFactory.Create(api, new object[] { leaderboardUuid, userInDate, gap });
+				return RequestFactory.CreateAuthorizedRequest(api, new object[] { leaderboardUuid, userInDate, gap });
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.Error(api, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", e.Message);
 			}
 		}
 
 		public void GetOtherUserLeaderboardPlace(string leaderboardUuid, string userInDate, int gap, Backend.BackendCallback<BackendUserLeaderboardReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetOtherUserLeaderboardPlaceRequest(leaderboardUuid, userInDate, gap), callback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendUserLeaderboardReturnObject>(BuildGetOtherUserLeaderboardPlaceRequest(leaderboardUuid, userInDate, gap), callback, true);
 		}
 
 		public BackendUserLeaderboardReturnObject GetOtherUserLeaderboardPlace(string leaderboardUuid, string userInDate, int gap)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetOtherUserLeaderboardPlaceRequest(leaderboardUuid, userInDate, gap), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserLeaderboardReturnObject>(BuildGetOtherUserLeaderboardPlaceRequest(leaderboardUuid, userInDate, gap), true);
 		}
 
 		public void GetOtherUserLeaderboardPlace(string leaderboardUuid, string userInDate, Backend.BackendCallback<BackendUserLeaderboardReturnObject> callback)
@@ -294,7 +294,7 @@ namespace BackEnd.Functions
 			{
 				if (string.IsNullOrEmpty(leaderboardUuid))
 				{
-					return RequestFactory.MissingArgument(api, "leaderboardUuid");
+					return RequestFactory.CreateValidationErrorRequest(api, "leaderboardUuid");
 				}
 
 				GroupLeaderboardFunctions.NormalizePageSize(ref limit);
@@ -305,17 +305,17 @@ namespace BackEnd.Functions
 					offset = 0;
 				}
 
-				return RequestFactory.Create(api, new object[] { leaderboardUuid, limit, offset });
+				return RequestFactory.CreateAuthorizedRequest(api, new object[] { leaderboardUuid, limit, offset });
 			}
 			catch (Exception e)
 			{
-				return RequestFactory.Error(api, 400, "BadRequestException", e.Message);
+				return RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", e.Message);
 			}
 		}
 
 		public void GetPastLeaderboard(string leaderboardUuid, int limit, int offset, Backend.BackendCallback<BackendUserPastLeaderboardReturnObject> callback)
 		{
-			Backend.GetSendQueue().SendRequestAsync(BuildGetPastLeaderboardRequest(leaderboardUuid, limit, offset), callback, true);
+			Backend.GetRequestSender().SendRequestAsync(BuildGetPastLeaderboardRequest(leaderboardUuid, limit, offset), callback, true);
 		}
 
 		/// <summary>
@@ -323,7 +323,7 @@ namespace BackEnd.Functions
 		/// </summary>
 		public BackendUserPastLeaderboardReturnObject GetPastLeaderboard(string leaderboardUuid, int limit = 10, int offset = 0)
 		{
-			return Backend.GetSendQueue().SendRequest<BackendUserPastLeaderboardReturnObject>(BuildGetPastLeaderboardRequest(leaderboardUuid, limit, offset), true);
+			return Backend.GetRequestSender().SendRequest<BackendUserPastLeaderboardReturnObject>(BuildGetPastLeaderboardRequest(leaderboardUuid, limit, offset), true);
 		}
 
 		/// <summary>
@@ -332,7 +332,7 @@ namespace BackEnd.Functions
 		/// </summary>
 		public void UpdateMyDataAndRefreshLeaderboard(string uuid, string tableName, string rowInDate, Param param, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
-            Backend.GetSendQueue().StartCoroutine(UpdateMyDataAndRefreshLeaderboardRoutine(uuid, tableName, rowInDate, param, backendCallback));
+            Backend.GetRequestSender().StartCoroutine(UpdateMyDataAndRefreshLeaderboardRoutine(uuid, tableName, rowInDate, param, backendCallback));
         }
 
         private IEnumerator UpdateMyDataAndRefreshLeaderboardRoutine(string uuid, string tableName, string rowInDate, Param param, Backend.BackendCallback<BackendReturnObject> backendCallback)
@@ -374,7 +374,7 @@ namespace BackEnd.Functions
 			{
                 // When there is no guest row for this table, the guest table update is skipped and
                 // only the leaderboard request is sent.
-                Backend.GetSendQueue().SendRequestAsync(BuildUpdateMyDataRequest(uuid, updateParam), backendCallback, true);
+                Backend.GetRequestSender().SendRequestAsync(BuildUpdateMyDataRequest(uuid, updateParam), backendCallback, true);
                 yield break;
 			}
 
@@ -397,7 +397,7 @@ namespace BackEnd.Functions
 			}
 
 			// 리더보드에 데이터를 갱신합니다.
-		    Backend.GetSendQueue().SendRequestAsync(BuildUpdateMyDataRequest(uuid, updateParam), backendCallback, true);
+		    Backend.GetRequestSender().SendRequestAsync(BuildUpdateMyDataRequest(uuid, updateParam), backendCallback, true);
         }
 
 		/// <summary>
@@ -429,7 +429,7 @@ namespace BackEnd.Functions
 			}
 
 			//리더보드 수정
-			return Backend.GetSendQueue().SendRequest<BackendReturnObject>(BuildUpdateMyDataRequest(leaderboardUuid, updateParam), true);
+			return Backend.GetRequestSender().SendRequest<BackendReturnObject>(BuildUpdateMyDataRequest(leaderboardUuid, updateParam), true);
         }
 
         /// <summary>
@@ -443,16 +443,16 @@ namespace BackEnd.Functions
             {
                 if (string.IsNullOrEmpty(leaderboardUuid))
                 {
-                    return RequestFactory.MissingArgument(api, "leaderboardUuid");
+                    return RequestFactory.CreateValidationErrorRequest(api, "leaderboardUuid");
                 }
                 var param = new Param();
                 param.Add("rankData", rankData);
 
-                return RequestFactory.CreateWithBody<SortedList>(api, param.GetValue(), new object[] { leaderboardUuid });
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(api, param.GetValue(), new object[] { leaderboardUuid });
             }
             catch (Exception e)
             {
-                return RequestFactory.Error(api, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(api, 400, "BadRequestException", e.Message);
             }
         }
     }

@@ -139,17 +139,17 @@ namespace BackEnd.Functions
 
 			// Only android and ios map to a store path here. Every other platform gets a local 400
 			// error request and never reaches the network.
-			if (Backend.AppConfig.CurrentPlatform.Equals(Platform.PlatformKind.android))
+			if (Backend.AppConfig.Platform.Equals(PlatformKinds.PlatformKind.android))
 			{
 				path = "a";
 			}
-			else if (Backend.AppConfig.CurrentPlatform.Equals(Platform.PlatformKind.ios))
+			else if (Backend.AppConfig.Platform.Equals(PlatformKinds.PlatformKind.ios))
 			{
 				path = "i";
 			}
 			else
 			{
-				return RequestFactory.CreateError(EndpointRegistry.GetLatestVersion, 400, "NotFoundException", "Not Available OS");
+				return RequestFactory.CreateErrorRequest(EndpointRegistry.GetLatestVersion, 400, "NotFoundException", "Not Available OS");
 			}
 
 			ApiRequest protocol = EndpointRegistry.GetLatestVersion;
@@ -157,7 +157,7 @@ namespace BackEnd.Functions
 			// The single path segment selects which store's version record the server returns.
 			object[] paths = new object[] { path };
 
-			return RequestFactory.Create(protocol, parameters, paths);
+			return RequestFactory.CreateServerStatusRequest(protocol, parameters, paths);
 		}
 
 		/// <summary>
@@ -186,14 +186,14 @@ namespace BackEnd.Functions
 			}
 			else
 			{
-				return RequestFactory.CreateError(EndpointRegistry.GetLatestVersion, 400, "NotFoundException", "Not Available OS");
+				return RequestFactory.CreateErrorRequest(EndpointRegistry.GetLatestVersion, 400, "NotFoundException", "Not Available OS");
 			}
 
 			ApiRequest protocol = EndpointRegistry.GetLatestVersion;
 			SortedList parameters = new SortedList();
 			object[] paths = new object[] { path };
 
-			return RequestFactory.Create(protocol, parameters, paths);
+			return RequestFactory.CreateServerStatusRequest(protocol, parameters, paths);
 		}
 
 		/// <summary>
@@ -248,7 +248,7 @@ namespace BackEnd.Functions
 		public GetProjectStatusReturnObject GetProjectStatus()
 		{
 			SortedList parameters = new SortedList();
-			var param = RequestFactory.Create(EndpointRegistry.GetServerStatus, parameters, null);
+			var param = RequestFactory.CreateServerStatusRequest(EndpointRegistry.GetServerStatus, parameters, null);
 			return Backend.GetRequestSender().SendRequest<GetProjectStatusReturnObject>(param, true);
 		}
 
@@ -260,7 +260,7 @@ namespace BackEnd.Functions
 		public void GetProjectStatus(Backend.BackendCallback<GetProjectStatusReturnObject> backendCallback)
 		{
 			SortedList parameters = new SortedList();
-			var param = RequestFactory.Create(EndpointRegistry.GetServerStatus, parameters, null);
+			var param = RequestFactory.CreateServerStatusRequest(EndpointRegistry.GetServerStatus, parameters, null);
 			Backend.GetRequestSender().SendRequestAsync<GetProjectStatusReturnObject>(param, backendCallback, true);
 		}
 
@@ -283,7 +283,7 @@ namespace BackEnd.Functions
 		/// </summary>
 		public static string __Product()
 		{
-			return EndpointRegistry.EnvironmentSuffix();
+			return EndpointRegistry.EnvironmentSuffix;
 		}
 
 		/// <summary>
@@ -303,17 +303,17 @@ namespace BackEnd.Functions
 		/// DateTime : 2019-09-10
 		/// MethodTag : #Backend #Util
 		/// </summary>
-		public string GetGoogleHash() => Backend.AppConfig.CurrentPlatform.Equals(Platform.PlatformKind.android) ? Backend.AppConfig.PackageHashKey : string.Empty;
+		public string GetGoogleHash() => Backend.AppConfig.Platform.Equals(PlatformKinds.PlatformKind.android) ? Backend.AppConfig.HashString : string.Empty;
 
 		internal BackendReturnObject RequestBackendInfo()
 		{
-			SignedRequest sendQueue = RequestFactory.CreateWithoutParameters(EndpointRegistry.Initialize);
+			SignedRequest sendQueue = RequestFactory.CreateInitRequest(EndpointRegistry.Initialize);
 			return Backend.GetRequestSender().SendRequest<BackendReturnObject>(sendQueue, true);
 		}
 
 		internal void RequestBackendInfoAsync(Backend.BackendCallback<BackendReturnObject> cb)
 		{
-			SignedRequest sendQueue = RequestFactory.CreateWithoutParameters(EndpointRegistry.Initialize);
+			SignedRequest sendQueue = RequestFactory.CreateInitRequest(EndpointRegistry.Initialize);
 			Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(sendQueue, cb, true);
 		}
 
@@ -323,7 +323,7 @@ namespace BackEnd.Functions
 			SortedList parameters = new SortedList();
 			object[] paths = null;
 
-			SignedRequest sendQueue = RequestFactory.Create(protocol, parameters, paths);
+			SignedRequest sendQueue = RequestFactory.CreateServerStatusRequest(protocol, parameters, paths);
 			return Backend.GetRequestSender().SendRequest<GetServerTimeReturnObject>(sendQueue, true);
 		}
 
@@ -333,14 +333,14 @@ namespace BackEnd.Functions
 			SortedList parameters = new SortedList();
 			object[] paths = null;
 
-			SignedRequest sendQueue = RequestFactory.Create(protocol, parameters, paths);
+			SignedRequest sendQueue = RequestFactory.CreateServerStatusRequest(protocol, parameters, paths);
 			Backend.GetRequestSender().SendRequestAsync<GetServerTimeReturnObject>(sendQueue, backendCallback, true);
 		}
 
 		public UtilFunctions()
 		{
 			// Logs the kit version once, when the singleton is first constructed.
-			Diagnostics2.Logger.Log("GalriRex dll v" + UtilFunctions.__Version());
+			DebugLogging.Logger.LogMessage("GalriRex dll v" + UtilFunctions.__Version());
 		}
 	}
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BackEnd;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 
 namespace BackEnd.Leaderboard
 {
@@ -54,7 +54,7 @@ namespace BackEnd.Leaderboard
             {
                 // A failed item parse is only logged; the partly filled list stays cached and is
                 // returned on later calls.
-                Diagnostics2.Logger.Log("GetLeaderboardTableList : " + e.Message);
+                DebugLogging.Logger.LogMessage("GetLeaderboardTableList : " + e.Message);
             }
 
             return leaderboardTableList;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using BackEnd;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 
 namespace BackEnd.Leaderboard
 {
@@ -157,7 +157,7 @@ namespace BackEnd.Leaderboard
             {
                 // On a parse error the partially filled list is kept and returned, so callers may
                 // get fewer neighbours than the server sent.
-                Diagnostics2.Logger.Log(e.Message);
+                DebugLogging.Logger.LogMessage(e.Message);
             }
 
             return previousUserLeaderboardList;
@@ -195,7 +195,7 @@ namespace BackEnd.Leaderboard
             }            
             catch (Exception e)
             {
-                Diagnostics2.Logger.Log(e.Message);
+                DebugLogging.Logger.LogMessage(e.Message);
             }
 
             return nextUserLeaderboardList;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using BackEnd;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 
 namespace BackEnd.Leaderboard
 {
@@ -91,7 +91,7 @@ namespace BackEnd.Leaderboard
             }            
             catch (Exception e)
             {
-                Diagnostics2.Logger.Log(e.Message);
+                DebugLogging.Logger.LogMessage(e.Message);
             }
 
             return userPastLeaderboardList;

@@ -74,17 +74,17 @@ namespace BackEnd.ProbabilityContent
         /// Same lazy cache as contentJson but built with the GalvovelLitJson parser, so both JSON
         /// forms can exist independently.
         /// </summary>
-        BackEnd.GalvovelLitJson.JsonData _contentJsonByGalvovelLitJson = null;
+        LitJson.JsonData _contentJsonByGalvovelLitJson = null;
         /// <summary>
         /// 컨텐츠 정보, 다운로드 하지 않은 경우 null
         /// </summary>
-        public BackEnd.GalvovelLitJson.JsonData contentJsonByGalvovelLitJson
+        public LitJson.JsonData contentJsonByGalvovelLitJson
         {
             get
             {
                 if (_contentJsonByGalvovelLitJson == null)
                 {
-                    _contentJsonByGalvovelLitJson = BackEnd.GalvovelLitJson.JsonMapper.ToObject(contentString);
+                    _contentJsonByGalvovelLitJson = LitJson.JsonMapper.ToObject(contentString);
                 }
 
                 return _contentJsonByGalvovelLitJson;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Diagnostics2;
-using BackEnd.GalvovelLitJson;
+using LitJson;
 
 
 namespace BackEnd.ProbabilityContent {

@@ -74,13 +74,13 @@ namespace BackEnd.RealTime
 		public GameChat()
 		{
 			// Read the filter data version.
-			filterDataVersion = Singleton<EncryptPrefs>.GetInstance.GetString(filterDataVerFileKey);
+			filterDataVersion = Singleton<LocalDataStore>.GetInstance.GetValue(filterDataVerFileKey);
 
 			// The saved block list is loaded once here and copied into the shared in-memory list
 			// that the message handlers check.
-			if (!string.IsNullOrEmpty(Singleton<EncryptPrefs>.GetInstance.GetString(blockedUserFileKey)))
+			if (!string.IsNullOrEmpty(Singleton<LocalDataStore>.GetInstance.GetValue(blockedUserFileKey)))
 			{
-				blockList = Singleton<EncryptPrefs>.GetInstance.GetString(blockedUserFileKey).Split(',').ToList();	
+				blockList = Singleton<LocalDataStore>.GetInstance.GetValue(blockedUserFileKey).Split(',').ToList();	
 			}
 
 			if (blockList.Count > 0)
@@ -285,8 +285,8 @@ namespace BackEnd.RealTime
 				{
 					filterDataVersion = version;
 					// Save version information.
-					Singleton<EncryptPrefs>.GetInstance.SetString(filterDataVerFileKey, version);
-					Singleton<EncryptPrefs>.GetInstance.Save();
+					Singleton<LocalDataStore>.GetInstance.SetValue(filterDataVerFileKey, version);
+					Singleton<LocalDataStore>.GetInstance.Save();
 
 					// When the version information is updated, rebuild the filterData.
 					if (!GlobalChatFilter.IsEmpty)
@@ -304,15 +304,15 @@ namespace BackEnd.RealTime
 							GlobalChatFilter.AddChatFilter(invalidWords[i].ToString());
 						}
 
-						Singleton<EncryptPrefs>.GetInstance.SetString(chatFilteringFileKey, invalidWords.ToJson());
-						Singleton<EncryptPrefs>.GetInstance.Save();
+						Singleton<LocalDataStore>.GetInstance.SetValue(chatFilteringFileKey, invalidWords.ToJson());
+						Singleton<LocalDataStore>.GetInstance.Save();
 					}
 				}
 
 				// When filterUse is turned on, but filterData does not exist, load the data from the local file.
 				if (GlobalChatFilter.IsEmpty)
 				{
-					JsonData invalidWords = JsonMapper.ToObject(Singleton<EncryptPrefs>.GetInstance.GetString(chatFilteringFileKey));
+					JsonData invalidWords = JsonMapper.ToObject(Singleton<LocalDataStore>.GetInstance.GetValue(chatFilteringFileKey));
 
 					for (int i = 0; i < invalidWords.Count; ++i)
 					{
@@ -381,8 +381,8 @@ namespace BackEnd.RealTime
 					// The list is saved as one comma-joined string, which the constructor splits
 					// on commas, so a nickname that contains a comma would come back as two
 					// entries.
-					Singleton<EncryptPrefs>.GetInstance.SetString(blockedUserFileKey, string.Join(",", blockList.ToArray()));
-					Singleton<EncryptPrefs>.GetInstance.Save();
+					Singleton<LocalDataStore>.GetInstance.SetValue(blockedUserFileKey, string.Join(",", blockList.ToArray()));
+					Singleton<LocalDataStore>.GetInstance.Save();
 
 					GlobalBlockedUserList.AddUser(NickName);
 					blockCallback.Invoke(true);
@@ -402,8 +402,8 @@ namespace BackEnd.RealTime
 		{
 			// Local Disk blocklist 
 			blockList.Remove(NickName);
-			Singleton<EncryptPrefs>.GetInstance.SetString(blockedUserFileKey, string.Join(",", blockList.ToArray()));
-			Singleton<EncryptPrefs>.GetInstance.Save();
+			Singleton<LocalDataStore>.GetInstance.SetValue(blockedUserFileKey, string.Join(",", blockList.ToArray()));
+			Singleton<LocalDataStore>.GetInstance.Save();
 			
 			// Global Memory blocklist 
 			return GlobalBlockedUserList.RemoveUser(NickName);

@@ -5,10 +5,10 @@ using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
 using Api;
-using BackEnd.GalvovelNewtonsoft.Json;
-using BackEnd.GalvovelNewtonsoft.Json.Linq;
-using BackEnd.Quobject.SocketIoClientDotNet.Client;
-using BackEnd.Quobject.EngineIoClientDotNet.Client.Transports;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Quobject.SocketIoClientDotNet.Client;
+using Quobject.EngineIoClientDotNet.Client.Transports;
 
 
 namespace BackEnd.Socketio
@@ -117,10 +117,10 @@ namespace BackEnd.Socketio
                     ReconnectionDelay = reconnectionDelay,
                     ReconnectionDelayMax = reconnectionDelayMax,
                     ReconnectionAttempts = reconnectionAttempts,
-                    Transports = Quobject.Collections.Immutable.ImmutableList.Create<string>("websocket"),
+                    Transports = System.Collections.Immutable.ImmutableList.Create<string>("websocket"),
                 };
 
-                this.socket = IO.Socket(EndpointRegistry.GetNotificationUrl(), op);
+                this.socket = IO.Socket(EndpointRegistry.GetNotificationUrl, op);
 
                 this.socket.On(Socket.EVENT_CONNECT, () =>
                 {
@@ -521,7 +521,7 @@ namespace BackEnd.Socketio
             // batched error queue.
             if( type == LogLevel.EVENT )
             {
-                Backend.Utils.SendLogRequest(consoleName, EndpointRegistry.GetNotificationUrl(), timestamp, timestamp, 300, consoleContent, string.Empty);
+                Backend.GetRequestLogger().SendLogRequest(consoleName, EndpointRegistry.GetNotificationUrl, timestamp, timestamp, 300, consoleContent, string.Empty);
             }
             else
             {
@@ -549,7 +549,7 @@ namespace BackEnd.Socketio
                     
                     // Both time arguments are the flush time, not the time each queued line was
                     // recorded.
-                    Backend.Utils.SendLogRequest("Backend.Notification.Error", EndpointRegistry.GetNotificationUrl(), timestamp, timestamp, 300, stringBuilder.ToString(), string.Empty);
+                    Backend.GetRequestLogger().SendLogRequest("Backend.Notification.Error", EndpointRegistry.GetNotificationUrl, timestamp, timestamp, 300, stringBuilder.ToString(), string.Empty);
                 });
             }
         }

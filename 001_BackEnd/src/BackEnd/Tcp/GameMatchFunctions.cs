@@ -8,8 +8,8 @@ namespace BackEnd.Tcp
     using ChatClient;
     using RequestBuilders;
     using RequestSigning;
-    using RqJuadLRgmZoS8y207x;
-    using eT0k0i9xnjm8aRQoZmV;
+    using RequestUtilities;
+    using HttpMethods;
 
     /// <summary>
     /// 게임에서 사용하시는 Class 입니다.
@@ -171,7 +171,7 @@ namespace BackEnd.Tcp
             // The signature covers the session key, the STREAM method, the relay URL and the same
             // timestamp. Changing any of these without changing the other side makes the join's
             // auth data disagree.
-            this.authInfo.Signature = RequestSigner.ComputeSortedSignature(RequestHelper.GetSessionKey(), HttpMethod2.STREAM, EndpointRegistry.GetRelayUrl(), now);
+            this.authInfo.Signature = RequestSigner.ComputeSortedSignature(RequestHelper.GetSessionKey(), HttpMethod2.STREAM, EndpointRegistry.GetRelayUrl, now);
 
             // AuthInfo gets a clone of the shared authInfo because the fields above are
             // overwritten on every join. The clone keeps this request's token, date and signature
@@ -183,7 +183,7 @@ namespace BackEnd.Tcp
                 ChannelUUID = string.Empty,
                 AuthInfo = this.authInfo.Clone() as AuthClientInfo,
                 ChannelType = ChannelType.Public,
-                connectionKind = Connection.ChannelType2.MatchInGame,
+                connectionKind = ServiceKinds.ChannelType2.MatchInGame,
                 IsReconnect = isReconnect
             };
 
@@ -288,13 +288,13 @@ namespace BackEnd.Tcp
             var now = RequestHelper.GetUtcTimestamp();
             this.authInfo.AccessToken = TokenStore.accessToken;
             this.authInfo.ClientDate = now;
-            this.authInfo.Signature = RequestSigner.ComputeSortedSignature(RequestHelper.GetSessionKey(), HttpMethod2.STREAM, EndpointRegistry.GetMatchUrl(), now);
+            this.authInfo.Signature = RequestSigner.ComputeSortedSignature(RequestHelper.GetSessionKey(), HttpMethod2.STREAM, EndpointRegistry.GetMatchUrl, now);
 
-            string MatchingServerAddress = EndpointRegistry.GetMatchMakingHost();
+            string MatchingServerAddress = EndpointRegistry.GetMatchMakingHost;
             // The port depends only on the environment suffix. A suffix that starts with "alpha"
             // uses PortRangeEnd, and any other suffix uses PortRangeStart. The check is
             // case-sensitive and uses the default culture's StartsWith.
-            ushort MatchingPort = EndpointRegistry.EnvironmentSuffix().StartsWith("alpha") ? EndpointRegistry.PortRangeEnd : EndpointRegistry.PortRangeStart;
+            ushort MatchingPort = EndpointRegistry.EnvironmentSuffix.StartsWith("alpha") ? EndpointRegistry.PortRangeEnd : EndpointRegistry.PortRangeStart;
 
             TcpClientJoinArgs tcpClientJoinArgs = new TcpClientJoinArgs
             {
@@ -303,7 +303,7 @@ namespace BackEnd.Tcp
                 ChannelUUID = string.Empty,
                 AuthInfo = this.authInfo.Clone() as AuthClientInfo,
                 ChannelType = ChannelType.Public,
-                connectionKind = Connection.ChannelType2.MatchMaking,
+                connectionKind = ServiceKinds.ChannelType2.MatchMaking,
                 IsReconnect = false
             };
 
@@ -442,18 +442,18 @@ namespace BackEnd.Tcp
 
             // Each server gets its own TcpSessionClient, marked with its connection kind. Both
             // live as long as this singleton, since the fields are readonly.
-            MatchMakingServer = new TcpSessionClient(Connection.ChannelType2.MatchMaking);
-            InGameServer = new TcpSessionClient(Connection.ChannelType2.MatchInGame);
+            MatchMakingServer = new TcpSessionClient(ServiceKinds.ChannelType2.MatchMaking);
+            InGameServer = new TcpSessionClient(ServiceKinds.ChannelType2.MatchInGame);
             OnException = null;
 
             // Only the fields that never change are filled here. Token, date and signature are set
             // per join.
             authInfo = new AuthClientInfo()
             {
-                ClientAppId = Backend.AppConfig.ClientCredentials.clientAppID,
-                OsVersion = Backend.AppConfig.ClientOs,
-                Device = Backend.AppConfig.ClientDevice,
-                SDKVersion = Backend.AppConfig.SDKVersion
+                ClientAppId = Backend.AppConfig.Config.clientAppID,
+                OsVersion = Backend.AppConfig.OsVersion,
+                Device = Backend.AppConfig.DeviceModel,
+                SDKVersion = Backend.AppConfig.SdkVersion
             };
 
             // Each internal client event goes to a private handler rather than straight to the
@@ -540,7 +540,7 @@ namespace BackEnd.Tcp
         /// <returns></returns>
         public BackendReturnObject GetMatchList()
         {
-            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.GetMatchList, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetMatchList, null), true);
         }
 
         /// <summary>
@@ -551,7 +551,7 @@ namespace BackEnd.Tcp
         {
             // The lambda adapts the typed async callback to the non-generic BackendCallback the
             // caller passed in.
-            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.GetMatchList, null), (callback) => backendCallback(callback), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetMatchList, null), (callback) => backendCallback(callback), true);
         }
 
         /// <summary>
@@ -714,11 +714,11 @@ namespace BackEnd.Tcp
 
                 // The argument order here must match the order EndpointRegistry.GetMatchRecord
                 // expects: gamer, type, mode, card, limit, offset.
-                return RequestFactory.Create(EndpointRegistry.GetMatchRecord, new object[] { gamerIndate, _matchType, _matchModeType, matchCardIndate, limit, offset });
+                return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetMatchRecord, new object[] { gamerIndate, _matchType, _matchModeType, matchCardIndate, limit, offset });
             }
             catch (Exception e)
             {
-                return RequestFactory.CreateLocalError(EndpointRegistry.GetMatchRecord, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(EndpointRegistry.GetMatchRecord, 400, "BadRequestException", e.Message);
             }
 
         }
@@ -728,7 +728,7 @@ namespace BackEnd.Tcp
         /// </summary>
         public BackendReturnObject IsGameRoomActivate()
         {
-            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.IsGameRoomActivate, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.IsGameRoomActivate, null), true);
         }
 
         /// <summary>
@@ -737,7 +737,7 @@ namespace BackEnd.Tcp
         public void IsGameRoomActivate(Backend.BackendCallback backendCallback)
         {
             // This uses the same adapter as the callback form of GetMatchList.
-            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.Create(EndpointRegistry.IsGameRoomActivate, null), (callback) => backendCallback(callback), true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.IsGameRoomActivate, null), (callback) => backendCallback(callback), true);
         }
         #endregion
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LitJSON;
+using LitJson;
 
 namespace BackEnd.Tcp
 {

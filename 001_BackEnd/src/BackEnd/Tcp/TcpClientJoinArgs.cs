@@ -44,7 +44,7 @@ namespace BackEnd.Tcp
 		/// </summary>
 		public bool IsReconnect;
 
-		internal Connection.ChannelType2 connectionKind;
+		internal ServiceKinds.ChannelType2 connectionKind;
 
 		internal ushort primaryPort;
 
@@ -70,7 +70,7 @@ namespace BackEnd.Tcp
 
 			// The two internal port values are recomputed from the connection kind rather than
 			// copied, so a chat clone and a non-chat clone get different limit pairs.
-			if (clone.connectionKind == Connection.ChannelType2.Chat)
+			if (clone.connectionKind == ServiceKinds.ChannelType2.Chat)
 			{
 				clone.primaryPort = TcpLimits.Limits.ProtocolMajorVersion;
 				clone.secondaryPort = TcpLimits.Limits.ProtocolMinorVersion;
@@ -78,7 +78,7 @@ namespace BackEnd.Tcp
 			else
 			{
 				clone.primaryPort = TcpLimits.Limits.MaxSendRetries;
-				clone.secondaryPort = TcpLimits.Limits.iCtxi7yhIg;
+				clone.secondaryPort = TcpLimits.Limits.Reserved;
 			}
 
 			return clone;
@@ -92,7 +92,7 @@ namespace BackEnd.Tcp
 			AuthInfo = new AuthClientInfo();
 			IsReconnect = false;
 
-			connectionKind = Connection.ChannelType2.None;
+			connectionKind = ServiceKinds.ChannelType2.None;
 			primaryPort = TcpLimits.Limits.ProtocolMajorVersion;
 			secondaryPort = TcpLimits.Limits.ProtocolMinorVersion;
 		}

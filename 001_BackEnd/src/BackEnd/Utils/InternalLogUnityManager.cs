@@ -3,7 +3,7 @@ namespace BackEnd.Utils
     using System;
     using System.Globalization;
 
-    using LitJSON;
+    using LitJson;
     
     using UnityEngine.Networking;
 
@@ -17,7 +17,7 @@ namespace BackEnd.Utils
         /// </summary>
         internal override void SendLogRequest(BackendRequests.SignedRequest requestClass, DateTime endTime, int statusCode, string errorMessage)
         {
-            this.SendLogRequest(requestClass.ClientId, requestClass.RequestUrl, requestClass.CreatedAt, endTime, statusCode, errorMessage, requestClass.Signature);
+            this.SendLogRequest(requestClass.ClientId, requestClass.Url, requestClass.CreatedAt, endTime, statusCode, errorMessage, requestClass.Signature);
         }
         
         /// <summary>
@@ -28,12 +28,12 @@ namespace BackEnd.Utils
         {
             try
             {
-                if(Backend.ClientInfo.Platform == PlatformKinds.PlatformKind.WebGL)
+                if(Backend.AppConfig.Platform == PlatformKinds.PlatformKind.WebGL)
                 {
                     return;
                 }
 
-                if(!Backend.ClientInfo.ClientCredentials.isSendLogReport)
+                if(!Backend.AppConfig.Config.isSendLogReport)
                 {
                     return;
                 }
@@ -49,7 +49,7 @@ namespace BackEnd.Utils
                 {
                     // The queued retry has its own catch because it runs later, outside this try
                     // block.
-                    Backend.GetDispatcher().Enqueue(() => { try { this.SendWebLogRequest(functionName, url, beginTime, endTime, statusCode, errorMessage, signature); } catch { } });
+                    Backend.GetCallbackDispatcher().Dispatch(() => { try { this.SendWebLogRequest(functionName, url, beginTime, endTime, statusCode, errorMessage, signature); } catch { } });
                 }
             }
             catch
@@ -61,7 +61,7 @@ namespace BackEnd.Utils
         {
             // The request is created before the try so that the catch can dispose it if header
             // setup throws.
-            var req = new UnityWebRequest(Api.EndpointRegistry.GetLogUrl(), "PUT");
+            var req = new UnityWebRequest(Api.EndpointRegistry.GetLogUrl, "PUT");
 
             try
             {
@@ -72,9 +72,9 @@ namespace BackEnd.Utils
                 var beginTimeStr = beginTime.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz", CultureInfo.InvariantCulture);
                 var endTimeStr = endTime.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz", CultureInfo.InvariantCulture);
                 
-                req.SetRequestHeader("sdk_log_version", BackEnd.Backend.ClientInfo.SdkVersion);
-                req.SetRequestHeader("sdk_log_client_app_id", BackEnd.Backend.ClientInfo.ClientCredentials.clientAppID);
-                req.SetRequestHeader("sdk_log_nickName", StringEncoding.RequestHelper.UrlEncode(BackEnd.Backend.PlayerNickName));
+                req.SetRequestHeader("sdk_log_version", BackEnd.Backend.AppConfig.SdkVersion);
+                req.SetRequestHeader("sdk_log_client_app_id", BackEnd.Backend.AppConfig.Config.clientAppID);
+                req.SetRequestHeader("sdk_log_nickName", RequestUtilities.RequestHelper.UrlEncode(BackEnd.Backend.PlayerNickName));
                 if(string.IsNullOrEmpty(BackEnd.Backend.PlayerInDate))
                 {
                     req.SetRequestHeader("sdk_log_userIndate", "0001-01-01T01:01:01.001Z");
@@ -85,12 +85,12 @@ namespace BackEnd.Utils
                 }
                 
                 req.SetRequestHeader("sdk_log_status_code", statusCode.ToString());
-                req.SetRequestHeader("sdk_log_reason", StringEncoding.RequestHelper.UrlEncode(errorMessage));
+                req.SetRequestHeader("sdk_log_reason", RequestUtilities.RequestHelper.UrlEncode(errorMessage));
                 req.SetRequestHeader("sdk_log_request_begin_timestamp", beginTimeStr);
                 req.SetRequestHeader("sdk_log_request_end_timestamp", endTimeStr);
                 req.SetRequestHeader("sdk_log_response_time", responseTime.ToString());
-                req.SetRequestHeader("sdk_log_func_name", StringEncoding.RequestHelper.UrlEncode(functionName));
-                req.SetRequestHeader("sdk_log_request_url", StringEncoding.RequestHelper.UrlEncode(url));
+                req.SetRequestHeader("sdk_log_func_name", RequestUtilities.RequestHelper.UrlEncode(functionName));
+                req.SetRequestHeader("sdk_log_request_url", RequestUtilities.RequestHelper.UrlEncode(url));
 
                 if(!string.IsNullOrEmpty(signature))
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Newtonsoft.Json;
 
 namespace Serialization.Converters
 {
@@ -55,13 +56,13 @@ namespace Serialization.Converters
             {
                 // CultureInfo is dependent on the thread's current culture, therefore we need
                 // CultureInfo.InvariantCulture
-                writer.Write(NumberFormatHelper.ToInvariantString(System.Convert.ToInt64(value)));
+                writer.WriteRawValue(NumberFormatting.NumberFormatter.ToInvariantString(System.Convert.ToInt64(value)));
             }
             else
             {
                 double doubleValue = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
 
-                writer.Write(doubleValue.ToString("R", CultureInfo.InvariantCulture)); // Always writes the shortest string, which works for roundtripping
+                writer.WriteRawValue(doubleValue.ToString("R", CultureInfo.InvariantCulture)); // Always writes the shortest string, which works for roundtripping
             }
         }
 

@@ -10,22 +10,22 @@ namespace BackEnd.Functions.Content
     {
         public BackEnd.Content.BackendContentTableReturnObject Get()
         {
-            var bro = Backend.GetRequestSender().SendRequest<BackEnd.Content.BackendContentTableReturnObject>(RequestFactory.CreateRequest(EndpointRegistry.GetContentTable, null), true);
+            var bro = Backend.GetRequestSender().SendRequest<BackEnd.Content.BackendContentTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetContentTable, null), true);
             return bro;
         }
 
         public void Get(Backend.BackendCallback<BackEnd.Content.BackendContentTableReturnObject> backendCallback)
         {
-            Backend.GetRequestSender().SendRequestAsync<BackEnd.Content.BackendContentTableReturnObject>(RequestFactory.CreateRequest(EndpointRegistry.GetContentTable, null), backendCallback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackEnd.Content.BackendContentTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetContentTable, null), backendCallback, true);
         }
 
         SignedRequest CreateFolderRequest(string folderId)
         {
             if (string.IsNullOrEmpty(folderId))
             {
-                return RequestFactory.CreateMissingArgumentRequest(EndpointRegistry.GetContentTableByFolder, nameof(folderId));
+                return RequestFactory.CreateValidationErrorRequest(EndpointRegistry.GetContentTableByFolder, nameof(folderId));
             }
-            return RequestFactory.CreateRequest(EndpointRegistry.GetContentTableByFolder, new object[] { folderId });
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetContentTableByFolder, new object[] { folderId });
         }
 
         public BackEnd.Content.BackendContentTableReturnObject Get(string folderId)

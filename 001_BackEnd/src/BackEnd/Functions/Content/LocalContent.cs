@@ -96,7 +96,7 @@ namespace BackEnd.Functions.Content
         /// <param name="cb">삭제 실패시 콜백에 exception이 전달 됩니다.</param>
         public void Delete(List<string> chartIdList, Action<bool, Exception> cb)
         {
-            Backend.GetInstance().StartCoroutine(DeleteCoroutine(chartIdList, cb));
+            Backend.GetRequestSender().StartCoroutine(DeleteCoroutine(chartIdList, cb));
         }
 
         internal IEnumerator DeleteCoroutine(List<string> chartIdList, Action<bool, Exception> cb)
@@ -144,7 +144,7 @@ namespace BackEnd.Functions.Content
             {
                 // Failures are logged with status 400 and then returned as a 400 result rather
                 // than thrown.
-                Backend.GetLog().SendLogRequest(new SignedRequest(EndpointRegistry.SaveLocalContent, null), DateTime.Now, 400, e.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.SaveLocalContent, null), DateTime.Now, 400, e.Message);
                 return new BackendContentReturnObject
                 {
                     StatusCode = 400,
@@ -156,7 +156,7 @@ namespace BackEnd.Functions.Content
 
         /// <summary> [BETA / UNSTABLE] 로컬 컨텐츠(JSON)를 읽어 콜백 형태로 반환합니다. </summary>
         public void Load(Backend.BackendCallback<BackendContentReturnObject> backendCallback)
-            => Backend.GetInstance().StartCoroutine(C_AsyncLoad(backendCallback));
+            => Backend.GetRequestSender().StartCoroutine(C_AsyncLoad(backendCallback));
 
 
         IEnumerator C_AsyncLoad(Backend.BackendCallback<BackendContentReturnObject> backendCallback)
@@ -168,7 +168,7 @@ namespace BackEnd.Functions.Content
 
             // The WebGL check comes before any file work. The callback receives a 400 result and
             // no task is started.
-            if (Backend.AppConfig.serverType == Platform.PlatformKind.WebGL)
+            if (Backend.AppConfig.serverType == PlatformKinds.PlatformKind.WebGL)
             {
                 backendCallback.Invoke(new BackendContentReturnObject
                 {
@@ -211,7 +211,7 @@ namespace BackEnd.Functions.Content
             {
                 backendCallback.Invoke(backendContentReturnObject);
 
-                Backend.GetLog().SendLogRequest(new SignedRequest(EndpointRegistry.SaveLocalContent, null), DateTime.Now,
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.SaveLocalContent, null), DateTime.Now,
                     400, backendContentReturnObject.Message);
             }
 
@@ -318,7 +318,7 @@ namespace BackEnd.Functions.Content
         /// <param name="contentList">[BETA / UNSTABLE] 로컬 컨텐츠(JSON)에 저장되는 ContentList입니다.</param>
         /// <param name="callback">[BETA / UNSTABLE] 실패시 에러원인이 저장됩니다. 단, 로컬의 데이터가 유실됩니다. 주의 !</param>
         public void Save(List<ContentItem> contentList, Action<bool, Exception> callback)
-            => Backend.GetInstance().StartCoroutine(C_AsyncSave(contentList, callback));
+            => Backend.GetRequestSender().StartCoroutine(C_AsyncSave(contentList, callback));
 
         #endregion
 
@@ -450,7 +450,7 @@ namespace BackEnd.Functions.Content
             {
                 // Unexpected exceptions are logged with status 400 against UpdateLocalContent and
                 // returned, never rethrown.
-                Backend.GetLog().SendLogRequest(new SignedRequest(EndpointRegistry.UpdateLocalContent, null), DateTime.UtcNow, 400, e.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.UpdateLocalContent, null), DateTime.UtcNow, 400, e.Message);
 
                 return new BackendContentReturnObject
                 {
@@ -615,14 +615,14 @@ namespace BackEnd.Functions.Content
                     Message = saveException.Message
                 });
                 // The failure is reported to the caller first and then logged with status 400.
-                Backend.GetLog().SendLogRequest(new SignedRequest(EndpointRegistry.UpdateLocalContent, null), DateTime.UtcNow, 400, saveException.Message);
+                Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.UpdateLocalContent, null), DateTime.UtcNow, 400, saveException.Message);
 
                 yield break;
             }
 
             backendCallback.Invoke(ContentFunctions.CreateSuccessResult(newContentList));
             // Success is logged with status 300 after the callback has run.
-            Backend.GetLog().SendLogRequest(new SignedRequest(EndpointRegistry.UpdateLocalContent, null), DateTime.UtcNow, 300, "Success");
+            Backend.GetRequestLogger().SendLogRequest(new SignedRequest(EndpointRegistry.UpdateLocalContent, null), DateTime.UtcNow, 300, "Success");
         }
 
         /// <summary>
@@ -634,7 +634,7 @@ namespace BackEnd.Functions.Content
         public void Update(List<ContentTableItem> contentTableList,
             ContentProgressDelegate contentProgressDelegate,
             Backend.BackendCallback<BackendContentReturnObject> backendCallback)
-            => Backend.GetInstance().StartCoroutine(C_AsyncUpdate(contentTableList, contentProgressDelegate, backendCallback));
+            => Backend.GetRequestSender().StartCoroutine(C_AsyncUpdate(contentTableList, contentProgressDelegate, backendCallback));
 
         #endregion
     }

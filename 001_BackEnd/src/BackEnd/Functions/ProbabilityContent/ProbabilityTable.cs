@@ -21,7 +21,7 @@ namespace BackEnd.Functions.ProbabilityContent
 		public BackendProbabilityTableReturnObject Get()
 		{
 			// 요청
-			return Backend.GetRequestClient().SendRequest<BackendProbabilityTableReturnObject>(RequestFactory.Url(EndpointRegistry.GetProbabilityTable, null), true);
+			return Backend.GetRequestSender().SendRequest<BackendProbabilityTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityTable, null), true);
 		}
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace BackEnd.Functions.ProbabilityContent
 		public void Get(Backend.BackendCallback<BackendProbabilityTableReturnObject> backendCallback)
 		{
 			// 요청
-			Backend.GetRequestClient().SendRequestAsync<BackendProbabilityTableReturnObject>(RequestFactory.Url(EndpointRegistry.GetProbabilityTable, null), backendCallback, true);
+			Backend.GetRequestSender().SendRequestAsync<BackendProbabilityTableReturnObject>(RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetProbabilityTable, null), backendCallback, true);
 		}
 	}
 }

@@ -1,0 +1,19 @@
+namespace N6gkOD9HBRJse1KtUqi
+{
+    /// <summary>
+    /// The backend service a request goes to; EndpointRegistry.GetServiceBaseUrl maps each to its
+    /// base address.
+    /// </summary>
+    internal enum RequestOptions
+    {
+        None,
+        Auth,
+        Api,
+        Gamer,
+        GameInfo,
+        Post,
+        Social,
+        Storage,
+        WebCoupon,
+    }
+}

@@ -1,0 +1,13 @@
+namespace BackEnd.Socketio
+{
+    /// <summary>
+    /// Kind of a notification-socket console entry: EVENT entries are sent at once, the others
+    /// are batched.
+    /// </summary>
+    internal enum LogLevel
+    {
+        RUN,
+        EVENT,
+        ERROR,
+    }
+}
