@@ -9,8 +9,9 @@ namespace BackEnd.Tests;
 
 public class InitializeTests
 {
-    private static BackendCustomSetting Setting(string address, string key = "sig-key-1") => new BackendCustomSetting
+    private static BackendCustomSetting Setting(string address, string key = "sig-key-1", NetworkType network = NetworkType.UNITY_WEB_REQUEST) => new BackendCustomSetting
     {
+        networkType = network,
         clientAppID = "app-id-1",
         signatureKey = key,
         isSendLogReport = false,
@@ -31,13 +32,15 @@ public class InitializeTests
         return Convert.ToHexString(hmac.ComputeHash(Encoding.ASCII.GetBytes(data))).ToLowerInvariant();
     }
 
-    [Fact]
-    public void Initialize_sends_the_signed_request_and_reads_the_settings_back()
+    [Theory]
+    [InlineData(NetworkType.UNITY_WEB_REQUEST)]
+    [InlineData(NetworkType.HTTP_CLIENT)]
+    public void Initialize_sends_the_signed_request_and_reads_the_settings_back(NetworkType network)
     {
         using var server = new FakeGameServer();
         server.Reply("/game/setting/v1", 200, "{\"serverStatus\":\"0\",\"version\":\"1.2.0\"}");
 
-        var result = Initialize(Setting(server.Address));
+        var result = Initialize(Setting(server.Address, network: network));
 
         Assert.True(result.IsSuccess(), result.ToString());
         Assert.True(Backend.IsInitialized);
