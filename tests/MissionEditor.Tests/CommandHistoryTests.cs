@@ -62,8 +62,10 @@ namespace MissionEditor.Tests
 			Marker waypoint = MissionFixture.MarkerNamed(mission, "Waypoint");
 			Assert.Throws<Exception>(() => mission.CommandsManager.Do(
 				new CommandChangeMarkerProperty(mission, waypoint.GetProperties<EntityProperties>(), "Name", new ShortName("bad_name"))));
-			Assert.Single(mission.CommandsManager.UndoList);
 			Assert.Equal("Waypoint", waypoint.Name.Text);
+			mission.CommandsManager.Undo();
+			Assert.DoesNotContain(waypoint, mission.MarkerManager.Markers);
+			Assert.False(mission.CommandsManager.CanUndo);
 		}
 	}
 }

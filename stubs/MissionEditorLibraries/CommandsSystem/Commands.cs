@@ -68,9 +68,6 @@ namespace CommandsSystem
 		public bool CanUndo { get { return m_position > 0; } }
 		public bool CanRedo { get { return m_position < m_commands.Count; } }
 
-		/// <summary>The commands that can be undone, oldest first.</summary>
-		public IList<Command> UndoList { get { return m_commands.GetRange(0, m_position).AsReadOnly(); } }
-
 		/// <summary>
 		/// Does the command and puts it in the history, dropping the commands that could be redone.
 		/// A command that throws is not recorded.

@@ -14,22 +14,16 @@ namespace EntityDatabase
 	/// <summary>A loaded template database.</summary>
 	public class Database
 	{
-		/// <param name="path">The database folder.</param>
-		/// <param name="readOnly">The editor only reads the database.</param>
-		/// <param name="p4IntegrationMode">Source control use; nothing is checked out here.</param>
-		/// <param name="progress">Called with 0-1 while a file loads, or null.</param>
+		/// <summary>
+		/// An empty database; SingleFileSerialization fills it. The folder, read-only flag, source
+		/// control mode and progress callback are the caller's wishes: this stand-in reads one
+		/// file, checks nothing out and loads at once.
+		/// </summary>
 		public Database(string path, bool readOnly, P4IntegrationMode p4IntegrationMode, Action<float> progress)
 		{
-			Path = path;
-			ReadOnly = readOnly;
-			Progress = progress;
 			foreach (DataType type in Enum.GetValues(typeof(DataType)))
 				TableDataType.Add(new DataTypeInfo((int)type, type.ToString()));
 		}
-
-		public string Path { get; }
-		public bool ReadOnly { get; }
-		internal Action<float> Progress { get; }
 
 		public EntityTemplateTable TableEntityTemplate { get; } = new EntityTemplateTable();
 		public ParameterTable TableParameter { get; } = new ParameterTable();
@@ -46,7 +40,6 @@ namespace EntityDatabase
 	{
 		internal readonly List<T> Rows = new List<T>();
 		public IEnumerable<T> Wrappers { get { return Rows.AsReadOnly(); } }
-		public int Count { get { return Rows.Count; } }
 		internal void Add(T row) { Rows.Add(row); }
 	}
 
@@ -130,7 +123,6 @@ namespace EntityDatabase
 		public ParameterSet ParameterSet { get; internal set; }
 		public string URL_Resource { get; internal set; } = "";
 		public ComponentAttributeList ComponentAttributes { get; } = new ComponentAttributeList();
-		public EntityTemplate EntityTemplate { get; internal set; }
 	}
 
 	/// <summary>A component that a template has from one of its parents.</summary>
@@ -143,11 +135,7 @@ namespace EntityDatabase
 			ParameterSet = inherited.ParameterSet;
 			URL_Resource = inherited.URL_Resource;
 			ComponentAttributes.AddRange(inherited.ComponentAttributes);
-			EntityTemplate = inherited.EntityTemplate;
-			Inherited = inherited;
 		}
-
-		public EntityTemplateComponent Inherited { get; }
 	}
 
 	/// <summary>An entity template: its components and parameters, and its parent template.</summary>

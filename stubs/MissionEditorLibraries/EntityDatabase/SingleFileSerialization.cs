@@ -103,7 +103,7 @@ namespace EntityDatabase
 					Component component = m_db.TableComponent.Rows.FirstOrDefault(x => x.Name == new ShortName(c.GetAttribute("Type")));
 					if (component == null)
 						throw new FormatException("Component " + c.GetAttribute("Type") + " of template " + et.Name.Text + " is not in the database.");
-					EntityTemplateComponent etc = new EntityTemplateComponent { ID = new ShortName(c.GetAttribute("ID")), Component = component, URL_Resource = c.GetAttribute("URL"), EntityTemplate = et };
+					EntityTemplateComponent etc = new EntityTemplateComponent { ID = new ShortName(c.GetAttribute("ID")), Component = component, URL_Resource = c.GetAttribute("URL") };
 					etc.ComponentAttributes.AddRange(c.GetAttribute("Attributes").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
 					etc.ParameterSet = NewSet(etc, component.ParameterSet);
 					ReadContents(etc.ParameterSet, c, null);
