@@ -39,6 +39,18 @@ namespace MissionEditor.Tests
 		}
 
 		[Fact]
+		public void ChecksReportAnEchelonWhoseSoldiersTieForLeadership()
+		{
+			string output = Run("add Echelon 600 -600\nadd Rifleman 600 -610\nadd Rifleman 605 -610\n" +
+				"set Rifleman HierarchyProperties ParentEchelon Echelon\nset RiflemanI1 HierarchyProperties ParentEchelon Echelon\ncheck\n" +
+				"set RiflemanI1 HierarchyProperties BaseLeadership 2\nsubordinates Echelon\ncheck\n");
+			string[] checks = output.Split(new[] { "> check" }, StringSplitOptions.None);
+			Assert.DoesNotContain("has no leader", checks[1]);
+			Assert.Contains("Fireteam \"Echelon\" has no leader.", checks[2]);
+			Assert.Contains("RiflemanI1 (Soldier)", checks[1]);
+		}
+
+		[Fact]
 		public void WaypointsFormAPathThatTheGeneratedScriptFollows()
 		{
 			string output = Run("add Waypoint 300 -300\nadd Waypoint 400 -300\nadd Rifleman 10 -10\n" +
