@@ -33,10 +33,5 @@ namespace _3S.RtsConfigurator.Frontend
     {
       return _stName.GetHashCode();
     }
-
-    public override string ToString()
-    {
-      return _stName;
-    }
   }
 }
