@@ -15,7 +15,10 @@ for proj in tests/*/*.csproj; do
     dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
     echo "== $name (mono)"; xvfb-run -a mono "$runner" "$dll" -noshadow || failed=1
   else
-    echo "== $name"; dotnet test "$proj" --no-build -nologo -v q || failed=1
+    echo "== $name"
+    # a test project left out of All.slnx is not built: that is a failure, not an empty run
+    [ -f "$(dirname "$proj")/bin/Debug/net10.0/$name.dll" ] || { echo "$name is not built"; failed=1; continue; }
+    dotnet test "$proj" --no-build -nologo -v q || failed=1
   fi
 done
 exit $failed
