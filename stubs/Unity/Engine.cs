@@ -250,8 +250,14 @@ namespace UnityEngine
         public static string identifier { get; set; } = string.Empty;
         public static string version { get; set; } = "1.0";
         public static bool isPlaying => true;
-        public static string persistentDataPath { get; set; } =
-            System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-persistent");
+        private static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-persistent");
+
+        /// <summary>The player's writable data folder; it exists once asked for, as on a device.</summary>
+        public static string persistentDataPath
+        {
+            get { System.IO.Directory.CreateDirectory(dataPath); return dataPath; }
+            set { dataPath = value; }
+        }
     }
 
     public static class SystemInfo

@@ -14,7 +14,7 @@ public sealed class FakeGameServer : IDisposable
     public sealed record Received(string Method, string Path, Dictionary<string, string> Headers, string Body);
 
     private readonly HttpListener listener = new();
-    private readonly ConcurrentDictionary<string, (int Status, string Body)> replies = new();
+    private readonly ConcurrentDictionary<string, Func<Received, (int Status, string Body)>> replies = new();
     public readonly ConcurrentQueue<Received> Requests = new();
     public string Address { get; }
 
@@ -30,7 +30,10 @@ public sealed class FakeGameServer : IDisposable
         Task.Run(Serve);
     }
 
-    public void Reply(string path, int status, string body) => replies[path] = (status, body);
+    public void Reply(string path, int status, string body) => replies[path] = _ => (status, body);
+
+    /// <summary>Answers the path with what the handler computes from the request.</summary>
+    public void Reply(string path, Func<Received, (int Status, string Body)> handler) => replies[path] = handler;
 
     private async Task Serve()
     {
@@ -42,8 +45,9 @@ public sealed class FakeGameServer : IDisposable
             var request = context.Request;
             var headers = request.Headers.AllKeys.ToDictionary(k => k, k => request.Headers[k]);
             var body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-            Requests.Enqueue(new Received(request.HttpMethod, request.Url.AbsolutePath, headers, body));
-            var (status, text) = replies.TryGetValue(request.Url.AbsolutePath, out var r) ? r : (404, "{\"statusCode\":404,\"errorCode\":\"NotFoundException\",\"message\":\"no reply set\"}");
+            var received = new Received(request.HttpMethod, request.Url.PathAndQuery, headers, body);
+            Requests.Enqueue(received);
+            var (status, text) = replies.TryGetValue(request.Url.AbsolutePath, out var r) ? r(received) : (404, "{\"statusCode\":404,\"errorCode\":\"NotFoundException\",\"message\":\"no reply set\"}");
             var bytes = Encoding.UTF8.GetBytes(text);
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json";

@@ -1,4 +1,5 @@
 using BackEnd.Functions;
+using BackEnd.Game.PlayerData;
 
 namespace BackEnd
 {

@@ -24,6 +24,14 @@ namespace BackEnd
 
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
+        public object this[string key]
+        {
+            get => values[key];
+            set => values[key] = value;
+        }
+
+        public ICollection Keys => values.Keys;
+
         public int Count => values.Count;
 
         public void Clear() => values.Clear();

@@ -8,7 +8,7 @@ using BackEnd.Content;
 using BackEnd.Utils;
 using LitJson;
 using Encryption;
-using Diagnostics2;
+using DebugLogging;
 
 namespace ContentCache
 {
@@ -90,7 +90,7 @@ namespace ContentCache
                     }
                     catch (Exception e)
                     {
-                        Logger.Error("fail to load backend_cdn.dat" + "\n" + e.Message);
+                        Logger.LogErrorMessage("fail to load backend_cdn.dat" + "\n" + e.Message);
                     }
                 }
             }

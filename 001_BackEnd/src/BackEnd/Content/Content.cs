@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Diagnostics2;
+using DebugLogging;
 
 using LitJson;
 
@@ -213,7 +213,7 @@ namespace BackEnd.Content {
                 }
             }
             catch (Exception e) {
-                Logger.Log("GetContentTableItemList : " + e.Message);
+                Logger.LogMessage("GetContentTableItemList : " + e.Message);
             }
 
             return contentTableItemList;

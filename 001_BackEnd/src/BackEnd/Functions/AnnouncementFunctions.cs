@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Diagnostics2;
+using DebugLogging;
 using BackEnd.Utils;
 using LitJson;
 using BackendRequests;
 using ApiRequests;
 using Api;
 using RequestBuilders;
-using Hashing;
+using RequestUtilities;
 
 namespace BackEnd.Functions
 {
@@ -92,7 +92,7 @@ namespace BackEnd.Functions
                     }
 
                 } catch (Exception e) {
-                    Logger.Log("GetAnnouncementList : " + e.Message);
+                    Logger.LogMessage("GetAnnouncementList : " + e.Message);
                 }
 
                 return _cacheAnnouncementList;
@@ -333,7 +333,7 @@ namespace BackEnd.Functions
 
             if(exception != null)
             {
-                Logger.Log("GetTempAnnouncement Exception: " + exception.Message);
+                Logger.LogMessage("GetTempAnnouncement Exception: " + exception.Message);
             }
 
             return result;
@@ -350,7 +350,7 @@ namespace BackEnd.Functions
             {
                 if(e != null)
                 {
-                    Logger.Log("GetTempAnnouncement Exception: " + e.Message);
+                    Logger.LogMessage("GetTempAnnouncement Exception: " + e.Message);
                     tempCallback(string.Empty);
                 }
                 else

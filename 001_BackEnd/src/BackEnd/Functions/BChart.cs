@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using BackEnd.Utils;
-using DataTableFunction;
+using static BackEnd.Functions.DataTableFunction;
 
 namespace BackEnd.Functions
 {

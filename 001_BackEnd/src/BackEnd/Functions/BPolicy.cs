@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
 using LitJson;
-using Backend;
-using Backend.NewFunctions;
+using BackEnd;
+using static BackEnd.Backend.NewFunctions;
 using BackEnd.Utils;
 
 namespace BackEnd.Functions

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
-using Backend;
-using Backend.NewFunctions;
+using BackEnd;
+using static BackEnd.Backend.NewFunctions;
 using BackEnd.Utils;
 
 namespace BackEnd.Functions

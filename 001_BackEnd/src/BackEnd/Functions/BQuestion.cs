@@ -1,5 +1,5 @@
-using Backend;
-using Backend.NewFunctions;
+using BackEnd;
+using static BackEnd.Backend.NewFunctions;
 using BackEnd.Utils;
 
 namespace BackEnd.Functions

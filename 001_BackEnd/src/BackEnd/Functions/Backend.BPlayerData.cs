@@ -1,9 +1,3 @@
-using BackEnd.Global;
-using BackEnd.NewDataV2.Player;
-using BackEnd.NewDataV2.Player.Dto;
-using BackEnd.NewDataV2.Player.Dto.Partial;
-using BackEnd.NewDataV2.Player.Dto.Partial.Object;
-using BackEnd.Functions.NewFunction;
 using BackEnd.Utils;
 using LitJson;
 using BackEnd.Functions;

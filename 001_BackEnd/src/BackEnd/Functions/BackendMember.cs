@@ -449,7 +449,7 @@ namespace BackEnd.Functions
         {
             // The inDate is passed as a positional argument, so it fills the endpoint's path or
             // query slot rather than a body field.
-            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetCountryCodeByIndate, new object[] { indate });
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetCountryCodeByInDate, new object[] { indate });
         }
 
         public BackendReturnObject GetCountryCodeByIndate(string inDate)

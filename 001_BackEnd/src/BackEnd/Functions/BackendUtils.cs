@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using Api;
-using BackEnd.Socket;
 using BackEnd.Utils;
 using LitJson;
 using UnityEngine;

@@ -9,7 +9,7 @@ using BackEnd.Utils;
 using Api;
 using ApiRequests;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -328,7 +328,7 @@ namespace BackEnd.Functions
 
                 // The collection name goes into the request path arguments, and the parsed object
                 // is sent under "contents".
-                return RequestFactory.CreateAuthorizedRequest<SortedList>(protocol, body.GetValue(), new object[] { collectionName });
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(protocol, body.GetValue(), new object[] { collectionName });
             }
             catch (Exception e)
             {
@@ -468,13 +468,13 @@ namespace BackEnd.Functions
                 JToken jsonRows;
                 if (null == jsonObj || !jsonObj.TryGetValue ("result", out jsonRows))
                 {
-                    Logger.LogError ("GetCollectionNameList(). JsonObject is invalid");
+                    Logger.LogErrorMessage("GetCollectionNameList(). JsonObject is invalid");
                     return null;
                 }
 
                 if (null == jsonRows || jsonRows.Type != JTokenType.Array)
                 {
-                    Logger.LogError ("GetCollectionNameList(). JsonList is invalid");
+                    Logger.LogErrorMessage("GetCollectionNameList(). JsonList is invalid");
                     return null;
                 }
 
@@ -502,7 +502,7 @@ namespace BackEnd.Functions
             }
             catch (Exception e)
             {
-                Logger.LogError ("GetCollectionNameList(). Json string converting Exception. Message:" + e.Message);
+                Logger.LogErrorMessage("GetCollectionNameList(). Json string converting Exception. Message:" + e.Message);
                 return null;
             }
         }

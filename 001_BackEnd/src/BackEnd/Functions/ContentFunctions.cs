@@ -7,7 +7,7 @@ using BackEnd.Functions.Content;
 using BackendRequests;
 using RequestBuilders;
 using Api;
-using Diagnostics2;
+using DebugLogging;
 
 namespace BackEnd.Functions
 {
@@ -136,7 +136,7 @@ namespace BackEnd.Functions
                     // item with only contentTag set.
                     if (contentTableDictionary.TryGetValue(url.FirstValue, out contentTableItem) == false)
                     {
-                        Logger.Warning("GetContent Error: " + url.FirstValue + " is not exist in contentTableDictionary");
+                        Logger.LogWarningMessage("GetContent Error: " + url.FirstValue + " is not exist in contentTableDictionary");
                         continue;
                     }
 
@@ -159,7 +159,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.Warning("GetContent Error: " + url.FirstValue + " exception.\n" + e.Message);
+                    Logger.LogWarningMessage("GetContent Error: " + url.FirstValue + " exception.\n" + e.Message);
                     contentItem.errorString = e.Message;
                 }
             }
@@ -254,7 +254,7 @@ namespace BackEnd.Functions
                     ContentTableItem contentTableItem;
                     if (contentTableDictionary.TryGetValue(url.FirstValue, out contentTableItem) == false)
                     {
-                        Logger.Warning("GetContent Error: " + url.FirstValue + " is not exist in contentTableDictionary");
+                        Logger.LogWarningMessage("GetContent Error: " + url.FirstValue + " is not exist in contentTableDictionary");
                         // Rows the server returns for unknown chart ids still get an empty
                         // ContentItem in the result but never start a download, so they are
                         // subtracted here to keep progress in step.
@@ -280,7 +280,7 @@ namespace BackEnd.Functions
                     {
                         if (e != null)
                         {
-                            Logger.Warning("GetContent Exception: " + e.Message);
+                            Logger.LogWarningMessage("GetContent Exception: " + e.Message);
                             contentItem.errorString = e.Message;
                             errorStringBuilder.AppendLine($"{contentItem.chartId} : {contentItem.contentTag} : {e.Message}");
                         }

@@ -7,7 +7,7 @@ using BackEnd.Utils;
 using Api;
 using ApiRequests;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -20,7 +20,7 @@ namespace BackEnd.Functions
     {
         private SignedRequest MakeRequestForGetCouponList()
         {
-            return RequestFactory.MakePacketForRequest (EndpointRegistry.GetCouponList, null);
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetCouponList, null);
         }
 
         /// <summary>
@@ -54,11 +54,11 @@ namespace BackEnd.Functions
                 Param body = new Param();
                 body.Add ("id", couponCode);
 
-                return RequestFactory.CreateAuthorizedRequest<SortedList>(protocol, body.GetValue(), null);
+                return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(protocol, body.GetValue(), null);
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeBackendReturnObjectToPacket (protocol, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(protocol, 400, "BadRequestException", e.Message);
             }
         }
         
@@ -124,7 +124,7 @@ namespace BackEnd.Functions
             }
             catch (Exception e)
             {
-                return RequestFactory.MakeBackendReturnObjectToPacket (protocol, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(protocol, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -231,7 +231,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.LogError("GetReturnValueByCouponList : " + e.Message);
+                    Logger.LogErrorMessage("GetReturnValueByCouponList : " + e.Message);
                 }
 
                 return couponItemList;

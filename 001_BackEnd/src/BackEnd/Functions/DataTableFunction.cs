@@ -6,7 +6,7 @@ using BackEnd;
 using LitJson;
 using BackEnd.Utils;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 using qWvQ2vCodWBEfHaqBwR;
 
@@ -81,7 +81,7 @@ namespace BackEnd.Functions
 				}
 				catch (Exception e)
 				{
-					Logger.LogError("GetReturnValueByDataTableList : " + e.Message);
+					Logger.LogErrorMessage("GetReturnValueByDataTableList : " + e.Message);
 				}
 
 				return rtnDataTableList;
@@ -174,7 +174,7 @@ namespace BackEnd.Functions
 			}
 			catch (Exception e)
 			{
-				Logger.LogError("Fail to save all data table : " + e.Message);
+				Logger.LogErrorMessage("Fail to save all data table : " + e.Message);
 			}
 
 			return bdtro;
@@ -214,7 +214,7 @@ namespace BackEnd.Functions
 					{
 						// SendRequest 함수 호출시 오류가 발생한 경우 콜백으로 리턴합니다.
 						BackendDataTableReturnObject error = new BackendDataTableReturnObject();
-						error.SetErrorMSG(e.Message);
+						error.SetMessage(e.Message);
 						backendCallback(error);
 						return;
 					});
@@ -266,7 +266,7 @@ namespace BackEnd.Functions
 			}
 			catch (Exception e)
 			{
-				Logger.LogWarning(string.Format("Fail To Save Chart\n{0}", e.ToString()));
+				Logger.LogWarningMessage(string.Format("Fail To Save Chart\n{0}", e.ToString()));
 			}
 		}
 
@@ -301,7 +301,7 @@ namespace BackEnd.Functions
 			{
 				// action still runs after the error so a waiting chain or callback is not left
 				// hanging.
-				Logger.LogError(string.Format("Fail To Save Chart\n{0}", e.ToString()));
+				Logger.LogErrorMessage(string.Format("Fail To Save Chart\n{0}", e.ToString()));
 				action();
 			}
 		}
@@ -452,7 +452,7 @@ namespace BackEnd.Functions
 			}
 			catch (Exception e)
 			{
-				Logger.LogError("Fail to save all data table : " + e.Message);
+				Logger.LogErrorMessage("Fail to save all data table : " + e.Message);
 			}
 
 			return bdtro;
@@ -603,7 +603,7 @@ namespace BackEnd.Functions
 			}
 			catch (Exception e)
 			{
-				Logger.LogError("Fail to save all data table : " + e.Message);
+				Logger.LogErrorMessage("Fail to save all data table : " + e.Message);
 			}
 
 			return bdtro;
@@ -700,7 +700,7 @@ namespace BackEnd.Functions
 			}
 			catch (Exception e)
 			{
-				Logger.LogError("Fail to save all data table : " + e.Message);
+				Logger.LogErrorMessage("Fail to save all data table : " + e.Message);
 			}
 
 			return bdtro;

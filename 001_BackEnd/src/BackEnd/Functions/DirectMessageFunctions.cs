@@ -5,7 +5,7 @@ using LitJson;
 using BackEnd.Utils;
 using Api;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -93,7 +93,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.hRJ7LCh28S(e.Message);
+                    Logger.LogMessage(e.Message);
                 }
 
                 return returnValue;
@@ -150,7 +150,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.hRJ7LCh28S("GetReturnValueByDirectMessageItemList : " + e.Message);
+                    Logger.LogMessage("GetReturnValueByDirectMessageItemList : " + e.Message);
                 }
 
                 return returnValue;

@@ -5,7 +5,7 @@ using LitJson;
 using BackEnd.Utils;
 using Api;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -98,7 +98,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.hRJ7LCh28S("GetEventList : " + e.Message);
+                    Logger.LogMessage("GetEventList : " + e.Message);
                 }
 
                 return returnValue;

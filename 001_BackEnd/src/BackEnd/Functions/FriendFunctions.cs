@@ -6,7 +6,7 @@ using BackEnd.Utils;
 using Api;
 using ApiRequests;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -93,7 +93,7 @@ namespace BackEnd.Functions
                 {
                     // The error is only logged. Callers cannot tell a partial list from a complete
                     // one.
-                    Logger.Log("GetReturnValueByFriendItemList : " + e.Message);
+                    Logger.LogMessage("GetReturnValueByFriendItemList : " + e.Message);
                 }
                 return rows;
             }
@@ -173,7 +173,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.Log("GetReturnValueByFriendRequestItemList : " + e.Message);
+                    Logger.LogMessage("GetReturnValueByFriendRequestItemList : " + e.Message);
                 }
 
                 return rows;
@@ -408,7 +408,7 @@ namespace BackEnd.Functions
                     throw new Exception("playerInDate is null or empty");
                 }
 
-                return RequestFactory.CreateAuthorizedRequest(type, playerInDate);
+                return RequestFactory.CreateAuthorizedRequest(type, new object[] { playerInDate });
 
             }
             catch (Exception e)
@@ -430,7 +430,7 @@ namespace BackEnd.Functions
 
         private SignedRequest cancelFriendRequestPacker(string playerInDate)
         {
-            ApiRequest type = EndpointRegistry.CancelFriend;
+            ApiRequest type = EndpointRegistry.RevokeSentRequest;
             try
             {
                 if (string.IsNullOrEmpty(playerInDate))
@@ -438,7 +438,7 @@ namespace BackEnd.Functions
                     throw new Exception("playerInDate is null or empty");
                 }
 
-                return RequestFactory.CreateAuthorizedRequest(type, playerInDate);
+                return RequestFactory.CreateAuthorizedRequest(type, new object[] { playerInDate });
 
             }
             catch (Exception e)
@@ -545,7 +545,7 @@ namespace BackEnd.Functions
                     throw new Exception("playerInDate is null or empty");
                 }
 
-                return RequestFactory.CreateAuthorizedRequest(type, playerInDate);
+                return RequestFactory.CreateAuthorizedRequest(type, new object[] { playerInDate });
 
             }
             catch (Exception e)

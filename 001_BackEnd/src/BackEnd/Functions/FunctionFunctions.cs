@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Diagnostics2;
+using DebugLogging;
 using BackEnd.Utils;
 using LitJson;
 using BackendRequests;
@@ -17,7 +17,7 @@ namespace BackEnd.Functions
         /// </summary>
         private SignedRequest GetFunctionListParam()
         {
-            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.FunctionList, null);
+            return RequestFactory.CreateAuthorizedRequest(EndpointRegistry.GetFunctionList, null);
         }
         public class BackendFunctionListReturnObject : BackendReturnObject
         {
@@ -41,7 +41,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.Log(e.Message);
+                    Logger.LogMessage(e.Message);
                 }
 
                 return returnFunctionList;

@@ -6,7 +6,7 @@ using BackEnd.Utils;
 using Api;
 using ApiRequests;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -112,7 +112,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.Log("GetReturnValueByProductItemList : " + e.Message);
+                    Logger.LogMessage("GetReturnValueByProductItemList : " + e.Message);
                 }
 
                 return productItemList;
@@ -264,7 +264,7 @@ namespace BackEnd.Functions
             {
                 // The receipt is checked locally before sending. A check failure is reported as a
                 // 400 result with this message, and no request is made.
-                if (!Backend.NewFunctions.Receipt.IsValidReceipt(receiptToken))
+                if (!Backend.NewFunctions.Receipt.IsGenuineReceipt(receiptToken))
                 {
                     throw new Exception("this is a fake receipt");
                 }
@@ -289,7 +289,7 @@ namespace BackEnd.Functions
         {
             try
             {
-                if (!Backend.NewFunctions.Receipt.IsValidReceipt(receiptToken))
+                if (!Backend.NewFunctions.Receipt.IsGenuineReceipt(receiptToken))
                 {
                     throw new Exception("this is a fake receipt");
                 }
@@ -327,7 +327,7 @@ namespace BackEnd.Functions
         /// </summary>
         private SignedRequest buyProductPacker(string uuid, string details)
         {
-            ApiRequest type = EndpointRegistry.BuyProduct;
+            ApiRequest type = EndpointRegistry.BuyTbc;
             try
             {
                 if (string.IsNullOrEmpty(uuid))

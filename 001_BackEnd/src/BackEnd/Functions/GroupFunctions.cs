@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Backend.Param;
+using BackEnd;
 
 using BackEnd.Group;
 using BackEnd.Utils;

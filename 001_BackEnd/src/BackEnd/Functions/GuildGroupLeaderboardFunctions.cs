@@ -3,7 +3,7 @@ using ApiRequests;
 using BackEnd.Leaderboard;
 using BackEnd.Utils;
 using BackendRequests;
-using Converters2;
+using NumberFormatting;
 using RequestBuilders;
 using System;
 using System.Collections;

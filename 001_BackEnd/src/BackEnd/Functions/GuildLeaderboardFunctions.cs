@@ -5,8 +5,8 @@ using System.Globalization;
 using System.Text;
 using Api;
 using BackendRequests;
-using Converters2;
-using Diagnostics2;
+using NumberFormatting;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -98,7 +98,7 @@ namespace BackEnd.Functions
                     }
                     else
                     {
-                        foreach(GalvovelLitJson.JsonData item in this.GetUnmarshalledJsonRows())
+                        foreach(LitJson.JsonData item in this.GetUnmarshalledJsonRows())
                         {
                             resultList.Add(ParseFromJson(item));
                         }
@@ -106,7 +106,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception err)
                 {
-                    Logger.LogError("GetGuildLeaderboardTableList : " + err.Message);
+                    Logger.LogErrorMessage("GetGuildLeaderboardTableList : " + err.Message);
                 }
                 return resultList;
             }
@@ -115,7 +115,7 @@ namespace BackEnd.Functions
             /// Required keys are read with the indexer, so a missing required key throws and is
             /// caught by the caller above. The optional keys are guarded with ContainsKey.
             /// </summary>
-            private BackendGuildLeaderboardTableItem ParseFromJson(GalvovelLitJson.JsonData data)
+            private BackendGuildLeaderboardTableItem ParseFromJson(LitJson.JsonData data)
             {
                 BackendGuildLeaderboardTableItem backendRanking = new BackendGuildLeaderboardTableItem();
 
@@ -273,7 +273,7 @@ namespace BackEnd.Functions
                     // copied onto every item below. A missing totalCount throws before any row is
                     // read and leaves the cached list empty.
                     string total_count = GetUnmarshalledJson()["totalCount"].ToString();
-                    GalvovelLitJson.JsonData rows = GetUnmarshalledJsonRows();
+                    LitJson.JsonData rows = GetUnmarshalledJsonRows();
                     // With no rows, an empty cached list is returned rather than null.
                     if (rows == null) return itemList;
 
@@ -294,7 +294,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception err)
                 {
-                    Logger.LogError(err.Message);
+                    Logger.LogErrorMessage(err.Message);
                 }
                 return itemList;
             }
@@ -491,7 +491,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception err)
                 {
-                    Logger.LogError(err.Message);
+                    Logger.LogErrorMessage(err.Message);
                 }
 
                 return resultList;
@@ -655,7 +655,7 @@ namespace BackEnd.Functions
                     if (!this.IsSuccess())
                         return resultList;
 
-                    foreach (GalvovelLitJson.JsonData data in this.GetJsonRows())
+                    foreach (LitJson.JsonData data in this.GetJsonRows())
                     {
                         BackendPastGuildLeaderboardItem backendRanking = new BackendPastGuildLeaderboardItem();
 
@@ -673,7 +673,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception err)
                 {
-                    Logger.LogError(err.Message);
+                    Logger.LogErrorMessage(err.Message);
                 }
                 return resultList;
             }

@@ -31,13 +31,13 @@ namespace BackEnd.Functions
                 param.Add("os", isDevelopment.ToString());
                 param.Add("packageName", Backend.AppConfig.PackageName);
 
-                return CreateRequestObject<SortedList>(functionName, param.GetValue(), null);
+                return CreateAuthorizedBodyRequest<SortedList>(functionName, param.GetValue(), null);
             }
             catch (Exception e)
             {
                 // Any failure while building comes back as a 400 BadRequestException request
                 // object instead of an exception, so callers always get a request to send.
-                return GetErrorRequestObject(functionName, 400, "BadRequestException", e.Message);
+                return CreateErrorRequest(functionName, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -57,12 +57,12 @@ namespace BackEnd.Functions
         {
             // Removal takes no parameters; the request carries no token and is an empty request
             // object.
-            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateEmptyRequestObject(EndpointRegistry.DeleteDeviceToken, null), callback, true);
+            Backend.GetRequestSender().SendRequestAsync<BackendReturnObject>(CreateAuthorizedRequest(EndpointRegistry.DeleteDeviceToken, null), callback, true);
         }
 
         public BackendReturnObject DeleteNotification()
         {
-            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateEmptyRequestObject(EndpointRegistry.DeleteDeviceToken, null), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(CreateAuthorizedRequest(EndpointRegistry.DeleteDeviceToken, null), true);
         }
         
         /// <summary>
@@ -78,11 +78,11 @@ namespace BackEnd.Functions
                 // rather than skipping the call.
                 param.Add("agreement", isActive);
            
-                return CreateRequestObject<SortedList>(functionName, param.GetValue(), null);
+                return CreateAuthorizedBodyRequest<SortedList>(functionName, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return GetErrorRequestObject(functionName, 400, "BadRequestException", e.Message);
+                return CreateErrorRequest(functionName, 400, "BadRequestException", e.Message);
             }
         }
         

@@ -10,7 +10,7 @@ namespace BackEnd.Functions
     using Api;
     using ApiRequests;
     using BackendRequests;
-    using Diagnostics2;
+    using DebugLogging;
     using RequestBuilders;
 
     public class InquiryFunctions : Utils.Singleton<InquiryFunctions>
@@ -50,7 +50,7 @@ namespace BackEnd.Functions
                     }
                     catch (Exception e)
                     {
-                        Logger.LogError("GetDefaultFormByString : " + e.Message);
+                        Logger.LogErrorMessage("GetDefaultFormByString : " + e.Message);
                         return string.Empty;
                     }
 
@@ -82,7 +82,7 @@ namespace BackEnd.Functions
                     }
                     catch (Exception e)
                     {
-                        Logger.LogError("GetAuthorizeByString : " + e.Message);
+                        Logger.LogErrorMessage("GetAuthorizeByString : " + e.Message);
                         return string.Empty;
                     }
                 }
@@ -203,7 +203,7 @@ namespace BackEnd.Functions
                 {
                     // Errors are logged and swallowed, so callers see a partial or empty list
                     // rather than an exception.
-                    Logger.LogError("GetDefaultFormByString : " + e.Message);
+                    Logger.LogErrorMessage("GetDefaultFormByString : " + e.Message);
                 }
 
                 return this.inquiryItems;

@@ -17,13 +17,13 @@ namespace BackEnd.Functions
                 Param param = new Param();
                 param.Add("customGamerPassword", customGamerPassword);
                 // This request is authorized, so it needs a logged-in session.
-                return BackendRequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterConfirmCustomPassword, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterConfirmCustomPassword, param.GetValue(), null);
             }
             catch (Exception e)
             {
                 // Any exception while building the parameters becomes a 400 BadRequestException
                 // request, so the send call reports it as an ordinary failed response.
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterConfirmCustomPassword, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterConfirmCustomPassword, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -72,7 +72,7 @@ namespace BackEnd.Functions
             }
             catch (Exception e)
             {
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterFindAccountId, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterFindAccountId, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -115,7 +115,7 @@ namespace BackEnd.Functions
             }
             catch (Exception e)
             {
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterResetPassword, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterResetPassword, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -154,11 +154,11 @@ namespace BackEnd.Functions
                 Param param = new Param();
                 param.Add("email", emailAddress);
                 param.Add("gamerType", "_account_");
-                return BackendRequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterUpdateCustomEmail, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterUpdateCustomEmail, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterUpdateCustomEmail, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterUpdateCustomEmail, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -198,11 +198,11 @@ namespace BackEnd.Functions
                 // Both the current and the new password are sent, so the server can verify the
                 // current one before changing it.
                 param.Add("gamerType", "_account_");
-                return BackendRequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterUpdatePassword, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterUpdatePassword, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterUpdatePassword, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterUpdatePassword, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -466,19 +466,19 @@ namespace BackEnd.Functions
             {
                 // The device fields are added to the caller's Param object itself, so a Param
                 // passed in here should not be reused for another token request.
-                if (Backend.DeviceInfo.IsUsingAppId())
+                if (Backend.AppConfig.IsValidAppId())
                 {
-                    parameter.Add("app_id", Backend.DeviceInfo.AppId);
+                    parameter.Add("app_id", Backend.AppConfig.PackageName);
                 }
-                parameter.Add("os", Backend.DeviceInfo.OS.ToString());//[required]
-                parameter.Add("os_version", Backend.DeviceInfo.OSVersion);
+                parameter.Add("os", Backend.AppConfig.Platform.ToString());//[required]
+                parameter.Add("os_version", Backend.AppConfig.OsVersion);
                 // google_hash is sent only when the OS is android. Other platforms omit the field
                 // entirely.
-                if (Backend.DeviceInfo.OS.Equals(PlatformType.android))
+                if (Backend.AppConfig.Platform.Equals(PlatformType.android))
                 {
-                    parameter.Add("google_hash", Backend.DeviceInfo.GoogleHash);
+                    parameter.Add("google_hash", Backend.AppConfig.HashString);
                 }
-                parameter.Add("device", Backend.DeviceInfo.Model);
+                parameter.Add("device", Backend.AppConfig.DeviceModel);
                 // The server uses this public key to encrypt the secret key in its reply.
                 // SaveToken decrypts it with the matching key.
                 parameter.Add("publicKey", Singleton<KeyManager>.GetInstance.GetPublicKey());
@@ -490,7 +490,7 @@ namespace BackEnd.Functions
             {
                 // If building the request throws, an error request with status 400 is returned, so
                 // sending it reports the failure instead of throwing to the caller.
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterGetToken, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterGetToken, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -701,11 +701,11 @@ namespace BackEnd.Functions
                 param.Add("refreshToken", TokenStore.refreshToken);
                 // Logout is sent as an authorized request that also carries the current token pair
                 // in its body.
-                return BackendRequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterLogoutAccount, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterLogoutAccount, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterLogoutAccount, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterLogoutAccount, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -860,11 +860,11 @@ namespace BackEnd.Functions
                 param.Add("hours", expirationHours);
                 param.Add("accessToken", TokenStore.accessToken);
                 param.Add("refreshToken", TokenStore.refreshToken);
-                return BackendRequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterWithdrawAccount, param.GetValue(), null);
+                return RequestFactory.CreateAuthorizedRequest<SortedList>(Endpoints.MultiCharacterWithdrawAccount, param.GetValue(), null);
             }
             catch (Exception e)
             {
-                return BackendRequestFactory.CreateErrorRequest(Endpoints.MultiCharacterWithdrawAccount, 400, "BadRequestException", e.Message);
+                return RequestFactory.CreateErrorRequest(Endpoints.MultiCharacterWithdrawAccount, 400, "BadRequestException", e.Message);
             }
         }
 

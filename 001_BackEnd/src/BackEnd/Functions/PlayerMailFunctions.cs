@@ -7,7 +7,7 @@ using LitJson;
 using RequestBuilders;
 using Api;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 
 namespace BackEnd.Functions
 {
@@ -122,7 +122,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.Error("GetReturnValueByPlayerMailItemList : " + e.Message);
+                    Logger.LogErrorMessage("GetReturnValueByPlayerMailItemList : " + e.Message);
                 }
 
                 return playerMailItemList;
@@ -152,7 +152,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.Error("GetReturnValueByPlayerMailContentList : " + e.Message);
+                    Logger.LogErrorMessage("GetReturnValueByPlayerMailContentList : " + e.Message);
                 }
 
                 return playerMailContentList;
@@ -177,7 +177,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.Error("GetReturnValueByPlayerMailContent : " + e.Message);
+                    Logger.LogErrorMessage("GetReturnValueByPlayerMailContent : " + e.Message);
                 }
 
                 // Reached on failure or on any parse error, so callers cannot tell an empty mail

@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using BackEnd;
+using BackEnd.Game.PlayerData;
 using System;
 using LitJson;
 using Newtonsoft.Json;
@@ -1790,7 +1791,7 @@ namespace BackEnd.Functions
                     }
 
                     // Read entries never carry a body, so null is passed.
-                    playerTableTransactionDatas[i].MakeTransactionList(ref transactionList, null);
+                    playerTableTransactionDatas[i].BuildRequest(ref transactionList, null);
 
                 }
                 catch (Exception e)
@@ -1975,7 +1976,7 @@ namespace BackEnd.Functions
                     // whose table has no compressed columns.
                     if (transactionWriteDatas[i].param == null)
                     {
-                        transactionWriteDatas[i].MakeTransactionList(ref transactionList, null);
+                        transactionWriteDatas[i].BuildRequest(ref transactionList, null);
                     }
                     else
                     {
@@ -1992,11 +1993,11 @@ namespace BackEnd.Functions
                             if (!TryCompressColumns(transactionWriteDatas[i].table, body, out BackendReturnObject))
                                 return RequestBuilders.RequestFactory.CreateErrorRequest(APIInfo, 400, "TransactionDataError", BackendReturnObject.Message);
 
-                            transactionWriteDatas[i].MakeTransactionList(ref transactionList, body);
+                            transactionWriteDatas[i].BuildRequest(ref transactionList, body);
                         }
                         else
                         {
-                            transactionWriteDatas[i].MakeTransactionList(ref transactionList, null);
+                            transactionWriteDatas[i].BuildRequest(ref transactionList, null);
                         }
                     }
                 }

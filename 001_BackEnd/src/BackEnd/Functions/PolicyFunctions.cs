@@ -5,7 +5,7 @@ using System.Text;
 using LitJson;
 using BackEnd.Utils;
 using Api;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -110,7 +110,7 @@ namespace BackEnd.Functions
                 {
                     // Parse errors are logged and turned into a null return, so callers must
                     // handle null even on a successful response.
-                    Logger.hRJ7LCh28S("GetReturnValueByPolicyItem : " + e.Message);
+                    Logger.LogMessage("GetReturnValueByPolicyItem : " + e.Message);
                 }
 
                 return null;
@@ -135,7 +135,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.hRJ7LCh28S("GetReturnValueByExtraPolicyItem : " + e.Message);
+                    Logger.LogMessage("GetReturnValueByExtraPolicyItem : " + e.Message);
                 }
 
                 return null;
@@ -287,7 +287,7 @@ namespace BackEnd.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.hRJ7LCh28S("GetReturnValueByPolicyItems: " + e.Message);
+                    Logger.LogMessage("GetReturnValueByPolicyItems: " + e.Message);
                     return null;
                 }
             }

@@ -8,7 +8,7 @@ using LitJson;
 using BackEnd.Functions.ProbabilityContent;
 using Api;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -118,7 +118,7 @@ namespace BackEnd.Functions
                 }
 
                 BackendProbabilityContentReturnObject returnValue =
-                    Backend.URL.SendRequest<BackendProbabilityContentReturnObject>(MergeIDictionaryWithBackendReturnObject(contentTableDictionary), true);
+                    Backend.GetRequestSender().SendRequest<BackendProbabilityContentReturnObject>(MergeIDictionaryWithBackendReturnObject(contentTableDictionary), true);
 
                 // A server failure is passed back unchanged, and nothing is downloaded.
                 if(!returnValue.IsSuccess())
@@ -147,7 +147,7 @@ namespace BackEnd.Functions
                         // is skipped without an errorString.
                         if (!contentTableDictionary.TryGetValue(key, out table))
                         {
-                            Logger.LogError("GetContent Error: " + key + " is not exist in contentTableDictionary");
+                            Logger.LogErrorMessage("GetContent Error: " + key + " is not exist in contentTableDictionary");
                             continue;
                         }
 
@@ -159,7 +159,7 @@ namespace BackEnd.Functions
                         Exception e = null;
                         // A download error is reported through e rather than thrown. The item
                         // still gets whatever result came back.
-                        string result = Backend.CDN.Get(jsonData[key].ToString(), ref e);
+                        string result = Backend.GetFileDownloader().Get(jsonData[key].ToString(), ref e);
 
                         if (e != null)
                         {
@@ -177,7 +177,7 @@ namespace BackEnd.Functions
                         // Catches errors in this item only, so one bad entry does not stop the
                         // rest. The item gets the table's details when its key is known, otherwise
                         // just the key.
-                        Logger.LogError("GetContent Error: " + key + " is not exist in contentTableDictionary.\n" + exception.Message);
+                        Logger.LogErrorMessage("GetContent Error: " + key + " is not exist in contentTableDictionary.\n" + exception.Message);
 
                         // TableFile에 contentID 가 없을 경우 (에러을 뿜기 위한 행위 / 신경 쓰지 않아도 OK)
                         if(contentTableDictionary.ContainsKey(key))
@@ -236,7 +236,7 @@ namespace BackEnd.Functions
             SignedRequest b =
                 MergeIDictionaryWithBackendReturnObject(contentTableDictionary);
     
-            Backend.URL.SendRequestAsync<BackendProbabilityContentReturnObject>(b, afterCallback =>
+            Backend.GetRequestSender().SendRequestAsync<BackendProbabilityContentReturnObject>(b, afterCallback =>
             {
                 if (!afterCallback.IsSuccess())
                 {
@@ -246,7 +246,7 @@ namespace BackEnd.Functions
                 {
                     // The downloads run as a coroutine on Backend.URL, so progress and the final
                     // callback arrive on later frames.
-                    Backend.URL.StartCoroutine(GetAsync(contentTableDictionary, afterCallback.GetJson(), contentProgressDelegate, backendCallback));
+                    Backend.GetRequestSender().StartCoroutine(GetAsync(contentTableDictionary, afterCallback.GetJson(), contentProgressDelegate, backendCallback));
                 }
             }, true);
         }
@@ -285,7 +285,7 @@ namespace BackEnd.Functions
                     ProbabilityTableItem table;
                     if (!contentTableDictionary.TryGetValue(jKey, out table))
                     {
-                        Logger.LogError("GetContent Error: " + jKey +
+                        Logger.LogErrorMessage("GetContent Error: " + jKey +
                                         " is not exist in contentTableDictionary");
                         
                         // A key the server returned that was not requested counts as done without
@@ -324,11 +324,11 @@ namespace BackEnd.Functions
                         // the two builders it changes are shared with the loop. busyCount must be
                         // decremented exactly once per started request, or the outer loop never
                         // ends.
-                        Backend.CDN.GetAsync(jsonData[jKey].ToString(), (e, result) =>
+                        Backend.GetFileDownloader().GetAsync(jsonData[jKey].ToString(), (e, result) =>
                         {
                             if (e != null)
                             {
-                                Logger.LogError("GetContent Exception: " + e.Message);
+                                Logger.LogErrorMessage("GetContent Exception: " + e.Message);
                                 
                                 contentItem.errorString = e.Message;
      

@@ -5,7 +5,7 @@ using LitJson;
 using BackEnd.Utils;
 using Api;
 using BackendRequests;
-using Diagnostics2;
+using DebugLogging;
 using RequestBuilders;
 
 namespace BackEnd.Functions
@@ -174,7 +174,7 @@ namespace BackEnd.Functions
                 }
                 catch (System.Exception e)
                 {
-                    Logger.hRJ7LCh28S($"GetReturnValueByProbabilityTableList : {e.Message}");
+                    Logger.LogMessage($"GetReturnValueByProbabilityTableList : {e.Message}");
                 }
 
                 return probabilityTableItemList;

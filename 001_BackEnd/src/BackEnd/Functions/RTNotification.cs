@@ -2,7 +2,7 @@ using System;
 using BackEnd;
 using BackEnd.Utils;
 using BackEnd.Socketio;
-using BackEnd.Exceptions;
+using BackEnd.Socketio;
 using Authentication;
 
 namespace BackEnd.Functions

@@ -490,7 +490,7 @@ namespace BackEnd.Functions
 				}
 				else
 				{
-					validationStore = receiptParam.GetStoreType();
+					validationStore = receiptParam.GetReceiptType();
 
 					if (string.IsNullOrEmpty(receiptParam.GetProductId()) == false)
 						body.Add("productId", receiptParam.GetProductId());

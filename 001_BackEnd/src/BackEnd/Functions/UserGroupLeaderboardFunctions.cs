@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Backend.Param;
+using BackEnd;
 
 using BackEnd.Leaderboard;
 using BackEnd.Utils;

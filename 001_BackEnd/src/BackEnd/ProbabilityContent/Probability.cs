@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Diagnostics2;
+using DebugLogging;
 using LitJson;
 
 
@@ -59,7 +59,7 @@ namespace BackEnd.ProbabilityContent {
                 }
             } catch (Exception e) {
                 // One bad row stops parsing, and the rows read before it are still returned.
-                Logger.Log("GetReturnValueByContentTableList : " + e.Message);
+                Logger.LogMessage("GetReturnValueByContentTableList : " + e.Message);
             }
 
             return contentTableItemList;

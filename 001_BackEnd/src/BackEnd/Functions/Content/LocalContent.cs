@@ -168,7 +168,7 @@ namespace BackEnd.Functions.Content
 
             // The WebGL check comes before any file work. The callback receives a 400 result and
             // no task is started.
-            if (Backend.AppConfig.serverType == PlatformKinds.PlatformKind.WebGL)
+            if (Backend.AppConfig.Platform == PlatformKinds.PlatformKind.WebGL)
             {
                 backendCallback.Invoke(new BackendContentReturnObject
                 {

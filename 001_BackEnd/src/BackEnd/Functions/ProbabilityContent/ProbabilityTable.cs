@@ -1,7 +1,7 @@
 using BackEnd;
 using BackEnd.Socketio;
 using BackEnd.Utils;
-using BackEnd.Exceptions;
+using BackEnd.Socketio;
 using BackEnd.ProbabilityContent;
 using LitJson;
 using RequestBuilders;

@@ -6,12 +6,12 @@ using UnityEngine;
 
 namespace BackEnd.Game.PlayerData
 {
-    public class PlayerDataTransaction
+    public class PlayerTableTransaction
     {
         /// <summary>
         /// One queued operation. Action and table must be set before BuildRequest.
         /// </summary>
-        public class PlayerDataTransactionData
+        public class PlayerTableTransactionData
         {
             public TransactionAction action;
             public string table;
@@ -20,7 +20,7 @@ namespace BackEnd.Game.PlayerData
             public Param param;
             public string ownerInDate;
 
-            public PlayerDataTransactionData()
+            public PlayerTableTransactionData()
             {
                 this.action = TransactionAction.None;
                 this.table = null;
@@ -130,12 +130,12 @@ namespace BackEnd.Game.PlayerData
         }
 
 
-        public List<PlayerDataTransactionData> playerDataTransactionDatas;
+        public List<PlayerTableTransactionData> playerDataTransactionDatas;
         protected const string ownerIndate = "owner_inDate";
 
-        public PlayerDataTransaction()
+        public PlayerTableTransaction()
         {
-            this.playerDataTransactionDatas = new List<PlayerDataTransactionData>();
+            this.playerDataTransactionDatas = new List<PlayerTableTransactionData>();
         }
 
         /// <summary>
