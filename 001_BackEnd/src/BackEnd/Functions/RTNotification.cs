@@ -2,7 +2,6 @@ using System;
 using BackEnd;
 using BackEnd.Utils;
 using BackEnd.Socketio;
-using BackEnd.Socketio;
 using Authentication;
 
 namespace BackEnd.Functions

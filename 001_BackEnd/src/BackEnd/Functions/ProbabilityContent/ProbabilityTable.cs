@@ -1,7 +1,6 @@
 using BackEnd;
 using BackEnd.Socketio;
 using BackEnd.Utils;
-using BackEnd.Socketio;
 using BackEnd.ProbabilityContent;
 using LitJson;
 using RequestBuilders;
