@@ -16,8 +16,9 @@ public class FunctionsTests : IDisposable
 {
     private const string AppId = "app-id-1";
     private const string SignatureKey = "sig-key-1";
-    private const string SessionSecret = "session-secret-7";
     private readonly FakeGameServer server = new();
+    private int logins;
+    private string SessionSecret => "session-secret-" + logins;
 
     public FunctionsTests()
     {
@@ -36,14 +37,15 @@ public class FunctionsTests : IDisposable
 
     public void Dispose() => server.Dispose();
 
-    private static string LoginReply(string body)
+    private string LoginReply(string body)
     {
+        logins++;
         using var rsa = RSA.Create();
         rsa.ImportFromPem(JsonNode.Parse(body)["publicKey"].GetValue<string>());
         var secret = rsa.Encrypt(Encoding.UTF8.GetBytes(SessionSecret), RSAEncryptionPadding.OaepSHA1);
         return JsonSerializer.Serialize(new
         {
-            accessToken = "access-1", refreshToken = "refresh-1", encryptedSecretKey = Convert.ToBase64String(secret),
+            accessToken = "access-" + logins, refreshToken = "refresh-" + logins, encryptedSecretKey = Convert.ToBase64String(secret),
             gamerInDate = "2024-05-01T10:00:00.000Z", nickname = "", uid = "uid-1", gamerType = "gamer",
         });
     }
@@ -72,6 +74,23 @@ public class FunctionsTests : IDisposable
         Assert.Equal("{\"duplication\":\"false\",\"nickname\":\"lancelot\"}", request.Body);
         Assert.Equal("access-1", request.Headers["access_token"]);
         Assert.Equal(Signature(SessionSecret, request, request.Body), request.Headers["signature_v3"]);
+    }
+
+    [Fact]
+    public void An_expired_access_token_is_refreshed_and_the_request_sent_again()
+    {
+        server.Reply("/data/gamer/v3/nickname", request => request.Headers["access_token"] == "access-1"
+            ? (401, "{\"statusCode\":401,\"errorCode\":\"BadUnauthorizedException\",\"message\":\"bad accessToken\"}")
+            : (204, ""));
+
+        var result = Backend.BMember.UpdateNickname("percival");
+
+        Assert.True(result.IsSuccess(), result.ToString());
+        var requests = server.Requests.ToArray();
+        Assert.Equal(new[] { "/data/gamer/v3/nickname", "/v2/signin", "/data/gamer/v3/nickname" }, requests.Select(r => r.Path));
+        Assert.Equal("refresh-1", JsonNode.Parse(requests[1].Body)["refresh_token"].GetValue<string>());
+        Assert.Equal("access-2", requests[2].Headers["access_token"]);
+        Assert.Equal(Signature("session-secret-2", requests[2], requests[2].Body), requests[2].Headers["signature_v3"]);
     }
 
     [Fact]
