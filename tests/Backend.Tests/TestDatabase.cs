@@ -28,17 +28,30 @@ public sealed class TestDatabase : IDisposable
         };
         Run($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4", null);
         Run(File.ReadAllText(Path.Combine(AppDir, "Database/schema.sql")), Name);
+        Run(File.ReadAllText(Path.Combine(AppDir, "Database/seed.sql")), Name);
         Helper = new DatabaseHelper(Options.Create(Config));
     }
 
-    public void Run(string sql, string? database)
+    public object? Scalar(string sql) => Run(sql, Name);
+
+    public object? Run(string sql, string? database)
     {
         var b = new MySqlConnectionStringBuilder(server) { Database = database ?? "", AllowUserVariables = true };
         using var conn = new MySqlConnection(b.ConnectionString);
         conn.Open();
         using var cmd = new MySqlCommand(sql, conn);
-        cmd.ExecuteNonQuery();
+        return cmd.ExecuteScalar();
     }
 
     public void Dispose() => Run($"DROP DATABASE IF EXISTS `{Name}`", null);
+
+    /// <summary>Settings that point the app at this database.</summary>
+    public Dictionary<string, string?> Settings => new()
+    {
+        ["DBConfig:MySqlDBConfig:Server"] = Config.MySqlDBConfig.Server,
+        ["DBConfig:MySqlDBConfig:Port"] = Config.MySqlDBConfig.Port,
+        ["DBConfig:MySqlDBConfig:Root"] = Config.MySqlDBConfig.Root,
+        ["DBConfig:MySqlDBConfig:Password"] = Config.MySqlDBConfig.Password,
+        ["DBConfig:MySqlDBConfig:Database"] = Name,
+    };
 }
