@@ -8,15 +8,17 @@ using Microsoft.Extensions.Configuration;
 namespace Backend.Tests;
 
 /// <summary>The web app from its own Startup, on a database of its own, with the seeded admin.</summary>
-public sealed class AppFactory : WebApplicationFactory<Backend.Startup>
+public class AppFactory : WebApplicationFactory<Backend.Startup>
 {
     public TestDatabase Db { get; } = new();
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.UseEnvironment("Development");
-        builder.ConfigureAppConfiguration((_, c) => c.AddInMemoryCollection(Db.Settings));
+        builder.ConfigureAppConfiguration((_, c) => c.AddInMemoryCollection(Settings));
     }
+
+    protected virtual Dictionary<string, string?> Settings => Db.Settings;
 
     public HttpClient Client(bool redirects = true) =>
         CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = redirects });

@@ -68,6 +68,7 @@ namespace Backend
             });
 
             services.Configure<DBConfig>(Configuration.GetSection("DBConfig"));
+            services.Configure<Models.ObixApiConfig>(Configuration.GetSection("ObixApiConfig"));
             services.AddTransient<IDatabaseHelper, DatabaseHelper>();
 
             services.AddTransient<IBackendRepository, BackendRepository>();

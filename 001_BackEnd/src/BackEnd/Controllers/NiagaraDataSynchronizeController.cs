@@ -2,6 +2,7 @@ using Backend.Models;
 using Backend.Services.Implement;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
 using Repository.BackendRepository.Interface;
 using Repository.Models;
 using System;
@@ -15,11 +16,14 @@ namespace Backend.Controllers
     {
         private readonly IBackendRepository backendRepository;
         private readonly INiagaraDataSynchronizeRepository niagaraDataSynchronizeRepository;
+        private readonly ObixApiConfig obixApiConfig;
         public NiagaraDataSynchronizeController(IBackendRepository backendRepository,
-            INiagaraDataSynchronizeRepository niagaraDataSynchronizeRepository)
+            INiagaraDataSynchronizeRepository niagaraDataSynchronizeRepository,
+            IOptions<ObixApiConfig> obixApiConfig)
         {
             this.backendRepository = backendRepository;
             this.niagaraDataSynchronizeRepository = niagaraDataSynchronizeRepository;
+            this.obixApiConfig = obixApiConfig.Value;
         }
 
         public IActionResult Index()
@@ -43,9 +47,9 @@ namespace Backend.Controllers
                 string bql = $"bql:select {obix} * from control:ControlPoint ";
 
                 //透過bql取得data
-                webRequestService webRequestService = new webRequestService();
+                webRequestService webRequestService = new webRequestService(obixApiConfig.UserName, obixApiConfig.Password);
                 string outputString = $"{slot}{bql}";
-                List<Device_value> ds = webRequestService.obixQuery("http://192.168.0.136:8080/obix/config/Program/ObixQuery/query/", outputString);
+                List<Device_value> ds = webRequestService.obixQuery(obixApiConfig.ApiBase + "obix/config/Program/ObixQuery/query/", outputString);
 
                 apiResult.Code = "0000";
                 apiResult.Data = ds;

@@ -12,13 +12,19 @@ namespace Backend.Services.Implement
 {
     public class webRequestService
     {
-     
+        private readonly string username;
+        private readonly string password;
+
+        /// <summary>The oBIX login comes from the ObixApiConfig setting.</summary>
+        public webRequestService(string username, string password)
+        {
+            this.username = username;
+            this.password = password;
+        }
+
         public List<Device_value>  obixQuery(string urlString, string bql)
         {
             List<Device_value>  lists = new List<Device_value>() ;
-
-            string username = "obixUser";
-            string password = "<password>";
 
             string authString = Convert.ToBase64String(
             Encoding.GetEncoding("ISO-8859-1").GetBytes(username + ":" + password)
