@@ -1,6 +1,8 @@
 // Posts to the controllers' actions and shows their JSON replies.
 // <form data-api="/C/Action" data-reload="#id">: posts its fields, shows the reply, reloads lists.
 // <div data-list="/C/Action" data-form="#id">: posts (the fields of data-form) and shows the rows.
+// data-fill="#id" on a form puts the reply's data, as JSON, into that field; data-json posts the
+// "json" field as the request body.
 async function api(url, body) {
     const r = await fetch(url, { method: 'POST', body: body, headers: { 'X-Requested-With': 'XMLHttpRequest' } });
     if (r.status === 499) { location.href = '/Login/Index'; return null; }
@@ -61,6 +63,7 @@ document.addEventListener('DOMContentLoaded', () => {
                 ? await fetch(form.dataset.api, { method: 'POST', body, headers: { 'Content-Type': 'application/json', 'X-Requested-With': 'XMLHttpRequest' } }).then(r => r.json())
                 : await api(form.dataset.api, body);
             render(out, reply);
+            if (form.dataset.fill && reply) document.querySelector(form.dataset.fill).value = JSON.stringify(reply.data);
             document.querySelectorAll(form.dataset.reload || '[data-list]').forEach(loadList);
         });
     });
