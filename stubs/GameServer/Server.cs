@@ -98,7 +98,8 @@ public sealed partial class Server : IDisposable
             return Error(ForcedStatus, ForcedStatus == 503 ? "ServiceUnavailableException" : "TooManyRequestsException", "forced by the stand-in");
         string path = request.Url.AbsolutePath;
         string url = Address + request.Url.PathAndQuery;
-        if (request.Headers["client_app_id"] != appId)
+        // Files on the CDN are public; everything else is asked for by the app.
+        if (request.Headers["client_app_id"] != appId && !path.StartsWith("/cdn/"))
             return Error(401, "BadUnauthorizedException", "bad clientAppId");
         // The initialize request signs app id, method, address and an empty body with the key.
         if (path == "/game/setting/v1" && request.Headers["signature"] != Hmac(signatureKey, string.Join("&", Encode(appId), request.HttpMethod, Encode(url), "", "")))

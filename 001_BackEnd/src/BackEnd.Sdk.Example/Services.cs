@@ -20,6 +20,9 @@ public static partial class Services
         Run(() => Accounts(nickname));
         Run(Utilities);
         Run(PlayerData);
+        Run(Charts);
+        Run(Probability);
+        Run(NoticesEventsPolicy);
         RealTime();
         Run(Accounts2);
         return failed;
@@ -40,7 +43,7 @@ public static partial class Services
     }
 
     /// <summary>Prints the answer and counts it as failed when it is not what was expected.</summary>
-    private static BackendReturnObject Expect(string call, BackendReturnObject bro, bool success = true)
+    private static T Expect<T>(string call, T bro, bool success = true) where T : BackendReturnObject
     {
         Print(call, bro);
         if (bro.IsSuccess() != success)
@@ -94,6 +97,55 @@ public static partial class Services
         Check("GetMyData (compressed column)", Backend.PlayerData.GetMyData("inventory").GetUnmarshalledJsonRows()[0]["items"][1].ToString() == "gem");
         Expect("DeleteMyData", Backend.PlayerData.DeleteMyData("character", inDate));
         Check("GetMyData after delete", Backend.PlayerData.GetMyData("character").GetUnmarshalledJsonRows().Count == 2);
+    }
+
+    /// <summary>Charts through the CDN, and the local chart store (saved, loaded, updated, deleted).</summary>
+    public static void Charts()
+    {
+        var tables = Expect("CDN.Content.Table.Get", Backend.CDN.Content.Table.Get()).GetContentTableItemList();
+        Check("chart list", tables.Count == 2);
+        var charts = Expect("CDN.Content.Get", Backend.CDN.Content.Get(tables));
+        var weapons = charts.GetContentList().First(c => c.chartName == "weapons");
+        Check("weapons chart rows", weapons.contentJson["rows"].Count == 3);
+        Expect("CDN.Content.Table.Get (folder 2)", Backend.CDN.Content.Table.Get("2"));
+        var wrong = new Content.ContentTableItem(JsonMapper.ToObject("{\"chartId\":\"1001\",\"chartName\":\"weapons\",\"chartExplain\":\"\",\"selectedChartFileId\":\"99999\",\"createdDate\":\"\"}"));
+        Expect("CDN.Content.Get (a file that is not the chart's)", Backend.CDN.Content.Get(new List<Content.ContentTableItem> { wrong }), false);
+        Check("CDN.Content.Local.Save", Backend.CDN.Content.Local.Save(charts.GetContentList(), out var saveError) && saveError == null);
+        var local = Expect("CDN.Content.Local.Load", Backend.CDN.Content.Local.Load());
+        Check("local charts", local.GetContentList().Count == 2);
+        Expect("CDN.Content.Local.Update", Backend.CDN.Content.Local.Update(tables));
+        Check("CDN.Content.Local.Delete", Backend.CDN.Content.Local.Delete(new List<string> { "1002" }, out _));
+        Check("local charts after delete", Backend.CDN.Content.Local.Load().GetContentList().Count == 1);
+    }
+
+    /// <summary>Probability tables through the CDN, and draws the server makes.</summary>
+    public static void Probability()
+    {
+        var tables = Expect("CDN.Probability.Table.Get", Backend.CDN.Probability.Table.Get()).GetProbabilityTableItemList();
+        Check("probability tables", tables.Count == 2);
+        var contents = Expect("CDN.Probability.Get", Backend.CDN.Probability.Get(tables));
+        Check("probability contents", contents.GetProbabilityContentList().Count == 2);
+        Expect("Probability.GetProbability", Backend.Probability.GetProbability("60001"));
+        Expect("Probability.GetProbabilitys (10)", Backend.Probability.GetProbabilitys("60002", 10));
+        Expect("Probability.GetProbability (no such table)", Backend.Probability.GetProbability("0"), false);
+    }
+
+    public static void NoticesEventsPolicy()
+    {
+        var notices = (AnnouncementFunctions.BackendAnnouncementReturnObject)Expect("Notice.NoticeList", Backend.Notice.NoticeList(1));
+        var newest = notices.GetReturnValueByAnnouncementList()[0];
+        Check("newest notice", newest.title == "Patch 1.2");
+        var older = (AnnouncementFunctions.BackendAnnouncementReturnObject)Expect("Notice.NoticeList (next page)", Backend.Notice.NoticeList(1, newest.inDate));
+        Check("older notice", older.GetReturnValueByAnnouncementList()[0].title == "Server check");
+        Expect("Notice.NoticeOne", Backend.Notice.NoticeOne(newest.inDate));
+        Expect("Notice.NoticeOne (no such notice)", Backend.Notice.NoticeOne("2000-01-01T00:00:00.000Z"), false);
+        Expect("Event.EventList", Backend.Event.EventList(5));
+        Expect("Event.EventOne", Backend.Event.EventOne("2026-02-02T10:00:00.000Z"));
+        Expect("Event.EventOne (empty inDate)", Backend.Event.EventOne(""), false);
+        var policy = (PolicyFunctions.BackendPolicyReturnObject)Expect("Policy.GetPolicyV2", Backend.Policy.GetPolicyV2());
+        Check("terms", policy.GetReturnValueByPolicyItem().terms == "Play fair.");
+        var branches = (PolicyFunctions.BackendPolicyReturnObjectV3)Expect("Policy.GetPolicyV3", Backend.Policy.GetPolicyV3());
+        Check("policy branches", branches.GetReturnValueByPolicyItems().Count == 2);
     }
 
     public static void Utilities()

@@ -85,7 +85,8 @@ namespace ContentCache
                     {
                         using (StreamReader reader = new StreamReader(cryptoStream, Encoding.UTF8))
                         {
-                            entries = JsonMapper.ToObject<List<CachedContentEntry>>(reader.ReadToEnd());
+                            // The cipher pads with zero bytes, which come back as trailing NULs.
+                            entries = JsonMapper.ToObject<List<CachedContentEntry>>(reader.ReadToEnd().TrimEnd('\0'));
                         }
                     }
                     catch (Exception e)
