@@ -9,6 +9,10 @@ namespace BackEnd.Example;
 /// </summary>
 public static class Game
 {
+    /// <summary>The player Start signed in.</summary>
+    public static string PlayerId { get; private set; }
+    public static string PlayerPassword { get; private set; }
+
     /// <summary>Settings from the environment: BACKEND_SERVER, BACKEND_CLIENT_APP_ID, BACKEND_SIGNATURE_KEY, BACKEND_NETWORK.</summary>
     public static BackendCustomSetting SettingFromEnvironment() => new BackendCustomSetting
     {
@@ -26,6 +30,7 @@ public static class Game
         Application.persistentDataPath = dataFolder ?? Path.Combine(Environment.CurrentDirectory, "player-data");
         var init = Wait<BackendReturnObject>(done => Backend.Initialize(setting, bro => done(bro)));
         Print("Initialize", init);
+        (PlayerId, PlayerPassword) = (id, password);
         if (!init.IsSuccess())
             return init;
         var login = Backend.BMember.CustomSignUp(id, password);

@@ -23,6 +23,7 @@ public static partial class Services
         Run(Charts);
         Run(Probability);
         Run(NoticesEventsPolicy);
+        Run(Social);
         RealTime();
         Run(Accounts2);
         return failed;
@@ -146,6 +147,61 @@ public static partial class Services
         Check("terms", policy.GetReturnValueByPolicyItem().terms == "Play fair.");
         var branches = (PolicyFunctions.BackendPolicyReturnObjectV3)Expect("Policy.GetPolicyV3", Backend.Policy.GetPolicyV3());
         Check("policy branches", branches.GetReturnValueByPolicyItems().Count == 2);
+    }
+
+    /// <summary>
+    /// Two players: a friend signs up, the player asks for friendship, writes to the friend and
+    /// posts a sword from a player-data row; the friend answers each, then the player signs back in.
+    /// </summary>
+    public static void Social()
+    {
+        string me = Backend.PlayerInDate, myName = Backend.PlayerNickName;
+        var (friendId, friendPassword) = ("friend-of-" + Backend.UID, "pw-friend");
+        Expect("CustomSignUp (friend)", Backend.BMember.CustomSignUp(friendId, friendPassword));
+        Expect("UpdateNickname (friend)", Backend.BMember.UpdateNickname("friend-" + myName));
+        string friend = Backend.PlayerInDate;
+        Expect("RandomInfo.SetRandomData (friend)", Backend.RandomInfo.SetRandomData(RandomType.User, "arena", 1200));
+        Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
+
+        Expect("RandomInfo.SetRandomData", Backend.RandomInfo.SetRandomData(RandomType.User, "arena", 1000));
+        Expect("RandomInfo.GetRandomData", Backend.RandomInfo.GetRandomData(RandomType.User, "arena", 1100, 200, 5));
+        Expect("RandomInfo.GetRandomData (empty uuid)", Backend.RandomInfo.GetRandomData(RandomType.User, "", 1100, 200, 5), false);
+        Expect("Friend.RequestFriend", Backend.Friend.RequestFriend(friend));
+        Expect("Friend.RequestFriend (again)", Backend.Friend.RequestFriend(friend), false);
+        Expect("Friend.GetSentRequestList", Backend.Friend.GetSentRequestList());
+        Expect("Message.SendMessage", Backend.Message.SendMessage(friend, "see you at the arena"));
+        Expect("Message.SendMessage (second)", Backend.Message.SendMessage(friend, "bring a potion"));
+        Expect("Message.SendMessage (empty text)", Backend.Message.SendMessage(friend, ""), false);
+        string row = Backend.PlayerData.InsertData("inventory", new Param().Add("gift", "silver sword")).GetReturnValuetoJSON()["inDate"].ToString();
+        Expect("UPost.SendUserPost", Backend.UPost.SendUserPost(friend, new PostItem { Title = "a gift", Content = "for the arena", TableName = "inventory", Column = "gift", RowInDate = row }));
+        Expect("UPost.SendUserPost (no such row)", Backend.UPost.SendUserPost(friend, new PostItem { Title = "a gift", TableName = "inventory", Column = "gift", RowInDate = "2000-01-01T00:00:00.000Z" }), false);
+
+        Expect("CustomLogin (friend)", Backend.BMember.CustomLogin(friendId, friendPassword));
+        var asked = Expect("Friend.GetReceivedRequestList", Backend.Friend.GetReceivedRequestList());
+        Check("friend request from the player", asked.GetUnmarshalledJsonRows()[0]["inDate"].ToString() == me);
+        Expect("Friend.AcceptFriend", Backend.Friend.AcceptFriend(me));
+        var friends = Expect("Friend.GetFriendList", Backend.Friend.GetFriendList());
+        Check("friend list", friends.GetUnmarshalledJsonRows().Count == 1);
+        var messages = Expect("Message.GetReceivedMessageList", Backend.Message.GetReceivedMessageList());
+        Check("two messages", messages.GetUnmarshalledJsonRows().Count == 2);
+        string message = messages.GetUnmarshalledJsonRows()[0]["inDate"].ToString();
+        Expect("Message.GetReceivedMessage", Backend.Message.GetReceivedMessage(message));
+        Expect("Message.DeleteReceivedMessage", Backend.Message.DeleteReceivedMessage(message));
+        Expect("Message.GetReceivedMessage (deleted)", Backend.Message.GetReceivedMessage(message), false);
+        var posts = Expect("UPost.GetPostList (user)", Backend.UPost.GetPostList(PostType.User));
+        string post = posts.GetReturnValuetoJSON()["postList"][0]["inDate"].ToString();
+        var gift = Expect("UPost.ReceivePostItem (user)", Backend.UPost.ReceivePostItem(PostType.User, post));
+        Check("gift received", gift.GetReturnValue().Contains("silver sword"));
+        Expect("UPost.ReceivePostItem (again)", Backend.UPost.ReceivePostItem(PostType.User, post), false);
+        var adminPosts = Expect("UPost.GetPostList (admin)", Backend.UPost.GetPostList(PostType.Admin));
+        Check("admin posts", adminPosts.GetReturnValuetoJSON()["postList"].Count == 2);
+        Expect("UPost.ReceivePostItemAll (admin)", Backend.UPost.ReceivePostItemAll(PostType.Admin));
+        Expect("UPost.ReceivePostItemAll (admin, none left)", Backend.UPost.ReceivePostItemAll(PostType.Admin), false);
+        Expect("Friend.BreakFriend", Backend.Friend.BreakFriend(me));
+
+        Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
+        Expect("Message.GetSentMessageList", Backend.Message.GetSentMessageList());
+        Expect("Friend.GetFriendList (after the break)", Backend.Friend.GetFriendList());
     }
 
     public static void Utilities()
