@@ -24,6 +24,7 @@ public static partial class Services
         Run(Probability);
         Run(NoticesEventsPolicy);
         Run(Social);
+        Run(Shop);
         RealTime();
         Run(Accounts2);
         return failed;
@@ -202,6 +203,31 @@ public static partial class Services
         Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
         Expect("Message.GetSentMessageList", Backend.Message.GetSentMessageList());
         Expect("Friend.GetFriendList (after the break)", Backend.Friend.GetFriendList());
+    }
+
+    /// <summary>
+    /// Coupons, the game cash and its products, receipts and refunds. The store stand-in holds no
+    /// payment the example could make, so each receipt is answered unpaid and the cash stays 0.
+    /// </summary>
+    public static void Shop()
+    {
+        var coupons = Expect("Coupon.CouponList", Backend.Coupon.CouponList());
+        Check("coupons", coupons.GetUnmarshalledJsonRows().Count == 2);
+        Expect("Coupon.UseCoupon", Backend.Coupon.UseCoupon("WELCOME-2026"));
+        Expect("Coupon.UseCoupon (second code)", Backend.Coupon.UseCoupon("SORRY-0001"));
+        Expect("Coupon.UseCoupon (used again)", Backend.Coupon.UseCoupon("WELCOME-2026"), false);
+        Expect("Coupon.UseCoupon (empty code)", Backend.Coupon.UseCoupon(""), false);
+        var products = Expect("TBC.GetProductList", Backend.TBC.GetProductList());
+        Check("products", products.GetUnmarshalledJsonRows().Count == 2);
+        var cash = Expect("TBC.GetTBC", Backend.TBC.GetTBC());
+        Check("no cash yet", cash.GetReturnValuetoJSON()["amountTBC"].ToString() == "0");
+        string product = products.GetUnmarshalledJsonRows()[0]["uuid"].ToString();
+        Expect("TBC.UseTBC (not enough cash)", Backend.TBC.UseTBC(product, "a potion"), false);
+        Expect("TBC.ChargeTBC (not on a phone)", Backend.TBC.ChargeTBC("gems_100", "token-unpaid-1", "100 gems"), false);
+        Expect("Receipt.IsValidateGooglePurchase (unpaid)", Backend.Receipt.IsValidateGooglePurchase("gems_100", "token-unpaid-2", "100 gems"), false);
+        Expect("Receipt.IsValidateApplePurchase (unpaid)", Backend.Receipt.IsValidateApplePurchase("{\"Store\":\"AppleAppStore\",\"Payload\":\"receipt-unpaid-3\"}", "100 gems"), false);
+        Expect("Refund.GetRefundList", Backend.Refund.GetRefundList(10));
+        Expect("Refund.UpdateRefundStatus (no such order)", Backend.Refund.UpdateRefundStatus("order-0", RefundStatus.REFUND_COMPLETED), false);
     }
 
     public static void Utilities()
