@@ -24,7 +24,6 @@ public sealed partial class Server
     private void MapAccounts()
     {
         On("GET", "/game/setting/v1", (call, _) => Ok(new { clientAppId = appId, serverStatus = "0", version = (string)Console["version"] }), false);
-        On("GET", "/game/setting/location/v1", (call, _) => Ok(Console["location"]), false);
         On("GET", "/data/time/v1", (call, _) => Ok(new { utcTime = Now() }), false);
         On("GET", "/data/setting/project", (call, _) => Ok(new { serverStatus = ForcedStatus == 503 ? "2" : "0" }), false);
         On("GET", "/data/setting/version/(?<os>[^/]+)", (call, m) =>

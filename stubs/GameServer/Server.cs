@@ -69,8 +69,11 @@ public sealed partial class Server : IDisposable
                 int status; string reply;
                 lock (gate)
                 {
+                    responseHeaders.Clear();
                     try { (status, reply) = Answer(request, body); }
                     catch (Exception e) { (status, reply) = Error(400, "BadParameterException", e.Message); }
+                    foreach (var (name, value) in responseHeaders)
+                        context.Response.Headers[name] = value;
                 }
                 Log?.Invoke($"{request.HttpMethod} {request.Url.PathAndQuery} -> {status}");
                 if (Environment.GetEnvironmentVariable("GAMESERVER_TRACE") == "1")
@@ -85,6 +88,9 @@ public sealed partial class Server : IDisposable
     }
 
     public Action<string> Log;
+
+    /// <summary>Headers a handler adds to its answer.</summary>
+    private readonly Dictionary<string, string> responseHeaders = new();
 
     public void Dispose() => listener.Close();
 

@@ -25,6 +25,7 @@ public static partial class Services
         Run(NoticesEventsPolicy);
         Run(Social);
         Run(Shop);
+        Run(Operations);
         RealTime();
         Run(Accounts2);
         return failed;
@@ -228,6 +229,34 @@ public static partial class Services
         Expect("Receipt.IsValidateApplePurchase (unpaid)", Backend.Receipt.IsValidateApplePurchase("{\"Store\":\"AppleAppStore\",\"Payload\":\"receipt-unpaid-3\"}", "100 gems"), false);
         Expect("Refund.GetRefundList", Backend.Refund.GetRefundList(10));
         Expect("Refund.UpdateRefundStatus (no such order)", Backend.Refund.UpdateRefundStatus("order-0", RefundStatus.REFUND_COMPLETED), false);
+    }
+
+    /// <summary>Inquiries, server functions, the game log, push tokens and the location.</summary>
+    public static void Operations()
+    {
+        Expect("Question.GetQuestionAuthorize", Backend.Question.GetQuestionAuthorize());
+        Expect("Question.GetDefaultQuestionForm", Backend.Question.GetDefaultQuestionForm());
+        Expect("Question.SendQuestion", Backend.Question.SendQuestion(QuestionType.Bug, "stuck in a wall", "near the castle gate"));
+        Expect("Question.SendQuestion (second)", Backend.Question.SendQuestion(QuestionType.Payment, "gems missing", "bought 100 gems"));
+        Expect("Question.SendQuestion (no title)", Backend.Question.SendQuestion(QuestionType.Bug, "", "no title"), false);
+        var asked = Expect("Question.GetQuestionList", Backend.Question.GetQuestionList());
+        Check("two inquiries", asked.GetJsonRows().Count == 2);
+        Expect("Question.GetQuestionOne", Backend.Question.GetQuestionOne(asked.GetJsonRows()[0]["inDate"].ToString()));
+        Expect("Question.GetQuestionOne (empty inDate)", Backend.Question.GetQuestionOne(""), false);
+        Expect("Function.GetFunctionList", Backend.Function.GetFunctionList());
+        var sum = Expect("Function.InvokeFunction (sum)", Backend.Function.InvokeFunction("sum", new Param().Add("a", 2).Add("b", 40)));
+        Check("sum", sum.GetReturnValuetoJSON()["result"].ToString() == "42");
+        Expect("Function.InvokeFunction (greet)", Backend.Function.InvokeFunction("greet", new Param()));
+        Expect("Function.InvokeFunction (no such function)", Backend.Function.InvokeFunction("nothing", new Param()), false);
+        Expect("GameLog.InsertLogV2", Backend.GameLog.InsertLogV2("battle", new Param().Add("monster", "orc").Add("won", true)));
+        Expect("GameLog.InsertLogV2 (second)", Backend.GameLog.InsertLogV2("shop", new Param().Add("bought", "potion"), 7));
+        Expect("GameLog.InsertLogV2 (no fields)", Backend.GameLog.InsertLogV2("battle", new Param()), false);
+        Expect("PushNotification.Android.ActiveNotification", Backend.PushNotification.Android.ActiveNotification("device-token-1"));
+        Expect("PushNotification.Android.EnableNightPushNotification", Backend.PushNotification.Android.EnableNightPushNotification(false));
+        Expect("PushNotification.Android.DeleteNotification", Backend.PushNotification.Android.DeleteNotification());
+        Expect("PushNotification.Android.DeleteNotification (none left)", Backend.PushNotification.Android.DeleteNotification(), false);
+        Expect("LocationProperties.UpdateLocationProperties", Backend.LocationProperties.UpdateLocationProperties());
+        Check("location", Backend.LocationProperties.City == "Busan" && Backend.LocationProperties.Country == "South Korea");
     }
 
     public static void Utilities()
