@@ -1,7 +1,7 @@
 using BackEnd;
 using BackEnd.Functions;
 using LitJson;
-using static BackEnd.Example.Game;
+using static BackEnd.Example.GameHost;
 
 namespace BackEnd.Example;
 

@@ -7,7 +7,7 @@ namespace BackEnd.Example;
 /// The host's part of a game at launch: the SDK's settings, Backend.Initialize run on the frame
 /// loop, and a player signed in.
 /// </summary>
-public static class Game
+public static class GameHost
 {
     /// <summary>The player Start signed in.</summary>
     public static string PlayerId { get; private set; }
