@@ -369,6 +369,13 @@ namespace Api
 		internal static readonly ApiRequest GetMatchRecord = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/data/matchmake/v2/{0}/{1}/{2}/{3}/?limit={4}&offset={5}", "Backend.Match.GetMatchRecord");
 		internal static readonly ApiRequest IsGameRoomActivate = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/data/matchmake/v1.1/room", "Backend.Match.IsGameRoomActivate");
 		internal static readonly ApiRequest GetMatchList = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/data/matchmake/v2", "Backend.Match.GetMatchList");
+		internal static readonly ApiRequest ChatStatus = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/chat/v1", "Backend.Chat.GetChatStatus");
+		internal static readonly ApiRequest ChatGroupChannelList = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/chat/v3/channel/{0}", "Backend.Chat.GetGroupChannelList");
+		internal static readonly ApiRequest ChatFilterDataVersion = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/chat/v1/filterVersion", "Backend.Chat.SetFilterUse");
+		internal static readonly ApiRequest ChatFilterData = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/chat/v1/filterList", "Backend.Chat.SetFilterUse");
+		internal static readonly ApiRequest ChatReport = new ApiRequest(HttpMethod2.POST, RequestOptions.Api, "/chat/v1.1/report", "Backend.Chat.ReportUser");
+		/// <summary>Channel type number, channel inDate, then "?limit=n" or nothing.</summary>
+		internal static readonly ApiRequest ChatRecent = new ApiRequest(HttpMethod2.GET, RequestOptions.Api, "/chat/v1.2/recentChat/{0}/{1}{2}", "Backend.Chat.GetRecentChat");
 
 		/// <summary>
 		/// Read-only view of the suffix. The URL getters below branch on it with StartsWith.
@@ -517,6 +524,9 @@ namespace Api
 		/// Same rule as GetMatchUrl: alpha gets its own host, and beta and everything else use
 		/// production.
 		/// </summary>
+		/// <summary>The chat server's address, which chat joins are signed with.</summary>
+		internal static string GetChatUrl => "https://chat." + environmentSuffix + "galrirex.io";
+
 		internal static string GetRelayUrl
 		{
 			get

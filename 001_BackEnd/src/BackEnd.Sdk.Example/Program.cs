@@ -1,7 +1,8 @@
 // Example start of the game-backend SDK: initializes it as a game does at launch, signs a player
 // up (or in), sets the nickname and asks the server time, printing each answer. Settings from the
 // environment: BACKEND_SERVER (server address), BACKEND_CLIENT_APP_ID, BACKEND_SIGNATURE_KEY,
-// BACKEND_NETWORK (UNITY_WEB_REQUEST or HTTP_CLIENT); arguments: player id, password, nickname.
+// BACKEND_NETWORK (UNITY_WEB_REQUEST or HTTP_CLIENT), BACKEND_REALTIME (see RealTime.cs); arguments:
+// player id, password, nickname.
 using BackEnd;
 using UnityEngine;
 
@@ -41,6 +42,8 @@ BackendReturnObject time = null;
 Backend.Utils.GetServerTime(bro => time = bro);
 EngineLoop.RunUntil(() => time != null, 30);
 Print("GetServerTime", time);
+if (Environment.GetEnvironmentVariable("BACKEND_REALTIME") is string job && login.IsSuccess())
+    return RealTime.Run(job);
 return login.IsSuccess() && time.IsSuccess() ? 0 : 1;
 
 static void Print(string call, BackendReturnObject bro) =>

@@ -105,6 +105,8 @@ namespace BackEnd
         public static Functions.PushNotificationFunctions PushNotification => Functions.PushNotificationFunctions.GetInstance;
         public static Functions.ProbabilityTableFunctions ProbabilityTable => Functions.ProbabilityTableFunctions.GetInstance;
         public static Functions.RTNotification Notification => Functions.RTNotification.GetInstance;
+        public static RealTime.GameChat Chat => RealTime.GameChat.GetInstance;
+        public static Tcp.GameMatchFunctions Match => Tcp.GameMatchFunctions.GetInstance;
 
         /// <summary>The keys the chat connection is set up with: the current session's.</summary>
         internal static System.Collections.Generic.Dictionary<string, string> GetGalvovelChatSettings() =>

@@ -19,7 +19,7 @@ using RequestUtilities;
 using rtpsZ0xB4CTvm8wZNto;
 using StreamBuffers;
 using TcpLimits;
-using vGTiqht2QvAQ9h9eQPA;
+using ServiceKinds;
 
 namespace ChatClient
 {
@@ -547,7 +547,7 @@ namespace ChatClient
                     }
                     else if (!IsInChannel())
                     {
-                        RaiseJoinChannel(new JoinChannelEventArgs() { ErrInfo = error, Session = SessionInfo.Local, EYCRxqMFue = JoinArgs == null ? ChannelType.None : JoinArgs.ChannelType });
+                        RaiseJoinChannel(new JoinChannelEventArgs() { ErrInfo = error, Session = SessionInfo.Local, Channel = JoinArgs == null ? ChannelType.None : JoinArgs.ChannelType });
                     }
                     else
                     {
@@ -564,7 +564,7 @@ namespace ChatClient
                         }
                         else
                         {
-                            RaiseLeaveChannel(new LeaveChannelEventArgs() { ErrInfo = error, Session = LocalSession, iD7RtkPgvI = JoinArgs.ChannelType });
+                            RaiseLeaveChannel(new LeaveChannelEventArgs() { ErrInfo = error, Session = LocalSession, Channel = JoinArgs.ChannelType });
                         }
                     }
                 }
@@ -682,7 +682,7 @@ namespace ChatClient
                     case ConnectionState.Connect:
                         if (IsHeartbeatTimedOut())
                         {
-                            HandleError(ErrorInfo.From(ErrorCode.Disconnect, "Session Disconnect (0)"), true, false);
+                            HandleError(ErrorInfo.From(ErrorCode.NetworkTimeout, "Session Disconnect (0)"), true, false);
                         }
                         else if (IsPingDue())
                         {
@@ -1058,12 +1058,12 @@ namespace ChatClient
                     throw new Exception("Not connected.");
                 }
 
-                if (matchType == MatchType.None || matchType > MatchType.AimMatch)
+                if (matchType == MatchType.None || matchType > MatchType.MMR)
                 {
                     throw new Exception(string.Format("Invalid MatchType. MatchType: {0}", matchType));
                 }
 
-                if (modeType == MatchModeType.None || modeType > MatchModeType.LadderMatch)
+                if (modeType == MatchModeType.None || modeType > MatchModeType.TeamOnTeam)
                 {
                     throw new Exception(string.Format("Invalid MatchModeType. MatchModeType: {0}", modeType));
                 }
@@ -1888,12 +1888,12 @@ namespace ChatClient
                 }
                 else
                 {
-                    HandleError(ErrorInfo.From(code, ErrorCode.Remote, reason), true, false);
+                    HandleError(ErrorInfo.From(code, ErrorCode.DisconnectFromRemote, reason), true, false);
                 }
             }
             else
             {
-                HandleError(ErrorInfo.From(code, ErrorCode.Remote, reason), true, false);
+                HandleError(ErrorInfo.From(code, ErrorCode.DisconnectFromRemote, reason), true, false);
             }
 
             return true;
@@ -2010,7 +2010,7 @@ namespace ChatClient
         /// </summary>
         public void CloseByUser()
         {
-            HandleError(ErrorInfo.From(ErrorCode.Success, ErrorCode.Local), true, false);
+            HandleError(ErrorInfo.From(ErrorCode.Success, ErrorCode.DisconnectFromLocal), true, false);
         }
 
         public int GetSessionCount()
@@ -2341,7 +2341,7 @@ namespace ChatClient
                 }
                 else
                 {
-                    HandleError(ErrorInfo.From(ErrorCode.Local, "unknown reconnect type : " + args.connectionKind.ToString()), true, false);
+                    HandleError(ErrorInfo.From(ErrorCode.DisconnectFromLocal, "unknown reconnect type : " + args.connectionKind.ToString()), true, false);
                     return;
                 }
 
@@ -2546,7 +2546,7 @@ namespace ChatClient
                     {
                         if (e.SocketError != SocketError.Success || tcpClient.Connected == false)
                         {
-                            HandleError(ErrorInfo.From(e.SocketError, ErrorCode.Local, ErrorCode.ConnectFailed, "Connect failed."), true, false);
+                            HandleError(ErrorInfo.From(e.SocketError, ErrorCode.DisconnectFromLocal, ErrorCode.ConnectFailed, "Connect failed."), true, false);
                         }
                         else
                         {
@@ -2639,7 +2639,7 @@ namespace ChatClient
 
                         if (count <= 0)
                         {
-                            HandleError(ErrorInfo.From(ErrorCode.Exception, ErrorCode.Remote, "Disconnected from server."), true, true);
+                            HandleError(ErrorInfo.From(ErrorCode.Exception, ErrorCode.DisconnectFromRemote, "Disconnected from server."), true, true);
                         }
                         else
                         {
@@ -2651,7 +2651,7 @@ namespace ChatClient
 
                             if (!TryExtractPackets(out packets))
                             {
-                                HandleError(ErrorInfo.From(ErrorCode.Local, ErrorCode.InvalidStream, "Local receive stream is broken."), true, false);
+                                HandleError(ErrorInfo.From(ErrorCode.DisconnectFromLocal, ErrorCode.BrokenStream, "Local receive stream is broken."), true, false);
                             }
                             else
                             {

@@ -123,7 +123,7 @@ namespace ChatClient2
             {
                 if (!value.NickName.Equals(info.NickName))
                 {
-                    this.RaiseLeaveChannel(new LeaveChannelEventArgs() { Session = value, iD7RtkPgvI = this.channels[a].ChannelType() });
+                    this.RaiseLeaveChannel(new LeaveChannelEventArgs() { Session = value, Channel = this.channels[a].ChannelType() });
                 }
 
                 // The old entry must be removed first, because Dictionary.Add throws on a key that
@@ -171,7 +171,7 @@ namespace ChatClient2
                         this.RaiseJoinChannel(new JoinChannelEventArgs()
                         {
                             ErrInfo = a,
-                            EYCRxqMFue = this.tJKFEEJoss == null ? ChannelType.None : this.tJKFEEJoss.ChannelType,
+                            Channel = this.JoinArgs == null ? ChannelType.None : this.JoinArgs.ChannelType,
                             Session = SessionInfo.Local
                         });
                     }
@@ -187,7 +187,7 @@ namespace ChatClient2
                                 {
                                     ErrInfo = a,
                                     Session = LocalSession,
-                                    iD7RtkPgvI = i.Value.ChannelType()
+                                    Channel = i.Value.ChannelType()
                                 });
                             }
                         }
@@ -196,7 +196,7 @@ namespace ChatClient2
                             this.RaiseJoinChannel(new JoinChannelEventArgs()
                             {
                                 ErrInfo = a,
-                                EYCRxqMFue = this.tJKFEEJoss == null ? ChannelType.None : this.tJKFEEJoss.ChannelType,
+                                Channel = this.JoinArgs == null ? ChannelType.None : this.JoinArgs.ChannelType,
                                 Session = SessionInfo.Local
                             });
                         }
@@ -204,7 +204,7 @@ namespace ChatClient2
                 }
 
                 this.IsErrorReported = true;
-                this.Ufetl835uI();
+                this.Close();
 
                 // After this every lookup fails until the next join response, so later chat, leave
                 // and log packets for old channel ids are dropped.
@@ -243,7 +243,7 @@ namespace ChatClient2
                 this.RaiseLeaveChannel(new LeaveChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.From(ErrorCode.Success, ErrorCode.ChatUnKnown),
-                    iD7RtkPgvI = a,
+                    Channel = a,
                     Session = (this.LocalSession != SessionInfo.None) ? this.LocalSession : SessionInfo.Local
                 });
             }
@@ -257,7 +257,7 @@ namespace ChatClient2
         {
             lock (SyncRoot)
             {
-                if (this.State != ConnectionState.ConnectionState.Connected)
+                if (this.State != Connection.ConnectionState.Connect)
                 {
                     throw new Exception("Not connected (0).");
                 }
@@ -276,7 +276,7 @@ namespace ChatClient2
                         var args = new LeaveChannelEventArgs()
                         {
                             ErrInfo = ErrorInfo.Success,
-                            iD7RtkPgvI = a,
+                            Channel = a,
                             Session = LocalSession
                         };
 
@@ -331,7 +331,7 @@ namespace ChatClient2
                 // Checks run in this order: connection, then the UTF-8 byte count (not the
                 // character count) against 2 × PacketHeaderSize, then the channel lookup. A Korean
                 // syllable, for example, counts as 3 bytes.
-                if (this.State != ConnectionState.ConnectionState.Connected)
+                if (this.State != Connection.ConnectionState.Connect)
                 {
                     throw new Exception("Not connected. (0)");
                 }
@@ -356,7 +356,7 @@ namespace ChatClient2
             {
                 // Only the message b is size-checked, against 2 × SmallPacketSize; the target
                 // nickname a is not.
-                if (this.State != ConnectionState.ConnectionState.Connected)
+                if (this.State != Connection.ConnectionState.Connect)
                 {
                     throw new Exception("Not connected.");
                 }
@@ -374,7 +374,7 @@ namespace ChatClient2
             lock (SyncRoot)
             {
                 // The size limit here is 2 × MediumPacketSize bytes of UTF-8.
-                if (this.State != ConnectionState.ConnectionState.Connected)
+                if (this.State != Connection.ConnectionState.Connect)
                 {
                     throw new Exception("Not connected.");
                 }
@@ -489,7 +489,7 @@ namespace ChatClient2
         /// </summary>
         private bool OnJoinChannelResponse(MessageSerialization.PacketBuffer a)
         {
-            var channelId = a.TurkCLZduK();
+            var channelId = a.ReadChannelId();
             var memberCount = a.ReadInt16();
             lock (SyncRoot)
             {
@@ -497,7 +497,7 @@ namespace ChatClient2
                 {
                     this.channels.Remove(channelId);
                 }
-                this.channels.Add(channelId, new ChannelState(this.tJKFEEJoss));
+                this.channels.Add(channelId, new ChannelState(this.JoinArgs));
             }
 
             // The payload lists memberCount pairs, nickname first, then session id. For example, a
@@ -513,7 +513,7 @@ namespace ChatClient2
             this.RaiseSessionListInChannel(new SessionListInChannelEventArgs()
             {
                 ErrInfo = ErrorInfo.Success,
-                rfnRmL1PpI = this.channels[channelId].ChannelType(),
+                Channel = this.channels[channelId].ChannelType(),
                 SessionList = this.channels[channelId].GetSessionList()
             });
             return true;
@@ -521,7 +521,7 @@ namespace ChatClient2
 
         private bool OnSessionJoined(MessageSerialization.PacketBuffer a)
         {
-            var channelId = a.TurkCLZduK();
+            var channelId = a.ReadChannelId();
             var nickName = a.ReadString();
             var sessionId = a.ReadSessionId();
             lock (SyncRoot)
@@ -544,7 +544,7 @@ namespace ChatClient2
                 this.RaiseJoinChannel(new JoinChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.Success,
-                    EYCRxqMFue = channel.ChannelType(),
+                    Channel = channel.ChannelType(),
                     Session = session
                 });
 
@@ -562,7 +562,7 @@ namespace ChatClient2
 
         private bool OnSessionLeft(MessageSerialization.PacketBuffer a)
         {
-            var channelId = a.TurkCLZduK();
+            var channelId = a.ReadChannelId();
             var nickName = a.ReadString();
             var sessionId = a.ReadSessionId();
             SessionInfo info = null;
@@ -603,7 +603,7 @@ namespace ChatClient2
             var args = new LeaveChannelEventArgs()
             {
                 ErrInfo = ErrorInfo.Success,
-                iD7RtkPgvI = channelType,
+                Channel = channelType,
                 Session = info
             };
 
@@ -613,7 +613,7 @@ namespace ChatClient2
 
         private bool OnSessionReconnected(MessageSerialization.PacketBuffer a)
         {
-            var channelId = a.TurkCLZduK();
+            var channelId = a.ReadChannelId();
             var nickName = a.ReadString();
             var sessionId = a.ReadSessionId();
 
@@ -626,7 +626,7 @@ namespace ChatClient2
             this.RaiseSessionOnline(new SessionOnlineEventArgs()
             {
                 ErrInfo = ErrorInfo.From(ErrorCode.Success, ErrorCode.ChatReconnecting, "Session Reconnect"),
-                SMaRHLnQLR = channelType,
+                Channel = channelType,
                 Session = new SessionInfo(sessionId, nickName, !sessionId.Equals(this.LocalSession.SessionId))
             });
 
@@ -635,7 +635,7 @@ namespace ChatClient2
 
         private bool OnSessionOffline(MessageSerialization.PacketBuffer a)
         {
-            var channelId = a.TurkCLZduK();
+            var channelId = a.ReadChannelId();
             var nickName = a.ReadString();
             var sessionId = a.ReadSessionId();
             ChannelType channelType;
@@ -647,7 +647,7 @@ namespace ChatClient2
             this.RaiseSessionOffline(new SessionOfflineEventArgs()
             {
                 ErrInfo = ErrorInfo.From(ErrorCode.ChatDisconnecting, "Session Disconnect (1)"),
-                Ym9RFd2Gio = channelType,
+                Channel = channelType,
                 Session = new SessionInfo(sessionId, nickName, true)
             });
 
@@ -666,7 +666,7 @@ namespace ChatClient2
         {
             var errorCode = b.ReadErrorCode();
             var reason = b.ReadString();
-            var channelId = b.TurkCLZduK();
+            var channelId = b.ReadChannelId();
             var nickName = string.Empty;
             var chatMsg = string.Empty;
 
@@ -724,7 +724,7 @@ namespace ChatClient2
             this.RaiseChat(new ChatEventArgs()
             {
                 ErrInfo = errInfo,
-                fp9xQTXuAX = channel.ChannelType(),
+                Channel = channel.ChannelType(),
                 From = info,
                 Message = chatMsg
             });
@@ -830,7 +830,7 @@ namespace ChatClient2
         {
             var errorCode = a.ReadErrorCode();
             var reason = a.ReadString();
-            var channelId = a.TurkCLZduK();
+            var channelId = a.ReadChannelId();
 
             ChannelType channelType;
             // An untracked channel stops here, before the count is read, so the rest of the
@@ -924,9 +924,9 @@ namespace ChatClient2
 
                 // A clone is stored because OnJoinChannelResponse builds the new channel's state
                 // from these args when the response arrives.
-                this.tJKFEEJoss = a.Clone() as TcpClientJoinArgs;
+                this.JoinArgs = a.Clone() as TcpClientJoinArgs;
 
-                this.SendGroupJoin(this.tJKFEEJoss.GroupName, this.tJKFEEJoss.ChannelInDate);
+                this.SendGroupJoin(this.JoinArgs.GroupName, this.JoinArgs.ChannelInDate);
                 b = ErrorInfo.Success;
                 return true;
             }

@@ -269,7 +269,7 @@ namespace BackEnd.Tcp
     }
     public delegate void ChatEventHandler(ChatEventArgs args);
     /// <summary>
-    /// Codes are grouped in numeric ranges. Local codes run 0 to 15 and stop below 5000. Match
+    /// Codes are grouped in numeric ranges. Local codes start at 0 and stop below 5000. Match
     /// codes start after 10000 and stop below 11000.
     /// </summary>
     public enum ErrorCode : ushort
@@ -290,6 +290,16 @@ namespace BackEnd.Tcp
         DuplicateConnection,
         NetworkOffline,
         NetworkOnline,
+        // Raised by the TCP session and chat clients only.
+        ConnectFailed,
+        ReconnectSuccess,
+        ResetChannel,
+        ChatError,
+        ChatUnKnown,
+        ChatInvalidChannel,
+        ChatSocketFail,
+        ChatReconnecting,
+        ChatDisconnecting,
         /// <summary>
         /// This and the other RESERVED members are range markers, not errors a call returns.
         /// </summary>

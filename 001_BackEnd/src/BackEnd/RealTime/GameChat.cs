@@ -3,7 +3,15 @@ using System.Linq;
 using System.Collections.Generic;
 using BackEnd.Tcp;
 using LitJson;
-using BackEnd.Util;
+using BackEnd.Utils;
+using Api;
+using Authentication;
+using ChatClient2;
+using HttpMethods;
+using qWvQ2vCodWBEfHaqBwR;
+using RequestBuilders;
+using RequestSigning;
+using RequestUtilities;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -18,7 +26,7 @@ namespace BackEnd.RealTime
 		readonly static string chatFilteringFileKey = "FilteringData";
 		static string filterDataVerFileKey = "FilteringVer";
 
-		internal Dictionary<string, TcpClientManager>	chatClientDic = new Dictionary<string, TcpClientManager>();
+		internal Dictionary<string, ChatChannelClient>	chatClientDic = new Dictionary<string, ChatChannelClient>();
 		string											PublicChatServerAddress = string.Empty;
 		string											GuildChatServerAddress = string.Empty;
 		string											filterDataVersion;
@@ -49,6 +57,12 @@ namespace BackEnd.RealTime
 		public ExceptionEventHandler					OnException;
 
 		public delegate void BlockCallback(bool IsSuccess);
+
+		// The chat service's HTTP calls, sent signed with the session like every other service's.
+		private static Task<BackendReturnObject> Send(ApiRequests.ApiRequest api, params object[] args)
+		{
+			return Task.Run(() => Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedRequest(api, args), true));
+		}
 
 		internal string GetChannelAddress(ChannelType type)
 		{
@@ -93,10 +107,10 @@ namespace BackEnd.RealTime
 			// ChangeChatAuthInfo.
 			authInfo = new AuthClientInfo
             {
-                ClientAppId	= ClientInfo.AppId,
-                OsVersion	= ClientInfo.AppOsVersion,
-                Device		= ClientInfo.AppDevice,
-                SDKVersion	= ClientInfo.AppSdkVersion,
+                ClientAppId	= Backend.AppConfig.Config.clientAppID,
+                OsVersion	= Backend.AppConfig.OsVersion,
+                Device		= Backend.AppConfig.DeviceModel,
+                SDKVersion	= Backend.AppConfig.SdkVersion,
             };
 		}
 		
@@ -107,25 +121,25 @@ namespace BackEnd.RealTime
 		{
 			if (authInfo != null)
 			{
-				authInfo.ClientAppId = ClientInfo.AppId;
+				authInfo.ClientAppId = Backend.AppConfig.Config.clientAppID;
 			}
 		}
 
-		private void SetClientEventHandler(ref TcpClientManager client)
+		private void SetClientEventHandler(ref ChatChannelClient client)
 		{
-			client.OnSessionListInChannel			+= OnSessionListInChannelHandler;
-			client.OnJoinChannel					+= OnJoinChannelHandler;
-			client.OnLeaveChannel					+= OnLeaveChannelHandler;
-			client.OnChat							+= OnChatHandler;
-			client.OnWhisper						+= OnWhisperHandler;
-			client.OnNotification					+= OnNotificationHandler;
-			client.OnGlobalChat						+= OnGlobalChatHandler;
-			client.OnRecentChatLogs					+= OnRecentChatLogsHandler;
+			client.SessionListInChannel			+= OnSessionListInChannelHandler;
+			client.JoinChannel					+= OnJoinChannelHandler;
+			client.LeaveChannel					+= OnLeaveChannelHandler;
+			client.ChatReceived						+= OnChatHandler;
+			client.WhisperReceived						+= OnWhisperHandler;
+			client.NotificationReceived					+= OnNotificationHandler;
+			client.GlobalChatReceived						+= OnGlobalChatHandler;
+			client.RecentChatLogsReceived					+= OnRecentChatLogsHandler;
 			// System notifications are consumed here and not forwarded, so
 			// OnSystemNotificationFromPublicChannel and OnSystemNotificationFromGuildChannel are
 			// never raised by this class.
-			client.OnSystemNotification				+= (args) => { };
-			client.OnException						+= OnExceptionHandler;
+			client.SystemNotification				+= (args) => { };
+			client.ExceptionRaised						+= OnExceptionHandler;
 		}
 
 		/// <summary>
@@ -212,15 +226,13 @@ namespace BackEnd.RealTime
 		public BackendReturnObject GetGroupChannelList(string groupName)
 		{
 			// Blocks the caller until the HTTP request completes. The callback overload awaits on
-			// a pool thread and hands the result to Backend.SetBRO.
+			// a pool thread and hands the result to the frame loop.
 			return GetGroupChannelListAsync(groupName).Result;
 		}
 
 		private Task<BackendReturnObject> GetGroupChannelListAsync(string groupName)
 		{
-			string uri = string.Format(URI.CHAT_GROUP_CHANNEL_AVAILABILITY_INQUIRY_URI, groupName);
-			
-			return Singleton<Backend.BackendHttpClient>.GetInstance.GET(uri, ApiType.ChatGroupChannelList);
+			return Send(EndpointRegistry.ChatGroupChannelList, groupName);
 		}
 
 		/// <summary>
@@ -230,7 +242,7 @@ namespace BackEnd.RealTime
 		public async void GetGroupChannelList(string groupName, Backend.BackendCallback callback)
 		{
 			var bro = await GetGroupChannelListAsync(groupName).ConfigureAwait(false);
-			Backend.SetBRO(callback, bro);
+			Backend.GetCallbackDispatcher().Dispatch(() => callback(bro));
 		}
 
 		/// <summary>
@@ -244,7 +256,7 @@ namespace BackEnd.RealTime
 
 		private Task<BackendReturnObject> GetChatStatusAsync()
 		{
-			return Singleton<Backend.BackendHttpClient>.GetInstance.GET(URI.CHAT_STATUS_INQUIRY_URI, ApiType.ChatStatus);
+			return Send(EndpointRegistry.ChatStatus);
 		}
 
 		/// <summary>
@@ -253,7 +265,7 @@ namespace BackEnd.RealTime
 		public async void GetChatStatus(Backend.BackendCallback callback)
 		{
 			var bro = await GetChatStatusAsync().ConfigureAwait(false);
-			Backend.SetBRO(callback, bro);
+			Backend.GetCallbackDispatcher().Dispatch(() => callback(bro));
 		}
 
 		/// <summary>
@@ -348,12 +360,12 @@ namespace BackEnd.RealTime
 
 		private Task<BackendReturnObject> GetFilterDataVersionAsync()
 		{
-			return Singleton<Backend.BackendHttpClient>.GetInstance.GET(URI.CHAT_FILTER_DATA_VERSION_INQUIRY_URI, ApiType.ChatFilterDataVersion);
+			return Send(EndpointRegistry.ChatFilterDataVersion);
 		}
 
 		private Task<BackendReturnObject> GetFilterDataAsync()
 		{
-			return Singleton<Backend.BackendHttpClient>.GetInstance.GET(URI.CHAT_FILTER_DATA_INQUIRY_URI, ApiType.ChatFilterData);
+			return Send(EndpointRegistry.ChatFilterData);
 		}
 
 		/// <summary>
@@ -451,16 +463,14 @@ namespace BackEnd.RealTime
 
 		private Task<BackendReturnObject> ReportUserAsync(string SelectedNickname, string Reason, string Details)
 		{
-			var request = URI.CHAT_REPORT_INQUIRY_URI;
-			
-			Param param = new Param();
+						Param param = new Param();
 			param.Add("reportedUserNickname", SelectedNickname);
 			param.Add("details", Details);
 
 			if (!string.IsNullOrEmpty(Reason))
 				param.Add("reason", Reason);
 
-			return Singleton<Backend.BackendHttpClient>.GetInstance.POST(request, ApiType.ChatReport, param.GetValue());
+			return Task.Run(() => Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestFactory.CreateAuthorizedBodyRequest(EndpointRegistry.ChatReport, param.GetValue()), true));
 		}
 
 		/// <summary>
@@ -471,7 +481,7 @@ namespace BackEnd.RealTime
 		public async void ReportUser(string SelectedNickname, string Details, Backend.BackendCallback callback)
 		{
 			var bro = await ReportUserAsync(SelectedNickname, string.Empty, Details).ConfigureAwait(false);
-			Backend.SetBRO(callback, bro);
+			Backend.GetCallbackDispatcher().Dispatch(() => callback(bro));
 		}
 
 		/// <summary>
@@ -483,7 +493,7 @@ namespace BackEnd.RealTime
 		public async void ReportUser(string SelectedNickname, string Reason, string Details, Backend.BackendCallback callback)
 		{
 			var bro = await ReportUserAsync(SelectedNickname, Reason, Details).ConfigureAwait(false);
-			Backend.SetBRO(callback, bro);
+			Backend.GetCallbackDispatcher().Dispatch(() => callback(bro));
 		}
 
 		/// <summary>
@@ -502,7 +512,7 @@ namespace BackEnd.RealTime
 		{
 			// Receive events from each connected chat server.
 			foreach(var pair in chatClientDic)
-				pair.Value.PollEvent();			
+				pair.Value.ProcessUpdate();			
 
 			return 0;
 		}
@@ -523,11 +533,11 @@ namespace BackEnd.RealTime
 		/// </summary>
 		public bool IsChatConnect(ChannelType channelType)
 		{
-			TcpClientManager client = null;
+			ChatChannelClient client = null;
 			if (!chatClientDic.TryGetValue(GetChannelAddress(channelType), out client))
 				return false;
 			else
-				return client.IsConnect();
+				return client.IsConnected();
 		}
 
 		/// <summary>
@@ -545,14 +555,14 @@ namespace BackEnd.RealTime
 		/// <returns>Function call completion status</returns>
 		public bool JoinChannel(ChannelType type, string serverAddress, ushort serverPort, string groupName, string inDate, out ErrorInfo errorInfo)
 		{
-			string serverTime = Singleton<Backend.BackendHttpClient>.GetInstance.GetServerTime();
+			string serverTime = RequestHelper.GetUtcTimestamp();
 
 			// The access token and signature are refreshed on every join because the shared
 			// authInfo outlives any one token; the join args get a clone so later joins cannot
 			// change a request that is already built.
-			authInfo.AccessToken = Data.BackendToken.accessToken;
+			authInfo.AccessToken = TokenStore.accessToken;
 			authInfo.ClientDate = serverTime;
-			authInfo.Signature = Crypto.PasswordHashSHA1(Singleton<Backend.BackendHttpClient>.GetInstance.GetHostName(), URI.CHAT_ACCOUNT_FROMAT, URI.CHAT_ACCOUNT_SIGN, serverTime);
+			authInfo.Signature = RequestSigner.ComputeSortedSignature(RequestHelper.GetSessionKey(), HttpMethod2.STREAM, EndpointRegistry.GetChatUrl, serverTime);
 
 			TcpClientJoinArgs args = new TcpClientJoinArgs
 			{
@@ -562,15 +572,15 @@ namespace BackEnd.RealTime
 				GroupName       = groupName,
 				AuthInfo        = authInfo.Clone() as AuthClientInfo,
 				ChannelType     = type,
-				ServerRegion    = ServerType.Chat,
+				connectionKind  = ServiceKinds.ChannelType2.Chat,
 				IsReconnect     = false
 			};
 
 			// Clients are keyed by server address, so a public and a guild channel on the same
-			// server share one TcpClientManager and one set of event subscriptions.
+			// server share one ChatChannelClient and one set of event subscriptions.
 			if(chatClientDic.ContainsKey(serverAddress))
 			{
-				if(chatClientDic[serverAddress].Join(args, out errorInfo))
+				if(chatClientDic[serverAddress].Connect(args, out errorInfo))
 				{
 					// The channel address is recorded only after a successful join, so
 					// LeaveChannel, ChatToChannel and Whisper keep using the previous address if
@@ -587,13 +597,13 @@ namespace BackEnd.RealTime
 			{
 				// The handlers are attached before the client is stored and joined, so events
 				// raised during or right after the join reach this class.
-				TcpClientManager client = new TcpClientManager();
+				ChatChannelClient client = new ChatChannelClient();
 				SetClientEventHandler(ref client);
 				// The client stays in the dictionary even if the join below fails, so a later
 				// JoinChannel to the same address reuses it rather than adding a duplicate key.
 				chatClientDic.Add(serverAddress, client);
 
-				if(chatClientDic[serverAddress].Join(args, out errorInfo))
+				if(chatClientDic[serverAddress].Connect(args, out errorInfo))
 				{
 					SetChannelAddress(args.ChannelType, serverAddress);
 					return true;
@@ -617,27 +627,27 @@ namespace BackEnd.RealTime
 			if(!chatClientDic.ContainsKey(GetChannelAddress(type)))
 				return;
 
-			chatClientDic[GetChannelAddress(type)].Release(type);
+			chatClientDic[GetChannelAddress(type)].LeaveChannel2(type);
 		}
 		public void ResetConnect()
         {
 			// An address is set only after a successful join, so an empty address means that
 			// channel was never joined and there is no client to reset.
 			if(!string.IsNullOrEmpty(PublicChatServerAddress))
-				chatClientDic[PublicChatServerAddress].ForceReset(ChannelType.Public);
+				chatClientDic[PublicChatServerAddress].LeaveAllChannels(ChannelType.Public);
 
 			if(!string.IsNullOrEmpty(GuildChatServerAddress))
 			{
 				// if PublicChatServerAddress and GuildChatServerAddress are the same chat server then handle OnLeaveGuildChannel event
 				if(!PublicChatServerAddress.Equals(GuildChatServerAddress))
-					chatClientDic[GuildChatServerAddress].ForceReset(ChannelType.Guild);
+					chatClientDic[GuildChatServerAddress].LeaveAllChannels(ChannelType.Guild);
 				else
                     OnLeaveGuildChannel?.Invoke(new LeaveChannelEventArgs
                     {
-                        ErrInfo = ErrorInfo.From(ErrorCode.NONE, ErrorCode.ResetChannel),
+                        ErrInfo = ErrorInfo.From(ErrorCode.Success, ErrorCode.ResetChannel),
                         Channel = ChannelType.Guild,
-                        Session = !chatClientDic[GuildChatServerAddress].GetSessionInfo().Equals(SessionInfo.None)
-									? chatClientDic[GuildChatServerAddress].GetSessionInfo() : SessionInfo.Local,
+                        Session = !chatClientDic[GuildChatServerAddress].LocalSessionInfo().Equals(SessionInfo.None)
+									? chatClientDic[GuildChatServerAddress].LocalSessionInfo() : SessionInfo.Local,
 					});
 			}
 		}
@@ -675,7 +685,7 @@ namespace BackEnd.RealTime
 			// channel.
 			if (!chatClientDic.ContainsKey(GetChannelAddress(ChannelType.Public)))
 				return;
-			chatClientDic[GetChannelAddress(ChannelType.Public)].whisper(toNickname, message);
+			chatClientDic[GetChannelAddress(ChannelType.Public)].SendWhisper(toNickname, message);
 		}
 
 		/// <summary>
@@ -689,7 +699,7 @@ namespace BackEnd.RealTime
 				return;
 
 			var data = chatClientDic.FirstOrDefault();
-			data.Value.ChatAllChannel(message);
+			data.Value.SendGlobalChat(message);
 		}
 
 		/// <summary>
@@ -739,20 +749,20 @@ namespace BackEnd.RealTime
 			if (string.IsNullOrEmpty(channelinDate))
 				channelinDate = "null";
 
-			var uri = string.Format(URI.CHAT_RECENT_SEARCH_URI, channelType_str, channelinDate);
+			var query = string.Empty;
 
 			// A limit of zero or less adds no query parameter and leaves the page size to the
 			// server; GetRecentChat without a limit passes 0.
 			if (limit > 0)
-				uri += "?limit=" + limit.ToString();
+				query = "?limit=" + limit.ToString();
 
-			var bro = await Singleton<Backend.BackendHttpClient>.GetInstance.GET(uri, ApiType.ChatRecent).ConfigureAwait(false);
+			var bro = await Send(EndpointRegistry.ChatRecent, channelType_str, channelinDate, query).ConfigureAwait(false);
 			if(!bro.IsSuccess())
 				return bro;
 
 			// Rows are rewritten and sorted only when filtering is on and there is at least one
 			// row. Otherwise the response is returned unchanged.
-			var rows = bro.Rows();
+			var rows = bro.GetJsonRows();
 			if(rows.Count <= 0)
 				return bro;
 
@@ -762,7 +772,7 @@ namespace BackEnd.RealTime
 			foreach(JsonData row in rows)
 				row["message"] = (JsonData)ProcessFilteringMessage(row["message"].ToString());
 
-			bro.SortRows();
+			bro.ReturnValue = bro.GetJson().ToJson();
 
 			return bro;
 		}
@@ -777,7 +787,7 @@ namespace BackEnd.RealTime
 		public async void GetRecentChat(ChannelType channelType, string channelinDate, Backend.BackendCallback callback)
 		{
 			var bro = await GetRecentChatAsync(channelType, channelinDate, 0).ConfigureAwait(false);
-			Backend.SetBRO(callback, bro);
+			Backend.GetCallbackDispatcher().Dispatch(() => callback(bro));
 		}
 
 		/// <summary>
@@ -790,7 +800,7 @@ namespace BackEnd.RealTime
 		public async void GetRecentChat(ChannelType channelType, string channelinDate, int limit, Backend.BackendCallback callback)
 		{
 			var bro = await GetRecentChatAsync(channelType, channelinDate, limit).ConfigureAwait(false);
-			Backend.SetBRO(callback, bro);
+			Backend.GetCallbackDispatcher().Dispatch(() => callback(bro));
 		}
 
 		private void OnSessionListInChannelHandler(SessionListInChannelEventArgs args)

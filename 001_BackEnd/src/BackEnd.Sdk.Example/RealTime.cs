@@ -1,0 +1,122 @@
+// The example's real-time part: one player's side of a chat, match or notification session. Run
+// two examples at once (two players) against the stand-ins; each prints what it receives.
+// BACKEND_REALTIME names the job (chat, match or notification); BACKEND_CHAT_SERVER gives the
+// chat server as host:port.
+using BackEnd;
+using BackEnd.Tcp;
+using UnityEngine;
+
+static class RealTime
+{
+    const int Timeout = 20;
+
+    public static int Run(string job)
+    {
+        switch (job)
+        {
+            case "chat":
+                return Chat();
+            default:
+                Console.Error.WriteLine("unknown real-time job: " + job);
+                return 2;
+        }
+    }
+
+    // Joins the public channel, waits for a second player, chats (with a word the filter hides),
+    // whispers, blocks the other player, chats again and leaves.
+    static int Chat()
+    {
+        string[] server = (Environment.GetEnvironmentVariable("BACKEND_CHAT_SERVER") ?? "127.0.0.1:5301").Split(':');
+        var chat = Backend.Chat;
+        SessionInfo me = null, other = null;
+        bool left = false, otherDone = false, whispered = false, heardOther = false;
+        ErrorInfo failure = null;
+        chat.OnJoinChannel = args =>
+        {
+            Console.WriteLine($"OnJoinChannel: {args.ErrInfo.Category} {args.Session.NickName}");
+            if (args.ErrInfo.Category != ErrorCode.Success)
+                failure = args.ErrInfo;
+            else if (args.Session.IsRemote)
+                other = args.Session;
+            else
+                me = args.Session;
+        };
+        chat.OnSessionListInChannel = args =>
+        {
+            Console.WriteLine($"OnSessionListInChannel: {string.Join(", ", args.SessionList.Select(s => s.NickName))}");
+            other ??= args.SessionList.FirstOrDefault(s => s.IsRemote);
+        };
+        chat.OnChat = args =>
+        {
+            Console.WriteLine($"OnChat: {args.From.NickName}: {args.Message}");
+            heardOther |= args.From.IsRemote;
+        };
+        chat.OnWhisper = args =>
+        {
+            Console.WriteLine($"OnWhisper: {args.ErrInfo.Category} {args.From.NickName} -> {args.To.NickName}: {args.Message}");
+            whispered |= args.From.IsRemote;
+        };
+        chat.OnGlobalChat = args =>
+        {
+            Console.WriteLine($"OnGlobalChat: {args.From.NickName}: {args.Message}");
+            otherDone |= args.From.IsRemote;
+        };
+        chat.OnLeaveChannel = args =>
+        {
+            Console.WriteLine($"OnLeaveChannel: {args.ErrInfo.Category} {args.Session.NickName}");
+            left |= !args.Session.IsRemote;
+            if (args.ErrInfo.Category != ErrorCode.Success)
+                failure = args.ErrInfo;
+        };
+        chat.OnException = e => Console.WriteLine("OnException: " + e.Message);
+
+        // The filter's word list; the filter is switched on even when the server has no list.
+        GlobalChatFilter.AddChatFilter("darn");
+        bool? filterLoaded = null;
+        chat.SetFilterUse(true, loaded => filterLoaded = loaded);
+        Pump(() => filterLoaded != null);
+
+        if (!chat.JoinChannel(ChannelType.Public, server[0], ushort.Parse(server[1]), "world", "channel-1", out var error))
+        {
+            Console.WriteLine($"JoinChannel: {error}");
+            return 1;
+        }
+        if (!Pump(() => (me != null && other != null) || failure != null) || failure != null)
+        {
+            Console.WriteLine($"chat failed: {(object)failure ?? "no second player"}");
+            return 1;
+        }
+
+        chat.ChatToChannel(ChannelType.Public, $"hello from {me.NickName}, darn it");
+        Pump(() => heardOther);
+        chat.Whisper(other.NickName, $"psst {other.NickName}");
+        Pump(() => whispered);
+
+        // From now on the other player's chat and whispers are dropped before they reach OnChat.
+        GlobalBlockedUserList.AddUser(other.NickName);
+        heardOther = false;
+        chat.ChatToChannel(ChannelType.Public, $"can you read {me.NickName}?");
+        chat.ChatToGlobal("done");
+        Pump(() => otherDone);
+        Console.WriteLine($"heard {other.NickName} after blocking: {heardOther}");
+
+        chat.LeaveChannel(ChannelType.Public);
+        Pump(() => left);
+        return left && !heardOther ? 0 : 1;
+    }
+
+    // The game's frame loop: the engine's frame, then the SDK's real-time polls.
+    static bool Pump(Func<bool> done)
+    {
+        var until = DateTime.UtcNow.AddSeconds(Timeout);
+        while (!done())
+        {
+            if (DateTime.UtcNow > until)
+                return false;
+            EngineLoop.Tick();
+            Backend.Chat.Poll();
+            Thread.Sleep(10);
+        }
+        return true;
+    }
+}
