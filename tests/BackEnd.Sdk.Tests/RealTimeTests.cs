@@ -52,7 +52,7 @@ public class RealTimeTests
             var env = new Dictionary<string, string>
             {
                 ["BACKEND_SERVER"] = $"http://127.0.0.1:{httpPort}", ["BACKEND_CLIENT_APP_ID"] = "app-rt", ["BACKEND_SIGNATURE_KEY"] = "key-rt",
-                ["BACKEND_REALTIME"] = job, ["BACKEND_CHAT_SERVER"] = $"127.0.0.1:{chatPort}",
+                ["BACKEND_REALTIME"] = job, ["BACKEND_CHAT_SERVER"] = $"127.0.0.1:{chatPort}", ["BACKEND_MATCH_SERVER"] = $"127.0.0.1:{chatPort}",
             };
             var players = new[] { ("arthur", "king"), ("merlin", "wizard") }.Take(count)
                 .Select(p => Task.Run(() =>
@@ -83,6 +83,22 @@ public class RealTimeTests
             Assert.Matches(@"OnChat: (gamer-\d): hello from \1, \*\*\*\* it", output);
             Assert.Matches(@"OnWhisper: Success (gamer-\d) -> gamer-\d: psst", output);
             Assert.Contains("after blocking: False", output);
+        }
+    }
+
+    [Fact]
+    public void Two_players_are_matched_and_relay_game_data_in_the_room()
+    {
+        using var server = new ChatServer.RealTimeServer();
+        var results = RunPlayers("match", server.Start(0));
+
+        foreach (var (code, output) in results)
+        {
+            Assert.True(code == 0, output);
+            Assert.Contains("OnMatchInGameStart", output);
+            // The other player's game data came through the room.
+            string me = System.Text.RegularExpressions.Regex.Match(output, @"OnSessionJoinInServer: Success (\S+)").Groups[1].Value;
+            Assert.Matches($@"OnMatchRelay: (?!{me}:)(gamer-\d): move from \1", output);
         }
     }
 

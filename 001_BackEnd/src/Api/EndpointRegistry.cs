@@ -491,10 +491,21 @@ namespace Api
 		/// must add any scheme or port themselves. Anything other than alpha, including beta, goes
 		/// to the "r6" host.
 		/// </summary>
+		/// <summary>
+		/// Set by Backend.Initialize from BackendCustomSetting.matchServerAddress; empty keeps the
+		/// hosts below.
+		/// </summary>
+		internal static string MatchMakingHostOverride = string.Empty;
+
 		internal static string GetMatchMakingHost
 		{
 			get
 			{
+				if (!string.IsNullOrEmpty(MatchMakingHostOverride))
+				{
+					return MatchMakingHostOverride;
+				}
+
 				if (EnvironmentSuffix.StartsWith("alpha"))
 				{
 					return "match-making.alpha.galrirex.io";

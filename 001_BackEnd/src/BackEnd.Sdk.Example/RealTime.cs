@@ -1,8 +1,9 @@
 // The example's real-time part: one player's side of a chat, match or notification session. Run
 // two examples at once (two players) against the stand-ins; each prints what it receives.
 // BACKEND_REALTIME names the job (chat, match or notification); BACKEND_CHAT_SERVER gives the
-// chat server as host:port.
+// chat server as host:port (the match-making server is a setting, see Program.cs).
 using BackEnd;
+using System.Text;
 using BackEnd.Tcp;
 using UnityEngine;
 
@@ -16,6 +17,8 @@ static class RealTime
         {
             case "chat":
                 return Chat();
+            case "match":
+                return Match();
             default:
                 Console.Error.WriteLine("unknown real-time job: " + job);
                 return 2;
@@ -105,6 +108,108 @@ static class RealTime
         return left && !heardOther ? 0 : 1;
     }
 
+    // Joins the match-making server, asks for a one-on-one match, joins the in-game room it gets,
+    // sends game data to the other player once the game starts and leaves both servers.
+    static int Match()
+    {
+        var match = Backend.Match;
+        bool joined = false, roomMade = false, inGame = false, started = false, echoed = false, leftGame = false, leftServer = false;
+        string me = null, relayed = null;
+        MatchInGameRoomInfo room = null;
+        object failure = null;
+        match.OnJoinMatchMakingServer = args =>
+        {
+            Console.WriteLine($"OnJoinMatchMakingServer: {args.ErrInfo.Category} {args.Session.NickName}");
+            joined = args.ErrInfo.Category == ErrorCode.Success;
+            failure ??= joined ? null : args.ErrInfo;
+        };
+        match.OnMatchMakingRoomCreate = args =>
+        {
+            Console.WriteLine($"OnMatchMakingRoomCreate: {args.ErrInfo} {args.Reason}");
+            roomMade = true;
+        };
+        match.OnMatchMakingResponse = args =>
+        {
+            Console.WriteLine($"OnMatchMakingResponse: {args.ErrInfo} {args.Reason} {args.RoomInfo}");
+            if (args.ErrInfo == ErrorCode.Success)
+                room = args.RoomInfo;
+            else if (args.ErrInfo != ErrorCode.Match_InProgress)
+                failure = args.ErrInfo;
+        };
+        match.OnSessionJoinInServer = args =>
+        {
+            Console.WriteLine($"OnSessionJoinInServer: {args.ErrInfo.Category} {args.Session.NickName}");
+            inGame = args.ErrInfo.Category == ErrorCode.Success;
+            me = args.Session.NickName;
+            failure ??= inGame ? null : args.ErrInfo;
+        };
+        match.OnSessionListInServer = args =>
+            Console.WriteLine($"OnSessionListInServer: {args.ErrInfo} {string.Join(", ", (args.GameRecords ?? new()).Select(r => r.m_nickname))}");
+        match.OnMatchInGameAccess = args => Console.WriteLine($"OnMatchInGameAccess: {args.ErrInfo} {args.GameRecord?.m_nickname}");
+        match.OnMatchInGameStart = () =>
+        {
+            Console.WriteLine("OnMatchInGameStart");
+            started = true;
+        };
+        match.OnMatchRelay = args =>
+        {
+            string data = Encoding.UTF8.GetString(args.BinaryUserData);
+            Console.WriteLine($"OnMatchRelay: {args.From.NickName}: {data}");
+            if (args.From.IsRemote)
+                relayed = data;
+            else
+                echoed = true;
+        };
+        match.OnLeaveInGameServer = args =>
+        {
+            Console.WriteLine($"OnLeaveInGameServer: {args.ErrInfo} {args.GameRecord?.m_nickname}");
+            leftGame |= args.GameRecord?.m_nickname == me;
+        };
+        match.OnLeaveMatchMakingServer = args =>
+        {
+            Console.WriteLine($"OnLeaveMatchMakingServer: {args.ErrInfo.Category}");
+            leftServer = true;
+        };
+        match.OnException = e => Console.WriteLine("OnException: " + e.Message);
+
+        if (!match.JoinMatchMakingServer(out var error))
+        {
+            Console.WriteLine($"JoinMatchMakingServer: {error}");
+            return 1;
+        }
+        Pump(() => joined || failure != null);
+        if (joined)
+        {
+            match.CreateMatchRoom();
+            Pump(() => roomMade);
+            match.RequestMatchMaking(BackEnd.Tcp.MatchType.Random, MatchModeType.OneOnOne, "match-card-1");
+            Pump(() => room != null || failure != null);
+        }
+        if (room == null)
+        {
+            Console.WriteLine($"match failed: {failure ?? "no second player"}");
+            return 1;
+        }
+
+        if (!match.JoinGameServer(room.m_inGameServerEndPoint.m_address, room.m_inGameServerEndPoint.m_port, false, out error))
+        {
+            Console.WriteLine($"JoinGameServer: {error}");
+            return 1;
+        }
+        Pump(() => inGame || failure != null);
+        match.JoinGameRoom(room.m_inGameRoomToken);
+        Pump(() => started);
+        match.SendDataToInGameRoom(Encoding.UTF8.GetBytes($"move from {me}"));
+        // The room relays to everyone, the sender too: once our own data is back, it has left.
+        Pump(() => relayed != null && echoed);
+
+        match.LeaveGameServer();
+        Pump(() => leftGame);
+        match.LeaveMatchMakingServer();
+        Pump(() => leftServer);
+        return relayed != null && leftGame && leftServer ? 0 : 1;
+    }
+
     // The game's frame loop: the engine's frame, then the SDK's real-time polls.
     static bool Pump(Func<bool> done)
     {
@@ -115,6 +220,7 @@ static class RealTime
                 return false;
             EngineLoop.Tick();
             Backend.Chat.Poll();
+            Backend.Match.Poll();
             Thread.Sleep(10);
         }
         return true;

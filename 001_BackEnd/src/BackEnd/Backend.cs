@@ -143,6 +143,12 @@ namespace BackEnd
                 {
                     Api.EndpointRegistry.LogServerOverride = config.Config.serverAddress.TrimEnd('/') + "/log/v1";
                 }
+                if (!string.IsNullOrEmpty(config.Config.matchServerAddress))
+                {
+                    var match = config.Config.matchServerAddress.Split(':');
+                    Api.EndpointRegistry.MatchMakingHostOverride = match[0];
+                    Api.EndpointRegistry.PortRangeStart = Api.EndpointRegistry.PortRangeEnd = ushort.Parse(match[1]);
+                }
 
                 if (host == null)
                 {

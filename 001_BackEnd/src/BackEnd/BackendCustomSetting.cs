@@ -35,6 +35,10 @@ namespace BackEnd
         /// its own host; empty keeps the game backend's hosts.
         /// </summary>
         public string serverAddress = string.Empty;
+        /// <summary>
+        /// The match-making server as host:port instead of the game backend's; empty keeps it.
+        /// </summary>
+        public string matchServerAddress = string.Empty;
         /// <summary>Writes each request's result to the Unity log.</summary>
         public bool IsDebugLogEnabled = false;
 
@@ -62,6 +66,7 @@ namespace BackEnd
             settings.retryWhenServerError = retryWhenServerError;
             settings.timeOutSec = timeOutSec;
             settings.serverAddress = serverAddress;
+            settings.matchServerAddress = matchServerAddress;
             settings.IsDebugLogEnabled = IsDebugLogEnabled;
 
             return settings;
