@@ -7,6 +7,8 @@ source .ci/services
 export MONO_IOMAP=all
 export PYENV_VERSION=system  # where pyenv shims python3: Debian's, which has python3-docx
 dotnet build All.slnx -nologo -v q -clp:ErrorsOnly
+# the notification stand-in's socket.io (package-lock.json), when not installed yet
+[ -d stubs/NotificationServer/node_modules ] || npm ci --prefix stubs/NotificationServer --silent
 failed=0
 for proj in tests/*/*.csproj; do
   name=$(basename "$proj" .csproj)

@@ -42,7 +42,7 @@ public class RealTimeTests
     }
 
     /// <summary>Runs the example for two players (or one) at once and gives each one's exit code and output.</summary>
-    private static (int Code, string Output)[] RunPlayers(string job, int chatPort, int count = 2)
+    private static (int Code, string Output)[] RunPlayers(string job, int serverPort, int count = 2)
     {
         int httpPort = FreePort();
         using var gameServer = Start("stubs/GameServer", $"{httpPort} app-rt key-rt");
@@ -52,7 +52,8 @@ public class RealTimeTests
             var env = new Dictionary<string, string>
             {
                 ["BACKEND_SERVER"] = $"http://127.0.0.1:{httpPort}", ["BACKEND_CLIENT_APP_ID"] = "app-rt", ["BACKEND_SIGNATURE_KEY"] = "key-rt",
-                ["BACKEND_REALTIME"] = job, ["BACKEND_CHAT_SERVER"] = $"127.0.0.1:{chatPort}", ["BACKEND_MATCH_SERVER"] = $"127.0.0.1:{chatPort}",
+                ["BACKEND_REALTIME"] = job, ["BACKEND_CHAT_SERVER"] = $"127.0.0.1:{serverPort}", ["BACKEND_MATCH_SERVER"] = $"127.0.0.1:{serverPort}",
+                ["BACKEND_NOTIFICATION_SERVER"] = $"http://127.0.0.1:{serverPort}",
             };
             var players = new[] { ("arthur", "king"), ("merlin", "wizard") }.Take(count)
                 .Select(p => Task.Run(() =>
@@ -99,6 +100,38 @@ public class RealTimeTests
             // The other player's game data came through the room.
             string me = System.Text.RegularExpressions.Regex.Match(output, @"OnSessionJoinInServer: Success (\S+)").Groups[1].Value;
             Assert.Matches($@"OnMatchRelay: (?!{me}:)(gamer-\d): move from \1", output);
+        }
+    }
+
+    [Fact]
+    public void A_player_receives_the_notification_the_server_sends()
+    {
+        int port = FreePort();
+        using var node = Process.Start(new ProcessStartInfo("node", $"\"{Path.Combine(Root, "stubs/NotificationServer/server.js")}\" {port}") { RedirectStandardOutput = true });
+        try
+        {
+            node.StandardOutput.ReadLine();
+            // What the HTTP side posts when a message arrives, sent until a client has got it.
+            var post = Task.Run(async () =>
+            {
+                using var http = new HttpClient();
+                for (var until = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < until; await Task.Delay(200))
+                {
+                    var reply = await http.PostAsync($"http://127.0.0.1:{port}/emit", new StringContent("{\"event\":\"ReceivedMessage\"}"));
+                    if (!(await reply.Content.ReadAsStringAsync()).Contains("\"sent\":0"))
+                        return;
+                }
+            });
+            var (code, output) = RunPlayers("notification", port, 1).Single();
+            post.Wait();
+
+            Assert.True(code == 0, output);
+            Assert.Contains("OnAuthorize: True", output);
+            Assert.Contains("OnReceivedMessage", output);
+        }
+        finally
+        {
+            node.Kill();
         }
     }
 

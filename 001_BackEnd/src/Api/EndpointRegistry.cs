@@ -468,10 +468,21 @@ namespace Api
 		/// This is the only getter with separate alpha, beta and production hosts. A suffix
 		/// matching neither prefix falls through to production.
 		/// </summary>
+		/// <summary>
+		/// Set by Backend.Initialize from BackendCustomSetting.notificationServerAddress; empty
+		/// keeps the hosts below.
+		/// </summary>
+		internal static string NotificationServerAddress = string.Empty;
+
 		internal static string GetNotificationUrl
 		{
 			get
 			{
+				if (!string.IsNullOrEmpty(NotificationServerAddress))
+				{
+					return NotificationServerAddress;
+				}
+
 				if (EnvironmentSuffix.StartsWith("alpha"))
 				{
 					return "https://game.notification.alpha.galrirex.io";

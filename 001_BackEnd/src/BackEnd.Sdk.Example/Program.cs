@@ -2,7 +2,8 @@
 // up (or in), sets the nickname and asks the server time, printing each answer. Settings from the
 // environment: BACKEND_SERVER (server address), BACKEND_CLIENT_APP_ID, BACKEND_SIGNATURE_KEY,
 // BACKEND_NETWORK (UNITY_WEB_REQUEST or HTTP_CLIENT), BACKEND_MATCH_SERVER (match-making server,
-// host:port), BACKEND_REALTIME (see RealTime.cs); arguments: player id, password, nickname.
+// host:port), BACKEND_NOTIFICATION_SERVER (notification server address), BACKEND_REALTIME (see
+// RealTime.cs); arguments: player id, password, nickname.
 using BackEnd;
 using UnityEngine;
 
@@ -12,6 +13,7 @@ var setting = new BackendCustomSetting
     signatureKey = Environment.GetEnvironmentVariable("BACKEND_SIGNATURE_KEY"),
     serverAddress = Environment.GetEnvironmentVariable("BACKEND_SERVER") ?? string.Empty,
     matchServerAddress = Environment.GetEnvironmentVariable("BACKEND_MATCH_SERVER") ?? string.Empty,
+    notificationServerAddress = Environment.GetEnvironmentVariable("BACKEND_NOTIFICATION_SERVER") ?? string.Empty,
     networkType = Enum.TryParse(Environment.GetEnvironmentVariable("BACKEND_NETWORK"), out NetworkType type) ? type : NetworkType.UNITY_WEB_REQUEST,
     isSendLogReport = false,
 };

@@ -1,7 +1,8 @@
 // The example's real-time part: one player's side of a chat, match or notification session. Run
 // two examples at once (two players) against the stand-ins; each prints what it receives.
 // BACKEND_REALTIME names the job (chat, match or notification); BACKEND_CHAT_SERVER gives the
-// chat server as host:port (the match-making server is a setting, see Program.cs).
+// chat server as host:port (the match-making and notification servers are settings, see
+// Program.cs).
 using BackEnd;
 using System.Text;
 using BackEnd.Tcp;
@@ -19,6 +20,8 @@ static class RealTime
                 return Chat();
             case "match":
                 return Match();
+            case "notification":
+                return Notification();
             default:
                 Console.Error.WriteLine("unknown real-time job: " + job);
                 return 2;
@@ -208,6 +211,30 @@ static class RealTime
         match.LeaveMatchMakingServer();
         Pump(() => leftServer);
         return relayed != null && leftGame && leftServer ? 0 : 1;
+    }
+
+    // Connects to the notification server and waits for a message or a new notice to arrive.
+    static int Notification()
+    {
+        var notification = Backend.Notification;
+        bool? authorized = null;
+        string received = null;
+        notification.OnAuthorize = (result, reason) =>
+        {
+            Console.WriteLine($"OnAuthorize: {result} {reason}");
+            authorized = result;
+        };
+        notification.OnReceivedMessage = () => Console.WriteLine(received = "OnReceivedMessage");
+        notification.OnNewNoticeCreated = (title, content) => Console.WriteLine(received = $"OnNewNoticeCreated: {title}: {content}");
+        notification.OnDisConnect = reason => Console.WriteLine("OnDisConnect: " + reason);
+        notification.OnException = e => Console.WriteLine("OnException: " + e.Message);
+
+        notification.Connect(reconnection: false);
+        if (!Pump(() => authorized != null) || authorized != true)
+            return 1;
+        Pump(() => received != null);
+        notification.DisConnect();
+        return received != null ? 0 : 1;
     }
 
     // The game's frame loop: the engine's frame, then the SDK's real-time polls.

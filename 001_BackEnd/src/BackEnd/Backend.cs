@@ -143,6 +143,7 @@ namespace BackEnd
                 {
                     Api.EndpointRegistry.LogServerOverride = config.Config.serverAddress.TrimEnd('/') + "/log/v1";
                 }
+                Api.EndpointRegistry.NotificationServerAddress = config.Config.notificationServerAddress;
                 if (!string.IsNullOrEmpty(config.Config.matchServerAddress))
                 {
                     var match = config.Config.matchServerAddress.Split(':');

@@ -39,6 +39,8 @@ namespace BackEnd
         /// The match-making server as host:port instead of the game backend's; empty keeps it.
         /// </summary>
         public string matchServerAddress = string.Empty;
+        /// <summary>The notification (socket.io) server's address instead of the game backend's; empty keeps it.</summary>
+        public string notificationServerAddress = string.Empty;
         /// <summary>Writes each request's result to the Unity log.</summary>
         public bool IsDebugLogEnabled = false;
 
@@ -67,6 +69,7 @@ namespace BackEnd
             settings.timeOutSec = timeOutSec;
             settings.serverAddress = serverAddress;
             settings.matchServerAddress = matchServerAddress;
+            settings.notificationServerAddress = notificationServerAddress;
             settings.IsDebugLogEnabled = IsDebugLogEnabled;
 
             return settings;
