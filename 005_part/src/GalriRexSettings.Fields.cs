@@ -10,6 +10,8 @@ public partial class GalriRexSettings : ScriptableObject
     public string signatureKey;
     public string functionAuthKey;
     public string packageName;
+    // The SDK version, stamped by the editor menu (GalriRexMenu) with packageName.
+    public string Version;
     public bool isAllPlatform;
     public bool sendLogReport;
     public bool rateCountActive;

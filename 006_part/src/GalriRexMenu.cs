@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using BackEnd;
-using BackEnd.Util;
+using BackEnd.Functions;
 using UnityEditor;
 using UnityEngine;
 

@@ -12,6 +12,7 @@ namespace UnityEngine
         protected AndroidJavaObject() { }
 
         public T GetStatic<T>(string fieldName) => throw new PlatformNotSupportedException();
+        public T Get<T>(string fieldName) => throw new PlatformNotSupportedException();
         public T Call<T>(string methodName, params object[] args) => throw new PlatformNotSupportedException();
         public void Call(string methodName, params object[] args) => throw new PlatformNotSupportedException();
         public T CallStatic<T>(string methodName, params object[] args) => throw new PlatformNotSupportedException();

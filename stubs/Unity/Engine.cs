@@ -94,6 +94,9 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object =>
             Assets.TryGetValue(path, out var asset) ? asset as T : null;
+
+        public static Object Load(string path, Type systemTypeInstance) =>
+            Assets.TryGetValue(path, out var asset) && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
     }
 
     public class PropertyAttribute : Attribute { }
@@ -250,6 +253,11 @@ namespace UnityEngine
         public static string identifier { get; set; } = string.Empty;
         public static string version { get; set; } = "1.0";
         public static bool isPlaying => true;
+
+        /// <summary>The addresses OpenURL was asked to open, in order (no browser here).</summary>
+        public static readonly List<string> OpenedURLs = new List<string>();
+
+        public static void OpenURL(string url) => OpenedURLs.Add(url);
         private static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-persistent");
 
         /// <summary>The player's writable data folder; it exists once asked for, as on a device.</summary>
