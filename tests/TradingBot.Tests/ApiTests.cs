@@ -15,37 +15,61 @@ public class ApiTests(ApiFixture api)
     public async Task NewUser_VerifiesLogsInAndRunsAPaperBot()
     {
         var email = $"j{Guid.NewGuid():N}@tests.example";
-        var registered = await api.Send(api.Client(), Post, "/api/auth/register", new { email, password = "password-1", acceptedTerms = true, acceptedRisk = true });
-        await api.Send(api.Client(), Post, "/api/auth/login", new { email, password = "password-1" }, expect: 403);
-        await api.Send(api.Client(), Post, "/api/auth/verify-email", new { token = registered.GetProperty("devVerifyUrl").GetString() });
+        await ApiFixture.Send(api.Client(), Post, "/api/auth/register", new { email, password = "password-1", acceptedTerms = true, acceptedRisk = true });
+        await ApiFixture.Send(api.Client(), Post, "/api/auth/login", new { email, password = "password-1" }, expect: 403);
+        await ApiFixture.Send(api.Client(), Post, "/api/auth/verify-email", new { token = ApiFixture.MailedToken(email) });
         var user = api.Client(await api.Login(email, "password-1"));
-        Assert.Equal("free", (await api.Send(user, Get, "/api/auth/me")).GetProperty("plan").GetString());
+        Assert.Equal("free", (await ApiFixture.Send(user, Get, "/api/auth/me")).GetProperty("plan").GetString());
 
-        var strategy = await api.Send(user, Post, "/api/strategies", new { name = "sma", sma_enabled = true, sma_fast = 5, sma_slow = 20 });
+        var strategy = await ApiFixture.Send(user, Post, "/api/strategies", new { name = "sma", sma_enabled = true, sma_fast = 5, sma_slow = 20 });
         var strategyId = strategy.GetProperty("id").GetInt64();
-        var bot = await api.Send(user, Post, "/api/bots", new { name = "paper", strategy_id = strategyId, enabled = true });
+        var bot = await ApiFixture.Send(user, Post, "/api/bots", new { name = "paper", strategy_id = strategyId, enabled = true });
         Assert.False(bot.GetProperty("liveTrading").GetBoolean());
-        await api.Send(user, Post, "/api/runtime/start");
-        var status = await api.Send(user, Get, "/api/runtime/status");
+        await ApiFixture.Send(user, Post, "/api/runtime/start");
+        var status = await ApiFixture.Send(user, Get, "/api/runtime/status");
         Assert.True(status.GetProperty("running").GetBoolean());
         Assert.Equal(bot.GetProperty("id").GetInt64(), status.GetProperty("bots")[0].GetProperty("botId").GetInt64());
-        Assert.Equal(1, (await api.Send(user, Get, "/api/strategies")).GetArrayLength());
-        await api.Send(user, HttpMethod.Delete, $"/api/strategies/{strategyId}", expect: 409);
-        await api.Send(user, Get, "/api/admin/users", expect: 403);
+        Assert.Equal(1, (await ApiFixture.Send(user, Get, "/api/strategies")).GetArrayLength());
+        var to = DateTimeOffset.UtcNow;
+        var backtest = await ApiFixture.Send(user, Post, "/api/backtest", new { strategy_id = strategyId, symbol = "BTCUSDT", timeframe = "1m", from = to.AddHours(-6), to });
+        Assert.InRange(backtest.GetProperty("candles").GetInt32(), 359, 361);
+        Assert.Equal("ENTRY", backtest.GetProperty("trades")[0].GetProperty("kind").GetString());
+        await ApiFixture.Send(user, HttpMethod.Delete, $"/api/strategies/{strategyId}", expect: 409);
+        await ApiFixture.Send(user, Get, "/api/admin/users", expect: 403);
 
         var admin = api.Client(await api.Login(ApiFixture.AdminEmail, ApiFixture.AdminPassword));
-        var users = await api.Send(admin, Get, "/api/admin/users");
+        var users = await ApiFixture.Send(admin, Get, "/api/admin/users");
         Assert.Contains(users.EnumerateArray(), u => u.GetProperty("email").GetString() == email);
-        Assert.Contains((await api.Send(admin, Get, "/api/admin/bots")).EnumerateArray(), b => b.GetProperty("name").GetString() == "paper");
+        Assert.Contains((await ApiFixture.Send(admin, Get, "/api/admin/bots")).EnumerateArray(), b => b.GetProperty("name").GetString() == "paper");
     }
 
     [Fact]
     public async Task LiveBot_NeedsAPaidPlan()
     {
         var user = api.Client(await api.NewUser());
-        var strategy = await api.Send(user, Post, "/api/strategies", new { name = "rsi", rsi_enabled = true });
-        var refused = await api.Send(user, Post, "/api/bots", new { name = "live", strategy_id = strategy.GetProperty("id").GetInt64(), live_trading = true }, expect: 403);
+        var strategy = await ApiFixture.Send(user, Post, "/api/strategies", new { name = "rsi", rsi_enabled = true });
+        var refused = await ApiFixture.Send(user, Post, "/api/bots", new { name = "live", strategy_id = strategy.GetProperty("id").GetInt64(), live_trading = true }, expect: 403);
         Assert.Contains("paid plan", refused.GetProperty("error").GetString());
+    }
+
+    [Fact]
+    public async Task Payment_IpnActivatesThePaidPlan()
+    {
+        var user = api.Client(await api.NewUser());
+        var invoice = await ApiFixture.Send(user, Post, "/api/billing/nowpayments/invoice", new { interval = "month" });
+        var orderId = invoice.GetProperty("orderId").GetString();
+        Assert.Equal("free", (await ApiFixture.Send(user, Get, "/api/auth/me")).GetProperty("plan").GetString());
+
+        await StandIns.PayAndNotify(api, invoice.GetProperty("invoiceId").GetString()!, badSignature: true);
+        Assert.Equal("free", (await ApiFixture.Send(user, Get, "/api/auth/me")).GetProperty("plan").GetString());
+        await StandIns.PayAndNotify(api, invoice.GetProperty("invoiceId").GetString()!);
+
+        var me = await ApiFixture.Send(user, Get, "/api/auth/me");
+        Assert.Equal("trader", me.GetProperty("plan").GetString());
+        Assert.True(me.GetProperty("liveTradingAllowed").GetBoolean());
+        var payment = (await ApiFixture.Send(user, Get, "/api/billing/payments"))[0];
+        Assert.Equal(orderId, payment.GetProperty("orderId").GetString());
+        Assert.Equal("finished", payment.GetProperty("paymentStatus").GetString());
     }
 
     private static List<OhlcBar> Bars(IEnumerable<double> closes)

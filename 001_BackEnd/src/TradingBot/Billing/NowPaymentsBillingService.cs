@@ -21,6 +21,7 @@ namespace TradingBot.Billing
     ///   - NowPaymentsSettings:ApiKey           (NOWPAYMENTS_API_KEY)
     ///   - NowPaymentsSettings:IpnSecret        (NOWPAYMENTS_IPN_SECRET)
     ///   - NowPaymentsSettings:IsSandbox        (NOWPAYMENTS_SANDBOX)   true => api-sandbox.nowpayments.io
+    ///   - NowPaymentsSettings:BaseUrl          (NOWPAYMENTS_BASE_URL)  replaces either address
     ///   - NowPaymentsSettings:PriceMonth       (NOWPAYMENTS_PRICE_MONTH, default 39.00 USD)
     ///   - NowPaymentsSettings:PriceYear        (NOWPAYMENTS_PRICE_YEAR,  default 390.00 USD)
     ///
@@ -38,6 +39,7 @@ namespace TradingBot.Billing
         private readonly string apiKey;
         private readonly string ipnSecret;
         private readonly bool isSandbox;
+        private readonly string? baseUrl;
         private readonly decimal priceMonth;
         private readonly decimal priceYear;
         private readonly string appUrl;
@@ -55,6 +57,9 @@ namespace TradingBot.Billing
             // Only the literal "true", in any case, enables the sandbox. Values such as "1" or
             // "yes" leave it off.
             this.isSandbox = string.Equals(sandboxRaw, "true", StringComparison.OrdinalIgnoreCase);
+            // A set base address (ending in /v1/) replaces the production and sandbox ones.
+            var baseRaw = EnvFile.FirstNonEmpty(section?["BaseUrl"], Environment.GetEnvironmentVariable("NOWPAYMENTS_BASE_URL"));
+            this.baseUrl = baseRaw is null ? null : baseRaw.TrimEnd('/') + "/";
 
             // For prices the environment variable is checked before the configuration section, the
             // reverse of the order used for the key, secret and sandbox flag.
@@ -85,7 +90,7 @@ namespace TradingBot.Billing
         public decimal PriceMonth => this.priceMonth;
         public decimal PriceYear => this.priceYear;
 
-        private string BaseUrl => this.isSandbox ? "https://api-sandbox.nowpayments.io/v1/" : "https://api.nowpayments.io/v1/";
+        private string BaseUrl => this.baseUrl ?? (this.isSandbox ? "https://api-sandbox.nowpayments.io/v1/" : "https://api.nowpayments.io/v1/");
 
         /// <summary>Create an NP invoice and persist the transaction. planCode defaults to "trader".</summary>
         public async Task<NowPaymentsInvoiceResult> CreateInvoiceUrlAsync(long userId, string email, string interval, CancellationToken ct, string? planCode = null)

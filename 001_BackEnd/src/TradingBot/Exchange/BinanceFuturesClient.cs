@@ -24,11 +24,15 @@ public sealed class BinanceFuturesClient
 
     public BinanceFuturesClient(BinanceTimeSync timeSync) => this.timeSync = timeSync;
 
+    // BINANCE_FUTURES_REST_URL / BINANCE_FUTURES_WS_URL, when set, replace both the testnet and
+    // the live address (e.g. to point the service at a stand-in).
     private static string Host(bool sandbox) =>
-        sandbox ? "https://testnet.binancefuture.com" : "https://fapi.binance.com";
+        EnvFile.FirstNonEmpty(Environment.GetEnvironmentVariable("BINANCE_FUTURES_REST_URL"))?.TrimEnd('/')
+        ?? (sandbox ? "https://testnet.binancefuture.com" : "https://fapi.binance.com");
 
     public static string WsHost(bool sandbox) =>
-        sandbox ? "wss://stream.binancefuture.com" : "wss://fstream.binancefuture.com";
+        EnvFile.FirstNonEmpty(Environment.GetEnvironmentVariable("BINANCE_FUTURES_WS_URL"))?.TrimEnd('/')
+        ?? (sandbox ? "wss://stream.binancefuture.com" : "wss://fstream.binancefuture.com");
 
     public async Task<long> GetServerTimeAsync(bool sandbox, CancellationToken ct = default)
     {
