@@ -39,7 +39,7 @@ public static class TradingEndpoints
         app.MapGet("/api/auth/me", (ClaimsPrincipal principal, HttpRequest http, TradingDatabase db, EntitlementService entitlements) =>
         {
             var user = db.GetUserById(AuthHelpers.RequireUserId(principal));
-            if (user is null || !user.IsActive) return Results.Unauthorized();
+            if (user is null) return Results.Unauthorized();
             var ent = entitlements.ForUser(user.Id, GeoRestriction.ClientCountry(http.Headers));
             return Results.Ok(CommercialEndpoints.UserPayload(user, ent, db.CountBots(user.Id), db.GetSubscription(user.Id)));
         }).RequireAuthorization();
