@@ -42,16 +42,16 @@ public class PaperLoopTests(ApiFixture api)
     public async Task PaperBot_TradesOnTheStandInsCandles()
     {
         var user = api.Client(await api.NewUser());
-        await ApiFixture.Send(user, HttpMethod.Post, "/api/bots", new { name = "paper", strategy_id = await StandIns.Strategy(user), enabled = true });
+        await ApiFixture.Send(user, HttpMethod.Post, "/api/bots", new { name = "paper", symbol = "ETHUSDT", strategy_id = await StandIns.Strategy(user), enabled = true });
         await ApiFixture.Send(user, HttpMethod.Post, "/api/runtime/start");
 
         await StandIns.Until(async () => (await ApiFixture.Send(user, HttpMethod.Get, "/api/trades")).GetArrayLength() > 0);
         var trade = (await ApiFixture.Send(user, HttpMethod.Get, "/api/trades"))[0];
         Assert.Equal("PAPER", trade.GetProperty("mode").GetString());
         Assert.Contains(trade.GetProperty("side").GetString(), new[] { "BUY", "SELL" });
-        Assert.Equal(0, ApiFixture.Exchange.PositionAmount("BTCUSDT"));
+        Assert.Equal(0, ApiFixture.Exchange.PositionAmount("ETHUSDT"));
         var row = (await ApiFixture.Send(user, HttpMethod.Get, "/api/runtime/status")).GetProperty("bots")[0];
-        Assert.InRange(row.GetProperty("markPrice").GetDouble(), 45_000, 55_000);
+        Assert.InRange(row.GetProperty("markPrice").GetDouble(), 2_900, 3_100);
     }
 }
 
@@ -84,6 +84,7 @@ public class LiveOrderTests(ApiFixture api)
         Assert.NotEqual(0, ApiFixture.Exchange.PositionAmount("BTCUSDT"));
         await StandIns.Until(async () => (await ApiFixture.Send(user, HttpMethod.Get, "/api/trades")).EnumerateArray()
             .Any(t => t.GetProperty("mode").GetString() == "LIVE" && t.GetProperty("status").GetString() == "filled"), 30);
+        await ApiFixture.Send(admin, HttpMethod.Post, "/api/runtime/stop");
         Assert.NotEmpty((await ApiFixture.Send(user, HttpMethod.Get, "/api/runtime/status")).GetProperty("trades").EnumerateArray());
         await ApiFixture.Send(user, HttpMethod.Delete, "/api/trades");
         Assert.Empty((await ApiFixture.Send(user, HttpMethod.Get, "/api/runtime/status")).GetProperty("trades").EnumerateArray());
