@@ -114,8 +114,6 @@ namespace BackEnd
                 { "uid", UID },
             };
 
-        internal static string __Version() => typeof(Backend).Assembly.GetName().Version.ToString(3);
-
         /// <summary>
         /// Checks the settings, builds the request sender that setting.networkType names and sends
         /// the initialize request; the callback gets its answer (or the reason it was not sent)

@@ -60,7 +60,7 @@ namespace BackEnd.Bootstrap {
             // still matches.
             Platform = ParsePlatform(Application.platform.ToString().ToLower());
             PackageName = Application.identifier;
-            SdkVersion = BackEnd.Backend.__Version();
+            SdkVersion = BackEnd.Functions.UtilFunctions.__Version();
             HashString = String.Empty;
             Categories.Add("base");
 
