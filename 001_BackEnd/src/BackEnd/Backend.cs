@@ -76,6 +76,8 @@ namespace BackEnd
             internal static Functions.InquiryFunctions Inquiry => Functions.InquiryFunctions.GetInstance;
             internal static Functions.PolicyFunctions Policy => Functions.PolicyFunctions.GetInstance;
             internal static Functions.ProbabilityTableFunctions ProbabilityTable => Functions.ProbabilityTableFunctions.GetInstance;
+            internal static Functions.GuildFunctions Guild => Functions.GuildFunctions.GetInstance;
+            internal static Functions.LeaderboardFunctions Leaderboard => Functions.LeaderboardFunctions.GetInstance;
         }
 
         // The public services, under the names their requests are labelled with.
@@ -105,6 +107,11 @@ namespace BackEnd
         public static Functions.PushNotificationFunctions PushNotification => Functions.PushNotificationFunctions.GetInstance;
         public static Functions.ProbabilityTableFunctions ProbabilityTable => Functions.ProbabilityTableFunctions.GetInstance;
         public static Functions.RTNotification Notification => Functions.RTNotification.GetInstance;
+        public static Functions.BGuild Guild => Functions.BGuild.GetInstance;
+        public static Functions.BGameData GameData => Functions.BGameData.GetInstance;
+        public static Functions.UnionRank URank => Functions.UnionRank.GetInstance;
+        public static Functions.GroupLeaderboardFunctions Leaderboard => Functions.GroupLeaderboardFunctions.GetInstance;
+        public static Functions.GroupFunctions Group => Functions.GroupFunctions.GetInstance;
 
         /// <summary>The keys the chat connection is set up with: the current session's.</summary>
         internal static System.Collections.Generic.Dictionary<string, string> GetGalvovelChatSettings() =>

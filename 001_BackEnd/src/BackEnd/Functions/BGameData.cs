@@ -195,16 +195,16 @@ namespace BackEnd.Functions
             BackendReturnObject brokenTable;
             // If the cached table infos fail the check, the raw server result is still returned
             // and no integrity check runs.
-            if (!Backend.NewFunctions.PlayerTable.CheckBackendTableInfos(out brokenTable))
+            if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out brokenTable))
             {
                 return backendReturnObject;
             }
 
             // Only player tables are checked against the cached schema. Shared tables pass through
             // untouched.
-            if (Backend.NewFunctions.PlayerTable.isPlayerTable(tableName))
+            if (Backend.NewFunctions.PlayerTable.HasTable(tableName))
             {
-                Backend.NewFunctions.PlayerTable.CheckIntegrityFormGetResult(tableName, backendReturnObject);
+                Backend.NewFunctions.PlayerTable.DecompressRows(tableName, backendReturnObject);
             }
 
             return backendReturnObject;
@@ -268,7 +268,7 @@ namespace BackEnd.Functions
             BackendReturnObject errorBro = null;
             // The table info is refreshed only after a successful read. A refresh error replaces
             // the read result in the callback.
-            Backend.NewFunctions.PlayerTable.InitializeAndUpdateTableInfo((error) => {
+            Backend.NewFunctions.PlayerTable.EnsureTableListLoaded((error) => {
                 errorBro = error;
                 releaseFlag = true;
             });
@@ -283,16 +283,16 @@ namespace BackEnd.Functions
             }
 
             // For non-player tables the callback gets the server result directly.
-            if (!Backend.NewFunctions.PlayerTable.isPlayerTable(tableName))
+            if (!Backend.NewFunctions.PlayerTable.HasTable(tableName))
             {
                 backendCallback(sendRequestBro);
                 yield break;
             }
 
             BackendReturnObject bro = null;
-            // For player tables the callback gets the result of RefreshLocalTable, not the raw
+            // For player tables the callback gets the result of DecompressRowsAsync, not the raw
             // server result.
-            Backend.NewFunctions.PlayerTable.RefreshLocalTable(tableName, sendRequestBro, (result) =>
+            Backend.NewFunctions.PlayerTable.DecompressRowsAsync(tableName, sendRequestBro, (result) =>
             {
                 bro = result;
                 releaseFlag = true;
@@ -687,15 +687,15 @@ namespace BackEnd.Functions
 
             BackendReturnObject brokenTable;
             // A failed table-info check returns its own error, and nothing is sent.
-            if (!Backend.NewFunctions.PlayerTable.CheckBackendTableInfos(out brokenTable))
+            if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out brokenTable))
             {
                 return brokenTable;
             }
 
-            if (Backend.NewFunctions.PlayerTable.isPlayerTable(tableName))
+            if (Backend.NewFunctions.PlayerTable.HasTable(tableName))
             {
                 BackendReturnObject errorBro;
-                if (!Backend.NewFunctions.PlayerTable.CheckAndConvertData(tableName, paramCopy, out errorBro))
+                if (!Backend.NewFunctions.PlayerTable.TryCompressColumns(tableName, paramCopy, out errorBro))
                 {
                     return errorBro;
                 }
@@ -708,13 +708,13 @@ namespace BackEnd.Functions
         }
 
         /// <summary>
-        /// The callback form hands both building and sending to RecreateParamWithGameNameAndRoom.
+        /// The callback form hands both building and sending to StartOperationCoroutine.
         /// It does no local checks here.
         /// </summary>
         private void InsertEx(string tableName, Param param, Backend.BackendCallback<BackendReturnObject> backendCallback)
         {
             Param requestParam = new Param();
-            Backend.NewFunctions.PlayerTable.RecreateParamWithGameNameAndRoom(EndpointRegistry.InsertGameData, tableName, requestParam, param, (bro) => { backendCallback(bro); });
+            Backend.NewFunctions.PlayerTable.StartOperationCoroutine(EndpointRegistry.InsertGameData, tableName, requestParam, param, (bro) => { backendCallback(bro); });
         }
 
         public BackendReturnObject Insert(string tableName)
@@ -796,7 +796,7 @@ namespace BackEnd.Functions
                 }
 
                 // The table name of every entry is collected, whether or not it is a player table.
-                // Filtering is left to CheckIntegrityFormTransactionResult.
+                // Filtering is left to DecompressResponses.
                 List<string> playerTableNames = new List<string>();
                 foreach (var tx in transactionList)
                 {
@@ -804,12 +804,12 @@ namespace BackEnd.Functions
                 }
 
                 BackendReturnObject error;
-                if (!Backend.NewFunctions.PlayerTable.CheckBackendTableInfos(out error))
+                if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out error))
                 {
                     return error;
                 }
 
-                Backend.NewFunctions.PlayerTable.CheckIntegrityFormTransactionResult(playerTableNames, backendReturnObject);
+                Backend.NewFunctions.PlayerTable.DecompressResponses(playerTableNames, backendReturnObject);
 
                 return backendReturnObject;
             }
@@ -844,7 +844,7 @@ namespace BackEnd.Functions
             WaitUntil wait_co = new WaitUntil(() => releaseFlag == true);
 
             BackendReturnObject errorBro = null;
-            Backend.NewFunctions.PlayerTable.InitializeAndUpdateTableInfo((error) =>
+            Backend.NewFunctions.PlayerTable.EnsureTableListLoaded((error) =>
             {
                 errorBro = error;
                 releaseFlag = true;
@@ -901,7 +901,7 @@ namespace BackEnd.Functions
 
             // The integrity check completes through its callback. bro is passed on only after the
             // check ends.
-            Backend.NewFunctions.PlayerTable.CheckIntegrityFormTransactionResult(playerTableNames, bro, () => { releaseFlag = true; });
+            Backend.NewFunctions.PlayerTable.DecompressResponsesWhenReady(playerTableNames, bro, () => { releaseFlag = true; });
 
             yield return wait_co;
             backendCallback(bro);
@@ -945,14 +945,14 @@ namespace BackEnd.Functions
                     {
                         transactionList[i].BuildRequest(ref txList, null);
                     }
-                    else if (Backend.NewFunctions.PlayerTable.isPlayerTable(transactionList[i].table))
+                    else if (Backend.NewFunctions.PlayerTable.HasTable(transactionList[i].table))
                     {
                         Param paramCopy = (Param)transactionList[i].param.Clone();
 
                         BackendReturnObject errorBro;
                         // One entry that fails conversion fails the whole packet, and nothing is
                         // sent.
-                        if (!Backend.NewFunctions.PlayerTable.CheckAndConvertData(transactionList[i].table, paramCopy, out errorBro))
+                        if (!Backend.NewFunctions.PlayerTable.TryCompressColumns(transactionList[i].table, paramCopy, out errorBro))
                         {
                             return RequestFactory.CreateErrorRequest(superNova, 400, "TransactionDataError", errorBro.Message);
                         }
@@ -978,7 +978,7 @@ namespace BackEnd.Functions
             // The blocking write checks the table infos first and returns that error without
             // sending.
             BackendReturnObject error;
-            if (!Backend.NewFunctions.PlayerTable.CheckBackendTableInfos(out error))
+            if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out error))
             {
                 return error;
             }
@@ -1008,7 +1008,7 @@ namespace BackEnd.Functions
             WaitUntil wait_co = new WaitUntil(() => releaseFlag == true);
 
             BackendReturnObject errorBro = null;
-            Backend.NewFunctions.PlayerTable.InitializeAndUpdateTableInfo((error) =>
+            Backend.NewFunctions.PlayerTable.EnsureTableListLoaded((error) =>
             {
                 errorBro = error;
                 releaseFlag = true;
@@ -1077,15 +1077,15 @@ namespace BackEnd.Functions
             whereParam.Add("params", paramCopy);
 
             BackendReturnObject brokenTable;
-            if (!Backend.NewFunctions.PlayerTable.CheckBackendTableInfos(out brokenTable))
+            if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out brokenTable))
             {
                 return brokenTable;
             }
 
-            if (Backend.NewFunctions.PlayerTable.isPlayerTable(tableName))
+            if (Backend.NewFunctions.PlayerTable.HasTable(tableName))
             {
                 BackendReturnObject errorBro;
-                if (!Backend.NewFunctions.PlayerTable.CheckAndConvertData(tableName, paramCopy, out errorBro))
+                if (!Backend.NewFunctions.PlayerTable.TryCompressColumns(tableName, paramCopy, out errorBro))
                 {
                     return errorBro;
                 }
@@ -1099,7 +1099,7 @@ namespace BackEnd.Functions
 
         private void UpdateEx(string tableName, Param whereParam, Param param, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.NewFunctions.PlayerTable.RecreateParamWithGameNameAndRoom(EndpointRegistry.UpdateGameDataV2, tableName, whereParam, param, (bro) => { callback(bro); });
+            Backend.NewFunctions.PlayerTable.StartOperationCoroutine(EndpointRegistry.UpdateGameDataV2, tableName, whereParam, param, (bro) => { callback(bro); });
         }
 
         public BackendReturnObject Update(string tableName, Where where, Param param)
@@ -1146,15 +1146,15 @@ namespace BackEnd.Functions
             whereParam.Add("params", param);
 
             BackendReturnObject brokenTable;
-            if (!Backend.NewFunctions.PlayerTable.CheckBackendTableInfos(out brokenTable))
+            if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out brokenTable))
             {
                 return brokenTable;
             }
 
-            if (Backend.NewFunctions.PlayerTable.isPlayerTable(tableName))
+            if (Backend.NewFunctions.PlayerTable.HasTable(tableName))
             {
                 BackendReturnObject errorBro;
-                if (!Backend.NewFunctions.PlayerTable.CheckAndConvertData(tableName, paramCopy, out errorBro))
+                if (!Backend.NewFunctions.PlayerTable.TryCompressColumns(tableName, paramCopy, out errorBro))
                 {
                     return errorBro;
                 }
@@ -1168,7 +1168,7 @@ namespace BackEnd.Functions
 
         private void UpdateWithCalculationEx(string tableName, Param whereParam, Param param, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.NewFunctions.PlayerTable.RecreateParamWithGameNameAndRoom(EndpointRegistry.UpdateGameDataWithCalculation, tableName, whereParam, param, (bro) => { callback(bro); });
+            Backend.NewFunctions.PlayerTable.StartOperationCoroutine(EndpointRegistry.UpdateGameDataWithCalculation, tableName, whereParam, param, (bro) => { callback(bro); });
         }
 
         public BackendReturnObject UpdateWithCalculation(string tableName, Where where, Param param)

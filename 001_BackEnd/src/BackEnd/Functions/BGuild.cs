@@ -779,7 +779,7 @@ namespace BackEnd.Functions
                 param.Add("goodsType", a.ToString().ToLower());
                 // A double amount is turned into an invariant string by the shared formatter, so a
                 // decimal point is used no matter what the device locale is.
-                param.Add("amount", NumberFormatting.NumberFormatter.ToInvariantString(b));
+                param.Add("amount", NumberFormatting.NumberFormatter.FormatDouble(b));
                 if (c == GoodsEnums.GoodsAction.donate)
                 {
                     param.Add("type", "donate");

@@ -4,6 +4,7 @@ using BackendRequests;
 using BackEnd.Group;
 using BackEnd.Utils;
 using RequestBuilders;
+using RequestUtilities;
 
 namespace BackEnd.Functions
 {

@@ -8,6 +8,7 @@ using RequestBuilders;
 using System;
 using System.Collections;
 using System.Globalization;
+using static BackEnd.Functions.GuildLeaderboardFunctions;
 
 namespace BackEnd.Functions
 {
@@ -768,9 +769,9 @@ namespace BackEnd.Functions
                             if (value < 0)
                                 return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", "value can not be negative");
 
-                            // Re-formatted with NumberFormatter.ToString_NoExp, the same formatter
+                            // Re-formatted with NumberFormatter.FormatFloat, the same formatter
                             // the float and double overloads use to build the input.
-                            string valueStr = NumberFormatter.ToString_NoExp(value);
+                            string valueStr = NumberFormatter.FormatFloat(value);
 
                             if (goodsUse == GoodsUse.Give)
                                 param.Add(goodsType.ToString(), valueStr);
@@ -783,7 +784,7 @@ namespace BackEnd.Functions
                             double value = double.Parse(goodsValue, NumberStyles.Float, CultureInfo.InvariantCulture);
                             if (value < 0)
                                 return RequestFactory.CreateErrorRequest(ERROR_AREA, 400, "ValidationException", "value can not be negative");
-                            string valueStr = NumberFormatter.ToString_NoExp(value);
+                            string valueStr = NumberFormatter.FormatDouble(value);
                             if (goodsUse == GoodsUse.Give)
                                 param.Add(goodsType.ToString(), valueStr);
                             else
@@ -871,9 +872,9 @@ namespace BackEnd.Functions
         /// </summary>
         public void UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, float value, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            // The float and double overloads format with ToString_NoExp, and the builder parses
+            // The float and double overloads format with FormatFloat / FormatDouble, and the builder parses
             // that string and formats it again the same way.
-            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.FormatFloat(value)), callback, true);
         }
 
         /// <summary>
@@ -883,7 +884,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, float value)
         {
-            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.FormatFloat(value)), true);
         }
 
         /// <summary>
@@ -893,7 +894,7 @@ namespace BackEnd.Functions
         /// </summary>
         public void UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, double value, Backend.BackendCallback<BackendReturnObject> callback)
         {
-            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), callback, true);
+            Backend.GetRequestSender().SendRequestAsync(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.FormatDouble(value)), callback, true);
         }
 
         /// <summary>
@@ -903,7 +904,7 @@ namespace BackEnd.Functions
         /// </summary>
         public BackendReturnObject UpdateMyGuildGoodsAndRefreshLeaderboard(string leaderboardUuid, goodsType goodsType, GoodsUse goodsUse, double value)
         {
-            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.ToString_NoExp(value)), true);
+            return Backend.GetRequestSender().SendRequest<BackendReturnObject>(RequestUpdateMyGuildGoodsAndRefreshLeaderboard(leaderboardUuid, goodsType, goodsUse, value.GetType(), NumberFormatter.FormatDouble(value)), true);
         }
         #endregion
     }

@@ -697,7 +697,7 @@ namespace BackEnd.Functions
 			WaitUntil waitUntilDone = new WaitUntil(()=>flag == true);
 
 			// The caller's Param is cloned so that it can be wrapped into privateParam and handed
-			// to _UpdateData without the caller's object taking part in either.
+			// to LoadTableAndNotify without the caller's object taking part in either.
 			Param tempParam = (Param)param.Clone();
 
 			Param privateParam = new Param();
@@ -710,29 +710,29 @@ namespace BackEnd.Functions
 
 			// The callback stores the result before it raises the flag, so tableBro already holds
 			// its value when WaitUntil lets the coroutine go on.
-			PlayerTable.TableCallback _updateBro = (bro) => {
+			PlayerTable.TableSetupCallback _updateBro = (bro) => {
 				tableBro = bro;
 				flag = true;
 			};
-			Backend.NewFunctions.PlayerTable.UpdateMultipleData(_updateBro);
+			Backend.NewFunctions.PlayerTable.EnsureTableListLoaded(_updateBro);
 			yield return waitUntilDone;
 			flag = false;
-			// A non-null result from UpdateMultipleData ends the whole operation. The caller then
+			// A non-null result from EnsureTableListLoaded ends the whole operation. The caller then
 			// gets that object in place of a leaderboard response.
 			if(tableBro != null) {
 				backendCallback.Invoke(tableBro);
 				yield break;
 			}
 
-			// Only tables for which IsHive returns true go through the _UpdateData step. Other
+			// Only tables for which HasTable returns true go through the LoadTableAndNotify step. Other
 			// tables go straight to the score request.
-			if(Backend.NewFunctions.PlayerTable.IsHive(tableName)) {
+			if(Backend.NewFunctions.PlayerTable.HasTable(tableName)) {
 				Action<BackendReturnObject> _action = (bro) => {
 					scoreBro = bro;
 					flag = true;
 				};
 
-				Backend.NewFunctions.PlayerTable._UpdateData(tableName, tempParam, _action);
+				Backend.NewFunctions.PlayerTable.LoadTableAndNotify(tableName, tempParam, _action);
 				yield return waitUntilDone;
 				flag = false;
 				if(scoreBro != null) {
@@ -746,7 +746,7 @@ namespace BackEnd.Functions
 		}
 
 		/// <summary>
-		/// Blocking form of the update. Validate and HiveValidate stand in for the two callback
+		/// Blocking form of the update. TryLoadTableList and TryCompressColumns stand in for the two callback
 		/// steps of the coroutine form. A false return gives back their out object and sends
 		/// nothing.
 		/// </summary>
@@ -760,13 +760,13 @@ namespace BackEnd.Functions
 			privateParam.Add("inDate", rowInDate);
 
 			BackendReturnObject tableBro;
-			if(!Backend.NewFunctions.PlayerTable.Validate(out tableBro)) {
+			if(!Backend.NewFunctions.PlayerTable.TryLoadTableList(out tableBro)) {
 				return tableBro;
 			}
 
-			if(Backend.NewFunctions.PlayerTable.IsHive(tableName)) {
+			if(Backend.NewFunctions.PlayerTable.HasTable(tableName)) {
 				BackendReturnObject scoreBro;
-				if(!Backend.NewFunctions.PlayerTable.HiveValidate(tableName, tempParam, out scoreBro)) {
+				if(!Backend.NewFunctions.PlayerTable.TryCompressColumns(tableName, tempParam, out scoreBro)) {
 					return scoreBro;
 				}
 			}

@@ -351,7 +351,7 @@ namespace BackEnd.Functions
 		    updateParam.Add("inDate", rowInDate);
 
 			BackendReturnObject backendReturnObject = null;
-            Backend.NewFunctions.PlayerTable.ValidateGuestData(result =>
+            Backend.NewFunctions.PlayerTable.EnsureTableListLoaded(result =>
 			{
 				// A non-null result here means validation failed. A null result means the routine
 				// continues.
@@ -370,7 +370,7 @@ namespace BackEnd.Functions
 				yield break;
 			}
 
-			if (!Backend.NewFunctions.PlayerTable.HasGuestTableRow(tableName)) // 게스트 데이터에 해당 테이블의 행이 없으면
+			if (!Backend.NewFunctions.PlayerTable.HasTable(tableName)) // 게스트 데이터에 해당 테이블의 행이 없으면
 			{
                 // When there is no guest row for this table, the guest table update is skipped and
                 // only the leaderboard request is sent.
@@ -381,7 +381,7 @@ namespace BackEnd.Functions
 			BackendReturnObject backendReturnObject2 = null;
 			// The guest row is written before the leaderboard request, so the leaderboard is never
 			// refreshed after a failed local update.
-			Backend.NewFunctions.PlayerTable.UpdateGuestTableRow(tableName, tableParams, result =>
+			Backend.NewFunctions.PlayerTable.LoadTableAndNotify(tableName, tableParams, result =>
 			{
 				backendReturnObject2 = result;
 				done = true;
@@ -413,16 +413,16 @@ namespace BackEnd.Functions
 			updateParam.Add("params", tableParams);
 			updateParam.Add("inDate", rowInDate);
 
-			if (!Backend.NewFunctions.PlayerTable.TryValidateGuestData(out BackendReturnObject bro))
+			if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out BackendReturnObject bro))
 			{
 				return bro;
 			}
 
 			//게스트 데이터에 해당 테이블의 행이 있는지 확인
-			if (Backend.NewFunctions.PlayerTable.HasGuestTableRow(tableName))
+			if (Backend.NewFunctions.PlayerTable.HasTable(tableName))
 			{
 				//게스트 데이터 테이블 수정
-				if (!Backend.NewFunctions.PlayerTable.TryUpdateGuestTableRow(tableName, tableParams, out bro))
+				if (!Backend.NewFunctions.PlayerTable.TryCompressColumns(tableName, tableParams, out bro))
 				{
 					return bro;
 				}
