@@ -12,7 +12,7 @@ namespace BackEnd.Tests;
 /// Services called as a game calls them, after Initialize and a custom login against a listener
 /// that hands out a session secret encrypted with the client's public key.
 /// </summary>
-public class FunctionsTests : IDisposable
+public partial class FunctionsTests : IDisposable
 {
     private const string AppId = "app-id-1";
     private const string SignatureKey = "sig-key-1";
