@@ -7,7 +7,7 @@ namespace MissionEditor.Tests
 	/// <summary>Each job as a user runs it: commands fed to the start, its printout read back.</summary>
 	public class StartJobTests
 	{
-		static string Run(string commands)
+		internal static string Run(string commands)
 		{
 			TextReader input = Console.In;
 			TextWriter output = Console.Out;

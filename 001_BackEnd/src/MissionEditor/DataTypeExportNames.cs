@@ -6,12 +6,12 @@ namespace MissionEditor
 	public enum DataTypeExportNames
 	{
 		Int = 1,
-		Boolean = 2,
-		String = 3,
-		Vector = 4,
+		String = 2,
+		Boolean = 4,
 		Float = 5,
 		Quaternion = 6,
 		Shortname = 7,
+		Vector = 8,
 		EntityRef = 10,
 		EntityRef_Refresh = 11
 	}

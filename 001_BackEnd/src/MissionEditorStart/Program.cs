@@ -126,6 +126,22 @@ namespace MissionEditor
 						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
 					Console.WriteLine(med.problems.Count + " problem(s)");
 					break;
+				case "export":
+					// export FOLDER NAME GROUP [Win|Xbox360|PS3...] [binary] [compile] [compilewaypoints] [preview]
+					ExportPlatform platforms = 0;
+					foreach (string word in w.Skip(4).Where(x => Enum.GetNames(typeof(ExportPlatform)).Contains(x, StringComparer.OrdinalIgnoreCase)))
+						platforms |= (ExportPlatform)Enum.Parse(typeof(ExportPlatform), word, true);
+					List<MissionExportProblem> exportProblems = new List<MissionExportProblem>();
+					bool exported = ExporterV2.Export(mission, w[1], w[2], w[3], platforms == 0 ? ExportPlatform.Win : platforms, w.Contains("binary"),
+						w.Contains("compile"), w.Contains("compilewaypoints"), w.Contains("preview"), null, exportProblems);
+					foreach (MissionExportProblem problem in exportProblems)
+						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
+					Console.WriteLine(exported ? "exported " + w[2] : "export blocked");
+					break;
+				case "image":
+					mission.MissionProperties.MissionImagePath = w[1];
+					mission.MissionProperties.MissionImage = new Bitmap(w[1]);
+					break;
 				case "reload":
 					databaseManager.ReloadDatabase(databaseManager.DatabasePath, null, null);
 					List<MarkerDeserializationProblem> resyncProblems = new List<MarkerDeserializationProblem>();

@@ -5,7 +5,7 @@ using System;
 namespace DataTypes
 {
 	/// <summary>The database data types that a property may be filtered to.</summary>
-	public enum DataType { Int = 1, Boolean = 2, String = 3, Vector = 4, Float = 5, Quaternion = 6, Shortname = 7, Float2 = 8, EntityRef = 10, EntityRefRefresh = 11, Attachment = 12, ParameterReference = 16, Path = 20, RVPoint = 21 }
+	public enum DataType { Int = 1, String = 2, Boolean = 4, Float = 5, Quaternion = 6, Shortname = 7, Vector = 8, Float2 = 9, EntityRef = 10, EntityRefRefresh = 11, Attachment = 12, ParameterReference = 16, Path = 20, RVPoint = 21 }
 
 	/// <summary>Position of a property in a property grid; lower comes first.</summary>
 	[AttributeUsage(AttributeTargets.Property)]
