@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Diagnostics;
+using System.IO;
 
 namespace MissionEditor
 {
@@ -34,8 +35,10 @@ namespace MissionEditor
 			if (workingDirectory != null)
 				m_process.StartInfo.WorkingDirectory = workingDirectory;
 
+			// Mono on Unix splits the arguments as a POSIX shell does, where a backslash escapes
+			// the next character: doubled, each backslash reaches the program as written.
 			if (arguments != null)
-				m_process.StartInfo.Arguments = arguments;
+				m_process.StartInfo.Arguments = Path.DirectorySeparatorChar == '/' ? arguments.Replace("\\", "\\\\") : arguments;
 
 			// Redirecting standard streams requires UseShellExecute to be false.
 			m_process.StartInfo.UseShellExecute = false;

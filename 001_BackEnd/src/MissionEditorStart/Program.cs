@@ -139,8 +139,10 @@ namespace MissionEditor
 					Console.WriteLine(exported ? "exported " + w[2] : "export blocked");
 					break;
 				case "image":
-					mission.MissionProperties.MissionImagePath = w[1];
-					mission.MissionProperties.MissionImage = new Bitmap(w[1]);
+					MissionProperties missionProperties = mission.MissionProperties;
+					missionProperties.MissionImagePath = w[1];
+					missionProperties.MissionImage = new Bitmap(w[1]);
+					mission.MissionProperties = missionProperties;
 					break;
 				case "reload":
 					databaseManager.ReloadDatabase(databaseManager.DatabasePath, null, null);
