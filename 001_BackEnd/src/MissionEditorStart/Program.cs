@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Windows.Forms;
 using DataTypes;
 
 namespace MissionEditor
@@ -40,6 +41,8 @@ namespace MissionEditor
 				try
 				{
 					mission = Run(mission, databaseManager, w);
+					// As the editor's message loop does once an input is handled.
+					Application.RaiseIdle(EventArgs.Empty);
 				}
 				catch (Exception e)
 				{
@@ -137,6 +140,21 @@ namespace MissionEditor
 					foreach (MissionExportProblem problem in exportProblems)
 						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
 					Console.WriteLine(exported ? "exported " + w[2] : "export blocked");
+					break;
+				case "run":
+					// run FOLDER EXE NAME [live] [binary] [compile] [compilewaypoints]: exports the mission to the
+					// game in FOLDER and starts it, with the live link when asked
+					List<MissionExportProblem> runProblems = new List<MissionExportProblem>();
+					bool runnable = ExporterV2.Export(mission, w[1], w[3], "Mission Editor", ExportPlatform.Win, w.Contains("binary"), w.Contains("compile"), w.Contains("compilewaypoints"), true, null, runProblems);
+					foreach (MissionExportProblem problem in runProblems)
+						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
+					if (!runnable)
+						throw new Exception("The mission cannot be run.");
+					mission.MarkerManager.LiveConnectionAspectManager.RunGame(w[1], w[2], w[3], "Mission Editor", w.Contains("binary"), w.Contains("compile"), w.Contains("compilewaypoints"), w.Contains("live"));
+					Console.WriteLine("started " + w[2]);
+					break;
+				case "quit":
+					mission.MarkerManager.LiveConnectionAspectManager.QuitGame();
 					break;
 				case "image":
 					MissionProperties missionProperties = mission.MissionProperties;

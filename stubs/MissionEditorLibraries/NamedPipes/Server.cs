@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
+using System.Threading;
 
 namespace NamedPipes
 {
@@ -27,6 +28,7 @@ namespace NamedPipes
 	public class Server
 	{
 		readonly string m_name;
+		readonly ManualResetEvent m_connected = new ManualResetEvent(false);
 		NamedPipeServerStream m_pipe;
 
 		public Server(string name) { m_name = name; }
@@ -35,21 +37,25 @@ namespace NamedPipes
 
 		public void Start()
 		{
+			m_connected.Reset();
 			m_pipe = new NamedPipeServerStream(m_name, PipeDirection.Out, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
 			m_pipe.BeginWaitForConnection(OnConnected, m_pipe);
 		}
 
 		void OnConnected(IAsyncResult result)
 		{
-			try { ((NamedPipeServerStream)result.AsyncState).EndWaitForConnection(result); }
+			try { ((NamedPipeServerStream)result.AsyncState).EndWaitForConnection(result); m_connected.Set(); }
 			catch (ObjectDisposedException) { }
 			catch (IOException) { }
 		}
 
-		/// <summary>Sends the message when a client is connected; without one it is dropped.</summary>
+		/// <summary>
+		/// Sends the message to the client, waiting up to ten seconds for it to connect; a message
+		/// that finds no client is dropped.
+		/// </summary>
 		public void SendMessage(Message message)
 		{
-			if (m_pipe == null || !m_pipe.IsConnected)
+			if (m_pipe == null || !m_connected.WaitOne(10000) || !m_pipe.IsConnected)
 				return;
 			byte[] data = message.ToArray();
 			m_pipe.Write(BitConverter.GetBytes(data.Length), 0, 4);
