@@ -153,6 +153,22 @@ namespace MissionEditor
 					mission.MarkerManager.LiveConnectionAspectManager.RunGame(w[1], w[2], w[3], "Mission Editor", w.Contains("binary"), w.Contains("compile"), w.Contains("compilewaypoints"), w.Contains("live"));
 					Console.WriteLine("started " + w[2]);
 					break;
+				case "pack":
+					// pack FOLDER: the game's UI packer over the missions of the game in FOLDER
+					List<MissionExportProblem> packProblems = new List<MissionExportProblem>();
+					ExporterV2.GenerateUIPacked(w[1], progress => { }, packProblems);
+					foreach (MissionExportProblem problem in packProblems)
+						Console.WriteLine("  warning: " + problem.message);
+					Console.WriteLine(packProblems.Count == 0 ? "packed" : "packing failed");
+					break;
+				case "deploy":
+					// deploy KIT KITFOLDER FOLDER NAME GROUP: copies the Xbox 360 export of the mission to a dev kit
+					List<MissionExportProblem> deployProblems = new List<MissionExportProblem>();
+					ExporterV2.DeployMissionToX360(w[1], w[2], w[3], w[4], w[5], progress => { }, deployProblems);
+					foreach (MissionExportProblem problem in deployProblems)
+						Console.WriteLine("  warning: " + problem.message);
+					Console.WriteLine("deployed " + w[4] + " to " + w[1]);
+					break;
 				case "quit":
 					mission.MarkerManager.LiveConnectionAspectManager.QuitGame();
 					break;
