@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Windows.Forms;
 using DataTypes;
 
 namespace MissionEditor
@@ -40,6 +41,8 @@ namespace MissionEditor
 				try
 				{
 					mission = Run(mission, databaseManager, w);
+					// As the editor's message loop does once an input is handled.
+					Application.RaiseIdle(EventArgs.Empty);
 				}
 				catch (Exception e)
 				{
@@ -125,6 +128,55 @@ namespace MissionEditor
 					foreach (MissionExportProblem problem in med.problems)
 						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
 					Console.WriteLine(med.problems.Count + " problem(s)");
+					break;
+				case "export":
+					// export FOLDER NAME GROUP [Win|Xbox360|PS3...] [binary] [compile] [compilewaypoints] [preview]
+					ExportPlatform platforms = 0;
+					foreach (string word in w.Skip(4).Where(x => Enum.GetNames(typeof(ExportPlatform)).Contains(x, StringComparer.OrdinalIgnoreCase)))
+						platforms |= (ExportPlatform)Enum.Parse(typeof(ExportPlatform), word, true);
+					List<MissionExportProblem> exportProblems = new List<MissionExportProblem>();
+					bool exported = ExporterV2.Export(mission, w[1], w[2], w[3], platforms == 0 ? ExportPlatform.Win : platforms, w.Contains("binary"),
+						w.Contains("compile"), w.Contains("compilewaypoints"), w.Contains("preview"), null, exportProblems);
+					foreach (MissionExportProblem problem in exportProblems)
+						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
+					Console.WriteLine(exported ? "exported " + w[2] : "export blocked");
+					break;
+				case "run":
+					// run FOLDER EXE NAME [live] [binary] [compile] [compilewaypoints]: exports the mission to the
+					// game in FOLDER and starts it, with the live link when asked
+					List<MissionExportProblem> runProblems = new List<MissionExportProblem>();
+					bool runnable = ExporterV2.Export(mission, w[1], w[3], "Mission Editor", ExportPlatform.Win, w.Contains("binary"), w.Contains("compile"), w.Contains("compilewaypoints"), true, null, runProblems);
+					foreach (MissionExportProblem problem in runProblems)
+						Console.WriteLine((problem.blocker ? "  blocker: " : "  warning: ") + problem.message);
+					if (!runnable)
+						throw new Exception("The mission cannot be run.");
+					mission.MarkerManager.LiveConnectionAspectManager.RunGame(w[1], w[2], w[3], "Mission Editor", w.Contains("binary"), w.Contains("compile"), w.Contains("compilewaypoints"), w.Contains("live"));
+					Console.WriteLine("started " + w[2]);
+					break;
+				case "pack":
+					// pack FOLDER: the game's UI packer over the missions of the game in FOLDER
+					List<MissionExportProblem> packProblems = new List<MissionExportProblem>();
+					ExporterV2.GenerateUIPacked(w[1], progress => { }, packProblems);
+					foreach (MissionExportProblem problem in packProblems)
+						Console.WriteLine("  warning: " + problem.message);
+					Console.WriteLine(packProblems.Count == 0 ? "packed" : "packing failed");
+					break;
+				case "deploy":
+					// deploy KIT KITFOLDER FOLDER NAME GROUP: copies the Xbox 360 export of the mission to a dev kit
+					List<MissionExportProblem> deployProblems = new List<MissionExportProblem>();
+					ExporterV2.DeployMissionToX360(w[1], w[2], w[3], w[4], w[5], progress => { }, deployProblems);
+					foreach (MissionExportProblem problem in deployProblems)
+						Console.WriteLine("  warning: " + problem.message);
+					Console.WriteLine("deployed " + w[4] + " to " + w[1]);
+					break;
+				case "quit":
+					mission.MarkerManager.LiveConnectionAspectManager.QuitGame();
+					break;
+				case "image":
+					MissionProperties missionProperties = mission.MissionProperties;
+					missionProperties.MissionImagePath = w[1];
+					missionProperties.MissionImage = new Bitmap(w[1]);
+					mission.MissionProperties = missionProperties;
 					break;
 				case "reload":
 					databaseManager.ReloadDatabase(databaseManager.DatabasePath, null, null);
