@@ -42,5 +42,8 @@ public abstract class StandInTest : IDisposable
         Server.Dispose();
         Backend.ErrorHandler.IsBlocked = false;
         Backend.ErrorHandler.IsTooManyRequest = false;
+        // The player-data engine keeps the table list it loaded; other tests' servers list theirs.
+        typeof(Functions.PlayerTable).GetField("isV1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(Functions.PlayerTable.GetInstance, false);
     }
 }

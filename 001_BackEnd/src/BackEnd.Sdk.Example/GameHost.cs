@@ -13,13 +13,20 @@ public static class GameHost
     public static string PlayerId { get; private set; }
     public static string PlayerPassword { get; private set; }
 
-    /// <summary>Settings from the environment: BACKEND_SERVER, BACKEND_CLIENT_APP_ID, BACKEND_SIGNATURE_KEY, BACKEND_NETWORK.</summary>
+    /// <summary>
+    /// Settings from the environment: BACKEND_SERVER (server address), BACKEND_CLIENT_APP_ID,
+    /// BACKEND_SIGNATURE_KEY, BACKEND_FUNCTION_KEY, BACKEND_NETWORK (UNITY_WEB_REQUEST or
+    /// HTTP_CLIENT), BACKEND_MATCH_SERVER (match-making server, host:port),
+    /// BACKEND_NOTIFICATION_SERVER (notification server address).
+    /// </summary>
     public static BackendCustomSetting SettingFromEnvironment() => new BackendCustomSetting
     {
         clientAppID = Environment.GetEnvironmentVariable("BACKEND_CLIENT_APP_ID"),
         signatureKey = Environment.GetEnvironmentVariable("BACKEND_SIGNATURE_KEY"),
         functionAuthKey = Environment.GetEnvironmentVariable("BACKEND_FUNCTION_KEY"),
         serverAddress = Environment.GetEnvironmentVariable("BACKEND_SERVER") ?? string.Empty,
+        matchServerAddress = Environment.GetEnvironmentVariable("BACKEND_MATCH_SERVER") ?? string.Empty,
+        notificationServerAddress = Environment.GetEnvironmentVariable("BACKEND_NOTIFICATION_SERVER") ?? string.Empty,
         networkType = Enum.TryParse(Environment.GetEnvironmentVariable("BACKEND_NETWORK"), out NetworkType type) ? type : NetworkType.UNITY_WEB_REQUEST,
         isSendLogReport = false,
     };

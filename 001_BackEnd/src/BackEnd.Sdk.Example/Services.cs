@@ -26,13 +26,9 @@ public static partial class Services
         Run(Social);
         Run(Shop);
         Run(Operations);
-        RealTime();
         Run(Accounts2);
         return failed;
     }
-
-    /// <summary>Real-time services (chat, matching, notifications), in a file of their own.</summary>
-    static partial void RealTime();
 
     /// <summary>Runs one service's steps; an exception counts as a failure and the next service runs.</summary>
     private static void Run(Action steps)
