@@ -18,11 +18,17 @@ public sealed partial class Server
         On("GET", "/data/gameinfo/improve/v1/tables", (call, _) => Ok(new JsonObject { ["tables"] = Tables.DeepClone() }));
         On("GET", "/data/gameinfo/v3.1/union/tables", (call, _) => Ok(new JsonObject { ["tables"] = Tables.DeepClone() }));
         On("POST", "/data/gameinfo/improve/v1.2", (call, _) => Insert(call.Player, (string)call.Json["tableName"], call.Json["params"]?.AsObject()));
-        On("GET", "/data/gameinfo/improve/v1/(?<table>[^/]+)(?<mine>/mine)?", (call, m) =>
+        // The older game-data API reaches the same tables.
+        On("POST", "/data/gameinfo/v3.5/union", (call, _) => Insert(call.Player, (string)call.Json["tableName"], call.Json["params"]?.AsObject()));
+        On("PUT", "/data/gameinfo/v3.5/union", (call, _) => Update(call.Player, call.Json));
+        On("DELETE", "/data/gameinfo/v3.3/union", (call, _) => Delete(call.Player, call.Json));
+        On("GET", "/data/gameinfo/(improve/v1|v3.3/union|v3.4/union)/(?<table>[^/]+)(?<mine>/mine)?", (call, m) =>
         {
             if (!TableRows.TryGetValue(m.Groups["table"].Value, out var rows))
                 return Error(404, "NotFoundException", "table not found");
             var q = call.Query;
+            if (q["inDate"] == "" || q["ownerInDate"] == "")
+                return Error(400, "BadParameterException", "inDate and ownerInDate can not be empty");
             IEnumerable<JsonObject> found = Select(call.Player, rows, q["inDate"], q["ownerInDate"] ?? (m.Groups["mine"].Success ? call.Player.InDate : null),
                 q["where"] is string w ? JsonNode.Parse(w) as JsonObject : null);
             found = q["order"] == "ASC" ? found.OrderBy(r => (string)r["inDate"]) : found.OrderByDescending(r => (string)r["inDate"]);

@@ -48,6 +48,16 @@ public class ServicesTests : StandInTest
     }
 
     [Fact]
+    public void The_older_game_data_api_reads_and_updates_the_same_rows()
+    {
+        string inDate = Backend.PlayerData.InsertData("character", new Param().Add("name", "staff").Add("level", 2)).GetReturnValuetoJSON()["inDate"].ToString();
+
+        Assert.True(Backend.GameData.UpdateV2("character", inDate, Backend.PlayerInDate, new Param().Add("level", 9)).IsSuccess());
+
+        Assert.Equal("9", Backend.GameData.GetMyData("character", inDate).GetReturnValuetoJSON()["rows"][0]["level"].ToString());
+    }
+
+    [Fact]
     public void A_compressed_column_is_read_back_as_written()
     {
         Backend.PlayerData.InsertData("inventory", new Param().Add("items", new[] { "gold", "gem" }));

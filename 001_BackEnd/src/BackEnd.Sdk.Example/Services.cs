@@ -20,6 +20,7 @@ public static partial class Services
         Run(() => Accounts(nickname));
         Run(Utilities);
         Run(PlayerData);
+        Run(GameData);
         Run(Charts);
         Run(Probability);
         Run(NoticesEventsPolicy);
@@ -96,6 +97,20 @@ public static partial class Services
         Check("GetMyData (compressed column)", Backend.PlayerData.GetMyData("inventory").GetUnmarshalledJsonRows()[0]["items"][1].ToString() == "gem");
         Expect("DeleteMyData", Backend.PlayerData.DeleteMyData("character", inDate));
         Check("GetMyData after delete", Backend.PlayerData.GetMyData("character").GetUnmarshalledJsonRows().Count == 2);
+    }
+
+    /// <summary>The older game-data API, on the same tables.</summary>
+    public static void GameData()
+    {
+        var row = Expect("GameData.Insert", Backend.GameData.Insert("character", new Param().Add("name", "staff").Add("level", 2)));
+        string inDate = row.GetReturnValuetoJSON()["inDate"].ToString();
+        Expect("GameData.Insert (second)", Backend.GameData.Insert("character", new Param().Add("name", "wand").Add("level", 3)));
+        Expect("GameData.Insert (no such table)", Backend.GameData.Insert("nothing", new Param().Add("name", "x")), false);
+        Expect("GameData.UpdateV2", Backend.GameData.UpdateV2("character", inDate, Backend.PlayerInDate, new Param().Add("level", 9)));
+        var mine = Expect("GameData.GetMyData", Backend.GameData.GetMyData("character", inDate));
+        Check("GameData level", mine.GetReturnValuetoJSON()["rows"][0]["level"].ToString() == "9");
+        Expect("GameData.GetV2 (empty inDate)", Backend.GameData.GetV2("character", "", Backend.PlayerInDate), false);
+        Expect("GameData.DeleteV2", Backend.GameData.DeleteV2("character", inDate, Backend.PlayerInDate));
     }
 
     /// <summary>Charts through the CDN, and the local chart store (saved, loaded, updated, deleted).</summary>
