@@ -51,6 +51,7 @@ public sealed partial class Server : IDisposable
         MapSocial();
         MapShop();
         MapOperations();
+        MapGuilds();
         listener.Prefixes.Add(Address + "/");
     }
 

@@ -159,6 +159,24 @@ public class ServicesTests : StandInTest
     }
 
     [Fact]
+    public void An_approved_applicant_joins_the_guild_and_gives_goods_only_the_master_uses()
+    {
+        string guild = Backend.Guild.CreateGuildV3("round table", 1).GetReturnValuetoJSON()["inDate"].ToString();
+        string knight = AsOtherPlayer("other-6", () => Assert.True(Backend.Guild.ApplyGuildV3(guild).IsSuccess()));
+        Assert.True(Backend.Guild.ApproveApplicantV3(knight).IsSuccess());
+
+        AsOtherPlayer("other-6", () =>
+        {
+            Assert.True(Backend.Guild.ContributeGoodsV5(goodsType.goods1, 30).IsSuccess());
+            Assert.Equal("403", Backend.Guild.UseGoodsV5(goodsType.goods1, 5).GetStatusCode());
+        });
+
+        Assert.Equal(2, Backend.Guild.GetGuildMemberListV3(guild).GetUnmarshalledJsonRows().Count);
+        Assert.True(Backend.Guild.UseGoodsV5(goodsType.goods1, 20).IsSuccess());
+        Assert.Equal("10", Backend.Guild.GetMyGuildGoodsV3().GetUnmarshalledJson()["goods"]["goods1"].ToString());
+    }
+
+    [Fact]
     public void A_coupon_is_used_once_a_player()
     {
         Assert.Equal("c-1", Backend.Coupon.UseCoupon("WELCOME-2026").GetReturnValuetoJSON()["uuid"].ToString());

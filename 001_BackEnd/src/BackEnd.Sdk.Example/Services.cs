@@ -25,6 +25,7 @@ public static partial class Services
         Run(Probability);
         Run(NoticesEventsPolicy);
         Run(Social);
+        Run(Guilds);
         Run(Shop);
         Run(Operations);
         Run(Accounts2);
@@ -215,6 +216,45 @@ public static partial class Services
         Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
         Expect("Message.GetSentMessageList", Backend.Message.GetSentMessageList());
         Expect("Friend.GetFriendList (after the break)", Backend.Friend.GetFriendList());
+    }
+
+    /// <summary>
+    /// The player founds a guild that asks for approval; a second player applies, is approved and
+    /// gives goods the master then uses; the second player leaves.
+    /// </summary>
+    public static void Guilds()
+    {
+        string guildName = "table-" + Backend.UID[..6];
+        var created = Expect("Guild.CreateGuildV3", Backend.Guild.CreateGuildV3(guildName, 2));
+        string guild = created.GetReturnValuetoJSON()["inDate"].ToString();
+        Expect("Guild.CreateGuildV3 (already in a guild)", Backend.Guild.CreateGuildV3(guildName + "-2", 1), false);
+        Expect("Guild.GetMyGuildInfoV3", Backend.Guild.GetMyGuildInfoV3());
+        Expect("Guild.GetGuildListV3", Backend.Guild.GetGuildListV3(5));
+        Expect("Guild.GetGuildIndateByGuildNameV3", Backend.Guild.GetGuildIndateByGuildNameV3(guildName));
+        var (knightId, knightPassword) = ("knight-of-" + Backend.UID, "pw-knight");
+        Expect("CustomSignUp (knight)", Backend.BMember.CustomSignUp(knightId, knightPassword));
+        string knight = Backend.PlayerInDate;
+        Expect("Guild.ApplyGuildV3 (knight)", Backend.Guild.ApplyGuildV3(guild));
+        Expect("Guild.ApplyGuildV3 (no such guild)", Backend.Guild.ApplyGuildV3("2000-01-01T00:00:00.000Z"), false);
+
+        Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
+        var applicants = Expect("Guild.GetApplicantsV3", Backend.Guild.GetApplicantsV3());
+        Check("one applicant", applicants.GetUnmarshalledJsonRows().Count == 1);
+        Expect("Guild.ApproveApplicantV3", Backend.Guild.ApproveApplicantV3(knight));
+        Expect("Guild.NominateViceMasterV3", Backend.Guild.NominateViceMasterV3(knight));
+        var members = Expect("Guild.GetGuildMemberListV3", Backend.Guild.GetGuildMemberListV3(guild));
+        Check("two members", members.GetUnmarshalledJsonRows().Count == 2);
+
+        Expect("CustomLogin (knight)", Backend.BMember.CustomLogin(knightId, knightPassword));
+        Expect("Guild.ContributeGoodsV5", Backend.Guild.ContributeGoodsV5(goodsType.goods1, 30));
+        Expect("Guild.ContributeGoodsV5 (goods the guild has not)", Backend.Guild.ContributeGoodsV5(goodsType.goods5, 1), false);
+        Expect("Guild.UseGoodsV5 (not the master)", Backend.Guild.UseGoodsV5(goodsType.goods1, 5), false);
+        Expect("Guild.WithdrawGuildV3", Backend.Guild.WithdrawGuildV3());
+
+        Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
+        Expect("Guild.UseGoodsV5", Backend.Guild.UseGoodsV5(goodsType.goods1, 20));
+        var goods = Expect("Guild.GetMyGuildGoodsV3", Backend.Guild.GetMyGuildGoodsV3());
+        Check("goods left", goods.GetUnmarshalledJson()["goods"]["goods1"].ToString() == "10");
     }
 
     /// <summary>
