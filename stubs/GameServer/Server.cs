@@ -52,6 +52,7 @@ public sealed partial class Server : IDisposable
         MapShop();
         MapOperations();
         MapGuilds();
+        MapLeaderboards();
         listener.Prefixes.Add(Address + "/");
     }
 

@@ -177,6 +177,23 @@ public class ServicesTests : StandInTest
     }
 
     [Fact]
+    public void A_leaderboard_ranks_the_players_by_their_rows_column()
+    {
+        string mine = Backend.PlayerData.InsertData("character", new Param().Add("name", "paladin").Add("level", 3)).GetReturnValuetoJSON()["inDate"].ToString();
+        Assert.True(Backend.Leaderboard.User.UpdateMyDataAndRefreshLeaderboard("lb-level", "character", mine, new Param().Add("level", 5)).IsSuccess());
+        string other = AsOtherPlayer("other-7", () =>
+        {
+            string theirs = Backend.PlayerData.InsertData("character", new Param().Add("name", "squire").Add("level", 1)).GetReturnValuetoJSON()["inDate"].ToString();
+            Backend.Leaderboard.User.UpdateMyDataAndRefreshLeaderboard("lb-level", "character", theirs, new Param().Add("level", 8));
+        });
+
+        var list = Backend.Leaderboard.User.GetLeaderboard("lb-level", 10).GetUserLeaderboardList();
+
+        Assert.Equal(new[] { (other, "8", "1"), (Backend.PlayerInDate, "5", "2") }, list.Select(r => (r.gamerInDate, r.score, r.rank)));
+        Assert.Equal(("name", "squire"), (list[0].extraName, list[0].extraData));
+    }
+
+    [Fact]
     public void A_coupon_is_used_once_a_player()
     {
         Assert.Equal("c-1", Backend.Coupon.UseCoupon("WELCOME-2026").GetReturnValuetoJSON()["uuid"].ToString());

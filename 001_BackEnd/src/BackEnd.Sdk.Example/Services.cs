@@ -26,6 +26,7 @@ public static partial class Services
         Run(NoticesEventsPolicy);
         Run(Social);
         Run(Guilds);
+        Run(Leaderboards);
         Run(Shop);
         Run(Operations);
         Run(Accounts2);
@@ -255,6 +256,28 @@ public static partial class Services
         Expect("Guild.UseGoodsV5", Backend.Guild.UseGoodsV5(goodsType.goods1, 20));
         var goods = Expect("Guild.GetMyGuildGoodsV3", Backend.Guild.GetMyGuildGoodsV3());
         Check("goods left", goods.GetUnmarshalledJson()["goods"]["goods1"].ToString() == "10");
+    }
+
+    /// <summary>Two players enter a leaderboard with a character's level; the better one leads.</summary>
+    public static void Leaderboards()
+    {
+        var boards = Expect("Leaderboard.User.GetLeaderboards", Backend.Leaderboard.User.GetLeaderboards());
+        Check("two leaderboards", boards.GetLeaderboardTableList().Count == 2);
+        string mine = Backend.PlayerData.InsertData("character", new Param().Add("name", "paladin").Add("level", 10)).GetReturnValuetoJSON()["inDate"].ToString();
+        Expect("Leaderboard.User.UpdateMyDataAndRefreshLeaderboard", Backend.Leaderboard.User.UpdateMyDataAndRefreshLeaderboard("lb-level", "character", mine, new Param().Add("level", 12)));
+        Expect("Leaderboard.User.UpdateMyDataAndRefreshLeaderboard (another table)", Backend.Leaderboard.User.UpdateMyDataAndRefreshLeaderboard("lb-level", "inventory", mine, new Param().Add("level", 99)), false);
+        Expect("Leaderboard.User.UpdateMyDataAndRefreshLeaderboard (no uuid)", Backend.Leaderboard.User.UpdateMyDataAndRefreshLeaderboard("", "character", mine, new Param().Add("level", 99)), false);
+
+        Expect("CustomLogin (knight)", Backend.BMember.CustomLogin("knight-of-" + Backend.UID, "pw-knight"));
+        string theirs = Backend.PlayerData.InsertData("character", new Param().Add("name", "squire").Add("level", 3)).GetReturnValuetoJSON()["inDate"].ToString();
+        Expect("Leaderboard.User.UpdateMyDataAndRefreshLeaderboard (knight)", Backend.Leaderboard.User.UpdateMyDataAndRefreshLeaderboard("lb-level", "character", theirs, new Param().Add("level", 4)));
+        Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
+
+        var top = Expect("Leaderboard.User.GetLeaderboard", Backend.Leaderboard.User.GetLeaderboard("lb-level", 10));
+        var list = top.GetUserLeaderboardList();
+        Check("the player leads", list.Count == 2 && list[0].gamerInDate == Backend.PlayerInDate && list[0].score == "12" && list[0].extraData == "paladin");
+        var me = Expect("Leaderboard.User.GetMyLeaderboard", Backend.Leaderboard.User.GetMyLeaderboard("lb-level", 1));
+        Check("the player and one place below", me.GetUserLeaderboardList().Select(r => r.rank).SequenceEqual(new[] { "1", "2" }));
     }
 
     /// <summary>

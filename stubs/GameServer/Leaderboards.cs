@@ -1,0 +1,80 @@
+// Game-server stand-in (see Server.cs): user leaderboards. Each ranks the players by one column
+// of a player-data table (the console's leaderboards name the table, column and order); a player
+// enters with the row the update names, and the row is updated on the way.
+using System.Text.Json.Nodes;
+
+namespace GameServer;
+
+public sealed partial class Server
+{
+    /// <summary>Leaderboard uuid to player inDate to the row the player entered with.</summary>
+    private readonly Dictionary<string, Dictionary<string, string>> entries = new();
+
+    private void MapLeaderboards()
+    {
+        const string board = "/data/property/leaderboard";
+        On("GET", board, (call, _) => Ok(new JsonObject { ["rows"] = new JsonArray(Section("leaderboards")
+            .Where(l => (string)l["rankType"] == (call.Query["rankType"] ?? "user")).Select(l => l.DeepClone()).ToArray()) }));
+        On("POST", board + "/v1\\.1/(?<uuid>[^/]+)", (call, m) =>
+        {
+            var lb = Leaderboard(m.Groups["uuid"].Value);
+            if (lb == null)
+                return Error(404, "NotFoundException", "no such leaderboard");
+            var body = call.Json["rankData"].DeepClone();
+            if ((string)body["table"] != (string)lb["table"])
+                return Error(400, "BadParameterException", "the leaderboard ranks table " + lb["table"]);
+            body["tableName"] = (string)body["table"];
+            body["ownerInDate"] = call.Player.InDate;
+            var (status, reply) = Update(call.Player, body);
+            if (status >= 300)
+                return (status, reply);
+            if (!entries.TryGetValue((string)lb["uuid"], out var players))
+                entries[(string)lb["uuid"]] = players = new();
+            players[call.Player.InDate] = (string)body["inDate"];
+            return NoContent();
+        });
+        On("GET", board + "/(?<uuid>[^/]+)", (call, m) => Ranked(m.Groups["uuid"].Value) is { } ranked
+            ? Ok(new JsonObject { ["rows"] = new JsonArray(ranked.Skip(Int(call.Query["offset"], 0)).Take(Int(call.Query["limit"], 10)).ToArray<JsonNode>()), ["totalCount"] = ranked.Count })
+            : Error(404, "NotFoundException", "no such leaderboard"));
+        On("GET", board + "/(?<uuid>[^/]+)/gamer(/(?<who>[^/]+))?", (call, m) =>
+        {
+            var ranked = Ranked(m.Groups["uuid"].Value);
+            if (ranked == null)
+                return Error(404, "NotFoundException", "no such leaderboard");
+            string who = m.Groups["who"].Success ? m.Groups["who"].Value : call.Player.InDate;
+            int at = ranked.FindIndex(r => (string)r["gamerInDate"] == who), gap = Int(call.Query["gap"], 0);
+            if (at < 0)
+                return Error(404, "NotFoundException", "not on the leaderboard");
+            // The player's place with gap places above and below it.
+            var near = ranked.Skip(Math.Max(0, at - gap)).Take(Math.Min(gap, at) + 1 + gap).Select(r => r.DeepClone()).ToArray();
+            return Ok(new JsonObject { ["rows"] = new JsonArray(near), ["totalCount"] = ranked.Count });
+        });
+    }
+
+    private JsonNode Leaderboard(string uuid) => Section("leaderboards").FirstOrDefault(l => (string)l["uuid"] == uuid);
+
+    /// <summary>The entered players with their row's column as the score, best first, ranked (ties share a rank).</summary>
+    private List<JsonObject> Ranked(string uuid)
+    {
+        var lb = Leaderboard(uuid);
+        if (lb == null)
+            return null;
+        var rows = TableRows[(string)lb["table"]];
+        var scored = entries.GetValueOrDefault(uuid, new()).Select(e => (Player: e.Key, Row: rows.FirstOrDefault(r => (string)r["inDate"] == e.Value)))
+            .Where(e => e.Row?[(string)lb["column"]] != null).Select(e => (e.Player, e.Row, Score: (double)e.Row[(string)lb["column"]])).ToList();
+        scored = ((string)lb["order"] == "asc" ? scored.OrderBy(e => e.Score) : scored.OrderByDescending(e => e.Score)).ToList();
+        var ranked = new List<JsonObject>();
+        for (int i = 0; i < scored.Count; i++)
+        {
+            var row = new JsonObject
+            {
+                ["gamerInDate"] = scored[i].Player, ["nickname"] = AccountByInDate(scored[i].Player)?.Nickname ?? "", ["score"] = scored[i].Score.ToString(),
+                ["index"] = i, ["rank"] = i > 0 && scored[i].Score == scored[i - 1].Score ? ranked[i - 1]["rank"].DeepClone() : i + 1,
+            };
+            if (lb["extraDataColumn"] is JsonNode extra && scored[i].Row[(string)extra] is JsonNode value)
+                row[(string)extra] = value.ToString();
+            ranked.Add(row);
+        }
+        return ranked;
+    }
+}
