@@ -1,6 +1,7 @@
-// Game-server stand-in (see Server.cs): user leaderboards. Each ranks the players by one column
-// of a player-data table (the console's leaderboards name the table, column and order); a player
-// enters with the row the update names, and the row is updated on the way.
+// Game-server stand-in (see Server.cs): groups and user leaderboards. A player joins one of the
+// console's groups. Each leaderboard ranks the players by one column of a player-data table (the
+// console's leaderboards name the table, column and order); a player enters with the row the
+// update names, and the row is updated on the way.
 using System.Text.Json.Nodes;
 
 namespace GameServer;
@@ -10,8 +11,37 @@ public sealed partial class Server
     /// <summary>Leaderboard uuid to player inDate to the row the player entered with.</summary>
     private readonly Dictionary<string, Dictionary<string, string>> entries = new();
 
+    private readonly Dictionary<string, string> groupOf = new();
+
     private void MapLeaderboards()
     {
+        const string group = "/data/gamer/property";
+        On("GET", group + "/list", (call, _) => Ok(new JsonObject { ["rows"] = new JsonArray(Section("groups").Take(Int(call.Query["limit"], 10)).Select(g => g.DeepClone()).ToArray()) }));
+        On("PUT", group + "/v1\\.1", (call, _) =>
+        {
+            var g = Section("groups").FirstOrDefault(x => (string)x["groupUuid"] == (string)call.Json["groupUuid"] && (string)x["groupName"] == (string)call.Json["groupName"]);
+            if (g == null)
+                return Error(404, "NotFoundException", "no such group");
+            groupOf[call.Player.InDate] = (string)g["groupName"];
+            return NoContent();
+        });
+        On("GET", group + "/user", (call, _) => groupOf.TryGetValue(call.Player.InDate, out var name)
+            ? Ok(new JsonObject { ["row"] = Section("groups").First(g => (string)g["groupName"] == name).DeepClone() }) : Error(404, "NotFoundException", "not in a group"));
+        On("GET", group + "/user/(?<name>[^/]+)", (call, m) =>
+        {
+            string name = Uri.UnescapeDataString(m.Groups["name"].Value);
+            if (!Section("groups").Any(g => (string)g["groupName"] == name))
+                return Error(404, "NotFoundException", "no such group");
+            var members = groupOf.Where(p => p.Value == name).Select(p => p.Key).OrderBy(p => p)
+                .SkipWhile(p => call.Query["LastEvaluatedKey"] != null && string.CompareOrdinal(p, call.Query["LastEvaluatedKey"]) <= 0).ToList();
+            var page = members.Take(Int(call.Query["limit"], 10)).ToList();
+            return Ok(new JsonObject
+            {
+                ["rows"] = new JsonArray(page.Select(p => (JsonNode)new JsonObject { ["gamerInDate"] = p, ["nickname"] = AccountByInDate(p)?.Nickname ?? "" }).ToArray()),
+                ["LastEvaluatedKey"] = page.Count < members.Count ? page[^1] : null,
+            });
+        });
+
         const string board = "/data/property/leaderboard";
         On("GET", board, (call, _) => Ok(new JsonObject { ["rows"] = new JsonArray(Section("leaderboards")
             .Where(l => (string)l["rankType"] == (call.Query["rankType"] ?? "user")).Select(l => l.DeepClone()).ToArray()) }));

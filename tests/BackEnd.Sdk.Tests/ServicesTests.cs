@@ -177,6 +177,16 @@ public class ServicesTests : StandInTest
     }
 
     [Fact]
+    public void A_player_joins_one_of_the_groups_and_is_listed_in_it()
+    {
+        Assert.Equal("404", Backend.Group.Update("g-9", "west").GetStatusCode());
+        Assert.True(Backend.Group.Update("g-2", "south").IsSuccess());
+
+        Assert.Equal("south", Backend.Group.Get().GetReturnValuetoJSON()["row"]["groupName"].ToString());
+        Assert.Equal(Backend.PlayerInDate, Backend.Group.Member.Get("south").GetReturnValuetoJSON()["rows"][0]["gamerInDate"].ToString());
+    }
+
+    [Fact]
     public void A_leaderboard_ranks_the_players_by_their_rows_column()
     {
         string mine = Backend.PlayerData.InsertData("character", new Param().Add("name", "paladin").Add("level", 3)).GetReturnValuetoJSON()["inDate"].ToString();

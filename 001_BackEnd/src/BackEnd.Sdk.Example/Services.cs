@@ -26,6 +26,7 @@ public static partial class Services
         Run(NoticesEventsPolicy);
         Run(Social);
         Run(Guilds);
+        Run(Groups);
         Run(Leaderboards);
         Run(Shop);
         Run(Operations);
@@ -256,6 +257,20 @@ public static partial class Services
         Expect("Guild.UseGoodsV5", Backend.Guild.UseGoodsV5(goodsType.goods1, 20));
         var goods = Expect("Guild.GetMyGuildGoodsV3", Backend.Guild.GetMyGuildGoodsV3());
         Check("goods left", goods.GetUnmarshalledJson()["goods"]["goods1"].ToString() == "10");
+    }
+
+    /// <summary>The player joins one of the console's groups.</summary>
+    public static void Groups()
+    {
+        var groups = Expect("Group.Table.Get", Backend.Group.Table.Get());
+        Check("two groups", groups.GetReturnValuetoJSON()["rows"].Count == 2);
+        Expect("Group.Get (in none yet)", Backend.Group.Get(), false);
+        Expect("Group.Update", Backend.Group.Update("g-1", "north"));
+        Expect("Group.Update (no such group)", Backend.Group.Update("g-9", "west"), false);
+        Expect("Group.Update (empty name)", Backend.Group.Update("g-1", ""), false);
+        Expect("Group.Get", Backend.Group.Get());
+        var members = Expect("Group.Member.Get", Backend.Group.Member.Get("north", 5));
+        Check("the player is a member", members.GetReturnValuetoJSON()["rows"][0]["gamerInDate"].ToString() == Backend.PlayerInDate);
     }
 
     /// <summary>Two players enter a leaderboard with a character's level; the better one leads.</summary>
