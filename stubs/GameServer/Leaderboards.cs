@@ -63,9 +63,45 @@ public sealed partial class Server
             players[call.Player.InDate] = (string)body["inDate"];
             return NoContent();
         });
-        On("GET", board + "/(?<uuid>[^/]+)", (call, m) => Ranked(m.Groups["uuid"].Value) is { } ranked
-            ? Ok(new JsonObject { ["rows"] = new JsonArray(ranked.Skip(Int(call.Query["offset"], 0)).Take(Int(call.Query["limit"], 10)).ToArray<JsonNode>()), ["totalCount"] = ranked.Count })
-            : Error(404, "NotFoundException", "no such leaderboard"));
+        On("GET", board + "/(?<uuid>[^/]+)", (call, m) =>
+        {
+            var ranked = (string)Leaderboard(m.Groups["uuid"].Value)?["rankType"] == "guild" ? RankedGuilds(m.Groups["uuid"].Value) : Ranked(m.Groups["uuid"].Value);
+            if (ranked == null)
+                return Error(404, "NotFoundException", "no such leaderboard");
+            var page = ranked.Skip(Int(call.Query["offset"], 0)).Take(Int(call.Query["limit"], 10));
+            return (string)Leaderboard(m.Groups["uuid"].Value)["rankType"] == "guild"
+                ? Ok(new JsonObject { ["rows"] = Rows(page), ["totalCount"] = Typed(ranked.Count) })
+                : Ok(new JsonObject { ["rows"] = new JsonArray(page.ToArray<JsonNode>()), ["totalCount"] = ranked.Count });
+        });
+        // A guild member gives (or the master uses) goods, or the master sets a guild value,
+        // and the guild leaderboard that ranks it is refreshed.
+        On("POST", board + "/(?<uuid>[^/]+)", (call, m) =>
+        {
+            var lb = Leaderboard(m.Groups["uuid"].Value);
+            var data = call.Json["rankData"];
+            var g = GuildOf(call.Player.InDate);
+            if (lb == null || (string)lb["rankType"] != "guild")
+                return Error(404, "NotFoundException", "no such guild leaderboard");
+            if (g == null)
+                return Error(404, "NotFoundException", "not in a guild");
+            foreach (var (key, value) in data["params"].AsObject())
+            {
+                double amount = double.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                if ((string)data["table"] == "meta")
+                {
+                    if (g.Master != call.Player.InDate)
+                        return Error(403, "ForbiddenException", "only the master sets guild values");
+                    g.Fields[key] = amount;
+                }
+                else if (!g.Goods.ContainsKey(key))
+                    return Error(404, "NotFoundException", "no such guild goods");
+                else if (amount < 0 && (g.Master != call.Player.InDate || g.Goods[key] < -amount))
+                    return Error(403, "ForbiddenException", "only the master uses goods, and no more than the guild has");
+                else
+                    g.Goods[key] += amount;
+            }
+            return NoContent();
+        });
         On("GET", board + "/(?<uuid>[^/]+)/gamer(/(?<who>[^/]+))?", (call, m) =>
         {
             var ranked = Ranked(m.Groups["uuid"].Value);
@@ -79,6 +115,20 @@ public sealed partial class Server
             var near = ranked.Skip(Math.Max(0, at - gap)).Take(Math.Min(gap, at) + 1 + gap).Select(r => r.DeepClone()).ToArray();
             return Ok(new JsonObject { ["rows"] = new JsonArray(near), ["totalCount"] = ranked.Count });
         });
+    }
+
+    /// <summary>The guilds by the goods or value the leaderboard's column names, best first.</summary>
+    private List<JsonObject> RankedGuilds(string uuid)
+    {
+        var lb = Leaderboard(uuid);
+        string column = (string)lb["column"];
+        var scored = guilds.Select(g => (Guild: g, Score: g.Goods.TryGetValue(column, out double goods) ? goods : (double?)g.Fields[column])).Where(e => e.Score != null).ToList();
+        scored = ((string)lb["order"] == "asc" ? scored.OrderBy(e => e.Score) : scored.OrderByDescending(e => e.Score)).ToList();
+        return scored.Select((e, i) => new JsonObject
+        {
+            ["guildInDate"] = e.Guild.InDate, ["guildName"] = e.Guild.Name, ["score"] = e.Score.ToString(), ["index"] = i,
+            ["rank"] = scored.FindIndex(x => x.Score == e.Score) + 1,
+        }).ToList();
     }
 
     private JsonNode Leaderboard(string uuid) => Section("leaderboards").FirstOrDefault(l => (string)l["uuid"] == uuid);

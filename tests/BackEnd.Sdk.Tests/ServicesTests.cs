@@ -174,6 +174,8 @@ public class ServicesTests : StandInTest
         Assert.Equal(2, Backend.Guild.GetGuildMemberListV3(guild).GetUnmarshalledJsonRows().Count);
         Assert.True(Backend.Guild.UseGoodsV5(goodsType.goods1, 20).IsSuccess());
         Assert.Equal("10", Backend.Guild.GetMyGuildGoodsV3().GetUnmarshalledJson()["goods"]["goods1"].ToString());
+        Assert.True(Backend.Leaderboard.Guild.UpdateMyGuildGoodsAndRefreshLeaderboard("lb-guild-gold", goodsType.goods1, GoodsUse.Give, 5).IsSuccess());
+        Assert.Equal("15", Backend.Leaderboard.Guild.GetLeaderboard("lb-guild-gold").GetReturnValueByGuildLeaderboardList().Single().score);
     }
 
     [Fact]

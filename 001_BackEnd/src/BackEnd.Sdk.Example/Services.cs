@@ -257,6 +257,11 @@ public static partial class Services
         Expect("Guild.UseGoodsV5", Backend.Guild.UseGoodsV5(goodsType.goods1, 20));
         var goods = Expect("Guild.GetMyGuildGoodsV3", Backend.Guild.GetMyGuildGoodsV3());
         Check("goods left", goods.GetUnmarshalledJson()["goods"]["goods1"].ToString() == "10");
+        // The guild leaderboard ranks guilds by their first goods.
+        Expect("Leaderboard.Guild.UpdateMyGuildGoodsAndRefreshLeaderboard", Backend.Leaderboard.Guild.UpdateMyGuildGoodsAndRefreshLeaderboard("lb-guild-gold", goodsType.goods1, GoodsUse.Give, 15));
+        Expect("Leaderboard.Guild.UpdateMyGuildGoodsAndRefreshLeaderboard (goods the guild has not)", Backend.Leaderboard.Guild.UpdateMyGuildGoodsAndRefreshLeaderboard("lb-guild-gold", goodsType.goods4, GoodsUse.Give, 1), false);
+        var ranked = Expect("Leaderboard.Guild.GetLeaderboard", Backend.Leaderboard.Guild.GetLeaderboard("lb-guild-gold"));
+        Check("the guild is ranked", ranked.GetReturnValueByGuildLeaderboardList().Any(g => g.guildInDate == guild && g.score == "25"));
     }
 
     /// <summary>The player joins one of the console's groups.</summary>
