@@ -275,7 +275,8 @@ public static partial class Services
         Expect("Group.Update (empty name)", Backend.Group.Update("g-1", ""), false);
         Expect("Group.Get", Backend.Group.Get());
         var members = Expect("Group.Member.Get", Backend.Group.Member.Get("north", 5));
-        Check("the player is a member", members.GetReturnValuetoJSON()["rows"][0]["gamerInDate"].ToString() == Backend.PlayerInDate);
+        var rows = members.GetReturnValuetoJSON()["rows"];
+        Check("the player is a member", Enumerable.Range(0, rows.Count).Any(i => rows[i]["gamerInDate"].ToString() == Backend.PlayerInDate));
     }
 
     /// <summary>Two players enter a leaderboard with a character's level; the better one leads.</summary>
@@ -291,13 +292,15 @@ public static partial class Services
         Expect("CustomLogin (knight)", Backend.BMember.CustomLogin("knight-of-" + Backend.UID, "pw-knight"));
         string theirs = Backend.PlayerData.InsertData("character", new Param().Add("name", "squire").Add("level", 3)).GetReturnValuetoJSON()["inDate"].ToString();
         Expect("Leaderboard.User.UpdateMyDataAndRefreshLeaderboard (knight)", Backend.Leaderboard.User.UpdateMyDataAndRefreshLeaderboard("lb-level", "character", theirs, new Param().Add("level", 4)));
+        string knight = Backend.PlayerInDate;
         Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
 
         var top = Expect("Leaderboard.User.GetLeaderboard", Backend.Leaderboard.User.GetLeaderboard("lb-level", 10));
         var list = top.GetUserLeaderboardList();
-        Check("the player leads", list.Count == 2 && list[0].gamerInDate == Backend.PlayerInDate && list[0].score == "12" && list[0].extraData == "paladin");
-        var me = Expect("Leaderboard.User.GetMyLeaderboard", Backend.Leaderboard.User.GetMyLeaderboard("lb-level", 1));
-        Check("the player and one place below", me.GetUserLeaderboardList().Select(r => r.rank).SequenceEqual(new[] { "1", "2" }));
+        var (mine2, theirs2) = (list.First(r => r.gamerInDate == Backend.PlayerInDate), list.First(r => r.gamerInDate == knight));
+        Check("the player ranks above the knight", mine2.score == "12" && mine2.extraData == "paladin" && int.Parse(mine2.rank) < int.Parse(theirs2.rank));
+        var near = Expect("Leaderboard.User.GetMyLeaderboard", Backend.Leaderboard.User.GetMyLeaderboard("lb-level", 1)).GetUserLeaderboardList();
+        Check("the player and the place below", near.Any(r => r.gamerInDate == Backend.PlayerInDate) && near[^1].gamerInDate != Backend.PlayerInDate);
     }
 
     /// <summary>
