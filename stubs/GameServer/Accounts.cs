@@ -16,7 +16,7 @@ public sealed class Account
 public sealed partial class Server
 {
     internal readonly ConcurrentDictionary<string, Account> Accounts = new();
-    private readonly ConcurrentDictionary<string, (Account Account, string Secret, DateTime Issued)> sessions = new();
+    private readonly ConcurrentDictionary<string, (Account Account, string Secret)> sessions = new();
     private readonly ConcurrentDictionary<string, Account> refreshTokens = new();
 
     internal Account AccountByInDate(string inDate) => Accounts.Values.FirstOrDefault(a => a.InDate == inDate);
@@ -104,7 +104,7 @@ public sealed partial class Server
         account.LastLogin = Now();
         string secret = Convert.ToBase64String(RandomNumberGenerator.GetBytes(24));
         string accessToken = Guid.NewGuid().ToString("N"), refreshToken = Guid.NewGuid().ToString("N");
-        sessions[accessToken] = (account, secret, DateTime.UtcNow);
+        sessions[accessToken] = (account, secret);
         refreshTokens[refreshToken] = account;
         using var rsa = RSA.Create();
         rsa.ImportFromPem((string)json["publicKey"]);

@@ -99,22 +99,17 @@ public sealed partial class Server
         return Ok(new { inDate = (string)row["inDate"] });
     }
 
-    private (int, string) Update(Account player, JsonNode body)
+    private (int, string) Update(Account player, JsonNode body) => OwnRow(player, body, (rows, found) =>
     {
-        if (!TableRows.TryGetValue((string)body["tableName"] ?? "", out var rows))
-            return Error(404, "NotFoundException", "table not found");
-        var found = Select(player, rows, (string)body["inDate"], (string)body["ownerInDate"], body["where"] as JsonObject).OrderByDescending(r => (string)r["inDate"]).FirstOrDefault();
-        if (found == null)
-            return Error(404, "NotFoundException", "row not found");
-        if ((string)found["owner_inDate"] != player.InDate)
-            return Error(403, "ForbiddenException", "not the owner of the row");
         foreach (var p in (body["params"] ?? body["param"]).AsObject())
             found[p.Key] = p.Value?.DeepClone();
         found["updatedAt"] = NewInDate();
-        return NoContent();
-    }
+    });
 
-    private (int, string) Delete(Account player, JsonNode body)
+    private (int, string) Delete(Account player, JsonNode body) => OwnRow(player, body, (rows, found) => rows.Remove(found));
+
+    /// <summary>Changes the newest row the body names (inDate and owner, or where) when the player owns it.</summary>
+    private (int, string) OwnRow(Account player, JsonNode body, Action<List<JsonObject>, JsonObject> change)
     {
         if (!TableRows.TryGetValue((string)body["tableName"] ?? "", out var rows))
             return Error(404, "NotFoundException", "table not found");
@@ -123,7 +118,7 @@ public sealed partial class Server
             return Error(404, "NotFoundException", "row not found");
         if ((string)found["owner_inDate"] != player.InDate)
             return Error(403, "ForbiddenException", "not the owner of the row");
-        rows.Remove(found);
+        change(rows, found);
         return NoContent();
     }
 }

@@ -28,8 +28,6 @@ public sealed partial class Server : IDisposable
     public string Address { get; }
     /// <summary>Status that every request gets instead of its answer while set (503 maintenance, 429 ...).</summary>
     public int ForcedStatus { get; set; }
-    /// <summary>Seconds an access token lives; a request with an older one gets 401 bad accessToken.</summary>
-    public double TokenSeconds { get; set; } = 3600;
 
     public Server(int port, string appId, string signatureKey, string consolePath = null)
     {
@@ -123,8 +121,6 @@ public sealed partial class Server : IDisposable
             {
                 if (!sessions.TryGetValue(request.Headers["access_token"] ?? "", out var session))
                     return Error(401, "BadUnauthorizedException", "bad accessToken");
-                if ((DateTime.UtcNow - session.Issued).TotalSeconds > TokenSeconds)
-                    return Error(401, "BadUnauthorizedException", "bad accessToken: expired");
                 // Requests of a signed-in player are signed with the session's secret over the
                 // body sent (an empty object when none is). A GET may have signed a body it does
                 // not send: that one can not be rebuilt and passes.

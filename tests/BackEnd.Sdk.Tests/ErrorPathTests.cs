@@ -5,7 +5,10 @@ using Xunit;
 
 namespace BackEnd.Tests;
 
-/// <summary>The SDK's error paths, against the stand-in: what it refreshes, retries or blocks.</summary>
+/// <summary>
+/// The SDK's error paths, against the stand-in: what it retries or blocks (the refresh of an expired
+/// access token: FunctionsTests).
+/// </summary>
 public class ErrorPathTests : StandInTest
 {
     private readonly ConcurrentQueue<string> requests = new();
@@ -28,18 +31,6 @@ public class ErrorPathTests : StandInTest
 
         Assert.Equal(("401", "bad signature"), (result.GetStatusCode(), result.GetMessage()));
         Assert.Equal(new[] { "POST /data/gamer/v3/nickname -> 401" }, requests);
-    }
-
-    [Fact]
-    public void An_expired_access_token_is_refreshed_and_the_request_sent_again()
-    {
-        Server.TokenSeconds = 0.5;
-        Thread.Sleep(600);
-
-        var result = Backend.BMember.GetUserInfo();
-
-        Assert.True(result.IsSuccess(), result.ToString());
-        Assert.Equal(new[] { "GET /data/gamer/v3.1 -> 401", "POST /v2/signin -> 200", "GET /data/gamer/v3.1 -> 200" }, requests);
     }
 
     [Fact]
