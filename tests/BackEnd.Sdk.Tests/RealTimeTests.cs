@@ -111,18 +111,20 @@ public class RealTimeTests
         try
         {
             node.StandardOutput.ReadLine();
-            // What the HTTP side posts when a message arrives, sent until a client has got it.
+            // What the HTTP side posts when a message arrives, sent until the player is done: a
+            // message sent before the player has signed in to the channel is not seen.
+            using var done = new CancellationTokenSource(TimeSpan.FromSeconds(60));
             var post = Task.Run(async () =>
             {
                 using var http = new HttpClient();
-                for (var until = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < until; await Task.Delay(200))
+                while (!done.IsCancellationRequested)
                 {
-                    var reply = await http.PostAsync($"http://127.0.0.1:{port}/emit", new StringContent("{\"event\":\"ReceivedMessage\"}"));
-                    if (!(await reply.Content.ReadAsStringAsync()).Contains("\"sent\":0"))
-                        return;
+                    await http.PostAsync($"http://127.0.0.1:{port}/emit", new StringContent("{\"event\":\"ReceivedMessage\"}"));
+                    await Task.Delay(200);
                 }
             });
             var (code, output) = RunPlayers("notification", port, 1).Single();
+            done.Cancel();
             post.Wait();
 
             Assert.True(code == 0, output);
