@@ -41,6 +41,14 @@ public class ApiTests(ApiFixture api)
         var users = await ApiFixture.Send(admin, Get, "/api/admin/users");
         Assert.Contains(users.EnumerateArray(), u => u.GetProperty("email").GetString() == email);
         Assert.Contains((await ApiFixture.Send(admin, Get, "/api/admin/bots")).EnumerateArray(), b => b.GetProperty("name").GetString() == "paper");
+        Assert.False((await ApiFixture.Send(admin, Get, "/api/admin/telemetry")).GetProperty("globalPaused").GetBoolean());
+        await ApiFixture.Send(admin, Post, "/api/runtime/stop");
+        Assert.True((await ApiFixture.Send(admin, Get, "/api/admin/telemetry")).GetProperty("globalPaused").GetBoolean());
+
+        var userId = users.EnumerateArray().First(u => u.GetProperty("email").GetString() == email).GetProperty("id").GetInt64();
+        await ApiFixture.Send(admin, Post, $"/api/admin/users/{userId}/plan", new { planCode = "trader", expiresAt = "2027-01-31T00:00:00+02:00" });
+        var changed = (await ApiFixture.Send(admin, Get, "/api/admin/users")).EnumerateArray().First(u => u.GetProperty("id").GetInt64() == userId);
+        Assert.Equal(DateTimeOffset.Parse("2027-01-30T22:00:00Z"), changed.GetProperty("currentPeriodEnd").GetDateTimeOffset());
     }
 
     [Fact]

@@ -28,7 +28,7 @@ public static class AdminEndpoints
         {
             if (!AuthHelpers.IsAdmin(principal)) return Results.Json(new { error = "Admin only." }, statusCode: 403);
 
-            var (globalPaused, logs, signals) = state.Snapshot();
+            var (running, logs, signals) = state.Snapshot();
             // runningBots below counts every snapshot, while this count covers only snapshots with
             // Enabled set, so the two values can differ.
             int runningCount = logs.Count(b => b.Enabled);
@@ -45,7 +45,7 @@ public static class AdminEndpoints
 
             return Results.Ok(new
             {
-                globalPaused = globalPaused,
+                globalPaused = !running,
                 globalRateLimited = state.GlobalRateLimited,
                 usedWeight = usedWeight,
                 softLimit = softLimit,

@@ -1101,7 +1101,7 @@ ON CONFLICT (user_id) DO UPDATE SET
         command.Parameters.AddWithValue("user_id", userId);
         command.Parameters.AddWithValue("plan_id", planId);
         command.Parameters.AddWithValue("status", status);
-        command.Parameters.AddWithValue("period_end", (object?)periodEnd ?? DBNull.Value);
+        command.Parameters.AddWithValue("period_end", (object?)periodEnd?.ToUniversalTime() ?? DBNull.Value);
         command.Parameters.AddWithValue("country", (object?)billingCountry ?? DBNull.Value);
         command.Parameters.AddWithValue("provider", paymentProvider);
         command.Parameters.AddWithValue("np_invoice_id", (object?)nowpaymentsInvoiceId ?? DBNull.Value);
