@@ -27,7 +27,7 @@ namespace MissionEditor.Tests
 				using (Process editor = Process.Start(start))
 				{
 					editor.StandardInput.Write("add Rifleman 800 -800\nset Rifleman CharacterProperties ControlMode Player\nrun " + deploy + " Game.exe Live live\n" +
-						"move Rifleman 10 -20\nrotate Rifleman 90\nadd Waypoint 300 -300\n");
+						"move Rifleman 10 -20\nrotate Rifleman 90\nadd Waypoint 300 -300\nquit\n");
 					editor.StandardInput.Close();
 					output = editor.StandardOutput.ReadToEnd();
 					editor.WaitForExit();
@@ -36,6 +36,7 @@ namespace MissionEditor.Tests
 				Assert.Contains("game: move Rifleman to 810 ", output);
 				Assert.Contains("-820 rotation 0 0.707 0 0.707", output);
 				Assert.Contains("game: reload mission Live", output);
+				Assert.DoesNotContain("error:", output);
 			}
 			finally
 			{

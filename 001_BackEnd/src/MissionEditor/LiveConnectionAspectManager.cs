@@ -108,21 +108,19 @@ namespace MissionEditor
                 m_gameProcess.Kill();
             m_gameProcess = null;
 
-            // This kills every process named "OFDR", not just the one started here. Kill failures
-            // are ignored, for example when a process has already exited.
+            // This kills every process named "OFDR", not just the one started here. Failures to
+            // read the name or to kill are ignored, for example when a process has already exited.
             Process[] processes = Process.GetProcesses();
             for (int i = 0; i < processes.Length; ++i)
             {
                 Process process = processes[i];
-                if (process.ProcessName == "OFDR")
+                try
                 {
-                    try
-                    {
+                    if (process.ProcessName == "OFDR")
                         process.Kill();
-                    }
-                    catch (Exception)
-                    {
-                    }
+                }
+                catch (Exception)
+                {
                 }
             }
 

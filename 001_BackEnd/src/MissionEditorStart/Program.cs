@@ -167,7 +167,7 @@ namespace MissionEditor
 					ExporterV2.DeployMissionToX360(w[1], w[2], w[3], w[4], w[5], progress => { }, deployProblems);
 					foreach (MissionExportProblem problem in deployProblems)
 						Console.WriteLine("  warning: " + problem.message);
-					Console.WriteLine("deployed " + w[4] + " to " + w[1]);
+					Console.WriteLine(deployProblems.Count == 0 ? "deployed " + w[4] + " to " + w[1] : "deploy failed");
 					break;
 				case "quit":
 					mission.MarkerManager.LiveConnectionAspectManager.QuitGame();
