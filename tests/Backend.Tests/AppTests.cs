@@ -104,7 +104,7 @@ public class AppTests : IClassFixture<AppFactory>
         Assert.Equal("0000", Code(save));
         var code = Value("SELECT AuthCode FROM auth_page WHERE building_tag = 'M1'");
         Assert.StartsWith("F", code);
-        Assert.Equal("1", Value($"SELECT COUNT(*) FROM role_auth WHERE AuthCode = '{code}' AND role_guid = '00000000-0000-0000-0000-000000000001'"));
+        Assert.Equal("1", Value($"SELECT COUNT(*) FROM role_auth WHERE AuthCode = '{code}' AND role_guid = 'B0556AD7-C1E1-47A1-A1F1-802E22714B33'"));
     }
 
     [Fact]
@@ -118,6 +118,30 @@ public class AppTests : IClassFixture<AppFactory>
         Assert.True(Data(await Post(client, "/SystemCategory/HaveSamePoints", ("id", "0"), ("subId", sub), ("points", "Temp"))).GetBoolean());
         Assert.False(Data(await Post(client, "/SystemCategory/HaveSamePoints", ("id", "0"), ("subId", sub), ("points", "Hum"))).GetBoolean());
         Assert.Equal("Temp", Data(await Post(client, "/SystemCategory/DeviceItemTable", ("id", sub)))[0].GetProperty("points").GetString());
+    }
+
+    [Fact]
+    public async Task A_sub_category_is_kept_while_a_point_uses_it_and_deleted_when_free()
+    {
+        var client = await app.Admin();
+        var main = Value("SELECT id FROM variable WHERE system_value = 'ME' AND system_type = 'device_system_category_layer2'")!;
+        Assert.Equal("0000", Code(await Post(client, "/SystemCategory/SaveSystemSub", ("id", "0"), ("system_parent_id", main), ("System_key", "照明"), ("system_value", "LT"))));
+        var sub = Value("SELECT id FROM variable WHERE system_value = 'LT'")!;
+        await Post(client, "/SystemCategory/Savedevice_item", ("id", "0"), ("device_system_tag", main), ("device_name_tag", sub), ("full_name", "開關"), ("points", "SW"));
+        Assert.Equal("9997", Code(await Post(client, "/SystemCategory/DeleteOneSystemSub", ("id", sub))));
+
+        var item = Value("SELECT id FROM device_item WHERE points = 'SW'")!;
+        await Post(client, "/SystemCategory/DeleteOneSystemSubDeviceItem", ("id", item));
+        Assert.Equal("0000", Code(await Post(client, "/SystemCategory/DeleteOneSystemSub", ("id", sub))));
+        Assert.Equal("1", Value($"SELECT deleted FROM variable WHERE id = {sub}"));
+    }
+
+    [Fact]
+    public async Task The_verify_password_is_the_admin_roles_password()
+    {
+        var client = await app.Admin();
+        Assert.True(Data(await Post(client, "/EmergencySetting/CheckVerifybool", ("pass", "admin123"))).GetBoolean());
+        Assert.False(Data(await Post(client, "/EmergencySetting/CheckVerifybool", ("pass", "nope"))).GetBoolean());
     }
 
     [Fact]

@@ -4,7 +4,7 @@
 CREATE TABLE variable (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   deleted TINYINT NOT NULL DEFAULT 0,
-  system_type VARCHAR(50), system_key VARCHAR(100), system_value VARCHAR(255), system_remark VARCHAR(255),
+  system_type VARCHAR(50), system_key VARCHAR(100), system_value VARCHAR(255), system_remark VARCHAR(255), full_name VARCHAR(100),
   system_priority INT NOT NULL DEFAULT 0, system_parent_id INT NOT NULL DEFAULT 0,
   created_by VARCHAR(36), created_at DATETIME DEFAULT CURRENT_TIMESTAMP, updated_by VARCHAR(36), updated_at DATETIME
 );
@@ -30,7 +30,7 @@ CREATE TABLE floor (
 
 CREATE TABLE building_menu (
   building_tag VARCHAR(50) NOT NULL, main_system_tag VARCHAR(50) NOT NULL, sub_system_tag VARCHAR(50) NOT NULL,
-  deleted TINYINT NOT NULL DEFAULT 0,
+  sub_system_guid VARCHAR(36), deleted TINYINT NOT NULL DEFAULT 0,
   left_drawing TINYINT, left_icon_click TINYINT, left_icon_click_url VARCHAR(255), left_icon_click_url_width INT,
   left_icon_click_url_height INT, left_planimetric_click TINYINT, left_planimetric_floor_guid VARCHAR(36),
   left_riser_diagram_url VARCHAR(255), left_system_url VARCHAR(255),
@@ -44,7 +44,7 @@ CREATE TABLE building_menu (
 CREATE TABLE sub_system_floor (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   deleted TINYINT NOT NULL DEFAULT 0, status TINYINT NOT NULL DEFAULT 0,
-  building_tag VARCHAR(50), main_system_tag VARCHAR(50), sub_system_tag VARCHAR(50), floor_tag VARCHAR(100),
+  building_tag VARCHAR(50), main_system_tag VARCHAR(50), sub_system_tag VARCHAR(50), floor_tag VARCHAR(100), floor_guid VARCHAR(36),
   is_link TINYINT NOT NULL DEFAULT 1,
   created_by VARCHAR(36), created_at DATETIME DEFAULT CURRENT_TIMESTAMP, updated_by VARCHAR(36), updated_at DATETIME
 );
@@ -80,7 +80,7 @@ CREATE TABLE userinfo (
 CREATE TABLE device (
   device_guid VARCHAR(36) NOT NULL PRIMARY KEY,
   deleted TINYINT NOT NULL DEFAULT 0, status TINYINT NOT NULL DEFAULT 0,
-  main_system_guid VARCHAR(36), sub_system_guid VARCHAR(36), floor_guid VARCHAR(36),
+  main_system_guid VARCHAR(36), sub_system_guid VARCHAR(36), floor_guid VARCHAR(36), building_tag VARCHAR(50),
   device_area_tag VARCHAR(50), device_building_tag VARCHAR(50), building_guid VARCHAR(50) DEFAULT (device_building_tag), device_system_tag VARCHAR(50), device_floor_tag VARCHAR(50),
   device_name_tag VARCHAR(50), device_last_name VARCHAR(50), device_serial_tag VARCHAR(50), device_number VARCHAR(255),
   device_model VARCHAR(100), device_system_category_layer3 VARCHAR(50), device_master VARCHAR(255),
@@ -98,7 +98,7 @@ CREATE TABLE device_disaster (
 
 CREATE TABLE device_item (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  device_item_guid VARCHAR(36), deleted TINYINT NOT NULL DEFAULT 0,
+  device_item_guid VARCHAR(36), sub_system_guid VARCHAR(36), deleted TINYINT NOT NULL DEFAULT 0,
   device_area_tag VARCHAR(50), device_building_tag VARCHAR(50), device_system_tag VARCHAR(50), device_floor_tag VARCHAR(50),
   device_name_tag VARCHAR(50), device_last_name_tag VARCHAR(50), device_serial_tag VARCHAR(50), niagara_tags VARCHAR(255),
   full_name VARCHAR(100), points VARCHAR(100), unit VARCHAR(20),
@@ -146,7 +146,8 @@ CREATE TABLE device_group (
 
 CREATE TABLE device_import_temp (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  device_number VARCHAR(255), device_system_category_layer3 VARCHAR(50), device_disaster VARCHAR(50), device_result VARCHAR(255)
+  device_number VARCHAR(255), device_system_category_layer3 VARCHAR(50), device_disaster VARCHAR(50), device_result VARCHAR(255),
+  created_at DATETIME DEFAULT CURRENT_TIMESTAMP
 );
 
 CREATE TABLE device_import_ckeck_temp (

@@ -1,12 +1,13 @@
 -- What the app needs to be used: the admin account (password "admin123", stored as
 -- EDFunction.GetSHA256Encryption gives it), its role with every back-office page, and the
--- variable rows the pages read.
+-- variable rows the pages read. The role's guid is the one EmergencySettingController.CheckVerifybool
+-- takes the verify password from.
 
 INSERT INTO role (role_guid, full_name, layer, created_by) VALUES
-  ('00000000-0000-0000-0000-000000000001', '系統管理員', 0, '0');
+  ('B0556AD7-C1E1-47A1-A1F1-802E22714B33', '系統管理員', 0, '0');
 
 INSERT INTO userinfo (userinfo_guid, role_guid, full_name, account, password, email, phone, created_by) VALUES
-  ('00000000-0000-0000-0000-000000000001', '00000000-0000-0000-0000-000000000001', '管理員', 'admin',
+  ('00000000-0000-0000-0000-000000000001', 'B0556AD7-C1E1-47A1-A1F1-802E22714B33', '管理員', 'admin',
    'DRiQ0qGp6/faineD81jtAORuJ/EbtmXMQm+dqmHpUU0=', 'admin@example.com', '0900000000', '0');
 
 -- Back-office pages (AuthType 2); ShowView is the controller the menu links to. The building
@@ -30,7 +31,7 @@ INSERT INTO auth_page (AuthCode, AuthType, MainName, SubName, ShowView) VALUES
   ('A16', '2', '系統設定', '背景服務計畫', 'ServicePlan');
 
 INSERT INTO role_auth (role_guid, AuthCode, created_by)
-  SELECT '00000000-0000-0000-0000-000000000001', AuthCode, '0' FROM auth_page;
+  SELECT 'B0556AD7-C1E1-47A1-A1F1-802E22714B33', AuthCode, '0' FROM auth_page;
 
 INSERT INTO variable (system_type, system_key, system_value, system_remark, system_priority) VALUES
   ('area', '區域', 'TPE', '區域代號', 0),
