@@ -4,11 +4,14 @@
 // leaves, channel chat, whispers and global chat; match requests paired two by two into a room
 // whose members get each other's relay data and chat. The certificate is self-signed, made at
 // start for the host name the SDK checks, and put into the current user's trusted roots so the
-// SDK's certificate check passes; it is taken out again when the server stops. Players are told
-// apart by their access token and named gamer-1, gamer-2, ... (this server holds no accounts).
-// Usage: dotnet run --project stubs/ChatServer -- <port>   (0 picks a free port; the first line
-// printed gives it)
+// SDK's certificate check passes; it is taken out again when the server stops. It holds no
+// accounts: each player takes the nickname of its account, asked of the game-server stand-in
+// (stubs/GameServer) with the player's access token, and a join it can not name is refused. It
+// tells the game server who joins and leaves each channel and what is said there (its recent chat).
+// Usage: dotnet run --project stubs/ChatServer -- <port> <game server address>   (port 0 picks a
+// free port; the first line printed gives it)
 using System.Net;
+using System.Net.Http.Json;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -22,7 +25,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        var server = new RealTimeServer();
+        var server = new RealTimeServer(args.Length > 1 ? args[1] : "http://127.0.0.1:5300");
         int port = server.Start(args.Length > 0 ? int.Parse(args[0]) : 5301);
         Console.WriteLine($"real-time server stand-in on 127.0.0.1:{port}");
         using var stop = new ManualResetEventSlim();
@@ -54,14 +57,14 @@ enum MatchCommand : byte
     MatchInGame_Relay, ChatChat,
 }
 
-public sealed class RealTimeServer : IDisposable
+public sealed class RealTimeServer(string gameServer) : IDisposable
 {
     internal const string HostName = "tls-host.example";
     const string SubjectPrefix = "real-time server stand-in";
     const ushort InvalidSession = 10, MatchInProgress = 10008, MatchCanceled = 10009, MatchAuthorizeFailed = 10010;
 
     readonly object gate = new();
-    readonly Dictionary<string, string> nicknames = new();
+    readonly HttpClient http = new() { BaseAddress = new Uri(gameServer) };
     readonly List<Session> sessions = new();
     readonly Dictionary<string, Channel> channels = new();
     readonly Dictionary<string, Session> waiting = new();
@@ -158,10 +161,15 @@ public sealed class RealTimeServer : IDisposable
             case PacketId.Join:
             {
                 reader.UInt16(); reader.UInt16();
-                reader.String();
-                string token = reader.String();
-                if (!nicknames.TryGetValue(token, out var nickname))
-                    nicknames[token] = nickname = "gamer-" + (nicknames.Count + 1);
+                session.AppId = reader.String();
+                session.Token = reader.String();
+                string nickname = Nickname(session);
+                if (string.IsNullOrEmpty(nickname))
+                {
+                    Console.WriteLine("join refused: the game server names no player for the access token");
+                    session.Client.Close();
+                    break;
+                }
                 session.Id = ++lastId;
                 session.Nickname = nickname;
                 sessions.Add(session);
@@ -189,10 +197,11 @@ public sealed class RealTimeServer : IDisposable
         {
             case ChatCommand.ChannelJoinStep1:
             {
-                string key = reader.String() + "/" + reader.String();
-                if (!channels.TryGetValue(key, out var channel))
-                    channels[key] = channel = new Channel { Id = (uint)channels.Count + 1 };
+                string group = reader.String(), inDate = reader.String();
+                if (!channels.TryGetValue(group + "/" + inDate, out var channel))
+                    channels[group + "/" + inDate] = channel = new Channel { Id = (uint)channels.Count + 1, InDate = inDate };
                 channel.Members.Add(session);
+                Tell(session, "join", channel);
                 var list = Chat(ChatCommand.ResJoinChannel).UInt32(channel.Id).Int16((short)channel.Members.Count);
                 foreach (var m in channel.Members)
                     list.String(m.Nickname).UInt32(m.Id);
@@ -213,9 +222,12 @@ public sealed class RealTimeServer : IDisposable
                 uint id = reader.UInt32();
                 string message = reader.String();
                 var channel = channels.Values.FirstOrDefault(c => c.Id == id && c.Members.Contains(session));
-                if (channel != null)
-                    foreach (var m in channel.Members)
-                        Relay(m, session, Chat(ChatCommand.ResChatInChannel).UInt16(0).String("").UInt32(id).String(session.Nickname).String(message));
+                if (channel == null)
+                    break;
+                // Told before it is relayed, so the recent chat holds it once the players see it.
+                Tell(session, "chat", channel, message);
+                foreach (var m in channel.Members)
+                    Relay(m, session, Chat(ChatCommand.ResChatInChannel).UInt16(0).String("").UInt32(id).String(session.Nickname).String(message));
                 break;
             }
             case ChatCommand.ReqChatInSession:
@@ -247,6 +259,46 @@ public sealed class RealTimeServer : IDisposable
             Relay(m, session, Chat(m == session ? ChatCommand.ResLeaveChannel : ChatCommand.NotifyLeaveChannel)
                 .UInt32(channel.Id).String(session.Nickname).UInt32(session.Id));
         channel.Members.Remove(session);
+        Tell(session, "leave", channel);
+    }
+
+    // The nickname of the player's account, from the game server's user info; null when it has none.
+    string Nickname(Session session)
+    {
+        using var request = new HttpRequestMessage(HttpMethod.Get, "/data/gamer/v3.1");
+        request.Headers.Add("client_app_id", session.AppId);
+        request.Headers.Add("access_token", session.Token);
+        try
+        {
+            using var response = http.Send(request);
+            if (!response.IsSuccessStatusCode)
+                return null;
+            using var info = System.Text.Json.JsonDocument.Parse(response.Content.ReadAsStream());
+            return info.RootElement.GetProperty("row").GetProperty("nickname").GetString();
+        }
+        catch (HttpRequestException e)
+        {
+            Console.WriteLine("game server not reached: " + e.Message);
+            return null;
+        }
+    }
+
+    // Tells the game server of a join, leave or chat in a channel.
+    void Tell(Session session, string what, Channel channel, string message = null)
+    {
+        using var request = new HttpRequestMessage(HttpMethod.Post, "/chat/server/" + what)
+        {
+            Content = JsonContent.Create(new { inDate = channel.InDate, nickname = session.Nickname, message }),
+        };
+        request.Headers.Add("client_app_id", session.AppId);
+        try
+        {
+            http.Send(request).Dispose();
+        }
+        catch (HttpRequestException e)
+        {
+            Console.WriteLine("game server not reached: " + e.Message);
+        }
     }
 
     void HandleMatch(Session session, MatchCommand command, Reader reader)
@@ -384,13 +436,14 @@ public sealed class RealTimeServer : IDisposable
         public SslStream Stream;
         public uint Id;
         public uint SendSequence;
-        public string Nickname;
+        public string AppId, Token, Nickname;
         public Room Room;
     }
 
     sealed class Channel
     {
         public uint Id;
+        public string InDate;
         public readonly List<Session> Members = new();
     }
 

@@ -11,6 +11,9 @@ public sealed class Account
 {
     public string Id, Password, InDate, Uid, Nickname, Email, CountryCode;
     public string LastLogin;
+    /// <summary>Set on a character: the account it belongs to and its uuid.</summary>
+    public Account Owner;
+    public string Uuid;
 }
 
 public sealed partial class Server
@@ -101,18 +104,24 @@ public sealed partial class Server
             else if (!Accounts.TryGetValue(id, out account) || account.Password != password)
                 return Error(401, "BadUnauthorizedException", "bad customId or customPassword");
         }
+        var (accessToken, refreshToken, encryptedSecretKey) = NewSession(account, (string)json["publicKey"]);
+        return (signUp ? 201 : 200, System.Text.Json.JsonSerializer.Serialize(new
+        {
+            accessToken, refreshToken, gamerType = "gamer", encryptedSecretKey,
+            gamerInDate = account.InDate, nickname = account.Nickname ?? "", uid = account.Uid,
+        }));
+    }
+
+    /// <summary>A new session of the account: its tokens, and its secret encrypted with the client's public key.</summary>
+    private (string AccessToken, string RefreshToken, string EncryptedSecretKey) NewSession(Account account, string publicKey)
+    {
         account.LastLogin = Now();
         string secret = Convert.ToBase64String(RandomNumberGenerator.GetBytes(24));
         string accessToken = Guid.NewGuid().ToString("N"), refreshToken = Guid.NewGuid().ToString("N");
         sessions[accessToken] = (account, secret);
         refreshTokens[refreshToken] = account;
         using var rsa = RSA.Create();
-        rsa.ImportFromPem((string)json["publicKey"]);
-        return (signUp ? 201 : 200, System.Text.Json.JsonSerializer.Serialize(new
-        {
-            accessToken, refreshToken, gamerType = "gamer",
-            encryptedSecretKey = Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(secret), RSAEncryptionPadding.OaepSHA1)),
-            gamerInDate = account.InDate, nickname = account.Nickname ?? "", uid = account.Uid,
-        }));
+        rsa.ImportFromPem(publicKey);
+        return (accessToken, refreshToken, Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(secret), RSAEncryptionPadding.OaepSHA1)));
     }
 }

@@ -51,6 +51,9 @@ public sealed partial class Server : IDisposable
         MapOperations();
         MapGuilds();
         MapLeaderboards();
+        MapCharacters();
+        MapCloudSave();
+        MapChat();
         listener.Prefixes.Add(Address + "/");
     }
 

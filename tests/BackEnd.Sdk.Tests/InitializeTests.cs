@@ -9,6 +9,10 @@ namespace BackEnd.Tests;
 
 public class InitializeTests
 {
+    // The SDK's saved-login store keeps the folder of the first Initialize of the process: a folder
+    // of this run's own, so that no other run's saved guest id is read back.
+    public InitializeTests() => Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N"));
+
     private static BackendCustomSetting Setting(string address, string key = "sig-key-1", NetworkType network = NetworkType.UNITY_WEB_REQUEST) => new BackendCustomSetting
     {
         networkType = network,

@@ -32,19 +32,22 @@ public class RealTimeTests
         return port;
     }
 
-    private static Process Start(string project, string args, Dictionary<string, string> env = null)
+    private static Process Start(string project, string args, Dictionary<string, string> env = null, string folder = null)
     {
         string dll = Path.Combine(Root, project, "bin", Configuration, "net10.0", Path.GetFileName(project) + ".dll");
-        var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {args}") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetTempPath() };
+        var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {args}") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = folder ?? Path.GetTempPath() };
         foreach (var (k, v) in env ?? new())
             info.Environment[k] = v;
         return Process.Start(info);
     }
 
-    /// <summary>Runs the example for two players (or one) at once and gives each one's exit code and output.</summary>
-    private static (int Code, string Output)[] RunPlayers(string job, int serverPort, int count = 2)
+    /// <summary>
+    /// Runs the example for two players (or one) at once, each in a folder of its own (its saved
+    /// login and chat block list), and gives each one's exit code and output.
+    /// </summary>
+    private static (int Code, string Output)[] RunPlayers(string job, int serverPort, int count = 2, int httpPort = 0)
     {
-        int httpPort = FreePort();
+        httpPort = httpPort == 0 ? FreePort() : httpPort;
         using var gameServer = Start("stubs/GameServer", $"{httpPort} app-rt key-rt");
         try
         {
@@ -58,9 +61,11 @@ public class RealTimeTests
             var players = new[] { ("arthur", "king"), ("merlin", "wizard") }.Take(count)
                 .Select(p => Task.Run(() =>
                 {
-                    using var example = Start("001_BackEnd/src/BackEnd.Sdk.Example", $"{p.Item1} pw {p.Item2}", env);
+                    string folder = Directory.CreateTempSubdirectory("backend-rt-").FullName;
+                    using var example = Start("001_BackEnd/src/BackEnd.Sdk.Example", $"{p.Item1} pw {p.Item2}", env, folder);
                     string output = example.StandardOutput.ReadToEnd() + example.StandardError.ReadToEnd();
                     example.WaitForExit();
+                    Directory.Delete(folder, true);
                     return (example.ExitCode, output);
                 })).ToArray();
             return Task.WhenAll(players).Result;
@@ -74,15 +79,18 @@ public class RealTimeTests
     [Fact]
     public void Two_players_chat_whisper_filter_block_and_leave()
     {
-        using var server = new ChatServer.RealTimeServer();
-        var results = RunPlayers("chat", server.Start(0));
+        int httpPort = FreePort();
+        using var server = new ChatServer.RealTimeServer($"http://127.0.0.1:{httpPort}");
+        var results = RunPlayers("chat", server.Start(0), httpPort: httpPort);
 
         foreach (var (code, output) in results)
         {
             Assert.True(code == 0, output);
-            // The other player's message, with the filtered word hidden, and their whisper.
-            Assert.Matches(@"OnChat: (gamer-\d): hello from \1, \*\*\*\* it", output);
-            Assert.Matches(@"OnWhisper: Success (gamer-\d) -> gamer-\d: psst", output);
+            // The other player's message under the account's nickname, with the server's filtered
+            // word hidden, their whisper, and the block through the nickname lookup.
+            Assert.Matches(@"OnChat: (king|wizard): hello from \1, \*\*\*\* it", output);
+            Assert.Matches(@"OnWhisper: Success (king|wizard) -> (king|wizard): psst", output);
+            Assert.Contains("Chat.BlockUser: ok", output);
             Assert.Contains("after blocking: False", output);
         }
     }
@@ -90,8 +98,9 @@ public class RealTimeTests
     [Fact]
     public void Two_players_are_matched_and_relay_game_data_in_the_room()
     {
-        using var server = new ChatServer.RealTimeServer();
-        var results = RunPlayers("match", server.Start(0));
+        int httpPort = FreePort();
+        using var server = new ChatServer.RealTimeServer($"http://127.0.0.1:{httpPort}");
+        var results = RunPlayers("match", server.Start(0), httpPort: httpPort);
 
         foreach (var (code, output) in results)
         {
@@ -99,7 +108,7 @@ public class RealTimeTests
             Assert.Contains("OnMatchInGameStart", output);
             // The other player's game data came through the room.
             string me = System.Text.RegularExpressions.Regex.Match(output, @"OnSessionJoinInServer: Success (\S+)").Groups[1].Value;
-            Assert.Matches($@"OnMatchRelay: (?!{me}:)(gamer-\d): move from \1", output);
+            Assert.Matches($@"OnMatchRelay: (?!{me}:)(king|wizard): move from \1", output);
         }
     }
 

@@ -271,4 +271,47 @@ public class ServicesTests : StandInTest
         Assert.True(Backend.LocationProperties.UpdateLocationProperties().IsSuccess());
         Assert.Equal("Busan", Backend.LocationProperties.City);
     }
+
+    [Fact]
+    public void Cloud_save_collections_are_uploaded_listed_downloaded_and_deleted()
+    {
+        Assert.True(Backend.CloudSave.Upload("slot1", "{\"level\":3}").IsSuccess());
+        Assert.True(Backend.CloudSave.Upload("slot2", new Param().Add("level", 7)).IsSuccess());
+
+        Assert.Equal(new[] { "slot1", "slot2" }, Backend.CloudSave.GetCollectionNames().GetCollectionNameList());
+        Assert.Equal(7, (int)LitJson.JsonMapper.ToObject(Backend.CloudSave.Download("slot2").GetReturnValue())["level"]);
+        Assert.True(Backend.CloudSave.Delete("slot2").IsSuccess());
+        Assert.False(Backend.CloudSave.Download("slot2").IsSuccess());
+    }
+
+    [Fact]
+    public void A_selected_character_signs_the_calls_that_follow_and_another_is_deleted()
+    {
+        var character = Backend.Multi.Character;
+        Assert.True(Backend.LocationProperties.UpdateLocationProperties().IsSuccess());
+        Assert.True(character.CreateCharacter("rogue").IsSuccess());
+        Assert.True(character.CreateCharacter("cleric").IsSuccess());
+        var list = character.GetCharacterList().GetJsonRows();
+
+        Assert.True(character.SelectCharacter(list[1]["uuid"].ToString(), list[1]["inDate"].ToString()).IsSuccess());
+        Assert.Equal("cleric", Backend.BMember.GetUserInfo().GetReturnValuetoJSON()["row"]["nickname"].ToString());
+        Assert.True(character.DeleteCharacter(list[0]["uuid"].ToString(), list[0]["inDate"].ToString()).IsSuccess());
+        var left = character.GetCharacterList().GetJsonRows();
+        Assert.Equal(1, left.Count);
+        Assert.Equal("cleric", left[0]["nickname"].ToString());
+    }
+
+    [Fact]
+    public void Chat_loads_the_servers_word_filter_lists_channels_reports_and_blocks_a_player_by_nickname()
+    {
+        AsOtherPlayer("other-chat", () => Assert.True(Backend.BMember.UpdateNickname("mordred").IsSuccess()));
+
+        Assert.True(Backend.Chat.SetFilterUse(true));
+        Assert.True(Backend.Chat.IsFilteredString("oh heck"));
+        Assert.Equal(2, Backend.Chat.GetGroupChannelList("world").GetJsonRows().Count);
+        Assert.True(Backend.Chat.ReportUser("mordred", "abuse", "swore").IsSuccess());
+        Assert.Equal(true, GameHost.Wait<object>(done => Backend.Chat.BlockUser("mordred", ok => done(ok))));
+        Assert.True(Backend.Chat.IsUserBlocked("mordred"));
+        Assert.Equal(false, GameHost.Wait<object>(done => Backend.Chat.BlockUser("nobody", ok => done(ok))));
+    }
 }

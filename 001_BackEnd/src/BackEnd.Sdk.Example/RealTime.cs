@@ -4,6 +4,7 @@
 // chat server as host:port (the match-making and notification servers are settings, see
 // Program.cs).
 using BackEnd;
+using BackEnd.Example;
 using System.Text;
 using BackEnd.Tcp;
 using UnityEngine;
@@ -28,8 +29,10 @@ static class RealTime
         }
     }
 
-    // Joins the public channel, waits for a second player, chats (with a word the filter hides),
-    // whispers, blocks the other player, chats again and leaves.
+    // Loads the word filter, takes the first channel of the group "world", joins it, waits for a
+    // second player, chats (with a word the filter hides), whispers, reads the recent chat,
+    // reports and blocks the other player, chats again and leaves. The chat's HTTP calls are
+    // checked as Services' steps are.
     static int Chat()
     {
         string[] server = (Environment.GetEnvironmentVariable("BACKEND_CHAT_SERVER") ?? "127.0.0.1:5301").Split(':');
@@ -76,13 +79,16 @@ static class RealTime
         };
         chat.OnException = e => Console.WriteLine("OnException: " + e.Message);
 
-        // The filter's word list; the filter is switched on even when the server has no list.
-        GlobalChatFilter.AddChatFilter("darn");
         bool? filterLoaded = null;
         chat.SetFilterUse(true, loaded => filterLoaded = loaded);
         Pump(() => filterLoaded != null);
+        Services.Check("SetFilterUse (the server's word list)", filterLoaded == true);
+        Services.Expect("Chat.GetChatStatus", chat.GetChatStatus());
+        var channels = Services.Expect("Chat.GetGroupChannelList", chat.GetGroupChannelList("world")).GetJsonRows();
+        Services.Expect("Chat.GetGroupChannelList (no such group)", chat.GetGroupChannelList("nowhere"), false);
+        string channel = channels[0]["inDate"].ToString();
 
-        if (!chat.JoinChannel(ChannelType.Public, server[0], ushort.Parse(server[1]), "world", "channel-1", out var error))
+        if (!chat.JoinChannel(ChannelType.Public, server[0], ushort.Parse(server[1]), "world", channel, out var error))
         {
             Console.WriteLine($"JoinChannel: {error}");
             return 1;
@@ -97,9 +103,16 @@ static class RealTime
         Pump(() => heardOther);
         chat.Whisper(other.NickName, $"psst {other.NickName}");
         Pump(() => whispered);
+        // The other player whispered after hearing our chat: both chats are in the channel's log.
+        var recent = Services.Expect("Chat.GetRecentChat", chat.GetRecentChat(ChannelType.Public, channel, 10)).GetJsonRows();
+        Services.Check("recent chat, filtered", recent.Count >= 2 && !recent.ToJson().Contains("darn"));
+        Services.Expect("Chat.GetRecentChat (no such channel)", chat.GetRecentChat(ChannelType.Public, "2000-01-01T00:00:00.000Z"), false);
+        Services.Expect("Chat.ReportUser", chat.ReportUser(other.NickName, "abuse", "swore in the channel"));
+        Services.Expect("Chat.ReportUser (no such player)", chat.ReportUser("nobody-" + me.NickName, "swore"), false);
 
         // From now on the other player's chat and whispers are dropped before they reach OnChat.
-        GlobalBlockedUserList.AddUser(other.NickName);
+        Services.Check("Chat.BlockUser", Block(other.NickName) == true);
+        Services.Check("Chat.BlockUser (no such player)", Block("nobody-" + me.NickName) == false);
         heardOther = false;
         chat.ChatToChannel(ChannelType.Public, $"can you read {me.NickName}?");
         chat.ChatToGlobal("done");
@@ -108,7 +121,18 @@ static class RealTime
 
         chat.LeaveChannel(ChannelType.Public);
         Pump(() => left);
-        return left && !heardOther ? 0 : 1;
+        // The block list is kept in backend.dat: unblocked, the next run starts without it.
+        chat.UnblockUser(other.NickName);
+        return left && !heardOther && Services.failed == 0 ? 0 : 1;
+    }
+
+    // Blocks a player by nickname; the answer comes once the server has looked the name up.
+    static bool? Block(string nickname)
+    {
+        bool? blocked = null;
+        Backend.Chat.BlockUser(nickname, ok => blocked = ok);
+        Pump(() => blocked != null);
+        return blocked;
     }
 
     // Joins the match-making server, asks for a one-on-one match, joins the in-game room it gets,

@@ -12,7 +12,7 @@ namespace BackEnd.Example;
 /// </summary>
 public static partial class Services
 {
-    private static int failed;
+    internal static int failed;
 
     public static int RunAll(string nickname)
     {
@@ -30,6 +30,8 @@ public static partial class Services
         Run(Leaderboards);
         Run(Shop);
         Run(Operations);
+        Run(CloudSaves);
+        Run(Characters);
         Run(Accounts2);
         return failed;
     }
@@ -46,7 +48,7 @@ public static partial class Services
     }
 
     /// <summary>Prints the answer and counts it as failed when it is not what was expected.</summary>
-    private static T Expect<T>(string call, T bro, bool success = true) where T : BackendReturnObject
+    internal static T Expect<T>(string call, T bro, bool success = true) where T : BackendReturnObject
     {
         Print(call, bro);
         if (bro.IsSuccess() != success)
@@ -57,7 +59,7 @@ public static partial class Services
         return bro;
     }
 
-    private static void Check(string what, bool ok)
+    internal static void Check(string what, bool ok)
     {
         Console.WriteLine($"{what}: {(ok ? "ok" : "NOT as expected")}");
         if (!ok)
@@ -354,6 +356,39 @@ public static partial class Services
         Expect("PushNotification.Android.DeleteNotification (none left)", Backend.PushNotification.Android.DeleteNotification(), false);
         Expect("LocationProperties.UpdateLocationProperties", Backend.LocationProperties.UpdateLocationProperties());
         Check("location", Backend.LocationProperties.City == "Busan" && Backend.LocationProperties.Country == "South Korea");
+    }
+
+    /// <summary>Two cloud-save collections uploaded, listed and downloaded; one deleted.</summary>
+    public static void CloudSaves()
+    {
+        Expect("CloudSave.Upload", Backend.CloudSave.Upload("slot1", "{\"level\":3,\"bag\":[\"sword\",\"potion\"]}"));
+        Expect("CloudSave.Upload (second)", Backend.CloudSave.Upload("slot2", new Param().Add("level", 7)));
+        Expect("CloudSave.Upload (not an object)", Backend.CloudSave.Upload("slot3", "[1,2]"), false);
+        var names = Expect("CloudSave.GetCollectionNames", Backend.CloudSave.GetCollectionNames());
+        Check("two collections", names.GetCollectionNameList().SequenceEqual(new[] { "slot1", "slot2" }));
+        var saved = Expect("CloudSave.Download", Backend.CloudSave.Download("slot1"));
+        Check("downloaded as uploaded", JsonMapper.ToObject(saved.GetReturnValue())["bag"][1].ToString() == "potion");
+        Expect("CloudSave.Delete", Backend.CloudSave.Delete("slot1"));
+        Expect("CloudSave.Download (deleted)", Backend.CloudSave.Download("slot1"), false);
+    }
+
+    /// <summary>Two characters of the player's account: one is selected and signs the next calls, the other is deleted.</summary>
+    public static void Characters()
+    {
+        var character = Backend.Multi.Character;
+        string name = Backend.PlayerNickName;
+        Expect("Multi.Character.CreateCharacter", character.CreateCharacter(name + "-rogue"));
+        Expect("Multi.Character.CreateCharacter (second)", character.CreateCharacter(name + "-cleric"));
+        Expect("Multi.Character.CreateCharacter (nickname taken)", character.CreateCharacter(name + "-rogue"), false);
+        var list = Expect("Multi.Character.GetCharacterList", character.GetCharacterList()).GetJsonRows();
+        Check("two characters", list.Count == 2);
+        Expect("Multi.Character.SelectCharacter", character.SelectCharacter(list[0]["uuid"].ToString(), list[0]["inDate"].ToString()));
+        var info = Expect("GetUserInfo (character)", Backend.BMember.GetUserInfo());
+        Check("the character signs the calls", info.GetReturnValuetoJSON()["row"]["nickname"].ToString() == name + "-rogue");
+        Expect("Multi.Character.SelectCharacter (no uuid)", character.SelectCharacter("", list[1]["inDate"].ToString()), false);
+        Expect("Multi.Character.DeleteCharacter", character.DeleteCharacter(list[1]["uuid"].ToString(), list[1]["inDate"].ToString()));
+        Expect("Multi.Character.DeleteCharacter (deleted)", character.DeleteCharacter(list[1]["uuid"].ToString(), list[1]["inDate"].ToString()), false);
+        Expect("CustomLogin (player)", Backend.BMember.CustomLogin(PlayerId, PlayerPassword));
     }
 
     public static void Utilities()
