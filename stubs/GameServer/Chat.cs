@@ -1,7 +1,8 @@
 // Game-server stand-in (see Server.cs): the chat service's HTTP side. The word filter (its version
 // and words from the console), whether chat is on, the channels of a group (the console's, with the
-// players in each), a channel's recent chat and reports of players by nickname. The chat server
-// (stubs/ChatServer) tells it who joins and leaves a channel and what is said there.
+// players in each), a channel's recent chat and the check of a report (another player, by nickname,
+// and details). The chat server (stubs/ChatServer) tells it who joins and leaves a channel and what
+// is said there.
 using System.Text.Json.Nodes;
 
 namespace GameServer;
@@ -10,7 +11,6 @@ public sealed partial class Server
 {
     private readonly Dictionary<string, HashSet<string>> channelMembers = new();
     private readonly List<JsonObject> chatLog = new();
-    private readonly List<JsonObject> reports = new();
 
     private void MapChat()
     {
@@ -50,10 +50,6 @@ public sealed partial class Server
                 return Error(400, "BadParameterException", "details are needed");
             if (!Accounts.Values.Any(a => a.Nickname == nickname) || nickname == call.Player.Nickname)
                 return Error(404, "NotFoundException", "no other player named " + nickname);
-            reports.Add(new JsonObject
-            {
-                ["inDate"] = NewInDate(), ["reporter"] = call.Player.InDate, ["reportedUserNickname"] = nickname, ["reason"] = (string)call.Json["reason"], ["details"] = details,
-            });
             return NoContent();
         });
         // What the chat server tells: {"inDate" (the channel), "nickname", "message"} of a join, leave or chat.
