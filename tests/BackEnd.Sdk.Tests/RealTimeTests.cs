@@ -121,8 +121,9 @@ public class RealTimeTests
         {
             node.StandardOutput.ReadLine();
             // What the HTTP side posts when a message arrives, sent until the player is done: a
-            // message sent before the player has signed in to the channel is not seen.
-            using var done = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+            // message sent before the player has signed in to the channel is not seen. The player
+            // may take up to a minute to be authorized (a connect that hangs, then a reconnection).
+            using var done = new CancellationTokenSource(TimeSpan.FromSeconds(120));
             var post = Task.Run(async () =>
             {
                 using var http = new HttpClient();

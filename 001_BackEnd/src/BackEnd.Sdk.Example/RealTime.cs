@@ -12,6 +12,10 @@ using UnityEngine;
 static class RealTime
 {
     const int Timeout = 20;
+    // The socket.io client now and then opens the connection but never sends its handshake; its
+    // connect times out after 20 s and the SDK's reconnection (1 s to 5 s back-off) tries again.
+    // The wait for authorization outlasts two such attempts.
+    const int AuthorizeTimeout = 60;
 
     public static int Run(string job)
     {
@@ -253,8 +257,8 @@ static class RealTime
         notification.OnDisConnect = reason => Console.WriteLine("OnDisConnect: " + reason);
         notification.OnException = e => Console.WriteLine("OnException: " + e.Message);
 
-        notification.Connect(reconnection: false);
-        if (!Pump(() => authorized != null) || authorized != true)
+        notification.Connect();
+        if (!Pump(() => authorized != null, AuthorizeTimeout) || authorized != true)
             return 1;
         Pump(() => received != null);
         notification.DisConnect();
@@ -262,9 +266,9 @@ static class RealTime
     }
 
     // The game's frame loop: the engine's frame, then the SDK's real-time polls.
-    static bool Pump(Func<bool> done)
+    static bool Pump(Func<bool> done, int seconds = Timeout)
     {
-        var until = DateTime.UtcNow.AddSeconds(Timeout);
+        var until = DateTime.UtcNow.AddSeconds(seconds);
         while (!done())
         {
             if (DateTime.UtcNow > until)
