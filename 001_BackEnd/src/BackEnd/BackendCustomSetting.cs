@@ -66,6 +66,7 @@ namespace BackEnd
             settings.autoRefreshToken = autoRefreshToken;
             settings.retryWhenClientRequestFailError = retryWhenClientRequestFailError;
             settings.retryWhenServerError = retryWhenServerError;
+            settings.initFailWhenDeviceIdUnknown = initFailWhenDeviceIdUnknown;
             settings.timeOutSec = timeOutSec;
             settings.serverAddress = serverAddress;
             settings.matchServerAddress = matchServerAddress;
