@@ -122,15 +122,15 @@ namespace BackEnd
 
         public override void GetAsync(string url, Action<Exception, string> result)
         {
-            // On failure the callback fires twice, first with the exception and a null body, then
-            // from the continuation with a null exception and an empty body. Both calls come from
-            // thread pool threads, not the Unity main thread.
+            // The callback fires once from the continuation; on failure it gets the exception and
+            // an empty body. The call comes from a thread pool thread, not the Unity main thread.
+            Exception error = null;
             GET(url, (exception) =>
             {
-                result(exception, null);
+                error = exception;
             }).ContinueWith(task =>
             {
-                result(null, task.Result);
+                result(error, task.Result);
             });
         }
 
