@@ -144,10 +144,10 @@ namespace Backend.Controllers
                                     if (!string.IsNullOrEmpty(cellStr) && cellStr == "系統程式軟體")
                                     {
                                         var firstSecondRow = sheet.GetRow(1);
-                                        for (int k = 0; k < firstSecondRow.LastCellNum; k++)
+                                        for (int k = 0; firstSecondRow != null && k < firstSecondRow.LastCellNum; k++)
                                         {
                                             var firstSecondRowCell = firstSecondRow.GetCell(k);
-                                            string firstSecondRowCellStr = firstSecondRowCell.ToString().ToLower();
+                                            string firstSecondRowCellStr = firstSecondRowCell?.ToString().ToLower();
                                             if (!string.IsNullOrEmpty(firstSecondRowCellStr) && firstSecondRowCellStr == "緊急應變程序")
                                             {
                                                 device_disaster_index = k;
@@ -192,7 +192,7 @@ namespace Backend.Controllers
                         }
                         else
                         {
-                            for (int j = sheet.FirstRowNum + 2; j < sheet.LastRowNum; j++)
+                            for (int j = sheet.FirstRowNum + 2; j <= sheet.LastRowNum; j++)
                             {
                                 List<string> errors = new List<string>();
                                 var row = sheet.GetRow(j);
@@ -708,6 +708,10 @@ namespace Backend.Controllers
                             {
                                 string device_where = " deleted = 0 and device_number = @device_number";
                                 var device_guid =await backendRepository.GetOneColAsync("device", device_where, "device_guid", new { device_number = item.device_number });
+                                if (device_guid == null)
+                                {
+                                    continue;
+                                }
                                 if (device_guid.ToString() != device_guid_record)
                                 {
                                     device_guid_record = device_guid.ToString();
