@@ -1237,7 +1237,7 @@ namespace Backend.Controllers
 	                            count(*) AS device_amount
 	                            FROM device d
 	                            JOIN device_disaster dd ON d.device_guid = dd.device_guid
-                                JOIN floor f ON d.device_floor_tag = f.full_name
+                                JOIN floor f ON d.device_floor_tag = f.full_name AND d.device_building_tag = f.building_tag
 	                            JOIN (SELECT 
 				                            v.system_value AS device_system_category_layer3,
 				                            v2.system_value AS device_system_category_layer2
