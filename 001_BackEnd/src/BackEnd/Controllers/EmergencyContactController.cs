@@ -163,11 +163,11 @@ namespace Backend.Controllers
                 //錯誤處理
                 Logger.LogError($"【{controllerName}/{actionName}】");
                 Logger.LogError($"【{controllerName}/{actionName}】" + e.Message);
-
+                throw;
             }
 
-            // If an exception was logged above, this still returns whatever memoStream holds at
-            // that point.
+            // Reached only when the PDF was built in full, so memoStream holds the complete,
+            // rewound document.
             return File(memoStream, "application/pdf", $"{myData.disaster}-聯絡清單.pdf");
         }
         /// <summary>
@@ -312,6 +312,7 @@ namespace Backend.Controllers
             {
                 Logger.LogError($"【{controllerName}/{actionName}】");
                 Logger.LogError($"【{controllerName}/{actionName}】" + e.Message);
+                throw;
             }
             return File(memoryStream, "application/vnd.ms-excel", $"{myData.disaster}-聯絡清單.xlsx");
         }
