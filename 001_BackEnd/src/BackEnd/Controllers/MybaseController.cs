@@ -63,7 +63,7 @@ namespace Backend.Controllers
                 if (IsAjaxRequest)
                 {
                     filterContext.HttpContext.Response.Clear();
-                    filterContext.HttpContext.Response.StatusCode = 499;
+                    filterContext.Result = new StatusCodeResult(499);
                     return;
                 }
 
