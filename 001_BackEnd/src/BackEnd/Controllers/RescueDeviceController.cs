@@ -171,7 +171,11 @@ namespace Backend.Controllers
                 // unknown floor name rejects the whole file and leaves the table unchanged.
                 for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                 {
-                    string floorname = sheet.GetRow(i).GetCell(0).ToString();
+                    if (sheet.GetRow(i) == null)
+                    {
+                        continue;
+                    }
+                    string floorname = sheet.GetRow(i).GetCell(0)?.ToString() ?? "";
                     // Floor names must match a floor's full_name exactly, including spaces and
                     // case. Only floors of the chosen building that pass the same filter as
                     // GetFloorByBuild can match.
@@ -186,10 +190,10 @@ namespace Backend.Controllers
                     // Each row gets a new guid on every import, so a device's guid changes after
                     // re-importing. Device numbers are not checked for duplicates.
                     dic.Add("@rescue_device_guid", Guid.NewGuid().ToString());
-                    dic.Add("@rescue_device_id", sheet.GetRow(i).GetCell(1).ToString());
+                    dic.Add("@rescue_device_id", sheet.GetRow(i).GetCell(1)?.ToString() ?? "");
                     dic.Add("@floor_guid", floor);
-                    dic.Add("@floor_name", sheet.GetRow(i).GetCell(0).ToString());
-                    dic.Add("@location", sheet.GetRow(i).GetCell(2).ToString());
+                    dic.Add("@floor_name", floorname);
+                    dic.Add("@location", sheet.GetRow(i).GetCell(2)?.ToString() ?? "");
                     dic.Add("@rescue_device_kind", import.kind);
                     dic.Add("@building_guid", import.building);
                     dic.Add("@created_by", myUserInfo.Userinfo_guid);
@@ -203,13 +207,14 @@ namespace Backend.Controllers
                             "where building_guid = @building " +
                             "and rescue_device_kind = @kind";
                 var oldDevices = await backendRepository.GetAllAsync<KeyValue>(sqldevice, new { building = import.building, kind = import.kind });
-                // The purges and the bulk insert are separate calls. A failure after some purges
-                // goes to the 9999 path with only part of the old rows removed.
+                // The bulk insert and the purges are separate calls. The new rows are inserted
+                // first, so a failed insert leaves the old rows in place; a failure after some
+                // purges goes to the 9999 path with only part of the old rows removed.
+                await backendRepository.AddMutiByCustomTable(deviceImports, "rescue_device");
                 foreach (var oldDevice in oldDevices)
                 {
                     await backendRepository.PurgeOneAsync(oldDevice.Value.ToString(), "rescue_device", "rescue_device_guid");
                 }
-                await backendRepository.AddMutiByCustomTable(deviceImports, "rescue_device");
                 apiResult.Code = "0000";
                 apiResult.Msg = $"匯入成功";
             }
