@@ -113,7 +113,7 @@ namespace Backend.Controllers
                         { "@system_key", post.System_key},
                         { "@system_value", post.system_value},
                         { "@system_remark", "系統類別(第2層)"},
-                        { "@system_priority", last.system_priority + 1},
+                        { "@system_priority", (last?.system_priority ?? 0) + 1},
                         { "@created_by", myUserInfo.Userinfo_guid},
                         { "@created_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")},
                     };
@@ -340,7 +340,7 @@ namespace Backend.Controllers
                         { "@system_value", post.system_value},
                         { "@system_parent_id", post.system_parent_id},
                         { "@system_remark", "系統類別(第3層)"},
-                        { "@system_priority", last.system_priority + 1},
+                        { "@system_priority", (last?.system_priority ?? 0) + 1},
                         { "@created_by", myUserInfo.Userinfo_guid},
                         { "@created_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")},
                     };
@@ -351,8 +351,9 @@ namespace Backend.Controllers
                 }
                 else
                 {
-                    // On edit the same lookup also matches a row that keeps its current code.
-                    if (check_exist != null)
+                    // On edit the same lookup also matches a row that keeps its current code, so
+                    // the row being edited is not counted.
+                    if (check_exist != null && check_exist.id != systemSub.id)
                     {
                         apiResult.Code = "0001";
                         apiResult.Msg = "不可修改成相同的系統小類代號。";
@@ -509,11 +510,11 @@ namespace Backend.Controllers
             try
             {
                 // Checks whether the item is already flagged for the riser diagram before another
-                // save sets the flag again; the lookup is by this item's own id.
+                // save sets the flag again; the lookup leaves out this item's own id.
                 if (device_Item.is_show_riserDiagram == 1)
                 {
                     string riserlist = @"SELECT * FROM device_item di 
-                                                    WHERE di.id = @id AND di.deleted = 0 AND is_show_riserDiagram = 1";
+                                                    WHERE di.id != @id AND di.deleted = 0 AND is_show_riserDiagram = 1";
                     var riser_args = new { id = device_Item.id };
                     var riserresult = await backendRepository.GetAllAsync<string>(riserlist, riser_args);
                     if (riserresult.Count() > 0)
@@ -691,7 +692,7 @@ namespace Backend.Controllers
                 string sbuildArea = @"SELECT *
                             FROM device_item di
                             INNER JOIN variable v ON di.device_name_tag = v.system_value
-                            WHERE v.id = @SubId AND di.id != @Id AND points = @Points";
+                            WHERE v.id = @SubId AND di.id != @Id AND points = @Points AND di.deleted = 0";
 
                 var arg = new { SubId = post.subId, Points = post.points, Id = post.id };
 
