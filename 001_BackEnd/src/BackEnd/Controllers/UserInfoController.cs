@@ -169,7 +169,7 @@ namespace Backend.Controllers
                     var isRole = new Dictionary<string, Object>();
                     byte boolIsRole = 0;             
                     boolIsRole = await backendRepository.GetOneAsync<byte>("select layer from role where role_guid = @RoleId", new { RoleId = post.RoleId });
-                    var hasAdmin = await backendRepository.GetAllAsync<string>("select r.full_name from userinfo u\r\n                    left join role r on u.role_guid = r.role_guid\r\n                    where r.layer = 0 and u.userinfo_guid != @Guid", new { Guid = post.Id });
+                    var hasAdmin = await backendRepository.GetAllAsync<string>("select r.full_name from userinfo u\r\n                    left join role r on u.role_guid = r.role_guid\r\n                    where r.layer = 0 and u.deleted = 0 and u.userinfo_guid != @Guid", new { Guid = post.Id });
                     if (hasAdmin.Count == 0 && boolIsRole == 1)
                     {
                         apiResult.Code = "9998";
