@@ -109,7 +109,7 @@ namespace Backend.Controllers
                 {
                         imgFileName = Guid.NewGuid();
                         string strFileName = imgFileName + "." + post.extName;
-                        if (strFileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+                        if (strFileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || Array.IndexOf(new[] { "jpg", "jpeg", "png", "gif", "bmp", "webp" }, (post.extName ?? "").ToLowerInvariant()) < 0)
                         {
                             throw new ArgumentException("Invalid file extension.", nameof(post.extName));
                         }
