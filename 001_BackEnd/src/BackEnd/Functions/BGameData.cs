@@ -1143,7 +1143,7 @@ namespace BackEnd.Functions
             Param paramCopy = (Param)param.Clone();
 
             whereParam.Add("tableName", tableName);
-            whereParam.Add("params", param);
+            whereParam.Add("params", paramCopy);
 
             BackendReturnObject brokenTable;
             if (!Backend.NewFunctions.PlayerTable.TryLoadTableList(out brokenTable))
