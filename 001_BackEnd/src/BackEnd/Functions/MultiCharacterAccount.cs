@@ -761,10 +761,10 @@ namespace BackEnd.Functions
 
             try
             {
-                // A successful response whose text contains "204" carries no body to parse, so the
+                // A successful response with status code 204 carries no body to parse, so the
                 // unchanged clone is returned and the stored tokens and InDate are left as they
                 // were.
-                if (bro.IsSuccess() && bro.ToString().Contains("204")) return result;
+                if (bro.IsSuccess() && bro.StatusCode == 204) return result;
                 JsonData bodyData = bro.GetJson();
 
                 // The server returns the secret key encrypted. It is decrypted with the KeyManager
