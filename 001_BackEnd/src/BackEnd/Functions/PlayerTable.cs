@@ -2248,8 +2248,8 @@ namespace BackEnd.Functions
 
         /// <summary>
         /// Sends the read first, then loads the compressed-column map, then decompresses rows for
-        /// listed tables. If the map cannot be loaded, the successful reply is returned as
-        /// received, without decompression.
+        /// listed tables. If the map cannot be loaded, the load error is returned in place of the
+        /// data.
         /// </summary>
         private BackendReturnObject GetData(string tableName, string where, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, OwnershipMode getTable)
         {
@@ -2263,7 +2263,7 @@ namespace BackEnd.Functions
             BackendReturnObject tableListBro;
             if (!TryLoadTableList(out tableListBro))
             {
-                return bro;
+                return tableListBro;
             }
 
             if (HasTable(tableName))
