@@ -141,17 +141,20 @@ namespace BackEnd.Game
         /// <param name="callback">콜백으로 서버응답이 담겨있습니다.</param>
         public async void GetOneChartAndSaveV2(string chartFileId, Backend.BackendCallback callback)
         {
-            // This overload always stores under the file id. The callback receives the response
-            // whatever the outcome of the save.
+            // This overload always stores under the file id, and only a successful response is
+            // stored. The callback receives the response whatever the outcome of the save.
             BackendReturnObject bro = await GetChartContentsAsync(chartFileId).ConfigureAwait(false);
 
-            try
+            if (bro.IsSuccess())
             {
-                Save(chartFileId, bro);
-            }
-            catch (Exception e)
-            {
-                Debug.Log(string.Format("Fail To Save Chart\n{0}", e.ToString()));
+                try
+                {
+                    Save(chartFileId, bro);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log(string.Format("Fail To Save Chart\n{0}", e.ToString()));
+                }
             }
             Backend.CallBackRunning(callback, bro);
         }
