@@ -422,7 +422,7 @@ namespace BackEnd.Game
 
             // Placeholder order is uuid, pivot, gap, count, type. Reordering the template or these
             // arguments changes the query.
-            string Url = string.Format(URLOAuth.URL_OAUTH_RANDOM_GET, uuid, pivot, gap, count, randomType.ToString().ToLower());
+            string Url = string.Format(System.Globalization.CultureInfo.InvariantCulture, URLOAuth.URL_OAUTH_RANDOM_GET, uuid, pivot, gap, count, randomType.ToString().ToLower());
 
             return Singleton<HttpRequester>.GetInstance.GET(Url, ApiName.GetRandomData);
         }
