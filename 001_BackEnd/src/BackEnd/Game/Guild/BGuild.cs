@@ -786,8 +786,8 @@ namespace BackEnd.Game.Guild
 
         private System.Threading.Tasks.Task<BackendReturnObject> GetGuildIndateByGuildNameV3Async(string guildName)
         {
-            // The guild name goes into the path exactly as passed in.
-            string url = GuildUrl.GET_GUILD_INDATE_BY_GUILD_NAME_V3 + guildName;
+            // The guild name is escaped before it goes into the path.
+            string url = GuildUrl.GET_GUILD_INDATE_BY_GUILD_NAME_V3 + System.Uri.EscapeDataString(guildName);
             return Singleton<HttpApi>.GetInstance.GET(url, GuildConstValue.GET_GUILD_INDATE_BY_GUILD_NAME_V3);
         }
 
