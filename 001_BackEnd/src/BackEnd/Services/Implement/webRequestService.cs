@@ -48,9 +48,12 @@ namespace Backend.Services.Implement
 
 
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-
-            String aa = new StreamReader(response.GetResponseStream()).ReadToEnd();
+            String aa;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                aa = reader.ReadToEnd();
+            }
 
 
             System.Xml.XmlDocument doc = new XmlDocument();
