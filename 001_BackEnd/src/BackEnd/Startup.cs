@@ -151,8 +151,7 @@ namespace Backend
             JwtSecurityTokenHandler.DefaultInboundClaimTypeMap.Clear();
 
             app.UseCors(x => x.AllowAnyMethod().AllowAnyHeader()
-            .SetIsOriginAllowed(origin => true) // allow any origin ///////////////
-            .AllowCredentials());
+            .AllowAnyOrigin()); // allow any origin ///////////////
 
 
             app.UseAuthentication();
