@@ -51,7 +51,7 @@ namespace BackEnd.Tcp
 		internal ushort secondaryPort;
 
 		/// <summary>
-		/// ServerAddress and AuthInfo must be non-null here or the copy throws; ChannelUUID is not
+		/// ServerAddress and AuthInfo must be non-null here or the copy throws; ChannelUUID is
 		/// carried over.
 		/// </summary>
 		public object Clone()
@@ -61,6 +61,7 @@ namespace BackEnd.Tcp
 				ServerAddress = string.Copy(ServerAddress),
 				ServerPort = ServerPort,
 				ChannelType = ChannelType,
+				ChannelUUID = ChannelUUID,
 				GroupName = GroupName,
 				ChannelInDate = ChannelInDate,
 				AuthInfo = AuthInfo.Clone() as AuthClientInfo,
