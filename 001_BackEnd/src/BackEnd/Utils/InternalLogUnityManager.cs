@@ -115,6 +115,7 @@ namespace BackEnd.Utils
             catch
             {
                 req.Dispose();
+                throw;
             }
         }
     }
