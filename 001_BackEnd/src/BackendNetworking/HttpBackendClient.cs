@@ -22,7 +22,8 @@ namespace BackendNetworking
     {
         static HttpClient httpClient;
 
-        bool isAble = false;
+        volatile bool isAble = false;
+        readonly object refreshLock = new object();
         private static bool ValidationCertificate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors error)
         {
             return error == System.Net.Security.SslPolicyErrors.None;
@@ -130,7 +131,17 @@ namespace BackendNetworking
                         // Another request on this client is already refreshing the token. Wait
                         // until that refresh clears the flag, then re-sign this request with the
                         // new token and send it again, rather than starting a second refresh.
-                        if (isAble)
+                        // Set before the refresh call and cleared right after it, so concurrent
+                        // requests that hit an expired token wait at the loop below instead of
+                        // refreshing too.
+                        bool refreshInProgress;
+                        lock (refreshLock)
+                        {
+                            refreshInProgress = isAble;
+                            isAble = true;
+                        }
+
+                        if (refreshInProgress)
                         {
                             while (isAble)
                             {
@@ -139,11 +150,6 @@ namespace BackendNetworking
                             message.RefreshSignature();
                             continue;
                         }
-
-                        // Set before the refresh call and cleared right after it, so concurrent
-                        // requests that hit an expired token wait at the loop above instead of
-                        // refreshing too.
-                        isAble = true;
 
                         BackendReturnObject bro = BackEnd.Backend.NewFunctions.Player.ReSignInInternal(message.UsesAccessToken);
                         
