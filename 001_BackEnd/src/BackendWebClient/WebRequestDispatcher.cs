@@ -196,9 +196,9 @@ namespace BackendWebClient
 
             int retryCount = 0;
             // Each token refresh and each retryable failure adds one to retryCount, so a refresh
-            // plus retries all share the single RetryCount budget; if RetryCount is zero or less,
-            // bro stays null when it reaches HandleError.
-            while (retryCount < BackEnd.Backend.ErrorHandler.RetryCount)
+            // plus retries all share the single RetryCount budget; the first attempt always runs,
+            // even if RetryCount is zero or less.
+            while (retryCount == 0 || retryCount < BackEnd.Backend.ErrorHandler.RetryCount)
             {
                 try
                 {
