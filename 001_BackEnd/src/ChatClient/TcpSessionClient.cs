@@ -980,7 +980,7 @@ namespace ChatClient
                     {
                         Close();
 
-                        Cleanup();
+                        Cleanup(args.IsReconnect);
 
                         IsReconnectRequested = true;
                     }
@@ -2350,6 +2350,7 @@ namespace ChatClient
                     // The detail is marked NetworkOffline so listeners can tell a failed retry
                     // from a first connect failure.
                     error.Detail = ErrorCode.NetworkOffline;
+                    JoinArgs = args;
                     HandleError(error, true, true);
                 }
             }
@@ -2363,6 +2364,8 @@ namespace ChatClient
                 ReconnectInfo = null;
 
                 reconnectWatch.Reset();
+
+                reconnectDelayMs = 1000;
 
                 ReconnectStartTicks = long.MaxValue;
             }
@@ -2627,6 +2630,13 @@ namespace ChatClient
             {
                 try
                 {
+                    // A completion from a stream that has since been released or replaced belongs
+                    // to an earlier connection and must not touch the current one.
+                    if (!ReferenceEquals(result.AsyncState, sslStream))
+                    {
+                        return;
+                    }
+
                     isReading = false;
 
                     if (isClosed)
