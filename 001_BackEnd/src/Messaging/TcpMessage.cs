@@ -68,13 +68,12 @@ namespace MessageSerialization
         }
 
         /// <summary>
-        /// Copies from index 0 and ignores m_offset, so for a view at a nonzero offset the bytes
-        /// returned are not the view's bytes.
+        /// Copies the view's bytes, starting at m_offset.
         /// </summary>
         public byte[] ToArray()
         {
             byte[] ret = new byte[Length()];
-            System.Buffer.BlockCopy(m_buffer, 0, ret, 0, Length());
+            System.Buffer.BlockCopy(m_buffer, m_offset, ret, 0, Length());
             return ret;
         }
         /// <summary>
@@ -116,7 +115,7 @@ namespace MessageSerialization
 
         public int Remaining() { return Math.Max(m_size - m_readPos, 0); }
         private int FreeSpace() { return Math.Max(m_buffer.Length - m_size, 0); }
-        public System.ArraySegment<byte> AsSegment() { return new System.ArraySegment<byte>(m_buffer, 0, m_size); }
+        public System.ArraySegment<byte> AsSegment() { return new System.ArraySegment<byte>(m_buffer, m_offset, m_size); }
 
         public byte[] Read(int size)
         {
@@ -343,9 +342,9 @@ namespace MessageSerialization
             }
         }
         /// <summary>
-        /// Copies from index 0 of the other buffer's array and ignores its offset.
+        /// Copies the other buffer's bytes, starting at its offset.
         /// </summary>
-        public void Write(PacketBuffer rhs) { Write(rhs.m_buffer, 0, rhs.Length(), false); }
+        public void Write(PacketBuffer rhs) { Write(rhs.m_buffer, rhs.m_offset, rhs.Length(), false); }
         public void Write(BackEnd.Tcp.ChannelType rhs) { Write(System.Convert.ToByte(rhs)); }
         public void Write(MQWABRtjpIZirjx2Ceb.PacketId rhs) { Write(System.Convert.ToByte(rhs)); }
         public void Write(RPhxMmtriLqUOBbAcVK.MessageKind rhs) { Write(System.Convert.ToByte(rhs)); }
