@@ -152,7 +152,7 @@ namespace MissionEditor
                     new ShortName("Inventory"), new ShortName("Inventory"));
 
                 // The inventory set may use a parameter object that is also among the template
-                // parameters. Dictionary.Add would then throw on the duplicate key.
+                // parameters. Such a parameter keeps the entry added by the first loop.
                 if (inventory != null)
                 {
                     // Get all the possible parameters from the EntityTemplate.
@@ -164,7 +164,7 @@ namespace MissionEditor
                             paramInv.DataTypeID == 12) // Or attachments.
                         {
                             // Yes, it is. See what the attachment would be. The string could be empty, so let's check that before.
-                            if (paramInv.ValueString.Length > 0)
+                            if (paramInv.ValueString.Length > 0 && !attachments.ContainsKey(paramInv))
                             {
                                 // Create the attachment.
                                 EntityTemplate attachmentEt =
