@@ -237,6 +237,7 @@ namespace MissionEditor
 						files[i].Delete();
 					}
 
+					bool scriptsCleared = false;
 					// Delete all xml files from variant folders.
 					foreach (VariantExportData ved in med.veds)
 					{
@@ -279,15 +280,19 @@ namespace MissionEditor
 						// before writing, so that only one form of a script remains.
 						scriptDirectory = Path.Combine(missionDirectoryName, "scripts");
 						scriptDirectoryInfo = Directory.CreateDirectory(scriptDirectory);
-						scriptFiles = scriptDirectoryInfo.GetFiles("*.lua");
-						for (int i = 0; i < scriptFiles.Length; ++i)
+						if (!scriptsCleared)
 						{
-							scriptFiles[i].Delete();
-						}
-						scriptFilesCompiled = scriptDirectoryInfo.GetFiles("*.lub");
-						for (int i = 0; i < scriptFilesCompiled.Length;  ++i)
-						{
-							scriptFilesCompiled[i].Delete();
+							scriptsCleared = true;
+							scriptFiles = scriptDirectoryInfo.GetFiles("*.lua");
+							for (int i = 0; i < scriptFiles.Length; ++i)
+							{
+								scriptFiles[i].Delete();
+							}
+							scriptFilesCompiled = scriptDirectoryInfo.GetFiles("*.lub");
+							for (int i = 0; i < scriptFilesCompiled.Length;  ++i)
+							{
+								scriptFilesCompiled[i].Delete();
+							}
 						}
 
 						ExportInstances(variantMissionDirectoryName, ved, binary, endianness);
