@@ -126,8 +126,11 @@ namespace MissionEditor
 				if (args.Data.Length + m_stdOutput.Length < MaxStdIOLength)
 					m_stdOutput.AppendLine(args.Data);
 
-				if (args.Data.Length + m_stdAll.Length < MaxStdIOLength)
-					m_stdAll.AppendLine(args.Data);
+				lock (m_stdAll)
+				{
+					if (args.Data.Length + m_stdAll.Length < MaxStdIOLength)
+						m_stdAll.AppendLine(args.Data);
+				}
 			}
 		}
 
@@ -138,8 +141,11 @@ namespace MissionEditor
 				if (args.Data.Length + m_stdError.Length < MaxStdIOLength)
 					m_stdError.AppendLine(args.Data);
 
-				if (args.Data.Length + m_stdAll.Length < MaxStdIOLength)
-					m_stdAll.AppendLine(args.Data);
+				lock (m_stdAll)
+				{
+					if (args.Data.Length + m_stdAll.Length < MaxStdIOLength)
+						m_stdAll.AppendLine(args.Data);
+				}
 			}
 		}
 
