@@ -235,7 +235,7 @@ namespace MissionEditor
 									gameEvent.Time = int.Parse(tokens[3]);
 									gameEvent.EventType = tokens[4];
 									gameEvent.EntityName = tokens[5];
-									PointF worldPos = new PointF(float.Parse(tokens[6]), float.Parse(tokens[8]));	// Note that Y is Z in the game
+									PointF worldPos = new PointF(float.Parse(tokens[6], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens[8], System.Globalization.CultureInfo.InvariantCulture));	// Note that Y is Z in the game
 									gameEvent.WorldPosition = worldPos;
 
 									gameEvents.Add(gameEvent);
