@@ -84,8 +84,8 @@ namespace MissionEditor
 		public override void OnMarkerPropertyChanged(Marker marker, BaseProperties properties, string propertyName, object previousValue)
 		{
 			GroupMemberProperties groupMemberProperties = marker.GetProperties<GroupMemberProperties>();
-			// Old groups must be uncounted before new ones are counted, otherwise a group kept in
-			// both lists could reach zero and lose its hidden flag.
+			// Old groups are uncounted before new ones are counted; a group kept in both lists may
+			// briefly reach zero, so its hidden flag is kept.
 			if (groupMemberProperties != null && propertyName == "Groups")
 			{
 				// previousValue holds the group list as it was before the change; it is cast to
@@ -96,7 +96,10 @@ namespace MissionEditor
 					if (count == 0)
 					{
 						m_groupCountByNameDict.Remove(group);
-						m_hiddenGroupsDict.Remove(group);
+						if (groupMemberProperties.Groups.IndexOf(group) == -1)
+						{
+							m_hiddenGroupsDict.Remove(group);
+						}
 					}
 					else
 					{
