@@ -174,6 +174,11 @@ namespace MissionEditor
             {
                 // The requested name, which may still be replaced below.
                 string scriptName = (string)newValue;
+                // Validates the name as requested, before any uniquifying.
+                if (!ValidateScriptName(scriptName))
+                {
+                    throw new Exception("Invalid script name \"" + scriptName + "\".");
+                }
 
                 if (scriptProperties.Category == ScriptCategory.Mission ||
                     scriptProperties.Category == ScriptCategory.Secondary)
@@ -189,13 +194,8 @@ namespace MissionEditor
                 {
                     if (m_usedLibraryScriptNames.ContainsKey(scriptName))
                     {
-                        scriptProperties.ScriptName = "";
+                        newValue = "";
                     }
-                }
-                // Validates the name as requested, before any uniquifying.
-                if (!ValidateScriptName(scriptName))
-                {
-                    throw new Exception("Invalid script name \"" + scriptName + "\".");
                 }
             }
         }
