@@ -142,7 +142,7 @@ namespace MissionEditor
 				{
 					path.Add(nextPoint);
 					nextPoint = nextPoint.NextPoint;
-				} while (nextPoint != null);
+				} while (nextPoint != null && !path.Contains(nextPoint));
 			}
 			return path;
 		}
