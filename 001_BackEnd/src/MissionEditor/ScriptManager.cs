@@ -165,7 +165,9 @@ public partial class ScriptManager {
 		scriptSourceInfo.name = XmlUtils.GetAttributeValue<string>(node, "name", "");
 		scriptSourceInfo.uiName = XmlUtils.GetAttributeValue<string>(node, "uiName", "");
 		scriptSourceInfo.lineStyle = XmlUtils.GetAttributeValue<int>(node, "lineStyle", 1);
-		foreach(XmlElement scriptElement in XmlUtils.FindChildElement(node, "Scripts").ChildNodes) {
+		foreach(XmlNode childNode in XmlUtils.FindChildElement(node, "Scripts").ChildNodes) {
+			XmlElement scriptElement = childNode as XmlElement;
+			if(scriptElement == null) { continue; }
 			ScriptInfo scriptInfo = new ScriptInfo();
 
 			scriptInfo.field = XmlUtils.GetAttributeValue<string>(scriptElement, "field");
