@@ -13,8 +13,8 @@ namespace MissionEditor
 		}
 
 		/// <summary>
-		/// When an entity set marker is removed, every smart spawn point in the mission gets a
-		/// command setting its EntitySet property to that set's properties; markers without
+		/// When an entity set marker is removed, every smart spawn point referencing that set gets a
+		/// command clearing its EntitySet property; markers without
 		/// EntitySetProperties yield no commands.
 		/// </summary>
 		public override IEnumerable<Command> GenerateCommandsOnRemoveMarker(Marker marker)
@@ -29,14 +29,14 @@ namespace MissionEditor
 					SmartSpawnpointProperties smartSpawnpointProperties =
 						smartSpawnpointMarker.GetProperties<SmartSpawnpointProperties>();
 
-					if (smartSpawnpointProperties != null)
+					if (smartSpawnpointProperties != null && smartSpawnpointProperties.EntitySet == entitySetProperties)
 					{
 						CommandChangeMarkerProperty changePropertyCommand =
 							new CommandChangeMarkerProperty(
 							marker.Mission,
 							smartSpawnpointProperties,
 							"EntitySet",
-							entitySetProperties);
+							null);
 
 						commands.Add(changePropertyCommand);
 					}
