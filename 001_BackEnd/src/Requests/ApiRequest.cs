@@ -174,6 +174,7 @@ namespace Requests
 			if (this.Parameters.ContainsKey("access_token"))
 			{
 				this.SetParameter("access_token", SessionState.accessToken);
+				this.AccessToken = SessionState.accessToken;
 			}
 			this.ApplySignature();
 		}
