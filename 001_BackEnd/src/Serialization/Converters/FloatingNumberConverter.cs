@@ -83,15 +83,17 @@ namespace Serialization.Converters
                 // Element 3 holds the decimal scale in bits 16-23, and scale 0 means no digits
                 // after the point. 1.0m has scale 1, so it takes the double path and still prints
                 // "1".
-                return (decimal.GetBits((decimal)value)[3] >> 16 & 255) == 0;
+                return (decimal.GetBits((decimal)value)[3] >> 16 & 255) == 0
+                    && (decimal)value >= long.MinValue && (decimal)value <= long.MaxValue;
             }
             else if ((value is float) || (value is double))
             {
                 double doubleValue = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
 
-                // NaN never equals itself, so it goes to the "R" path. Infinities pass this test
-                // and then overflow in Convert.ToInt64.
-                return doubleValue == Math.Truncate(doubleValue);
+                // NaN never equals itself, so it goes to the "R" path. Infinities and whole values
+                // outside the 64-bit integer range also go to the "R" path.
+                return doubleValue == Math.Truncate(doubleValue)
+                    && doubleValue >= long.MinValue && doubleValue < long.MaxValue;
             }
 
             return false;
