@@ -140,7 +140,8 @@ public static class CommercialEndpoints
                 var link = $"{appUrl}/reset-password?token={token}";
                 var from = mail.FromName;
                 var sent = await mail.SendAsync(user.Email, $"Reset your {from} password", $"Open this link to choose a new password:\n{link}");
-                return Results.Ok(new { ok = true, emailSent = sent, emailError = sent ? null : mail.LastError });
+                if (isDev)
+                    return Results.Ok(new { ok = true, emailSent = sent, emailError = sent ? null : mail.LastError });
             }
             return Results.Ok(new { ok = true });
         }).AllowAnonymous();
