@@ -461,7 +461,7 @@ WHERE id = 1 AND strategy_id IS NULL;
         using var command = connection.CreateCommand();
         command.CommandText = "UPDATE bots SET last_signal=@signal WHERE id=@id";
         command.Parameters.AddWithValue("id", botId);
-        command.Parameters.AddWithValue("signal", signal);
+        command.Parameters.AddWithValue("signal", (object?)signal ?? DBNull.Value);
         command.ExecuteNonQuery();
     }
 
