@@ -351,8 +351,11 @@ public sealed class BinanceFuturesStub : IAsyncDisposable
         orders[id] = order;
         var update = JsonSerializer.SerializeToUtf8Bytes(new Dictionary<string, object>
         {
-            ["e"] = "ORDER_TRADE_UPDATE", ["E"] = Now, ["T"] = Now, ["s"] = symbol, ["i"] = id, ["X"] = "FILLED", ["x"] = "TRADE",
-            ["S"] = side, ["o"] = type, ["q"] = S(Math.Abs(signed)), ["ap"] = S(price), ["rp"] = S(realized),
+            ["e"] = "ORDER_TRADE_UPDATE", ["E"] = Now, ["T"] = Now, ["o"] = new Dictionary<string, object>
+            {
+                ["s"] = symbol, ["i"] = id, ["X"] = "FILLED", ["x"] = "TRADE",
+                ["S"] = side, ["o"] = type, ["q"] = S(Math.Abs(signed)), ["ap"] = S(price), ["rp"] = S(realized),
+            },
         });
         foreach (var socket in sockets.Where(s => s.State == WebSocketState.Open))
         {

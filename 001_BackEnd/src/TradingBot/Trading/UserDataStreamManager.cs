@@ -37,8 +37,9 @@ public sealed class UserDataStreamManager : BackgroundService
 
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)
     {
-        // Keyed by fingerprint; only this loop touches the dictionary, so it needs no locking.
+        // Keyed by fingerprint; only this loop touches these dictionaries, so they need no locking.
         var sessions = new Dictionary<string, Task>(StringComparer.Ordinal);
+        var sessionStops = new Dictionary<string, CancellationTokenSource>(StringComparer.Ordinal);
 
         while (!stoppingToken.IsCancellationRequested)
         {
@@ -68,19 +69,29 @@ public sealed class UserDataStreamManager : BackgroundService
                     if (!sessions.ContainsKey(fingerprint) || sessions[fingerprint].IsCompleted)
                     {
                         var sandbox = bot.Sandbox;
+                        sessionStops.Remove(fingerprint, out var oldStop);
+                        oldStop?.Dispose();
+                        var stop = CancellationTokenSource.CreateLinkedTokenSource(stoppingToken);
+                        sessionStops[fingerprint] = stop;
                         sessions[fingerprint] = Task.Run(
-                            () => RunUserStreamAsync(fingerprint, apiKey, apiSecret, sandbox, stoppingToken),
-                            stoppingToken);
+                            () => RunUserStreamAsync(fingerprint, apiKey, apiSecret, sandbox, stop.Token),
+                            stop.Token);
                     }
                 }
 
                 foreach (var key in sessions.Keys.ToList())
                 {
-                    // Sessions for keys no longer wanted are only forgotten once finished; a
-                    // running one keeps going until its own loop exits.
-                    if (!active.Contains(key) && sessions[key].IsCompleted)
+                    // Sessions for keys no longer wanted are cancelled and forgotten once
+                    // finished.
+                    if (!active.Contains(key))
                     {
-                        sessions.Remove(key);
+                        sessionStops[key].Cancel();
+                        if (sessions[key].IsCompleted)
+                        {
+                            sessions.Remove(key);
+                            sessionStops.Remove(key, out var doneStop);
+                            doneStop?.Dispose();
+                        }
                     }
                 }
             }
@@ -112,6 +123,7 @@ public sealed class UserDataStreamManager : BackgroundService
                 await ws.ConnectAsync(new Uri(url), ct);
 
                 var buffer = new byte[65536];
+                Task<WebSocketReceiveResult>? pending = null;
 
                 while (ws.State == WebSocketState.Open && !ct.IsCancellationRequested)
                 {
@@ -123,12 +135,16 @@ public sealed class UserDataStreamManager : BackgroundService
                         lastKeepAlive[fingerprint] = DateTimeOffset.UtcNow;
                     }
 
-                    using var timeout = CancellationTokenSource.CreateLinkedTokenSource(ct);
-                    // Receive is capped at one minute so the keep-alive check above still runs on
-                    // a quiet stream; a timeout surfaces as an exception and reconnects.
-                    timeout.CancelAfter(TimeSpan.FromMinutes(1));
+                    // Receive is awaited for at most one minute at a time so the keep-alive check
+                    // above still runs on a quiet stream; a pending receive carries over.
+                    pending ??= ws.ReceiveAsync(new ArraySegment<byte>(buffer), ct);
+                    if (await Task.WhenAny(pending, Task.Delay(TimeSpan.FromMinutes(1), ct)) != pending)
+                    {
+                        continue;
+                    }
 
-                    var result = await ws.ReceiveAsync(buffer, timeout.Token);
+                    var result = await pending;
+                    pending = null;
                     if (result.MessageType == WebSocketMessageType.Close)
                     {
                         break;
@@ -168,10 +184,11 @@ public sealed class UserDataStreamManager : BackgroundService
                 return;
             }
 
-            var symbol = root.TryGetProperty("s", out var s) ? s.GetString() ?? "" : "";
-            var status = root.TryGetProperty("X", out var x) ? x.GetString() ?? "" : "";
+            var order = root.TryGetProperty("o", out var o) ? o : root;
+            var symbol = order.TryGetProperty("s", out var s) ? s.GetString() ?? "" : "";
+            var status = order.TryGetProperty("X", out var x) ? x.GetString() ?? "" : "";
             // The order id is read with ToString so a numeric id is kept as its text.
-            var orderId = root.TryGetProperty("i", out var i) ? i.ToString() : null;
+            var orderId = order.TryGetProperty("i", out var i) ? i.ToString() : null;
 
             fills.PublishFill(fingerprint, symbol, orderId, status);
         }
