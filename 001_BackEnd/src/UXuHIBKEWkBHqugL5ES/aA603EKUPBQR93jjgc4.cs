@@ -2112,7 +2112,7 @@ namespace UXuHIBKEWkBHqugL5ES
 
         private bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            return true;
+            return sslPolicyErrors == SslPolicyErrors.None;
         }
 
         private void OnConnectCompleted(object sender, SocketAsyncEventArgs args)
