@@ -313,10 +313,10 @@ namespace
         T value,
         string format)
       {
-        // AppendFormat needs a composite format such as "{0:N2}"; a bare "N2" is appended as
-        // literal text.
+        // AppendFormat needs a composite format such as "{0:N2}", so a bare "N2" is wrapped into
+        // one before use.
         if (format != null)
-          this.builder.AppendFormat(format, (object) value);
+          this.builder.AppendFormat("{0:" + format + "}", (object) value);
         else
           this.builder.Append((object) value);
       }
