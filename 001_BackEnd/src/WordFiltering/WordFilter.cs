@@ -56,6 +56,16 @@ namespace WordFiltering
 			return _currentNode;
 		}
 
+		/// <summary>
+		/// Walks up from the node to the nearest node that ends a word, or the root if none does.
+		/// </summary>
+		private WordTrie.TrieNode FindLastMatch(WordTrie.TrieNode node)
+		{
+			while (!node.IsRoot() && !node.GetIsEndOfWord())
+				node = node.GetParent();
+			return node;
+		}
+
 		internal void AddWord(string word)
 		{
 			// 대문자 문자열로 치환
@@ -102,8 +112,11 @@ namespace WordFiltering
 				WordTrie.TrieNode _currentNode = selectNode;
 				WordTrie.TrieNode _parentNode = selectNode.GetParent();
 
+				if (!selectNode.IsRoot())
+					selectNode.SetIsEndOfWord(false);
+
 				//빈노드라면 탈출, 최종 삭제할 노드의 부모 노드가 삭제될 시 문제 발생.
-				while (!_currentNode.IsRoot() && _currentNode.children.Count == 0)
+				while (!_currentNode.IsRoot() && _currentNode.children.Count == 0 && !_currentNode.GetIsEndOfWord())
 				{
 					// Prunes from the leaf upward while nodes are childless, indexing the word by
 					// the parent's depth to name the child.
@@ -133,7 +146,7 @@ namespace WordFiltering
 			for (int i = 0; i < before.Length; ++i)
 			{
 				//탐색하고자 하는 단어가 트리에 존재하는지 찾기
-				WordTrie.TrieNode _selectNode = FindNode(before[i]);
+				WordTrie.TrieNode _selectNode = FindLastMatch(FindNode(before[i]));
 
 				//트리에 존재하는 문자열이고, 최하위 노드일 경우
 				if (!_selectNode.IsRoot() && _selectNode.GetIsEndOfWord())
@@ -194,8 +207,16 @@ namespace WordFiltering
 						//아직 탐색할 가치가 있으면 잡n문자열 : Root 노드의 깊이가 0보다 크면 한번 이상 탐색했다는 의미
 						if (_root.GetDepth() > 0)
 						{
-							// A partial match failed; its characters are emitted unmasked and the
-							// current character is retried from the root.
+							// A partial match failed; the longest complete match inside it is masked,
+							// otherwise its characters are emitted unmasked, and the rest is retried
+							// from the root.
+							WordTrie.TrieNode _matchNode = FindLastMatch(_root);
+							if (!_matchNode.IsRoot())
+							{
+								_filterMessage.Append(replacementChar, _matchNode.GetDepth());
+								i -= _root.GetDepth() - _matchNode.GetDepth();
+								_currentWord.Clear();
+							}
 							--i;
 						}
 						//처음 탐색한 결과니 그대로 문자열 붙이기
@@ -228,7 +249,17 @@ namespace WordFiltering
 						}
 						else
 						{
-							_filterMessage.Append(_currentWord);
+							WordTrie.TrieNode _matchNode = FindLastMatch(_root);
+							if (!_matchNode.IsRoot())
+							{
+								_filterMessage.Append(replacementChar, _matchNode.GetDepth());
+								i -= _root.GetDepth() - _matchNode.GetDepth();
+								_root = FindNode("");
+							}
+							else
+							{
+								_filterMessage.Append(_currentWord);
+							}
 							_currentWord.Clear();
 						}
 					}
