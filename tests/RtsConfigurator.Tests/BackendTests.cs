@@ -71,7 +71,7 @@ namespace RtsConfigurator.Tests
     [Fact]
     public void ComponentListLeavesOutCmInReverseOrder()
     {
-      Assert.StartsWith("Component.1=SysFile\nComponent.2=CmpApp\n\r\n\r\n[CmpRouter]", Run(new ComponentList(), ".cfg"));
+      Assert.StartsWith("[ComponentManager]\nComponent.1=SysFile\nComponent.2=CmpApp\n\r\n\r\n[CmpRouter]", Run(new ComponentList(), ".cfg"));
     }
 
     [Fact]

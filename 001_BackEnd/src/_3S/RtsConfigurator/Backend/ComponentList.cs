@@ -107,6 +107,8 @@ namespace _3S.RtsConfigurator.Backend
 				// Arrau sortieren
 				arrSort.Sort();
 
+				writer.WriteLine("[ComponentManager]");
+
 				// In umgekehrter Reihenfolge wegschreiben
 				for (int i=1; i<=arrSort.Count; i++)
 				{
