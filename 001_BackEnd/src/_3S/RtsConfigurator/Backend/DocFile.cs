@@ -99,7 +99,7 @@ namespace _3S.RtsConfigurator.Backend
 				// down: the XML base name plus ".pdf".
 				writer.WriteLine("<filename>" + System.IO.Path.GetFileNameWithoutExtension(stFile) + ".pdf</filename>");
 				writer.WriteLine("<docversion>" + frontend.CurrentProject.Version + "</docversion>");
-				writer.WriteLine("<projectdesc>" + frontend.CurrentProject.Description + "</projectdesc>");
+				writer.WriteLine("<projectdesc>" + System.Security.SecurityElement.Escape(frontend.CurrentProject.Description) + "</projectdesc>");
 				foreach (ComponentName cName in components.GetComponentNames())
 				{
 					if (false == components.Active(cName))
@@ -135,7 +135,7 @@ namespace _3S.RtsConfigurator.Backend
 							writer.WriteLine("<name>" + task.Name + "</name>");
 							writer.WriteLine("<category>" + task.Category + "</category>");
 							writer.WriteLine("<priority>" + task.Priority + "</priority>");
-							writer.WriteLine("<description>" + task.Comment + "</description>");
+							writer.WriteLine("<description>" + System.Security.SecurityElement.Escape(task.Comment) + "</description>");
 							writer.WriteLine("</element>");
 						}
 						writer.WriteLine("</element>");
@@ -325,7 +325,7 @@ namespace _3S.RtsConfigurator.Backend
 
 				//Folgende Pfade & Dateinamen sind relativ
 				//bzw. werden im RtsConfig bzw. GenerateXml.bat dannach gesetzt
-				string argument		= "-c conf/fop.xconf -xml \""+stFile+"\" -xsl \"RtsConfig.xsl\" -pdf \"" + System.IO.Path.GetFullPath(stFile).Substring(0,System.IO.Path.GetFullPath(stFile).Length - System.IO.Path.GetExtension(stFile).Length ) + ".pdf\"";
+				string argument		= "-c conf/fop.xconf -xml \""+System.IO.Path.GetFullPath(stFile)+"\" -xsl \"RtsConfig.xsl\" -pdf \"" + System.IO.Path.GetFullPath(stFile).Substring(0,System.IO.Path.GetFullPath(stFile).Length - System.IO.Path.GetExtension(stFile).Length ) + ".pdf\"";
 				// Relative paths in the fop arguments and the batch file resolve against the
 				// tool's folder layout, not the output folder.
 				string stTempPath	= Environment.CurrentDirectory;
