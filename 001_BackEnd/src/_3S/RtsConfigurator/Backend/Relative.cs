@@ -29,7 +29,7 @@ namespace _3S.RtsConfigurator.Backend
         string stTmpDir = "";
         // Climbs from the save folder one level per step until it is an ancestor of the source;
         // stTmpDir ends the loop at the root, where ".." no longer changes the path.
-        while (!sourceDirectory.FullName.StartsWith(saveDirectory.FullName) &&
+        while (!sourceDirectory.FullName.StartsWith(WithSeparator(saveDirectory.FullName)) &&
               !stTmpDir.Equals(saveDirectory.FullName))
         {
           stTmpDir = saveDirectory.FullName;
@@ -41,7 +41,7 @@ namespace _3S.RtsConfigurator.Backend
 
         // On another drive no common ancestor exists, so the absolute source path is returned
         // unchanged.
-        if (sourceDirectory.FullName.StartsWith(saveDirectory.FullName))
+        if (sourceDirectory.FullName.StartsWith(WithSeparator(saveDirectory.FullName)))
         {
           startIndex = saveDirectory.FullName.Length;
 
@@ -67,6 +67,12 @@ namespace _3S.RtsConfigurator.Backend
       }
 
       return result;
+    }
+
+    //ensure a directory path ends with exactly one separator
+    private static string WithSeparator(string path)
+    {
+      return path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
     }
   }
 }
