@@ -63,7 +63,7 @@ namespace BackendRequests
             }
             else
             {
-                Url = string.Format(request.Url(), formatArgs);
+                Url = string.Format(System.Globalization.CultureInfo.InvariantCulture, request.Url(), formatArgs);
             }
             ClientId = request.Query;
             SecretKey = request.Method;
