@@ -50,7 +50,9 @@ public class AppTests : IClassFixture<AppFactory>
         Assert.Equal(HttpStatusCode.Redirect, (await client.GetAsync("/Home/Index")).StatusCode);
         var ajax = new HttpRequestMessage(HttpMethod.Post, "/UserInfo/UserManagerList");
         ajax.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        Assert.Equal(499, (int)(await client.SendAsync(ajax)).StatusCode);
+        var denied = await client.SendAsync(ajax);
+        Assert.Equal(499, (int)denied.StatusCode);
+        Assert.Empty(await denied.Content.ReadAsStringAsync());
     }
 
     [Fact]
@@ -127,6 +129,7 @@ public class AppTests : IClassFixture<AppFactory>
         var main = Value("SELECT id FROM variable WHERE system_value = 'ME' AND system_type = 'device_system_category_layer2'")!;
         Assert.Equal("0000", Code(await Post(client, "/SystemCategory/SaveSystemSub", ("id", "0"), ("system_parent_id", main), ("System_key", "照明"), ("system_value", "LT"))));
         var sub = Value("SELECT id FROM variable WHERE system_value = 'LT'")!;
+        Assert.Equal("0000", Code(await Post(client, "/SystemCategory/SaveSystemSub", ("id", sub), ("system_parent_id", main), ("System_key", "燈光"), ("system_value", "LT"))));
         await Post(client, "/SystemCategory/Savedevice_item", ("id", "0"), ("device_system_tag", main), ("device_name_tag", sub), ("full_name", "開關"), ("points", "SW"));
         Assert.Equal("9997", Code(await Post(client, "/SystemCategory/DeleteOneSystemSub", ("id", sub))));
 
@@ -233,17 +236,24 @@ public class AppTests : IClassFixture<AppFactory>
         var client = await app.Admin();
         await Post(client, "/BuildInfo/SaveBuildInfo", ("building_tag", "R1"), ("Full_name", "救災棟"), ("Ip_address", "10.0.0.4"), ("Ip_port", "80"));
         await Post(client, "/BuildInfo/SaveBuildFloor", ("Building_tag", "R1"), ("Full_name", "1F"));
-        var book = new XSSFWorkbook();
-        var sheet = book.CreateSheet("設備");
-        string[][] rows = { new[] { "樓層", "設備編號", "位置" }, new[] { "1F", "FE-01", "樓梯口" } };
-        for (int i = 0; i < rows.Length; i++) for (int c = 0; c < 3; c++) (sheet.GetRow(i) ?? sheet.CreateRow(i)).CreateCell(c).SetCellValue(rows[i][c]);
-        using var xlsx = new MemoryStream();
-        book.Write(xlsx);
-        var import = Multipart(("kind", "0"), ("building", "R1"));
-        AddFile(import, "import_file", "rescue.xlsx", xlsx.ToArray());
-        Assert.Equal("0000", Code(await Json(await client.PostAsync("/RescueDevice/ImportRescueDevice", import))));
+        async Task<JsonElement> Import(string deviceNumber)
+        {
+            var book = new XSSFWorkbook();
+            var sheet = book.CreateSheet("設備");
+            string[][] rows = { new[] { "樓層", "設備編號", "位置" }, new[] { "1F", deviceNumber, "樓梯口" } };
+            for (int i = 0; i < rows.Length; i++) for (int c = 0; c < 3; c++) (sheet.GetRow(i) ?? sheet.CreateRow(i)).CreateCell(c).SetCellValue(rows[i][c]);
+            using var xlsx = new MemoryStream();
+            book.Write(xlsx);
+            var import = Multipart(("kind", "0"), ("building", "R1"));
+            AddFile(import, "import_file", "rescue.xlsx", xlsx.ToArray());
+            return await Json(await client.PostAsync("/RescueDevice/ImportRescueDevice", import));
+        }
+        Assert.Equal("0000", Code(await Import("FE-01")));
 
         var guid = Value("SELECT rescue_device_guid FROM rescue_device WHERE rescue_device_id = 'FE-01'")!;
+        // A file whose rows can't be stored (a device number past its column) keeps the devices there.
+        Assert.Equal("9999", Code(await Import(new string('X', 101))));
+        Assert.Equal(guid, Value("SELECT rescue_device_guid FROM rescue_device WHERE rescue_device_id = 'FE-01'"));
         await Post(client, "/RescueDevice/SaveFireExtinguisher", ("guid", guid), ("location", "大門"));
         Assert.Equal("大門", Data(await Post(client, "/RescueDevice/GetLocation", ("guid", guid))).GetProperty("location").GetString());
 
