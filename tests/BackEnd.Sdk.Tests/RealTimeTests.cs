@@ -169,7 +169,7 @@ public class RealTimeTests
             ok = (bool)extract.Invoke(client, args);
             return (List<Messaging.PacketEnvelope>)args[0];
         }
-        byte[] Frame(MQWABRtjpIZirjx2Ceb.PacketId id, uint value)
+        byte[] Frame(Messaging.PacketId id, uint value)
         {
             var body = new MessageSerialization.PacketBuffer();
             body.Write(id);
@@ -179,19 +179,19 @@ public class RealTimeTests
         }
 
         // One whole frame and the first 6 bytes of the next arrive in one read.
-        byte[] first = Frame(MQWABRtjpIZirjx2Ceb.PacketId.PingReply, 7), second = Frame(MQWABRtjpIZirjx2Ceb.PacketId.RelayInGame, 9);
+        byte[] first = Frame(Messaging.PacketId.PingReply, 7), second = Frame(Messaging.PacketId.RelayInGame, 9);
         buffer.Append(first.Concat(second.Take(6)).ToArray(), 0, first.Length + 6);
         var packets = Extract(out bool ok);
         Assert.True(ok);
         var packet = Assert.Single(packets);
-        Assert.Equal(MQWABRtjpIZirjx2Ceb.PacketId.PingReply, packet.Kind);
+        Assert.Equal(Messaging.PacketId.PingReply, packet.Kind);
         Assert.Equal(7u, packet.Payload.ReadUInt32());
         Assert.Equal(6, buffer.DataCount());
 
         // The rest of the second frame completes it.
         buffer.Append(second, 6, second.Length - 6);
         packet = Assert.Single(Extract(out ok));
-        Assert.Equal(MQWABRtjpIZirjx2Ceb.PacketId.RelayInGame, packet.Kind);
+        Assert.Equal(Messaging.PacketId.RelayInGame, packet.Kind);
         Assert.Equal(9u, packet.Payload.ReadUInt32());
         Assert.Equal(0, buffer.DataCount());
 

@@ -3,7 +3,7 @@ namespace ChatClient2
     using BackEnd.Tcp;
     using ChatClient;
     using MessageSerialization;
-    using RPhxMmtriLqUOBbAcVK;
+    using Messaging;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -436,45 +436,45 @@ namespace ChatClient2
             var channelChatProtocol = b.ReadRoomType();
             switch (channelChatProtocol)
             {
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.ResJoinChannel:
+                case ChatCommand.ResJoinChannel:
                     {
                         return this.OnJoinChannelResponse(b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.NotifyJoinChannel:
+                case ChatCommand.NotifyJoinChannel:
                     {
                         return this.OnSessionJoined(b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.NotifyLeaveChannel:
+                case ChatCommand.NotifyLeaveChannel:
                     {
                         return this.OnSessionLeft(b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.ResLeaveChannel:
+                case ChatCommand.ResLeaveChannel:
                     {
                         return this.OnSessionLeft(b);
                     }
                 // An offline-in-channel notice goes through the same path as a join, so the
                 // session stays listed and a join event is raised.
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.NotifyOfflineInChannel:
+                case ChatCommand.NotifyOfflineInChannel:
                     {
                         return this.OnSessionJoined(b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.NtfReconnectSession:
+                case ChatCommand.NtfReconnectSession:
                     {
                         return this.OnNotification(b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.ResChatInChannel:
+                case ChatCommand.ResChatInChannel:
                     {
                         return this.OnChatInChannel(a, b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.ResChatInSession:
+                case ChatCommand.ResChatInSession:
                     {
                         return this.OnWhisper(b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.ResChatGlobal:
+                case ChatCommand.ResChatGlobal:
                     {
                         return this.OnGlobalChat(b);
                     }
-                case b3tQ2CxfTWccnIqeBWn.ChatCommand.ResRecentChatLogs:
+                case ChatCommand.ResRecentChatLogs:
                     {
                         return this.OnRecentChatLogs(b);
                     }
@@ -1008,7 +1008,7 @@ namespace ChatClient2
             // Every request is written as message kind, then command, then payload. A whisper's
             // payload is target nickname first, then message.
             chatSendPacket.Write(MessageKind.Request);
-            chatSendPacket.Write(b3tQ2CxfTWccnIqeBWn.ChatCommand.ReqLeaveChannel);
+            chatSendPacket.Write(ChatCommand.ReqLeaveChannel);
             chatSendPacket.Write(a);
             this.SendWrappedPacket(chatSendPacket);
         }
@@ -1017,7 +1017,7 @@ namespace ChatClient2
         {
             var chatSendPacket = new PacketBuffer();
             chatSendPacket.Write(MessageKind.Request);
-            chatSendPacket.Write(b3tQ2CxfTWccnIqeBWn.ChatCommand.ReqChatInChannel);
+            chatSendPacket.Write(ChatCommand.ReqChatInChannel);
             chatSendPacket.Write(b);
             chatSendPacket.Write(a);
             this.SendWrappedPacket(chatSendPacket);
@@ -1027,7 +1027,7 @@ namespace ChatClient2
         {
             var chatSendPacket = new PacketBuffer();
             chatSendPacket.Write(MessageKind.Request);
-            chatSendPacket.Write(b3tQ2CxfTWccnIqeBWn.ChatCommand.ReqChatInSession);
+            chatSendPacket.Write(ChatCommand.ReqChatInSession);
             chatSendPacket.Write(a);
             chatSendPacket.Write(b);
             this.SendWrappedPacket(chatSendPacket);
@@ -1037,7 +1037,7 @@ namespace ChatClient2
         {
             var chatSendPacket = new PacketBuffer();
             chatSendPacket.Write(MessageKind.Request);
-            chatSendPacket.Write(b3tQ2CxfTWccnIqeBWn.ChatCommand.ReqChatGlobal);
+            chatSendPacket.Write(ChatCommand.ReqChatGlobal);
             chatSendPacket.Write(a);
             this.SendWrappedPacket(chatSendPacket);
         }

@@ -11,7 +11,7 @@ namespace Messaging
     /// </summary>
     internal class PacketEnvelope
     {
-        public MQWABRtjpIZirjx2Ceb.PacketId Kind; 
+        public PacketId Kind; 
         public MessageSerialization.PacketBuffer Payload;
 		
         public PacketEnvelope(byte[] buffer, int offset, int size) 
@@ -158,9 +158,9 @@ namespace MessageSerialization
         }
 
         public BackEnd.Tcp.ChannelType ReadChannelType() { return (BackEnd.Tcp.ChannelType)ReadByte(); }
-        public MQWABRtjpIZirjx2Ceb.PacketId ReadServerKind() { return (MQWABRtjpIZirjx2Ceb.PacketId)ReadByte(); }
-        public RPhxMmtriLqUOBbAcVK.MessageKind ReadStatusCode() { return (RPhxMmtriLqUOBbAcVK.MessageKind)ReadByte(); }
-        public rtpsZ0xB4CTvm8wZNto.AuthProvider ReadAuthProvider() { return (rtpsZ0xB4CTvm8wZNto.AuthProvider)ReadByte(); }
+        public Messaging.PacketId ReadServerKind() { return (Messaging.PacketId)ReadByte(); }
+        public Messaging.MessageKind ReadStatusCode() { return (Messaging.MessageKind)ReadByte(); }
+        public Messaging.AuthProvider ReadAuthProvider() { return (Messaging.AuthProvider)ReadByte(); }
         public BackEnd.Tcp.SessionId ReadSessionId() { return (BackEnd.Tcp.SessionId)ReadUInt32(); }
         public BackEnd.Tcp.ChannelId ReadChannelId() { return (BackEnd.Tcp.ChannelId)ReadUInt32(); }
         public BackEnd.Tcp.ErrorCode ReadErrorCode() { return (BackEnd.Tcp.ErrorCode)ReadUInt16(); }
@@ -192,7 +192,7 @@ namespace MessageSerialization
             }
             return list;
         }    
-        public b3tQ2CxfTWccnIqeBWn.ChatCommand ReadRoomType() { return (b3tQ2CxfTWccnIqeBWn.ChatCommand)ReadByte(); }
+        public Messaging.ChatCommand ReadRoomType() { return (Messaging.ChatCommand)ReadByte(); }
         public BackEnd.Tcp.MatchChatModeType ReadMatchChatModeType() { return (BackEnd.Tcp.MatchChatModeType)ReadByte(); }
         /// <summary>
         /// Field order sets the wire layout. The writer below leaves out session id, nickname and
@@ -346,10 +346,10 @@ namespace MessageSerialization
         /// </summary>
         public void Write(PacketBuffer rhs) { Write(rhs.m_buffer, rhs.m_offset, rhs.Length(), false); }
         public void Write(BackEnd.Tcp.ChannelType rhs) { Write(System.Convert.ToByte(rhs)); }
-        public void Write(MQWABRtjpIZirjx2Ceb.PacketId rhs) { Write(System.Convert.ToByte(rhs)); }
-        public void Write(RPhxMmtriLqUOBbAcVK.MessageKind rhs) { Write(System.Convert.ToByte(rhs)); }
+        public void Write(Messaging.PacketId rhs) { Write(System.Convert.ToByte(rhs)); }
+        public void Write(Messaging.MessageKind rhs) { Write(System.Convert.ToByte(rhs)); }
 
-        public void Write(b3tQ2CxfTWccnIqeBWn.ChatCommand rhs) { Write(System.Convert.ToByte(rhs)); }
+        public void Write(Messaging.ChatCommand rhs) { Write(System.Convert.ToByte(rhs)); }
         public void Write(BackEnd.Tcp.SessionId rhs)
         {
             Write(System.Convert.ToUInt32(rhs));
@@ -369,7 +369,7 @@ namespace MessageSerialization
             Write(rhs.Signature);
             Write(rhs.SDKVersion);
         }
-        public void Write(rtpsZ0xB4CTvm8wZNto.AuthProvider rhs) { Write(System.Convert.ToByte(rhs)); }
+        public void Write(Messaging.AuthProvider rhs) { Write(System.Convert.ToByte(rhs)); }
         public void Write(BackEnd.Tcp.MatchType rhs) { Write(System.Convert.ToByte(rhs)); }  
         public void Write(BackEnd.Tcp.MatchModeType rhs) { Write(System.Convert.ToByte(rhs)); }
         public void Write(BackEnd.Tcp.MatchChatModeType rhs) { Write(System.Convert.ToByte(rhs)); }

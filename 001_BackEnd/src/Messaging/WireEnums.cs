@@ -2,7 +2,7 @@
 // the packet buffer name. Each travels as one byte; the values are only known to this SDK and
 // the server it talks to (see stubs/ChatServer).
 
-namespace MQWABRtjpIZirjx2Ceb
+namespace Messaging
 {
     /// <summary>The first byte of every frame: what the frame carries.</summary>
     internal enum PacketId : byte
@@ -24,7 +24,7 @@ namespace MQWABRtjpIZirjx2Ceb
     }
 }
 
-namespace RPhxMmtriLqUOBbAcVK
+namespace Messaging
 {
     /// <summary>The kind of a relayed message: chat requests and answers, or match control.</summary>
     internal enum MessageKind : byte
@@ -39,7 +39,7 @@ namespace RPhxMmtriLqUOBbAcVK
     }
 }
 
-namespace b3tQ2CxfTWccnIqeBWn
+namespace Messaging
 {
     /// <summary>The chat commands inside a relayed chat message.</summary>
     internal enum ChatCommand : byte
@@ -63,7 +63,7 @@ namespace b3tQ2CxfTWccnIqeBWn
     }
 }
 
-namespace rtpsZ0xB4CTvm8wZNto
+namespace Messaging
 {
     /// <summary>The match commands inside a relayed match-control message.</summary>
     internal enum AuthProvider : byte
