@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using ApiRequests;
 using HttpMethods;
-using N6gkOD9HBRJse1KtUqi;
 
 namespace Api
 {

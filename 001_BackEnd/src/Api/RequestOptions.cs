@@ -1,4 +1,4 @@
-namespace N6gkOD9HBRJse1KtUqi
+namespace Api
 {
     /// <summary>
     /// The backend service a request goes to; EndpointRegistry.GetServiceBaseUrl maps each to its

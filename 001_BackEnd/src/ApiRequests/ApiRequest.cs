@@ -8,7 +8,7 @@ namespace ApiRequests
     class ApiRequest
     {
         internal readonly HttpMethod2 Method;
-        internal readonly N6gkOD9HBRJse1KtUqi.RequestOptions Server;
+        internal readonly Api.RequestOptions Server;
         internal readonly string Path;
         /// <summary>
         /// Recomputed on every call from the registry's base URL for Server plus Path; Query is not
@@ -17,7 +17,7 @@ namespace ApiRequests
         internal string Url() => Api.EndpointRegistry.GetServiceBaseUrl(this.Server) + this.Path;
         internal readonly string Query;
 
-        internal ApiRequest(HttpMethod2 method, N6gkOD9HBRJse1KtUqi.RequestOptions server, string path, string query)
+        internal ApiRequest(HttpMethod2 method, Api.RequestOptions server, string path, string query)
         {
             this.Method = method;
             this.Server = server;

@@ -7,7 +7,6 @@ using BackEnd.Utils;
 using BackendRequests;
 using HttpMethods;
 using RequestBuilders;
-using N6gkOD9HBRJse1KtUqi;
 using System;
 using System.Collections;
 using System.Collections.Generic ;
