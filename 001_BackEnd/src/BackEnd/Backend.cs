@@ -141,8 +141,8 @@ namespace BackEnd
                 config.Validate();
                 AppConfig = config;
                 // The saved login (tokens, guest id) is read back with the app's signature key.
-                BackEnd.Utils.Singleton<qWvQ2vCodWBEfHaqBwR.LocalDataStore>.GetInstance.Load(config.Config.signatureKey);
-                BackEnd.Utils.Singleton<qWvQ2vCodWBEfHaqBwR.LocalDataStore>.GetInstance.LogLoadSuccess();
+                BackEnd.Utils.Singleton<LocalStorage.LocalDataStore>.GetInstance.Load(config.Config.signatureKey);
+                BackEnd.Utils.Singleton<LocalStorage.LocalDataStore>.GetInstance.LogLoadSuccess();
                 Api.EndpointRegistry.ServerAddress = config.Config.serverAddress;
                 if (!string.IsNullOrEmpty(config.Config.serverAddress))
                 {

@@ -8,7 +8,7 @@ using BackEnd.Utils;
 using BackendRequests;
 using DebugLogging;
 using RequestBuilders;
-using qWvQ2vCodWBEfHaqBwR;
+using LocalStorage;
 
 namespace BackEnd.Functions
 {

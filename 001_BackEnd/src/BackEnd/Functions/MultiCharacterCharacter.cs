@@ -8,7 +8,7 @@ using LitJson;
 using BackEnd.Utils;
 using Encryption;
 using HttpMethods;
-using qWvQ2vCodWBEfHaqBwR;
+using LocalStorage;
 using RsaKeys;
 using static RequestBuilders.RequestFactory;
 

@@ -14,7 +14,7 @@ using PlatformKinds;
 using RequestBuilders;
 using RsaKeys;
 using RequestUtilities;
-using qWvQ2vCodWBEfHaqBwR;
+using LocalStorage;
 using Logger = DebugLogging.Logger;
 
 namespace BackEnd.Functions

@@ -8,7 +8,7 @@ using Api;
 using Authentication;
 using ChatClient2;
 using HttpMethods;
-using qWvQ2vCodWBEfHaqBwR;
+using LocalStorage;
 using RequestBuilders;
 using RequestSigning;
 using RequestUtilities;

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using BackEnd.Utils;
 using UnityEngine;
 
-namespace qWvQ2vCodWBEfHaqBwR
+namespace LocalStorage
 {
     /// <summary>
     /// Key-value strings kept in memory and written to one encrypted file. Load or LoadAsync must
