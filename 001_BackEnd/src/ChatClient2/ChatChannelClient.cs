@@ -35,67 +35,67 @@ namespace ChatClient2
         /// Returns the first channel of the given type in dictionary order. Connect refuses a
         /// second join of a held type, so there is normally at most one match.
         /// </summary>
-        private bool TryGetChannelId(ChannelType a, out BackEnd.Tcp.ChannelId b)
+        private bool TryGetChannelId(ChannelType channelType, out BackEnd.Tcp.ChannelId channelId)
         {
             foreach (var i in this.channels)
             {
-                if (i.Value.ChannelType() == a)
+                if (i.Value.ChannelType() == channelType)
                 {
-                    b = i.Key;
+                    channelId = i.Key;
                     return true;
                 }
             }
-            b = BackEnd.Tcp.ChannelId.None;
+            channelId = BackEnd.Tcp.ChannelId.None;
             return false;
         }
 
-        private bool TryGetChannelType(BackEnd.Tcp.ChannelId a, out ChannelType b)
+        private bool TryGetChannelType(BackEnd.Tcp.ChannelId channelId, out ChannelType channelType)
         {
-            b = ChannelType.None;
-            if (!this.channels.ContainsKey(a))
+            channelType = ChannelType.None;
+            if (!this.channels.ContainsKey(channelId))
             {
                 return false;
             }
-            b = this.channels[a].ChannelType();
+            channelType = this.channels[channelId].ChannelType();
             return true;
         }
 
-        private bool TryGetChannel(BackEnd.Tcp.ChannelId a, out ChannelState b)
+        private bool TryGetChannel(BackEnd.Tcp.ChannelId channelId, out ChannelState channel)
         {
-            if (this.channels.ContainsKey(a))
+            if (this.channels.ContainsKey(channelId))
             {
-                b = this.channels[a];
+                channel = this.channels[channelId];
                 return true;
             }
-            b = null;
+            channel = null;
             return false;
         }
 
-        private bool TryGetChannelByType(ChannelType a, out ChannelState b)
+        private bool TryGetChannelByType(ChannelType channelType, out ChannelState channel)
         {
             var channelId = BackEnd.Tcp.ChannelId.None;
-            if (this.TryGetChannelId(a, out channelId))
+            if (this.TryGetChannelId(channelType, out channelId))
             {
-                b = this.channels[channelId];
+                channel = this.channels[channelId];
                 return true;
             }
-            b = null;
+            channel = null;
             return false;
         }
 
         /// <summary>
         /// On failure the out value is LocalSession, not null.
         /// </summary>
-        private bool TryGetSession(BackEnd.Tcp.ChannelId a, SessionId b, out SessionInfo c)
+        private bool TryGetSession(BackEnd.Tcp.ChannelId channelId, SessionId sessionId, out SessionInfo session)
         {
-            if (!this.channels.ContainsKey(a))
+            if (!this.channels.ContainsKey(channelId))
             {
-                c = LocalSession;
+                session = LocalSession;
                 return false;
             }
-            else if (!this.channels[a].Sessions().TryGetValue(b, out c))
+            else if (!this.channels[channelId].Sessions().TryGetValue(sessionId, out session))
             {
-                c = LocalSession;
+                session = LocalSession;
                 return false;
             }
             else return true;
@@ -106,71 +106,71 @@ namespace ChatClient2
         /// as "A" and 7 arrives as "B", a leave event is raised for "A" and "B" replaces it. If 9
         /// arrives as "A" while 7 is "A", entry 7 is dropped silently and 9 is added.
         /// </summary>
-        private void AddOrUpdateSession(BackEnd.Tcp.ChannelId a, SessionInfo b)
+        private void AddOrUpdateSession(BackEnd.Tcp.ChannelId channelId, SessionInfo session)
         {
-            var info = b;
+            var info = session;
 
             // An unknown channel goes through HandleError, which clears every channel, not just
             // this one.
-            if (!this.channels.ContainsKey(a))
+            if (!this.channels.ContainsKey(channelId))
             {
                 this.HandleError(ErrorInfo.From(ErrorCode.ChatUnKnown, ErrorCode.ChatInvalidChannel, "unknown channel info"));
                 return;
             }
 
             SessionInfo value;
-            if (this.channels[a].Sessions().TryGetValue(info.SessionId, out value))
+            if (this.channels[channelId].Sessions().TryGetValue(info.SessionId, out value))
             {
                 if (!value.NickName.Equals(info.NickName))
                 {
-                    this.RaiseLeaveChannel(new LeaveChannelEventArgs() { Session = value, Channel = this.channels[a].ChannelType() });
+                    this.RaiseLeaveChannel(new LeaveChannelEventArgs() { Session = value, Channel = this.channels[channelId].ChannelType() });
                 }
 
                 // The old entry must be removed first, because Dictionary.Add throws on a key that
                 // is already present.
-                this.channels[a].Sessions().Remove(value.SessionId);
+                this.channels[channelId].Sessions().Remove(value.SessionId);
             }
             else
             {
-                value = this.channels[a].Sessions().FirstOrDefault(x => x.Value.NickName == info.NickName).Value;
+                value = this.channels[channelId].Sessions().FirstOrDefault(x => x.Value.NickName == info.NickName).Value;
                 if (value != null)
                 {
                     if (value.NickName.Equals(info.NickName))
                     {
-                        this.channels[a].Sessions().Remove(value.SessionId);
+                        this.channels[channelId].Sessions().Remove(value.SessionId);
                     }
                 }
             }
 
-            this.channels[a].Sessions().Add(info.SessionId, info);
+            this.channels[channelId].Sessions().Add(info.SessionId, info);
         }
 
-        private bool RemoveSession(BackEnd.Tcp.ChannelId a, SessionId b, string c)
+        private bool RemoveSession(BackEnd.Tcp.ChannelId channelId, SessionId sessionId, string nickName)
         {
             ChannelState channel;
-            if (this.TryGetChannel(a, out channel))
+            if (this.TryGetChannel(channelId, out channel))
             {
-                return channel.TryRemoveSession(b, c);
+                return channel.TryRemoveSession(sessionId, nickName);
             }
             return false;
         }
 
         /// <summary>
-        /// When b is true, the failure is reported as a failed join if no channel was entered yet,
-        /// and as one leave per tracked channel otherwise. When b is false, no event is raised
+        /// When notify is true, the failure is reported as a failed join if no channel was entered yet,
+        /// and as one leave per tracked channel otherwise. When notify is false, no event is raised
         /// here.
         /// </summary>
-        internal override void HandleError(ErrorInfo a, bool b = true, bool c = false)
+        internal override void HandleError(ErrorInfo error, bool notify = true, bool reconnect = false)
         {
             lock (SyncRoot)
             {
-                if (b)
+                if (notify)
                 {
                     if (!this.IsInChannel())
                     {
                         this.RaiseJoinChannel(new JoinChannelEventArgs()
                         {
-                            ErrInfo = a,
+                            ErrInfo = error,
                             Channel = this.JoinArgs == null ? ChannelType.None : this.JoinArgs.ChannelType,
                             Session = SessionInfo.Local
                         });
@@ -185,7 +185,7 @@ namespace ChatClient2
                             {
                                 this.RaiseLeaveChannel(new LeaveChannelEventArgs()
                                 {
-                                    ErrInfo = a,
+                                    ErrInfo = error,
                                     Session = LocalSession,
                                     Channel = i.Value.ChannelType()
                                 });
@@ -195,7 +195,7 @@ namespace ChatClient2
                         {
                             this.RaiseJoinChannel(new JoinChannelEventArgs()
                             {
-                                ErrInfo = a,
+                                ErrInfo = error,
                                 Channel = this.JoinArgs == null ? ChannelType.None : this.JoinArgs.ChannelType,
                                 Session = SessionInfo.Local
                             });
@@ -212,7 +212,7 @@ namespace ChatClient2
 
                 // A Success category, as ForceLeave passes, clears state without asking for a
                 // reconnect.
-                if (a.Category != ErrorCode.Success)
+                if (error.Category != ErrorCode.Success)
                 {
                     this.IsReconnectRequested = true;
                 }
@@ -235,7 +235,7 @@ namespace ChatClient2
         /// Clears all channel state silently, then raises exactly one leave event, for the given
         /// type only. If no local session is known, SessionInfo.Local is used.
         /// </summary>
-        private void ForceLeave(ChannelType a)
+        private void ForceLeave(ChannelType channelType)
         {
             lock (SyncRoot)
             {
@@ -243,7 +243,7 @@ namespace ChatClient2
                 this.RaiseLeaveChannel(new LeaveChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.From(ErrorCode.Success, ErrorCode.ChatUnKnown),
-                    Channel = a,
+                    Channel = channelType,
                     Session = (this.LocalSession != SessionInfo.None) ? this.LocalSession : SessionInfo.Local
                 });
             }
@@ -253,7 +253,7 @@ namespace ChatClient2
         /// Throws when not connected. If the type is joined, only a request is sent, and the leave
         /// event comes later from the server's leave response.
         /// </summary>
-        private void LeaveChannelInternal(ChannelType a)
+        private void LeaveChannelInternal(ChannelType channelType)
         {
             lock (SyncRoot)
             {
@@ -263,7 +263,7 @@ namespace ChatClient2
                 }
 
                 var id = BackEnd.Tcp.ChannelId.None;
-                if (this.TryGetChannelId(a, out id))
+                if (this.TryGetChannelId(channelType, out id))
                 {
                     this.SendLeaveChannel(id);
                 }
@@ -276,7 +276,7 @@ namespace ChatClient2
                         var args = new LeaveChannelEventArgs()
                         {
                             ErrInfo = ErrorInfo.Success,
-                            Channel = a,
+                            Channel = channelType,
                             Session = LocalSession
                         };
 
@@ -294,12 +294,12 @@ namespace ChatClient2
         /// <summary>
         /// Returns 0 when the type is not joined.
         /// </summary>
-        private int GetSessionCountInternal(ChannelType a)
+        private int GetSessionCountInternal(ChannelType channelType)
         {
             lock (SyncRoot)
             {
                 ChannelState b;
-                if (this.TryGetChannelByType(a, out b))
+                if (this.TryGetChannelByType(channelType, out b))
                 {
                     return b.SessionCount();
                 }
@@ -311,12 +311,12 @@ namespace ChatClient2
         /// Returns null rather than an empty list when the type is not joined. Otherwise the list
         /// is a fresh copy that later membership changes don't alter.
         /// </summary>
-        private List<SessionInfo> GetSessionListInternal(ChannelType a)
+        private List<SessionInfo> GetSessionListInternal(ChannelType channelType)
         {
             lock (SyncRoot)
             {
                 ChannelState channel;
-                if (this.TryGetChannelByType(a, out channel))
+                if (this.TryGetChannelByType(channelType, out channel))
                 {
                     return channel.GetSessionList();
                 }
@@ -324,7 +324,7 @@ namespace ChatClient2
             return null;
         }
 
-        private void SendChatInternal(string a, ChannelType b)
+        private void SendChatInternal(string message, ChannelType channelType)
         {
             lock (SyncRoot)
             {
@@ -335,41 +335,41 @@ namespace ChatClient2
                 {
                     throw new Exception("Not connected. (0)");
                 }
-                else if (Encoding.UTF8.GetBytes(a).Length > TcpLimits.Limits.PacketHeaderSize * 2)
+                else if (Encoding.UTF8.GetBytes(message).Length > TcpLimits.Limits.PacketHeaderSize * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", TcpLimits.Limits.PacketHeaderSize));
                 }
 
                 var channelId = BackEnd.Tcp.ChannelId.None;
-                if (!this.TryGetChannelId(b, out channelId))
+                if (!this.TryGetChannelId(channelType, out channelId))
                 {
                     throw new Exception("Not connected. (1)");
                 }
 
-                this.SendChatInChannel(a, channelId);
+                this.SendChatInChannel(message, channelId);
             }
         }
 
-        private void SendWhisperInternal(string a, string b)
+        private void SendWhisperInternal(string nickName, string message)
         {
             lock (SyncRoot)
             {
-                // Only the message b is size-checked, against 2 × SmallPacketSize; the target
-                // nickname a is not.
+                // Only the message is size-checked, against 2 × SmallPacketSize; the target
+                // nickname is not.
                 if (this.State != Connection.ConnectionState.Connect)
                 {
                     throw new Exception("Not connected.");
                 }
-                else if (Encoding.UTF8.GetBytes(b).Length > TcpLimits.Limits.SmallPacketSize * 2)
+                else if (Encoding.UTF8.GetBytes(message).Length > TcpLimits.Limits.SmallPacketSize * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", TcpLimits.Limits.PacketHeaderSize));
                 }
 
-                this.SendChatInSession(a, b);
+                this.SendChatInSession(nickName, message);
             }
         }
 
-        private void SendGlobalChatInternal(string a)
+        private void SendGlobalChatInternal(string message)
         {
             lock (SyncRoot)
             {
@@ -378,22 +378,22 @@ namespace ChatClient2
                 {
                     throw new Exception("Not connected.");
                 }
-                else if (Encoding.UTF8.GetBytes(a).Length > TcpLimits.Limits.MediumPacketSize * 2)
+                else if (Encoding.UTF8.GetBytes(message).Length > TcpLimits.Limits.MediumPacketSize * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", TcpLimits.Limits.PacketHeaderSize));
                 }
 
-                this.SendChatGlobal(a);
+                this.SendChatGlobal(message);
             }
         }
 
-        internal override bool HandleSequencedPacket(PacketBuffer a)
+        internal override bool HandleSequencedPacket(PacketBuffer reader)
         {
             // The header is read in a fixed order (sequence number, session id, message kind)
             // before anything else; the remaining payload is left for HandleEvent.
-            var cmdCount = a.ReadUInt32();
-            var sessionId = a.ReadSessionId();
-            var frameType = a.ReadStatusCode();
+            var cmdCount = reader.ReadUInt32();
+            var sessionId = reader.ReadSessionId();
+            var frameType = reader.ReadStatusCode();
 
             // A frame numbered below ReceiveSequence is dropped without dispatch or
             // acknowledgement, so a repeated or stale frame never raises an event twice. Frames at
@@ -413,7 +413,7 @@ namespace ChatClient2
                         }
                     case MessageKind.Request:
                         {
-                            this.HandleEvent(sessionId, a);
+                            this.HandleEvent(sessionId, reader);
                             break;
                         }
                     case MessageKind.Ping:
@@ -431,52 +431,52 @@ namespace ChatClient2
         /// NotifyLeaveChannel path, so the local user's own leave arrives as an ordinary leave
         /// event.
         /// </summary>
-        private bool HandleEvent(BackEnd.Tcp.SessionId a, MessageSerialization.PacketBuffer b)
+        private bool HandleEvent(BackEnd.Tcp.SessionId sessionId, MessageSerialization.PacketBuffer reader)
         {
-            var channelChatProtocol = b.ReadRoomType();
+            var channelChatProtocol = reader.ReadRoomType();
             switch (channelChatProtocol)
             {
                 case ChatCommand.ResJoinChannel:
                     {
-                        return this.OnJoinChannelResponse(b);
+                        return this.OnJoinChannelResponse(reader);
                     }
                 case ChatCommand.NotifyJoinChannel:
                     {
-                        return this.OnSessionJoined(b);
+                        return this.OnSessionJoined(reader);
                     }
                 case ChatCommand.NotifyLeaveChannel:
                     {
-                        return this.OnSessionLeft(b);
+                        return this.OnSessionLeft(reader);
                     }
                 case ChatCommand.ResLeaveChannel:
                     {
-                        return this.OnSessionLeft(b);
+                        return this.OnSessionLeft(reader);
                     }
                 // An offline-in-channel notice goes through the same path as a join, so the
                 // session stays listed and a join event is raised.
                 case ChatCommand.NotifyOfflineInChannel:
                     {
-                        return this.OnSessionJoined(b);
+                        return this.OnSessionJoined(reader);
                     }
                 case ChatCommand.NtfReconnectSession:
                     {
-                        return this.OnNotification(b);
+                        return this.OnNotification(reader);
                     }
                 case ChatCommand.ResChatInChannel:
                     {
-                        return this.OnChatInChannel(a, b);
+                        return this.OnChatInChannel(sessionId, reader);
                     }
                 case ChatCommand.ResChatInSession:
                     {
-                        return this.OnWhisper(b);
+                        return this.OnWhisper(reader);
                     }
                 case ChatCommand.ResChatGlobal:
                     {
-                        return this.OnGlobalChat(b);
+                        return this.OnGlobalChat(reader);
                     }
                 case ChatCommand.ResRecentChatLogs:
                     {
-                        return this.OnRecentChatLogs(b);
+                        return this.OnRecentChatLogs(reader);
                     }
             }
             throw new NotSupportedException();
@@ -487,10 +487,10 @@ namespace ChatClient2
         /// rebuilt from an empty table. The new ChannelState takes the join args set by the latest
         /// Connect, which is where its channel type comes from.
         /// </summary>
-        private bool OnJoinChannelResponse(MessageSerialization.PacketBuffer a)
+        private bool OnJoinChannelResponse(MessageSerialization.PacketBuffer reader)
         {
-            var channelId = a.ReadChannelId();
-            var memberCount = a.ReadInt16();
+            var channelId = reader.ReadChannelId();
+            var memberCount = reader.ReadInt16();
             lock (SyncRoot)
             {
                 if (this.channels.ContainsKey(channelId))
@@ -504,8 +504,8 @@ namespace ChatClient2
             // count of 3 reads three such pairs, and a zero or negative count reads none.
             for (int i = 0; i < memberCount; i++)
             {
-                var nickName = a.ReadString();
-                var a2 = a.ReadSessionId();
+                var nickName = reader.ReadString();
+                var a2 = reader.ReadSessionId();
                 // The last argument is false only when the id equals the local session's id.
                 this.AddOrUpdateSession(channelId, new SessionInfo(a2, nickName, !this.LocalSession.SessionId.Equals(a2)));
             }
@@ -519,11 +519,11 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnSessionJoined(MessageSerialization.PacketBuffer a)
+        private bool OnSessionJoined(MessageSerialization.PacketBuffer reader)
         {
-            var channelId = a.ReadChannelId();
-            var nickName = a.ReadString();
-            var sessionId = a.ReadSessionId();
+            var channelId = reader.ReadChannelId();
+            var nickName = reader.ReadString();
+            var sessionId = reader.ReadSessionId();
             lock (SyncRoot)
             {
                 // Join notices that arrive before a local session exists, or for an untracked
@@ -560,11 +560,11 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnSessionLeft(MessageSerialization.PacketBuffer a)
+        private bool OnSessionLeft(MessageSerialization.PacketBuffer reader)
         {
-            var channelId = a.ReadChannelId();
-            var nickName = a.ReadString();
-            var sessionId = a.ReadSessionId();
+            var channelId = reader.ReadChannelId();
+            var nickName = reader.ReadString();
+            var sessionId = reader.ReadSessionId();
             SessionInfo info = null;
             if (!this.TryGetSession(channelId, sessionId, out info))
             {
@@ -611,11 +611,11 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnSessionReconnected(MessageSerialization.PacketBuffer a)
+        private bool OnSessionReconnected(MessageSerialization.PacketBuffer reader)
         {
-            var channelId = a.ReadChannelId();
-            var nickName = a.ReadString();
-            var sessionId = a.ReadSessionId();
+            var channelId = reader.ReadChannelId();
+            var nickName = reader.ReadString();
+            var sessionId = reader.ReadSessionId();
 
             ChannelType channelType;
             if (this.TryGetChannelType(channelId, out channelType))
@@ -633,11 +633,11 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnSessionOffline(MessageSerialization.PacketBuffer a)
+        private bool OnSessionOffline(MessageSerialization.PacketBuffer reader)
         {
-            var channelId = a.ReadChannelId();
-            var nickName = a.ReadString();
-            var sessionId = a.ReadSessionId();
+            var channelId = reader.ReadChannelId();
+            var nickName = reader.ReadString();
+            var sessionId = reader.ReadSessionId();
             ChannelType channelType;
             if (this.TryGetChannelType(channelId, out channelType))
             {
@@ -654,19 +654,19 @@ namespace ChatClient2
             return true;
         }
 
-        private bool ReadChannelList(SessionInfo a, MessageSerialization.PacketBuffer b)
+        private bool ReadChannelList(SessionInfo session, MessageSerialization.PacketBuffer reader)
         {
-            var errorCode = b.ReadErrorCode();
-            var reason = b.ReadString();
-            var list = b.ReadChatChannelInfoList();
+            var errorCode = reader.ReadErrorCode();
+            var reason = reader.ReadString();
+            var list = reader.ReadChatChannelInfoList();
             return true;
         }
 
-        private bool OnChatInChannel(BackEnd.Tcp.SessionId a, MessageSerialization.PacketBuffer b)
+        private bool OnChatInChannel(BackEnd.Tcp.SessionId sessionId, MessageSerialization.PacketBuffer reader)
         {
-            var errorCode = b.ReadErrorCode();
-            var reason = b.ReadString();
-            var channelId = b.ReadChannelId();
+            var errorCode = reader.ReadErrorCode();
+            var reason = reader.ReadString();
+            var channelId = reader.ReadChannelId();
             var nickName = string.Empty;
             var chatMsg = string.Empty;
 
@@ -675,8 +675,8 @@ namespace ChatClient2
             if (errorCode == ErrorCode.Success)
             {
                 errInfo = ErrorInfo.Success;
-                nickName = b.ReadString();
-                chatMsg = b.ReadString();
+                nickName = reader.ReadString();
+                chatMsg = reader.ReadString();
             }
             else
             {
@@ -702,14 +702,14 @@ namespace ChatClient2
             // The sender is looked up by the session id from the frame header, not from the
             // payload.
             SessionInfo info = null;
-            if (!this.TryGetSession(channelId, a, out info))
+            if (!this.TryGetSession(channelId, sessionId, out info))
             {
                 // Here the flag for another user's session is decided by nickname, not by session
                 // id.
-                info = new SessionInfo(a, nickName, !this.LocalSession.NickName.Equals(nickName));
+                info = new SessionInfo(sessionId, nickName, !this.LocalSession.NickName.Equals(nickName));
                 this.AddOrUpdateSession(channelId, info);
             }
-            else if (info.SessionId == a)
+            else if (info.SessionId == sessionId)
             {
                 if (!info.NickName.Equals(nickName))
                 {
@@ -732,10 +732,10 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnNotification(MessageSerialization.PacketBuffer a)
+        private bool OnNotification(MessageSerialization.PacketBuffer reader)
         {
-            var subject = a.ReadString();
-            var message = a.ReadString();
+            var subject = reader.ReadString();
+            var message = reader.ReadString();
 
             this.RaiseNotification(new NotificationEventArgs()
             {
@@ -746,10 +746,10 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnWhisper(MessageSerialization.PacketBuffer a)
+        private bool OnWhisper(MessageSerialization.PacketBuffer reader)
         {
-            var errorCode = a.ReadErrorCode();
-            var reason = a.ReadString();
+            var errorCode = reader.ReadErrorCode();
+            var reason = reader.ReadString();
 
             var fromNickName = string.Empty;
             var toNickName = string.Empty;
@@ -759,9 +759,9 @@ namespace ChatClient2
             if (errorCode == ErrorCode.Success)
             {
                 errInfo = ErrorInfo.Success;
-                fromNickName = a.ReadString();
-                toNickName = a.ReadString();
-                chatMsg = a.ReadString();
+                fromNickName = reader.ReadString();
+                toNickName = reader.ReadString();
+                chatMsg = reader.ReadString();
             }
             else
             {
@@ -790,10 +790,10 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnGlobalChat(MessageSerialization.PacketBuffer a)
+        private bool OnGlobalChat(MessageSerialization.PacketBuffer reader)
         {
-            var errorCode = a.ReadErrorCode();
-            var reason = a.ReadString();
+            var errorCode = reader.ReadErrorCode();
+            var reason = reader.ReadString();
             var fromNickName = string.Empty;
             var chatMsg = string.Empty;
 
@@ -801,8 +801,8 @@ namespace ChatClient2
             if (errorCode == ErrorCode.Success)
             {
                 errInfo = ErrorInfo.Success;
-                fromNickName = a.ReadString();
-                chatMsg = a.ReadString();
+                fromNickName = reader.ReadString();
+                chatMsg = reader.ReadString();
             }
             else
             {
@@ -826,11 +826,11 @@ namespace ChatClient2
             return true;
         }
 
-        private bool OnRecentChatLogs(MessageSerialization.PacketBuffer a)
+        private bool OnRecentChatLogs(MessageSerialization.PacketBuffer reader)
         {
-            var errorCode = a.ReadErrorCode();
-            var reason = a.ReadString();
-            var channelId = a.ReadChannelId();
+            var errorCode = reader.ReadErrorCode();
+            var reason = reader.ReadString();
+            var channelId = reader.ReadChannelId();
 
             ChannelType channelType;
             // An untracked channel stops here, before the count is read, so the rest of the
@@ -847,14 +847,14 @@ namespace ChatClient2
                 errInfo = ErrorInfo.Success;
                 // The count is unsigned 16-bit, up to 65535 entries. Each entry reads message
                 // first, then number.
-                ushort count = a.ReadUInt16();
+                ushort count = reader.ReadUInt16();
 
                 if (count > 0)
                 {
                     for (int i = 0; i < count; ++i)
                     {
-                        var message = a.ReadString();
-                        var number = a.ReadString();
+                        var message = reader.ReadString();
+                        var number = reader.ReadString();
 
                         var log = new RecentChatLogsInfo(message, number);
                         chatLogs.Add(log);
@@ -890,24 +890,24 @@ namespace ChatClient2
         /// existing connection, provided the type isn't held, fewer than two channels exist, and
         /// the ChannelInDate differs.
         /// </summary>
-        public override bool Connect(TcpClientJoinArgs a, out ErrorInfo b)
+        public override bool Connect(TcpClientJoinArgs args, out ErrorInfo error)
         {
             if (this.channels.Count == 0)
             {
-                return this.TryConnect(a, out b);
+                return this.TryConnect(args, out error);
             }
 
             ChannelState channel;
             // The type check comes before the count check, so re-joining a held type reports "(2)"
             // even when two channels are open.
-            if (this.TryGetChannelByType(a.ChannelType, out channel))
+            if (this.TryGetChannelByType(args.ChannelType, out channel))
             {
-                b = ErrorInfo.From(ErrorCode.ChatError, ErrorCode.ChatError, "Already Online (2)");
+                error = ErrorInfo.From(ErrorCode.ChatError, ErrorCode.ChatError, "Already Online (2)");
                 return false;
             }
             else if (this.channels.Count >= 2)
             {
-                b = ErrorInfo.From(ErrorCode.ChatError, ErrorCode.ChatError, "Already Online (1)");
+                error = ErrorInfo.From(ErrorCode.ChatError, ErrorCode.ChatError, "Already Online (1)");
                 return false;
             }
             else
@@ -916,18 +916,18 @@ namespace ChatClient2
                 // covers it.
                 var firstChannelInfo = this.channels.FirstOrDefault();
 
-                if (a.ChannelInDate.Equals(firstChannelInfo.Value.ChannelInDate()))
+                if (args.ChannelInDate.Equals(firstChannelInfo.Value.ChannelInDate()))
                 {
-                    b = ErrorInfo.From(ErrorCode.ChatError, ErrorCode.ChatError, "Already Online (3)");
+                    error = ErrorInfo.From(ErrorCode.ChatError, ErrorCode.ChatError, "Already Online (3)");
                     return false;
                 }
 
                 // A clone is stored because OnJoinChannelResponse builds the new channel's state
                 // from these args when the response arrives.
-                this.JoinArgs = a.Clone() as TcpClientJoinArgs;
+                this.JoinArgs = args.Clone() as TcpClientJoinArgs;
 
                 this.SendGroupJoin(this.JoinArgs.GroupName, this.JoinArgs.ChannelInDate);
-                b = ErrorInfo.Success;
+                error = ErrorInfo.Success;
                 return true;
             }
         }
@@ -937,9 +937,9 @@ namespace ChatClient2
         //2. 반환 : 없음
         //3. 내용 : 지정된 채널에서 접속 종료
         ///</summary>
-        public void LeaveChannel2(BackEnd.Tcp.ChannelType a)
+        public void LeaveChannel2(BackEnd.Tcp.ChannelType channelType)
         {
-            this.LeaveChannelInternal(a);
+            this.LeaveChannelInternal(channelType);
         }
 
         ///<summary>
@@ -947,9 +947,9 @@ namespace ChatClient2
         //2. 반환 : 없음
         //3. 내용 : 지정된 채널에서 강제 접속 종료(TCP 연결 끊김)
         ///</summary>
-        public void LeaveAllChannels(BackEnd.Tcp.ChannelType a)
+        public void LeaveAllChannels(BackEnd.Tcp.ChannelType channelType)
         {
-            this.ForceLeave(a);
+            this.ForceLeave(channelType);
         }
 
         ///<summary>
@@ -957,9 +957,9 @@ namespace ChatClient2
         //2. 반환 : int
         //3. 내용 : 현재 지정된 채널에 들어와 있는 멤버 수 리턴
         ///</summary>
-        public int GetSessionCount(BackEnd.Tcp.ChannelType a)
+        public int GetSessionCount(BackEnd.Tcp.ChannelType channelType)
         {
-            return this.GetSessionCountInternal(a);
+            return this.GetSessionCountInternal(channelType);
         }
 
         ///<summary>
@@ -967,9 +967,9 @@ namespace ChatClient2
         //2. 반환 : List<SessionInfo>
         //3. 내용 : 현재 지정된 채널에 들어와 있는 멤버 리스트를 반환
         ///</summary>
-        public List<SessionInfo> GetSessionList(BackEnd.Tcp.ChannelType a)
+        public List<SessionInfo> GetSessionList(BackEnd.Tcp.ChannelType channelType)
         {
-            return this.GetSessionListInternal(a);
+            return this.GetSessionListInternal(channelType);
         }
 
         ///<summary>
@@ -977,9 +977,9 @@ namespace ChatClient2
         //2. 반환 : 없음
         //3. 내용 : 지정된 채널 내의 모든 유저에게 메시지 전송
         ///</summary>
-        public void SendChat(string a, BackEnd.Tcp.ChannelType b)
+        public void SendChat(string message, BackEnd.Tcp.ChannelType channelType)
         {
-            this.SendChatInternal(a, b);
+            this.SendChatInternal(message, channelType);
         }
 
         ///<summary>
@@ -987,9 +987,9 @@ namespace ChatClient2
         //2. 반환 : 없음
         //3. 내용 : (ToNickName)을 가진 유저에게 귓속말 전송
         ///</summary>
-        public void SendWhisper(string a, string b)
+        public void SendWhisper(string nickName, string message)
         {
-            this.SendWhisperInternal(a, b);
+            this.SendWhisperInternal(nickName, message);
         }
 
         ///<summary>
@@ -997,48 +997,48 @@ namespace ChatClient2
         //2. 반환 : 없음
         //3. 내용 : 온라인 상에 접속된 모든 클라이언트로 메시지 전송
         ///</summary>
-        public void SendGlobalChat(string a)
+        public void SendGlobalChat(string message)
         {
-            this.SendGlobalChatInternal(a);
+            this.SendGlobalChatInternal(message);
         }
 
-        private void SendLeaveChannel(BackEnd.Tcp.ChannelId a)
+        private void SendLeaveChannel(BackEnd.Tcp.ChannelId channelId)
         {
             var chatSendPacket = new PacketBuffer();
             // Every request is written as message kind, then command, then payload. A whisper's
             // payload is target nickname first, then message.
             chatSendPacket.Write(MessageKind.Request);
             chatSendPacket.Write(ChatCommand.ReqLeaveChannel);
-            chatSendPacket.Write(a);
+            chatSendPacket.Write(channelId);
             this.SendWrappedPacket(chatSendPacket);
         }
 
-        private void SendChatInChannel(string a, BackEnd.Tcp.ChannelId b)
+        private void SendChatInChannel(string message, BackEnd.Tcp.ChannelId channelId)
         {
             var chatSendPacket = new PacketBuffer();
             chatSendPacket.Write(MessageKind.Request);
             chatSendPacket.Write(ChatCommand.ReqChatInChannel);
-            chatSendPacket.Write(b);
-            chatSendPacket.Write(a);
+            chatSendPacket.Write(channelId);
+            chatSendPacket.Write(message);
             this.SendWrappedPacket(chatSendPacket);
         }
 
-        private void SendChatInSession(string a, string b)
+        private void SendChatInSession(string nickName, string message)
         {
             var chatSendPacket = new PacketBuffer();
             chatSendPacket.Write(MessageKind.Request);
             chatSendPacket.Write(ChatCommand.ReqChatInSession);
-            chatSendPacket.Write(a);
-            chatSendPacket.Write(b);
+            chatSendPacket.Write(nickName);
+            chatSendPacket.Write(message);
             this.SendWrappedPacket(chatSendPacket);
         }
 
-        private void SendChatGlobal(string a)
+        private void SendChatGlobal(string message)
         {
             var chatSendPacket = new PacketBuffer();
             chatSendPacket.Write(MessageKind.Request);
             chatSendPacket.Write(ChatCommand.ReqChatGlobal);
-            chatSendPacket.Write(a);
+            chatSendPacket.Write(message);
             this.SendWrappedPacket(chatSendPacket);
         }
 
@@ -1046,57 +1046,57 @@ namespace ChatClient2
         /// The handler null check runs inside the queued action, so whichever handler is attached
         /// when it runs is the one called.
         /// </summary>
-        private void RaiseChat(ChatEventArgs a)
+        private void RaiseChat(ChatEventArgs args)
         {
             this.QueueAction(() =>
             {
                 if (this.ChatReceived != null)
                 {
-                    this.ChatReceived(a);
+                    this.ChatReceived(args);
                 }
             });
         }
 
-        private void RaiseNotification(NotificationEventArgs a)
+        private void RaiseNotification(NotificationEventArgs args)
         {
             this.QueueAction(() =>
             {
                 if (this.NotificationReceived != null)
                 {
-                    this.NotificationReceived(a);
+                    this.NotificationReceived(args);
                 }
             });
         }
 
-        private void RaiseWhisper(WhisperEventArgs a)
+        private void RaiseWhisper(WhisperEventArgs args)
         {
             this.QueueAction(() =>
             {
                 if (this.WhisperReceived != null)
                 {
-                    this.WhisperReceived(a);
+                    this.WhisperReceived(args);
                 }
             });
         }
 
-        private void RaiseGlobalChat(GlobalChatEventArgs a)
+        private void RaiseGlobalChat(GlobalChatEventArgs args)
         {
             this.QueueAction(() =>
             {
                 if (this.GlobalChatReceived != null)
                 {
-                    this.GlobalChatReceived(a);
+                    this.GlobalChatReceived(args);
                 }
             });
         }
 
-        private void RaiseRecentChatLogs(RecentChatLogsEventArgs a)
+        private void RaiseRecentChatLogs(RecentChatLogsEventArgs args)
         {
             this.QueueAction(() =>
             {
                 if (this.RecentChatLogsReceived != null)
                 {
-                    this.RecentChatLogsReceived(a);
+                    this.RecentChatLogsReceived(args);
                 }
             });
         }
@@ -1110,10 +1110,10 @@ namespace ChatClient2
             private readonly TcpClientJoinArgs joinArgs;
 
             public Dictionary<BackEnd.Tcp.SessionId, SessionInfo> Sessions() => this.sessions;
-            internal void SetSessions(Dictionary<BackEnd.Tcp.SessionId, SessionInfo> a) => this.sessions = a;
-            public ChannelState(TcpClientJoinArgs a)
+            internal void SetSessions(Dictionary<BackEnd.Tcp.SessionId, SessionInfo> newSessions) => this.sessions = newSessions;
+            public ChannelState(TcpClientJoinArgs args)
             {
-                this.joinArgs = a.Clone() as TcpClientJoinArgs;
+                this.joinArgs = args.Clone() as TcpClientJoinArgs;
                 sessions = new Dictionary<BackEnd.Tcp.SessionId, SessionInfo>();
             }
 
@@ -1146,20 +1146,20 @@ namespace ChatClient2
 
             /// <summary>
             /// The entry is removed whenever the id is found. True is returned only if its nickname
-            /// also equals b. For example, id 7 stored as "A" with b = "B" is removed and returns
+            /// also equals nickName. For example, id 7 stored as "A" with nickName = "B" is removed and returns
             /// false.
             /// </summary>
-            public bool TryRemoveSession(BackEnd.Tcp.SessionId a, string b)
+            public bool TryRemoveSession(BackEnd.Tcp.SessionId sessionId, string nickName)
             {
                 SessionInfo info;
-                if (!this.Sessions().TryGetValue(a, out info))
+                if (!this.Sessions().TryGetValue(sessionId, out info))
                 {
                     return false;
                 }
 
-                var equal = info.NickName.Equals(b);
+                var equal = info.NickName.Equals(nickName);
 
-                this.Sessions().Remove(a);
+                this.Sessions().Remove(sessionId);
 
                 return equal;
             }
