@@ -14,16 +14,16 @@ internal int StatusCode;
 internal string JsonValue;
 internal string Message;
 internal Dictionary<string, string> Headers;
-public string GetHeader (string a)
+public string GetHeader (string key)
 {
 // A missing header and a null header map both yield an empty string, never null.
 if (Headers == null)
 {
 return string.Empty;
 }
-else if (Headers.ContainsKey(a))
+else if (Headers.ContainsKey(key))
 {
-return Headers[a];
+return Headers[key];
 }
 else
 {

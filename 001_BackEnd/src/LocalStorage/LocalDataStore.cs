@@ -40,16 +40,16 @@ namespace LocalStorage
         /// Null keys throw ArgumentNullException from the dictionary; an existing key is
         /// overwritten.
         /// </summary>
-        internal void SetValue(string a, string b)
+        internal void SetValue(string key, string value)
         {
             if (this.data == null)
             {
                 this.data = new Dictionary<string, string>();
             }
-            data[a] = b;
+            data[key] = value;
         }
 
-        internal void Remove(string a)
+        internal void Remove(string key)
         {
             if (this.data == null)
             {
@@ -57,13 +57,13 @@ namespace LocalStorage
             }
             // A missing key is logged rather than thrown, so removing the same key twice is
             // harmless.
-            if (!this.data.ContainsKey(a))
+            if (!this.data.ContainsKey(key))
             {
-                DebugLogging.Logger.LogMessage($"{a} is not exist");
+                DebugLogging.Logger.LogMessage($"{key} is not exist");
             }
-            else if (!this.data.Remove(a))
+            else if (!this.data.Remove(key))
             {
-                DebugLogging.Logger.LogMessage($"{a} is not exist");
+                DebugLogging.Logger.LogMessage($"{key} is not exist");
             }
         }
 
@@ -103,10 +103,10 @@ namespace LocalStorage
         /// Reading blocks the calling thread. A missing file keeps the current in-memory data,
         /// which starts out empty.
         /// </summary>
-        internal void Load(string a)
+        internal void Load(string signatureKey)
         {
             // The cipher is replaced even when no file exists, so later saves use this key.
-            this.cipher = new Encryption.AesCipher(a);
+            this.cipher = new Encryption.AesCipher(signatureKey);
             if (!File.Exists(filePath))
                 return;
 
@@ -134,11 +134,11 @@ namespace LocalStorage
         /// cipher are assigned from that thread without locking, so callers should await it before
         /// reading or writing.
         /// </summary>
-        internal async Task LoadAsync(string a)
+        internal async Task LoadAsync(string signatureKey)
         {
             await Task.Run(() =>
             {
-                this.cipher = new Encryption.AesCipher(a);
+                this.cipher = new Encryption.AesCipher(signatureKey);
                 if (!File.Exists(filePath))
                     return;
 
@@ -163,15 +163,15 @@ namespace LocalStorage
         /// Absent keys and an unloaded store both give string.Empty, so an empty stored value looks
         /// the same as a missing one.
         /// </summary>
-        internal string GetValue(string a)
+        internal string GetValue(string key)
         {
             if (data == null)
                 return string.Empty;
 
-            if (!data.ContainsKey(a))
+            if (!data.ContainsKey(key))
                 return string.Empty;
 
-            return data[a];
+            return data[key];
         }
 
         /// <summary>

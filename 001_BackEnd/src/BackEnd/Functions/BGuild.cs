@@ -1161,14 +1161,14 @@ namespace BackEnd.Functions
         /// <summary>
         /// The country code goes in the request path, not in a body parameter.
         /// </summary>
-        private SignedRequest CountryCodeRequest(CountryCode a)
+        private SignedRequest CountryCodeRequest(CountryCode code)
         {
             ApiRequest api = EndpointRegistry.UpdateGuildCountryCodeV3;
             try
             {
                 // Looks up the two-letter code for the enum value; a value missing from the table
                 // throws, and the catch turns that into a 400 error request.
-                var countryCode = CountryCodeNames.Alpha2Codes[a];
+                var countryCode = CountryCodeNames.Alpha2Codes[code];
 
                 // The code is passed as the only path argument of the request.
                 return RequestFactory.CreateAuthorizedRequest(api, new object[] { countryCode });
@@ -1195,7 +1195,7 @@ namespace BackEnd.Functions
         /// <summary>
         /// Sends the new name as the "guildName" body field.
         /// </summary>
-        private SignedRequest GuildNameRequest(string a)
+        private SignedRequest GuildNameRequest(string guildName)
         {
             ApiRequest api = EndpointRegistry.UpdateGuildName;
             try
@@ -1203,7 +1203,7 @@ namespace BackEnd.Functions
                 var param = new Param();
                 // A null or empty name is not checked here, so the server decides whether to
                 // accept it.
-                param.Add("guildName", a);
+                param.Add("guildName", guildName);
 
                 return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(api, param.GetValue(), null);
             }

@@ -303,14 +303,14 @@ namespace BackEnd.Functions
 
         #region 페더레이션 관련
         // 페더레이션 계정의 이메일 갱신
-        private SignedRequest _UpdateFederationEmail(string a, FederationType b)
+        private SignedRequest _UpdateFederationEmail(string federationToken, FederationType type)
         {
             Param param = new Param();
 
-            param.Add("federationAccessToken", a);
+            param.Add("federationAccessToken", federationToken);
             // The federation type is sent as its enum name in lower case, so renaming an enum
             // member changes the value sent to the server.
-            param.Add("type", b.ToString().ToLower());
+            param.Add("type", type.ToString().ToLower());
 
             // The body is built from the two params above; null is passed for the remaining
             // argument, as in the other body requests in this class.
