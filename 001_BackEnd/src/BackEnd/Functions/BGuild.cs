@@ -686,7 +686,7 @@ namespace BackEnd.Functions
         /// written with the invariant culture so the server always sees plain digits without group
         /// separators.
         /// </summary>
-        private SignedRequest ContributeGoodsV3(BackEnd.goodsType a, int b, GoodsEnums.GoodsAction c, string d)
+        private SignedRequest ContributeGoodsV3(BackEnd.goodsType type, int amount, GoodsEnums.GoodsAction action, string version)
         {
             // Starts at the V3 donate endpoint so that a version string other than "V3", "V4" or
             // "V5" still sends a request, and a use action with an unknown version goes to the V3
@@ -694,10 +694,10 @@ namespace BackEnd.Functions
             ApiRequest api = EndpointRegistry.ContributeGoodsV3;
             // Any action other than donate is routed to the use endpoints, so only donate and use
             // are told apart here.
-            switch (c)
+            switch (action)
             {
                 case GoodsEnums.GoodsAction.donate:
-                    switch (d)
+                    switch (version)
                     {
                         case "V3": api = EndpointRegistry.ContributeGoodsV3; break;
                         case "V4": api = EndpointRegistry.ContributeGoodsV4; break;
@@ -705,7 +705,7 @@ namespace BackEnd.Functions
                     }
                     break;
                 default:
-                    switch (d)
+                    switch (version)
                     {
                         case "V3": api = EndpointRegistry.UseGoodsV3; break;
                         case "V4": api = EndpointRegistry.UseGoodsV4; break;
@@ -719,14 +719,14 @@ namespace BackEnd.Functions
 
                 // The goods type goes out as the lower-cased enum name, so renaming an enum member
                 // changes the value the server receives.
-                param.Add("goodsType", a.ToString().ToLower());
+                param.Add("goodsType", type.ToString().ToLower());
                 // Formats with the invariant culture so the amount does not pick up the device
                 // locale; 1234 is sent as "1234" on every device.
-                string amountString = b.ToString(CultureInfo.InvariantCulture);
+                string amountString = amount.ToString(CultureInfo.InvariantCulture);
                 param.Add("amount", amountString);
                 // The type field repeats the action already chosen by the endpoint, so the two
                 // must stay in step when a new action is added.
-                if (c == GoodsEnums.GoodsAction.donate)
+                if (action == GoodsEnums.GoodsAction.donate)
                 {
                     param.Add("type", "donate");
                 }
@@ -748,15 +748,15 @@ namespace BackEnd.Functions
         }
 
         //amount를 double로 받는 함수.
-        private SignedRequest ContributeGoodsV3(BackEnd.goodsType a, double b, GoodsEnums.GoodsAction c, string d)
+        private SignedRequest ContributeGoodsV3(BackEnd.goodsType type, double amount, GoodsEnums.GoodsAction action, string version)
         {
             // Same endpoint selection as the int overload, including the fallback to the V3 donate
             // endpoint for an unknown version.
             ApiRequest api = EndpointRegistry.ContributeGoodsV3;
-            switch (c)
+            switch (action)
             {
                 case GoodsEnums.GoodsAction.donate:
-                    switch (d)
+                    switch (version)
                     {
                         case "V3": api = EndpointRegistry.ContributeGoodsV3; break;
                         case "V4": api = EndpointRegistry.ContributeGoodsV4; break;
@@ -764,7 +764,7 @@ namespace BackEnd.Functions
                     }
                     break;
                 default:
-                    switch (d)
+                    switch (version)
                     {
                         case "V3": api = EndpointRegistry.UseGoodsV3; break;
                         case "V4": api = EndpointRegistry.UseGoodsV4; break;
@@ -776,11 +776,11 @@ namespace BackEnd.Functions
             {
                 var param = new Param();
 
-                param.Add("goodsType", a.ToString().ToLower());
+                param.Add("goodsType", type.ToString().ToLower());
                 // A double amount is turned into an invariant string by the shared formatter, so a
                 // decimal point is used no matter what the device locale is.
-                param.Add("amount", NumberFormatting.NumberFormatter.FormatDouble(b));
-                if (c == GoodsEnums.GoodsAction.donate)
+                param.Add("amount", NumberFormatting.NumberFormatter.FormatDouble(amount));
+                if (action == GoodsEnums.GoodsAction.donate)
                 {
                     param.Add("type", "donate");
                 }

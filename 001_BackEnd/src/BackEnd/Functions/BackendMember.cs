@@ -463,7 +463,7 @@ namespace BackEnd.Functions
         }
 
         // 유저의 국가코드 수정
-        private SignedRequest _UpdateCountryCode(BackEnd.GlobalSupport.CountryCode a)
+        private SignedRequest _UpdateCountryCode(BackEnd.GlobalSupport.CountryCode code)
         {
             try
             {
@@ -471,7 +471,7 @@ namespace BackEnd.Functions
                 // turns that into a local 400 request instead of letting the exception escape to
                 // the caller.
                 Param param = new Param();
-                param.Add("countryCode", CountryCodeNames.Alpha2Codes[a]);
+                param.Add("countryCode", CountryCodeNames.Alpha2Codes[code]);
                 return RequestFactory.CreateAuthorizedBodyRequest<SortedList>(EndpointRegistry.UpdateCountryCode, param.GetValue(), null);
             }
             catch (System.Exception exceptionMessage)

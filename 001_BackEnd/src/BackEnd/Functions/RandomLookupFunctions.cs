@@ -421,15 +421,15 @@ namespace BackEnd.Functions
             /// <summary>
             /// Turns one JSON row into a table item. The row must have title, uuid and randomType.
             /// </summary>
-            private BackendRandomLookupTableItem GetAnnouncementItem(LitJson.JsonData a)
+            private BackendRandomLookupTableItem GetAnnouncementItem(LitJson.JsonData row)
             {
                 var item = new BackendRandomLookupTableItem();
-                item.title = a["title"].ToString();
-                item.uuid = a["uuid"].ToString();
+                item.title = row["title"].ToString();
+                item.uuid = row["uuid"].ToString();
 
                 // Any randomType other than "user" is read as a guild table, which matches how
                 // outgoing requests map Guild.
-                if (a["randomType"].ToString() == "user")
+                if (row["randomType"].ToString() == "user")
                 {
                     item.randomtype = RandomLookupType.Player;
                 }
