@@ -48,17 +48,17 @@ namespace Backend.Services.Implement
 
 
 
-            String aa;
+            String responseXml;
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
             {
-                aa = reader.ReadToEnd();
+                responseXml = reader.ReadToEnd();
             }
 
 
             System.Xml.XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.LoadXml(aa);
+            doc.LoadXml(responseXml);
 
             string jsonText = JsonConvert.SerializeXmlNode(doc);
 
