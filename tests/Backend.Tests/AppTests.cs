@@ -78,7 +78,9 @@ public class AppTests : IClassFixture<AppFactory>
         var floor = Multipart(("Building_tag", "T1"), ("Full_name", "1F"), ("InitMapName", "1f.svg"));
         AddFile(floor, "MapFile", "1f.svg", "<svg/>"u8.ToArray());
         Assert.Equal("0000", Code(await Json(await client.PostAsync("/BuildInfo/SaveBuildFloor", floor))));
-        Assert.Equal("0000", Code(await Post(client, "/BuildInfo/SaveBuildFloor", ("Building_tag", "T1"), ("Full_name", "2F"))));
+        var floor2 = Multipart(("Building_tag", "T1"), ("Full_name", "2F"), ("InitMapName", "2F"));
+        AddFile(floor2, "MapFile", "2F.SVG", "<svg/>"u8.ToArray());
+        Assert.Equal("0000", Code(await Json(await client.PostAsync("/BuildInfo/SaveBuildFloor", floor2))));
 
         var floors = Data(await Post(client, "/BuildInfo/BuildFloorList", ("build_tag", "T1")));
         Assert.Equal(new[] { "1F", "2F" }, floors.EnumerateArray().Select(f => f.GetProperty("full_name").GetString()));
@@ -88,13 +90,38 @@ public class AppTests : IClassFixture<AppFactory>
         floors = Data(await Post(client, "/BuildInfo/BuildFloorList", ("build_tag", "T1")));
         Assert.Equal("2F", floors[0].GetProperty("full_name").GetString());
 
-        // The map is read back from the file the upload wrote.
-        var map = Data(await Post(client, "/BuildInfo/GetOneBuildFloor", ("guid", guid1))).GetProperty("mapUrl").GetString()!;
-        Assert.True(File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "wwwroot" + map)));
+        // The map is read back from the file the upload wrote, whatever the case of its extension.
+        foreach (var guid in new[] { guid1, guid2 })
+        {
+            var map = Data(await Post(client, "/BuildInfo/GetOneBuildFloor", ("guid", guid))).GetProperty("mapUrl").GetString()!;
+            Assert.True(File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "wwwroot" + map)));
+        }
+
+        // A building tag that ends in a backslash takes floors too.
+        await Post(client, "/BuildInfo/SaveBuildInfo", ("building_tag", @"T3\"), ("Full_name", "三號"), ("Ip_address", "10.0.0.9"), ("Ip_port", "80"));
+        Assert.Equal("0000", Code(await Post(client, "/BuildInfo/SaveBuildFloor", ("Building_tag", @"T3\"), ("Full_name", "1F"))));
 
         Assert.Equal("9997", Code(await Post(client, "/BuildInfo/DeleteOneBuild", ("tag", "T1"))));
         Assert.Equal("0000", Code(await Post(client, "/BuildInfo/DeleteOneFloor", ("guid", guid2))));
         Assert.Equal("1", Value($"SELECT deleted FROM floor WHERE floor_guid = '{guid2}'"));
+    }
+
+    [Fact]
+    public async Task A_building_keeps_its_3D_model_when_an_edit_sends_no_file()
+    {
+        var client = await app.Admin();
+        (string, string)[] fields = { ("building_tag", "G1"), ("Full_name", "模型"), ("Ip_address", "10.0.0.8"), ("Ip_port", "80"), ("orgName_3D", "tower"), ("extName_3D", "glb") };
+        var add = Multipart(fields);
+        AddFile(add, "Map3dFile", "tower.glb", "glTF"u8.ToArray());
+        Assert.Equal("0000", Code(await Json(await client.PostAsync("/BuildInfo/SaveBuildInfo", add))));
+        var saved = Value("SELECT saveName_3D FROM building WHERE building_tag = 'G1'");
+        var model = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "upload", "build_map", saved + ".glb");
+        Assert.True(File.Exists(model));
+
+        Assert.Equal("0000", Code(await Json(await client.PostAsync("/BuildInfo/EditBuildInfo", Multipart(fields)))));
+
+        Assert.Equal(saved, Value("SELECT saveName_3D FROM building WHERE building_tag = 'G1'"));
+        Assert.True(File.Exists(model));
     }
 
     [Fact]
@@ -107,6 +134,15 @@ public class AppTests : IClassFixture<AppFactory>
         var code = Value("SELECT AuthCode FROM auth_page WHERE building_tag = 'M1'");
         Assert.StartsWith("F", code);
         Assert.Equal("1", Value($"SELECT COUNT(*) FROM role_auth WHERE AuthCode = '{code}' AND role_guid = 'B0556AD7-C1E1-47A1-A1F1-802E22714B33'"));
+
+        // Another role keeps the same page when a menu of a building listed before it renumbers the pages.
+        await Post(client, "/UserInfo/SaveRole", ("Id", "0"), ("Name", "選單檢視"));
+        var role = Value("SELECT role_guid FROM role WHERE full_name = '選單檢視'")!;
+        await Post(client, "/UserInfo/SaveRoleAuth", ("SelectedRoleId", role), ("SaveCheckAuth[0]", code!));
+        await Post(client, "/BuildInfo/SaveBuildInfo", ("building_tag", "L1"), ("Full_name", "前棟"), ("Ip_address", "10.0.0.7"), ("Ip_port", "80"));
+        Assert.Equal("0000", Code(await Post(client, "/BuildMenu/SavebuildMenuModal", ("building_tag", "L1"), ("main_system_tag", "ME"), ("sub_system_tag", "AHU"), ("left_drawing", "1"), ("right_drawing", "1"))));
+        Assert.NotEqual(code, Value("SELECT AuthCode FROM auth_page WHERE building_tag = 'M1'"));
+        Assert.Equal("M1", Value($"SELECT ap.building_tag FROM role_auth ra JOIN auth_page ap ON ap.AuthCode = ra.AuthCode WHERE ra.role_guid = '{role}'"));
     }
 
     [Fact]
@@ -180,6 +216,18 @@ public class AppTests : IClassFixture<AppFactory>
         Assert.Equal("0000", Code(await Post(client, "/DeviceManage/SaveDeviceMaster", ("Device_building_tag", "D1"), ("Device_name_tag", "AHU"), ("Device_master_number", "M1"), ("Device_master_full_name", "主機"))));
         var masters = Data(await Post(client, "/DeviceManage/GetDeviceMasterTableList", filter));
         Assert.Equal("主機", masters[0].GetProperty("device_master_full_name").GetString());
+
+        // A device kind's icon must be an image (the app's folder ships upload/device_icon).
+        Directory.CreateDirectory(Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "upload", "device_icon"));
+        foreach (var (file, expected) in new[] { ("notes.txt", "9999"), ("icon.png", "0000") })
+        {
+            var kind = Multipart(("Device_building_tag", "D2"), ("Device_system_tag", "ME"), ("Device_name_tag", "AHU"));
+            AddFile(kind, "Device_image_file", file, "icon"u8.ToArray());
+            Assert.Equal(expected, Code(await Json(await client.PostAsync("/DeviceManage/SaveDeviceKind", kind))));
+        }
+        var icon = Value("SELECT device_image FROM device_kind WHERE device_building_tag = 'D2'")!;
+        Assert.EndsWith(".png", icon);
+        Assert.True(File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "upload", "device_icon", icon)));
     }
 
     [Fact]

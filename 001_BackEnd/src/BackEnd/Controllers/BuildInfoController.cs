@@ -59,6 +59,10 @@ namespace Backend.Controllers
             var apiResult = new ApiResult<string>();
             try
             {
+                if (post.extName_3D != null && post.extName_3D.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+                {
+                    throw new ArgumentException("Invalid file extension.", nameof(post.extName_3D));
+                }
                 bool judgeIPAddressRepeat = true;
                 string judgeIPAddressWhere = "deleted = 0 AND ip_address = @ip_address AND ip_port = @ip_port AND building_tag != @building_tag";
                 var ipList = await backendRepository.GetAllAsync<BuildInfo>("building", judgeIPAddressWhere, new { ip_address = post.Ip_address, ip_port = post.Ip_port, building_tag = post.building_tag });
@@ -145,7 +149,7 @@ namespace Backend.Controllers
                     
 
 
-                    if (post.orgName_3D != null && post.extName_3D != null)
+                    if (post.orgName_3D != null && post.extName_3D != null && post.Map3dFile != null)
                     {
                         string sFileName = $@"{map_3d_guid}.{post.extName_3D}";
                         string filePath = Path.Combine(buildMapFileSaveAsPath, sFileName);
@@ -185,6 +189,10 @@ namespace Backend.Controllers
             var apiResult = new ApiResult<string>();
             try
             {
+                if (post.extName_3D != null && post.extName_3D.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+                {
+                    throw new ArgumentException("Invalid file extension.", nameof(post.extName_3D));
+                }
                 bool judgeIPAddressRepeat = true;
                 string judgeIPAddressWhere = "deleted = 0 AND ip_address = @ip_address AND ip_port = @ip_port AND building_tag != @building_tag";
                 var buildInfos = await backendRepository.GetAllAsync<BuildInfo>("building", judgeIPAddressWhere, new { ip_address = post.Ip_address, ip_port = post.Ip_port, building_tag = post.building_tag });
@@ -229,7 +237,7 @@ namespace Backend.Controllers
                     }
                     
 
-                    if (post.orgName_3D != null && post.extName_3D != null)
+                    if (post.orgName_3D != null && post.extName_3D != null && post.Map3dFile != null)
                     {
                         Guid map_3d_guid = Guid.NewGuid();
                         if (buildInfo.saveName_3D != null) {
@@ -424,7 +432,7 @@ namespace Backend.Controllers
                 {
                     Guid floor_guid = Guid.NewGuid();
                     Guid floor_map_guid = Guid.NewGuid();
-                    var current_priority = await backendRepository.GetCurrentPriority("floor", @"deleted = 0 AND building_tag = '" + post.Building_tag?.Replace("'", "''") + "'");
+                    var current_priority = await backendRepository.GetCurrentPriority("floor", "deleted = 0 AND building_tag = @building_tag", new { building_tag = post.Building_tag });
                     Dictionary<string, object> columObject = new Dictionary<string, object>();
                     columObject = new Dictionary<string, object> {
                                 { "@floor_guid",floor_guid },
@@ -442,8 +450,7 @@ namespace Backend.Controllers
                     //---如果地圖檔不為null，則需要新增
                     if (post.MapFile != null)
                     {
-                        var fileSplitSelect = post.MapFile.FileName.Split(".");
-                        string sFileName = $@"{floor_map_guid}.{fileSplitSelect[fileSplitSelect.Length - 1]}";
+                        string sFileName = $@"{floor_map_guid}.svg";
                         string filePath = Path.Combine(mapFileSaveAsPath, sFileName);
                         if (!Directory.Exists(mapFileSaveAsPath))
                         {
@@ -481,8 +488,7 @@ namespace Backend.Controllers
                                 { "@floor_guid", post.Floor_guid }
                             };
                         await backendRepository.UpdateOneByCustomTable(columObject, "floor", "floor_guid = @floor_guid");
-                        string[] fileSplitSelect = post.MapFile.FileName.Split(".");
-                        string sFileName = $@"{floor_map_guid}.{fileSplitSelect[fileSplitSelect.Length - 1]}";
+                        string sFileName = $@"{floor_map_guid}.svg";
                         string filePath = Path.Combine(mapFileSaveAsPath, sFileName);
                         if (!Directory.Exists(mapFileSaveAsPath))
                         {

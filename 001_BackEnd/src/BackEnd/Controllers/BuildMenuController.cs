@@ -358,15 +358,22 @@ namespace Backend.Controllers
                     // Deletes every "F" page and rebuilds the set from all building_menu rows,
                     // numbered F1, F2, ... by ROW_NUMBER ordered by building_tag. Codes are
                     // therefore renumbered on every save, and the row inserted just above is
-                    // replaced.
-                    var sql_auth = @"DELETE FROM auth_page 
+                    // replaced; the roles' rights are moved to the new code of the same page
+                    // (building_tag and ShowView).
+                    var sql_auth = @"CREATE TEMPORARY TABLE old_auth_page SELECT AuthCode, building_tag, ShowView FROM auth_page WHERE AuthCode like 'F%';
+                                                        DELETE FROM auth_page 
                                                         WHERE auth_page.AuthCode like 'F%';
                                                         INSERT INTO auth_page (AuthCode,AuthType,MainName,SubName,building_tag,ShowView)
                                                         SELECT concat('F', CONVERT(ROW_NUMBER() OVER(ORDER BY bm.building_tag ASC), nchar)) AuthCode, '1' as AuthType,
 				                                                        mv.system_key MainName, sv.system_key SubName, bm.building_tag, sv.id ShowView
                                                         FROM building_menu bm
                                                         LEFT JOIN variable mv ON bm.main_system_tag = mv.system_value AND mv.system_type = @main_system_type
-                                                        LEFT JOIN variable sv ON bm.sub_system_tag = sv.system_value AND sv.system_type = @sub_system_type";
+                                                        LEFT JOIN variable sv ON bm.sub_system_tag = sv.system_value AND sv.system_type = @sub_system_type;
+                                                        UPDATE role_auth ra JOIN old_auth_page o ON ra.AuthCode = o.AuthCode
+                                                        JOIN auth_page ap ON ap.AuthCode like 'F%' AND ap.building_tag = o.building_tag AND ap.ShowView = o.ShowView
+                                                        SET ra.AuthCode = concat('~', ap.AuthCode);
+                                                        UPDATE role_auth SET AuthCode = SUBSTRING(AuthCode, 2) WHERE AuthCode like '~%';
+                                                        DROP TEMPORARY TABLE old_auth_page";
                     var sql_auth_where = new { main_system_type = main_system_type, sub_system_type = sub_system_type };
                     await backendRepository.ExecuteSql(sql_auth, sql_auth_where);
 

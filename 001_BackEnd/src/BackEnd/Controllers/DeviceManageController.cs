@@ -1039,6 +1039,10 @@ namespace Backend.Controllers
                     if (post.Device_image_file != null)
                     {
                         ss = post.Device_image_file.FileName.Split(".");
+                        if (Array.IndexOf(new[] { "jpg", "jpeg", "png", "gif", "bmp", "webp" }, ss[ss.Length - 1].ToLowerInvariant()) < 0)
+                        {
+                            throw new ArgumentException("Invalid file extension.", nameof(post.Device_image_file));
+                        }
                         image_name = guid.ToString() + "." + ss[ss.Length - 1];
                     }
 
@@ -1119,6 +1123,10 @@ namespace Backend.Controllers
                 if (post.Device_image_file != null)
                 {
                     ss2 = post.Device_image_file.FileName.Split(".");
+                    if (Array.IndexOf(new[] { "jpg", "jpeg", "png", "gif", "bmp", "webp" }, ss2[ss2.Length - 1].ToLowerInvariant()) < 0)
+                    {
+                        throw new ArgumentException("Invalid file extension.", nameof(post.Device_image_file));
+                    }
                     image_name1 = guid1.ToString() + "." + ss2[ss2.Length - 1];
                 }
                 else

@@ -161,10 +161,10 @@ namespace Repository.BaseRepository.Implement
         }
 
         /// <summary>The highest priority in the table (0 when it has none); callers add one.</summary>
-        public async Task<int> GetCurrentPriority(string tableName, string sWhere = null)
+        public async Task<int> GetCurrentPriority(string tableName, string sWhere = null, object param = null)
         {
             using DbConnection conn = databaseHelper.GetConnection();
-            return await conn.ExecuteScalarAsync<int?>(SelectSql(tableName, sWhere, null, "MAX(priority)")) ?? 0;
+            return await conn.ExecuteScalarAsync<int?>(SelectSql(tableName, sWhere, null, "MAX(priority)"), param) ?? 0;
         }
 
         public async Task TruncateTable(string tableName)

@@ -21,7 +21,7 @@ namespace Repository.BaseRepository.Interface
         Task PurgeOneAsync(string guid, string tableName, string idName);
         Task PurgeOneByGuidWithCustomDBNameAndTable(string tableName, string sWhere);
         Task ExecuteSql(string sql, object param = null);
-        Task<int> GetCurrentPriority(string tableName, string sWhere = null);
+        Task<int> GetCurrentPriority(string tableName, string sWhere = null, object param = null);
         Task TruncateTable(string tableName);
         Task<bool> HasExistsWithGuid(string guid, string tableName, string idName);
     }
