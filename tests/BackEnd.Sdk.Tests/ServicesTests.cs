@@ -32,6 +32,21 @@ public class ServicesTests : StandInTest
     }
 
     [Fact]
+    public void A_guest_whose_sign_up_failed_keeps_no_guest_id_and_signs_up_on_the_next_login()
+    {
+        Assert.True(Backend.BMember.Logout().IsSuccess());
+        Backend.BMember.DeleteGuestInfo();
+        Server.ForcedStatus = 400;
+        Assert.False(Backend.BMember.GuestLogin().IsSuccess());
+        Assert.Equal("", Backend.BMember.GetGuestID());
+        Assert.False(GameHost.Wait<BackendReturnObject>(done => Backend.BMember.GuestLogin(bro => done(bro))).IsSuccess());
+        Assert.Equal("", Backend.BMember.GetGuestID());
+        Server.ForcedStatus = 0;
+
+        Assert.True(Backend.BMember.GuestLogin().IsSuccess());
+    }
+
+    [Fact]
     public void Player_data_rows_are_inserted_updated_read_and_deleted_and_a_write_transaction_applies_all_steps()
     {
         string inDate = Backend.PlayerData.InsertData("character", new Param().Add("name", "sword").Add("level", 1)).GetReturnValuetoJSON()["inDate"].ToString();
@@ -55,6 +70,12 @@ public class ServicesTests : StandInTest
         Assert.True(Backend.GameData.UpdateV2("character", inDate, Backend.PlayerInDate, new Param().Add("level", 9)).IsSuccess());
 
         Assert.Equal("9", Backend.GameData.GetMyData("character", inDate).GetReturnValuetoJSON()["rows"][0]["level"].ToString());
+
+        // A where value with the query's own characters reaches the server whole.
+        Assert.True(Backend.PlayerData.InsertData("character", new Param().Add("name", "R&D+1 #2 100%")).IsSuccess());
+        var found = Backend.GameData.Get("character", new Where().Equal("name", "R&D+1 #2 100%"));
+        Assert.True(found.IsSuccess(), found.ToString());
+        Assert.Equal("R&D+1 #2 100%", found.GetReturnValuetoJSON()["rows"][0]["name"].ToString());
     }
 
     [Fact]
@@ -313,5 +334,27 @@ public class ServicesTests : StandInTest
         Assert.Equal(true, GameHost.Wait<object>(done => Backend.Chat.BlockUser("mordred", ok => done(ok))));
         Assert.True(Backend.Chat.IsUserBlocked("mordred"));
         Assert.Equal(false, GameHost.Wait<object>(done => Backend.Chat.BlockUser("nobody", ok => done(ok))));
+    }
+
+    [Fact]
+    public void A_word_list_whose_download_failed_is_downloaded_on_the_next_call()
+    {
+        // A new word list on the server (a version this process has not loaded), on a new device.
+        string console = Path.Combine(Path.GetTempPath(), "console-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(console, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "console.json")).Replace("2026-02-01T00:00:00.000Z", DateTime.UtcNow.ToString("o")));
+        using var server = new GameServer.Server(0, AppId, Key, console);
+        server.Run();
+        var setting = Setting(Key);
+        setting.serverAddress = server.Address;
+        Assert.True(GameHost.Start(setting, Player, "pw-1", DataFolder + "-new").IsSuccess());
+        server.Log = line => { if (line.StartsWith("GET /chat/v1/filterVersion")) server.ForcedStatus = 400; };
+
+        Assert.False(Backend.Chat.SetFilterUse(true));
+        server.Log = null;
+        server.ForcedStatus = 0;
+
+        Assert.True(Backend.Chat.SetFilterUse(true));
+        Assert.True(Backend.Chat.IsFilteredString("oh heck"));
+        File.Delete(console);
     }
 }

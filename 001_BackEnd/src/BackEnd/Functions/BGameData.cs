@@ -101,9 +101,11 @@ namespace BackEnd.Functions
 
                 // The query is built in this order: the where or inDate part, then limit, then
                 // optional attributes, then optional firstKey, then order (V1 reads only). For
-                // example: where=...&limit=10&attributes=["a","b"].
+                // example: where=...&limit=10&attributes=["a","b"]. The '%', '&', '+' and '#' of
+                // the where JSON (the whole rest of a "where=" part), the names and firstKey are
+                // escaped first, as the loop below keeps them.
                 StringBuilder param = new StringBuilder();
-                param.Append(where);
+                param.Append(where.StartsWith("where=") ? "where=" + EscapeQueryValue(where.Substring(6)) : where);
                 param.Append(string.Format("&limit={0}", limit));
 
                 // A null or empty select leaves out the attributes part entirely. Each name is
@@ -118,7 +120,7 @@ namespace BackEnd.Functions
                             param.Append(",");
                         }
                         param.Append("\"");
-                        param.Append(select[i]);
+                        param.Append(EscapeQueryValue(select[i]));
                         param.Append("\"");
                     }
                     param.Append("]");
@@ -126,7 +128,7 @@ namespace BackEnd.Functions
 
                 if (!string.IsNullOrEmpty(firstKey))
                 {
-                    param.Append("&firstKey=").Append(firstKey);
+                    param.Append("&firstKey=").Append(EscapeQueryValue(firstKey));
                 }
 
                 // The sort order is sent only for V1 reads. MyData reads ignore tableSortOrder.
@@ -169,6 +171,11 @@ namespace BackEnd.Functions
             {
                 return RequestFactory.CreateErrorRequest(superNova, 400, "BadRequestException", e.Message);
             }
+        }
+
+        private static string EscapeQueryValue(string value)
+        {
+            return value.Replace("%", "%25").Replace("&", "%26").Replace("+", "%2b").Replace("#", "%23");
         }
 
         private BackendReturnObject GetEx(

@@ -992,7 +992,7 @@ namespace BackEnd.Functions
                 resultCallback = CustomSignIn(savedGuestId, guestPassword, etc);
             }
 
-            if (!string.IsNullOrEmpty(savedGuestId))
+            if (!string.IsNullOrEmpty(savedGuestId) && resultCallback.IsSuccess())
             {
                 Utils.Singleton<LocalDataStore>.GetInstance.SetValue("GuestID", savedGuestId);
                 Utils.Singleton<LocalDataStore>.GetInstance.Save();
@@ -1017,6 +1017,11 @@ namespace BackEnd.Functions
                 guestPassword = _GetRawGuestPassword(savedGuestId);
                 CustomSignUp(savedGuestId, guestPassword, etc, loginCallback =>
                 {
+                    if (!loginCallback.IsSuccess())
+                    {
+                        backendCallback.Invoke(loginCallback);
+                        return;
+                    }
                     Utils.Singleton<LocalDataStore>.GetInstance.SetValue("GuestID", savedGuestId);
                     Backend.GetRequestSender().SendTask(
                         () => { Utils.Singleton<LocalDataStore>.GetInstance.Save(); }, () =>

@@ -292,14 +292,9 @@ namespace BackEnd.RealTime
 
 				// The word list is downloaded again only when the server's LastModified value
 				// differs from the stored one. Otherwise the list in memory, or the one saved
-				// locally, is used.
+				// locally, is used. The version is stored once its list is downloaded.
 				if(!filterDataVersion.Equals(version))
 				{
-					filterDataVersion = version;
-					// Save version information.
-					Singleton<LocalDataStore>.GetInstance.SetValue(filterDataVerFileKey, version);
-					Singleton<LocalDataStore>.GetInstance.Save();
-
 					// When the version information is updated, rebuild the filterData.
 					if (!GlobalChatFilter.IsEmpty)
 						GlobalChatFilter.Clear();
@@ -317,12 +312,16 @@ namespace BackEnd.RealTime
 						}
 
 						Singleton<LocalDataStore>.GetInstance.SetValue(chatFilteringFileKey, invalidWords.ToJson());
+
+						filterDataVersion = version;
+						// Save version information.
+						Singleton<LocalDataStore>.GetInstance.SetValue(filterDataVerFileKey, version);
 						Singleton<LocalDataStore>.GetInstance.Save();
 					}
 				}
 
-				// When filterUse is turned on, but filterData does not exist, load the data from the local file.
-				if (GlobalChatFilter.IsEmpty)
+				// When filterUse is turned on, but filterData does not exist, load the data from the local file (if one was saved).
+				if (GlobalChatFilter.IsEmpty && !string.IsNullOrEmpty(Singleton<LocalDataStore>.GetInstance.GetValue(chatFilteringFileKey)))
 				{
 					JsonData invalidWords = JsonMapper.ToObject(Singleton<LocalDataStore>.GetInstance.GetValue(chatFilteringFileKey));
 
