@@ -67,5 +67,17 @@ namespace MissionEditor.Tests
 			Assert.DoesNotContain(waypoint, mission.MarkerManager.Markers);
 			Assert.False(mission.CommandsManager.CanUndo);
 		}
+
+		[Fact]
+		public void AnOffboardSupportCountOutsideItsRangeIsRefused()
+		{
+			Mission mission = MissionFixture.NewMission();
+			var support = new OffboardSupportProperties(MissionFixture.Place(mission, "Rifleman", 100, -200)[0], "");
+
+			Assert.Throws<Exception>(() => support.Support = new OffboardSupport { Howitzer = -1 });
+			Assert.Equal(0, support.Support.Howitzer);
+			support.Support = new OffboardSupport { Howitzer = 3 };
+			Assert.Equal(3, support.Support.Howitzer);
+		}
 	}
 }

@@ -285,7 +285,9 @@ namespace MissionEditor
 				// Verify.
 				if (m_support.Equals(value) == false)
 				{
-					value.Verify();
+					Exception validationResult = value.Verify();
+					if (validationResult != null)
+						throw validationResult;
 					SetProperty("Support", ref m_support, value);
 				}
 			}

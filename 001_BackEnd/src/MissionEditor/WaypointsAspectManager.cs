@@ -130,8 +130,8 @@ namespace MissionEditor
               //set next waypoint to null
               commands.Add(new CommandChangeMarkerProperty(this.Mission, currWaypointProperties, "NextWaypoint", null));
             }
-            // This list is the one the property holds, so Remove changes it in place before the
-            // command is built; the command then sets the property to that same list.
+            // Signals returns a copy of the property's list, so Remove changes only the copy that
+            // the command then sets; undo restores the list the property held.
             List<WaypointProperties> signals = currWaypointProperties.Signals;
             //if the removed waypoint is in the signal list , remove:
             if(signals.Remove(waypointProperties) == true)
