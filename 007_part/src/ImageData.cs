@@ -73,8 +73,9 @@ public class ImageData
 
             using (Process process = Process.Start(psi)!)
             {
+                var errorRead = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
+                string error = errorRead.Result;
                 process.WaitForExit();
 
                 try { File.Delete(dataFile); } catch { }
@@ -124,7 +125,9 @@ public class ImageData
 
             using (Process process = Process.Start(psi)!)
             {
+                var errorRead = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
+                errorRead.Wait();
                 process.WaitForExit();
 
                 string pdfPath = output.Trim();
